@@ -1,0 +1,472 @@
+using System;
+using Oracle.ManagedDataAccess.Client;
+using System.Data;
+using System.Reflection;
+using System.IO;
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+using System.Linq;
+using Microsoft.VisualBasic;
+using MarginMainmodule;
+using MarginGuiFunctions;
+
+namespace genericfunctions
+{
+    public partial class genfunction : BLL.BllDisposable
+    {
+        public string UpdatePoaMarginshortfall(Ldcommon.ldclasslibrary loLdcommon,DateTime tdTransactiondate,string tcPoaFilename)
+        {
+
+
+            OracleCommand moCmd = loLdcommon.gcConn.CreateCommand();
+            OracleTransaction oTrans = null;
+            string _sql = string.Empty;
+            StreamReader moSr = null;
+            List<string> oAgiTradeAcno = null;
+            List<string> oAgiTransactionDate = null;
+            List<double> oAgiTmsHaircutValue = null;
+            List<double> oAgiTmsMsAmount = null;
+            string lcReturnvalue;
+            try
+            {
+                if (loLdcommon.gcConn.State != ConnectionState.Open)
+                {
+                    switch (loLdcommon.gcBaselanguage)
+                    {
+                        case "E":
+                        default:
+                            loLdcommon.gcErrormessage = "No connection";
+                            break;
+                    }
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+
+               
+              
+                if ( Environment.Is64BitOperatingSystem)
+                {
+                    if (!Environment.Is64BitProcess)
+                    {
+                        loLdcommon.gcErrormessage = "Binaries compiled for local machine frame work does not match";
+                        if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                        lcReturnvalue = null;
+                        return lcReturnvalue;
+                    }
+                      
+                }
+
+
+
+                if (string.IsNullOrWhiteSpace(tcPoaFilename))
+                {
+                    loLdcommon.gcErrormessage = "Invalid file name [null]";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+                if (!File.Exists(tcPoaFilename))
+                {
+                    loLdcommon.gcErrormessage = "Failed to find file " + tcPoaFilename.Trim() + " in the path specified";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+               
+                oAgiTradeAcno    = new List<string>();
+                oAgiTransactionDate   = new List<string>(); 
+                oAgiTmsHaircutValue     = new List<double>();
+                oAgiTmsMsAmount      = new List<double>();
+                moSr = File.OpenText(tcPoaFilename);
+                string lcSkipRecord = moSr.ReadLine();
+                while (moSr.Peek() != -1)
+                {
+                    string[] arrStr = moSr.ReadLine().Split('|');
+                    if (arrStr.Length != 4)
+                    {
+                        moSr.Close();
+                        loLdcommon.gcErrormessage = "Invalid column count found in the file loaded";
+                        if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                        lcReturnvalue = null;
+                        return lcReturnvalue;
+                    }
+
+                    if (tdTransactiondate != Convert.ToDateTime(arrStr[1]))
+                    {
+                        moSr.Close();
+                        loLdcommon.gcErrormessage = "File uploaded with invalid business date. Transaction date " + arrStr[1];
+                        if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                        lcReturnvalue = null;
+                        return lcReturnvalue;
+                    }
+                    oAgiTradeAcno.Add(Convert.ToString(arrStr[0]));
+                    oAgiTransactionDate.Add(Convert.ToString(arrStr[1]));
+                    oAgiTmsHaircutValue.Add(Convert.ToDouble(arrStr[2]));
+                    oAgiTmsMsAmount.Add(Convert.ToDouble(arrStr[3]));
+                }
+
+                if (moSr != null) moSr.Close();
+
+                if (oAgiTradeAcno.Count > 0)
+                {
+                    oTrans = loLdcommon.gcConn.BeginTransaction();
+                    moCmd.Transaction = oTrans;
+                    OracleParameter oprmTradeaccno = new OracleParameter("r_akshar_tradeac_no", OracleDbType.Char, ParameterDirection.Input);
+                    OracleParameter oprmTransactiondate = new OracleParameter("r_akshar_trans_date", OracleDbType.Char, ParameterDirection.Input);
+                    OracleParameter oprmTmsHaircutValue = new OracleParameter("r_tms_haircut_value", OracleDbType.Double, ParameterDirection.Input);
+                    OracleParameter oprmTmsMSAmount = new OracleParameter("r_tms_marginshortfall_amt", OracleDbType.Double, ParameterDirection.Input);
+                    _sql = "insert into cmdv_tms_marginshortfall (tms_id , akshar_tradeac_no , akshar_trans_date , tms_haircut_value , tms_marginshortfall_amt , akshar_firm_number  , created_by , created_date ) " 
+                         + "values (cmdv_tms_marginshortfall_seq.nextval, :r_akshar_tradeac_no, :r_akshar_trans_date ,:r_tms_haircut_value , :r_tms_marginshortfall_amt ," + loLdcommon.gcFirmnumber + " ,user , sysdate ) ";
+                    _sql += " on conflict on constraint AK_CMDV_TMS_MARGINSHORTFALL do update set  tms_haircut_value=EXCLUDED.tms_haircut_value , tms_marginshortfall_amt=EXCLUDED.tms_marginshortfall_amt ,last_updated_by = user " ;
+
+
+
+                    moCmd.Parameters.Clear();
+                    moCmd.CommandType = CommandType.Text;
+                    moCmd.CommandText = _sql;
+                    moCmd.BindByName = true;
+                    moCmd.ArrayBindCount = (int)oAgiTradeAcno.Count();
+                    moCmd.Parameters.Add(oprmTradeaccno);
+                    moCmd.Parameters.Add(oprmTransactiondate);
+                    moCmd.Parameters.Add(oprmTmsHaircutValue);
+                    moCmd.Parameters.Add(oprmTmsMSAmount);
+                    
+                    oprmTradeaccno.Value = oAgiTradeAcno.ToArray();
+                    oprmTransactiondate.Value = oAgiTransactionDate.ToArray();
+                    oprmTmsHaircutValue.Value = oAgiTmsHaircutValue.ToArray();
+                    oprmTmsMSAmount.Value = oAgiTmsMsAmount.ToArray();
+                    int nExec = moCmd.ExecuteNonQuery();
+                    oTrans.Commit();
+                    oprmTradeaccno?.Dispose();
+                    oprmTransactiondate?.Dispose();
+                    oprmTmsHaircutValue?.Dispose();
+                    oprmTmsMSAmount?.Dispose();
+                    oprmTradeaccno = null;
+                    oprmTransactiondate = null;
+                    oprmTmsHaircutValue = null;
+                    oprmTmsMSAmount = null;
+                }
+
+
+                if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                moSr?.Dispose();
+                moSr = null;
+                oAgiTradeAcno?.Clear();
+                oAgiTransactionDate?.Clear();
+                oAgiTmsHaircutValue?.Clear();
+                oAgiTmsMsAmount?.Clear();
+                oAgiTradeAcno = null;
+                oAgiTransactionDate = null;
+                oAgiTmsHaircutValue = null;
+                oAgiTmsMsAmount =null;
+                
+              
+                lcReturnvalue = "OK";
+                return lcReturnvalue;
+            }
+            catch (Exception ex)
+            {
+                Int32 lnErrorLineNumber = 0;
+                if (oTrans != null) oTrans.Rollback();
+                if (Regex.IsMatch(ex.StackTrace, @":line \d+$"))
+                {
+                    if (Regex.Match(ex.StackTrace, @":line \d+$").Index > 0)
+                        lnErrorLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6));
+                }
+                loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "System error in " + MethodBase.GetCurrentMethod().Name + " at line " + lnErrorLineNumber;
+
+                // Write to Error log
+                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, _sql);
+                if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                if (moSr!= null) moSr.Close();
+                moSr?.Dispose();
+                moSr = null;
+                lcReturnvalue = null;
+                return lcReturnvalue;
+            }
+            finally
+            {
+                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter = null;
+                loLdcommon.gcConn.Dispose();
+                loLdcommon.gcConn = null;
+            }
+        }
+
+        public string OTPNonConfSqOffsave(Ldcommon.ldclasslibrary loLdcommon,string tcSebimtfxmlfile, string tcFilepath, string tcProducttype, DateTime tdTransactiondate, int tnProductcode, string tcSqExchangecode, string tcSqBooktype, string tcSqBooktypecode, int tnSqSettlement, string tcSqExchangeOperation)
+        {
+            string _sql = string.Empty;
+
+            DataTable loDatatable = new DataTable();
+            StreamWriter oSw = null;
+            OracleTransaction moTrans = null;
+            OracleCommand moCmd;
+            string lcReturnvalue;
+
+            try
+            {
+                if (loLdcommon.gcConn.State != ConnectionState.Open)
+                {
+                    switch (loLdcommon.gcBaselanguage)
+                    {
+                        case "E":
+                        default:
+                            loLdcommon.gcErrormessage = "No connection";
+                            break;
+                    }
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+
+                
+                if ( Environment.Is64BitOperatingSystem &&  !Environment.Is64BitProcess)
+                {
+                    
+                    loLdcommon.gcErrormessage = "Binaries compiled for local machine frame work does not match";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+                        
+
+                if (tnProductcode == 0)
+                {
+                    loLdcommon.gcErrormessage = "No product code";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    moTrans?.Dispose();
+                    moTrans = null;
+                    oSw?.Dispose();
+                    oSw = null;
+                    loDatatable?.Rows?.Clear();
+                    loDatatable?.Dispose();
+                    loDatatable = null;
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+
+                if (tcProducttype.Trim() != "E") 
+                {
+                    loLdcommon.gcErrormessage = "Insert product sebi file type";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    moTrans?.Dispose();
+                    moTrans = null;
+                    oSw?.Dispose();
+                    oSw = null;
+                    loDatatable?.Rows?.Clear();
+                    loDatatable?.Dispose();
+                    loDatatable = null;
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+
+                }
+
+                if (!File.Exists(tcSebimtfxmlfile))
+                {
+                    loLdcommon.gcErrormessage = "Invalid sebimtf text file " + tcSebimtfxmlfile + " to upload ";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    moTrans?.Dispose();
+                    moTrans = null;
+                    oSw?.Dispose();
+                    oSw = null;
+                    loDatatable?.Rows?.Clear();
+                    loDatatable?.Dispose();
+                    loDatatable = null;
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+                if (tcSqBooktypecode.Trim() != "07")
+                {
+                    loLdcommon.gcErrormessage = "Only default and client position allowed to insert";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    moTrans?.Dispose();
+                    moTrans = null;
+                    oSw?.Dispose();
+                    oSw = null;
+                    loDatatable?.Rows?.Clear();
+                    loDatatable?.Dispose();
+                    loDatatable = null;
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+
+                }
+                
+
+                XmlReadMode lareadMode = loDatatable.ReadXml(tcSebimtfxmlfile);
+                if (loDatatable.Rows.Count == 0)
+                {
+                    loLdcommon.gcErrormessage = "No records found in the sebimtf text file to upload";
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    moTrans?.Dispose();
+                    moTrans = null;
+                    oSw?.Dispose();
+                    oSw = null;
+                    loDatatable?.Rows?.Clear();
+                    loDatatable?.Dispose();
+                    loDatatable = null;
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+                string lcFilefullpath = string.Empty;
+                bool lbretvalue = loLdcommon.Createdirectory(tcFilepath);
+                if (tcFilepath.Trim() == "")
+                {
+                    lcFilefullpath = Path.GetTempPath();
+                }  
+                else
+                {
+                    lcFilefullpath = tcFilepath.Trim();
+                       
+                        
+                }
+              
+                string lcOutputfile = string.Empty;
+                lcOutputfile = lcFilefullpath + @"\" + Path.GetRandomFileName() + "OTP_SQ_MARGIN.TXT";
+                try
+                {
+                    if (File.Exists(lcOutputfile))
+                    {
+                        File.Delete(lcOutputfile);
+                    }
+                }
+                catch (Exception)
+                {
+
+                    loLdcommon.gcWarningmessage ="Unable to delete the file " +  lcOutputfile + " in the working directory";
+                }
+                string exchangeType = loLdcommon.getStockexchangecode(tcSqExchangeOperation);
+                oSw = new StreamWriter(lcOutputfile);
+                moCmd = loLdcommon.gcConn.CreateCommand();
+                moCmd.CommandType = CommandType.Text;
+                moTrans = loLdcommon.gcConn.BeginTransaction();
+                moCmd.Transaction = moTrans;
+                for (Int32 lnResultVariable = 0; lnResultVariable <= loDatatable.Rows.Count - 1; lnResultVariable++)
+                {
+                    if (Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) != 0)
+                    {
+                        if (!string.IsNullOrEmpty(tcSqExchangecode))
+                        {
+
+                            #region writeXMLData
+                            string recType = tcSqBooktypecode.Trim() == "07" ? "MAR" : "VAR";
+                            string gwsSettlement = "";
+                            string posType = "";
+                            string crdrBal = "";
+                            double totalCollAmount = 0;
+
+                            string totmrg = "";
+                            double totmrgamt = 0;
+
+                            string filler = "";
+                            short startIndex = 0;
+                            short endDate = 0;
+                            short strikePrice = 0;
+                            string reservedLegFields = "";
+
+                            oSw.WriteLine(
+                                recType + "|" //Record type
+                                + tcSqExchangecode + "|" //Exchange code
+                                + tcSqBooktypecode + "|" //Booktype code
+                                + tnSqSettlement + "|" //Settlement number
+                                + Convert.ToString(loDatatable.Rows[lnResultVariable]["BRANCH"]).Trim() + "|" //Branch Code
+                                + exchangeType.Trim() + "|" //Stock exchange code
+                                + ((Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) < 0) ? "CR" : "DR" ) + "|" //CRDR
+                                + Convert.ToString(loDatatable.Rows[lnResultVariable]["ISINCODE"]) + "|" //ISIN code
+                                + ((Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) > 0) ? "DR" : "CR") + "|" //CRDR bal
+                                + "0".PadLeft(20, '0') + "|"
+                                + "0".PadLeft(16, '0') + "|"
+                                + "DC" + "|"
+                                + gwsSettlement + "|"
+                                + posType + "|"
+                                + Convert.ToString(System.Math.Abs(Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]))) + "|" //Quantity
+                                + "20" + "|"
+                                + crdrBal + "|"
+                                + totalCollAmount + "|"
+                                + totmrg + "|"
+                                + Convert.ToString(loDatatable.Rows[lnResultVariable]["SECID"]) + "|" //Security id
+                                + totmrgamt + "|"
+                                + Convert.ToString(tnProductcode) + "|" //Product code
+                                + filler + "|"
+                                + startIndex + "|"
+                                + endDate + "|"
+                                + tdTransactiondate.ToString("ddMMyyyy") + "|" //Business date
+                                + strikePrice + "|"
+                                + reservedLegFields + "|"
+                                + tdTransactiondate.ToString("ddMMyyyy") //Transaction date
+                                + "|"
+                            );
+
+                            #endregion
+                        }
+                    }
+                }
+
+                if (oSw != null)
+                {
+                    oSw.WriteLine("");
+                    oSw.Close();
+                }
+                
+                if (!CopyFiletoServer(lcOutputfile, loLdcommon, tcSqExchangecode, tcSqBooktype, tcSqBooktypecode, tnSqSettlement))
+                {
+                    if (moTrans.Connection != null) moTrans.Rollback();
+                    if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                    moTrans?.Dispose();
+                    moTrans = null;
+                    moCmd?.Parameters?.Clear();
+                    moCmd?.Dispose();
+                    moCmd = null;
+                    oSw?.Dispose();
+                    oSw = null;
+                    loDatatable?.Rows?.Clear();
+                    loDatatable?.Dispose();
+                    loDatatable = null;
+                    lcReturnvalue = null;
+                    return lcReturnvalue;
+                }
+
+                moTrans.Commit();
+                if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                moTrans?.Dispose();
+                moTrans = null;
+                moCmd?.Parameters?.Clear();
+                moCmd?.Dispose();
+                moCmd = null;
+                oSw?.Dispose();
+                oSw = null;
+                loDatatable?.Rows?.Clear();
+                loDatatable?.Dispose();
+                loDatatable = null;
+                lcReturnvalue = "OK";
+                return lcReturnvalue;
+            }
+            catch (Exception ex)
+            {
+                Int32 lnErrorLineNumber = 0;
+                if (Regex.IsMatch(ex.StackTrace, @":line \d+$"))
+                {
+                    if (Conversion.Val(Regex.Match(ex.StackTrace, @":line \d+$").Index) > 0)
+
+                        lnErrorLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6));
+
+                }
+                loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "System error in " + MethodBase.GetCurrentMethod().Name + " at line " + lnErrorLineNumber;
+
+                if (moTrans?.Connection != null) moTrans.Rollback();
+                if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
+                if (oSw != null) oSw.Close();
+                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, _sql);
+                lcReturnvalue = null;
+                return lcReturnvalue;
+            }
+            finally
+            {
+                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter = null;
+                loLdcommon.gcConn.Dispose();
+                loLdcommon.gcConn = null;
+            }
+        }
+
+        
+    }
+}

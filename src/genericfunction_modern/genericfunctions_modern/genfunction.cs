@@ -1,0 +1,205 @@
+using System;
+using System.Data;
+using System.Windows.Forms;
+using System.IO;
+using Ldcommon;
+using Oracle.ManagedDataAccess.Client;
+using LdAddon;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using System.Reflection;
+
+namespace genericfunctions
+{
+	public class genfunction : BLL.BllDisposable
+	{
+		public string ApdetailsExport(string tcXmlFileName, Ldcommon.ldclasslibrary loLdcommon, string tcFilePath, string tcExchangeOperation, string tcExchangecode, string tcBackend, LdAddon.ldclasslibrary loLdAddon)
+		{
+			if (loLdcommon.gcConn.State != System.Data.ConnectionState.Open)
+			{
+				loLdcommon.gcErrormessage = "Establish Connection Failed";
+				return null;
+			}
+			if (Environment.Is64BitOperatingSystem && !Environment.Is64BitProcess)
+			{
+				loLdcommon.gcErrormessage = "This application is not supported in 32 bit. Please use in 64 bit.";
+				if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
+				{
+					loLdcommon.gcConn.Close();
+				}
+				return null;
+			}
+
+			string erpath = string.Empty;
+			StreamWriter oWrite = null;
+			try
+			{
+				string Path;
+				if (tcFilePath.Trim() == "")
+				{
+					Path = System.IO.Path.GetTempPath();
+				}
+				else
+				{
+					Path = tcFilePath.Trim();
+				}
+				try
+				{
+					DirectoryInfo objDirectoryInfo = Directory.CreateDirectory(Path);
+				}
+				catch (Exception ex)
+				{
+					string sLineNo = string.Empty;
+					if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @":\bline\s\d+$"))
+					{
+						if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":\bline\s\d+$").Index > 0)
+							sLineNo = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6).Trim());
+					}
+					loLdcommon.gcErrormessage = "Folder path " + Path + " is not valid";
+					loLdcommon.WriteToErrorLog("genericfunction-Apdetailsexport", ex.StackTrace, loLdcommon.gcErrormessage, "", "", erpath);
+					if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
+					{
+						loLdcommon.gcConn.Close();
+					}
+					return null;
+				}
+				if (File.Exists(tcXmlFileName) == false)
+				{
+					loLdcommon.gcErrormessage = "File '" + tcXmlFileName + "' you are trying to import does not exist ";
+					if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
+					{
+						loLdcommon.gcConn.Close();
+					}
+					oWrite?.Dispose();
+					oWrite = null;
+					return null;
+				}
+				DataTable objresult = loLdAddon.getExchangeparameter(1, 1, "GENRACC", "GENRACC", tcBackend, "V", tcExchangecode, tcExchangeOperation, loLdcommon);
+				if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
+				{
+					if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
+					{
+						loLdcommon.gcConn.Close();
+					}
+					objresult?.Rows?.Clear();
+					objresult?.Dispose();
+					objresult = null;
+					oWrite?.Dispose();
+					oWrite = null;
+					return null;
+				}
+				string firmid = Convert.ToString(objresult.Rows[0]["EXCPARVAL"]).Trim().PadLeft(4, '0');
+				DataTable dtfirm = new DataTable();
+				string sqlfirm = string.Empty;
+				sqlfirm += "SELECT * FROM LSFIRM ";
+				sqlfirm += "WHERE FIRMNUMBER=:FIRMNUMBER";
+				OracleCommand cmdfirm = new OracleCommand(sqlfirm, loLdcommon.gcConn);
+				cmdfirm.Parameters.Add(new OracleParameter("FIRMNUMBER", loLdcommon.gcFirmnumber));
+				loLdcommon.moDataadapter = new OracleDataAdapter(cmdfirm);
+				int i = loLdcommon.moDataadapter.Fill(dtfirm);
+				if (dtfirm.Rows.Count == 0)
+				{
+					if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
+					{
+						loLdcommon.gcConn.Close();
+					}
+					loLdcommon.gcErrormessage = "Firm record not available";
+					objresult?.Rows?.Clear();
+					objresult?.Dispose();
+					objresult = null;
+					dtfirm?.Rows?.Clear();
+					dtfirm?.Dispose();
+					dtfirm = null;
+					sqlfirm = null;
+					oWrite?.Dispose();
+					oWrite = null;
+					return null;
+				}
+				string agencynoforimport = dtfirm.Rows[0]["AGENCYCODEFORAPEXPORT"].ToString().Trim();
+				DataTable dt = new DataTable();
+				System.Data.XmlReadMode xmlread = dt.ReadXml(tcXmlFileName);
+				string artj = "APTRANSREPORT" + DateTime.Today.ToString("ddMMMMyyyy") + ".txt";
+				string s = Path + @"\" + artj;
+
+				oWrite = new StreamWriter(s);
+				if (tcExchangeOperation.Trim() == "ApDetailsExp" || tcExchangeOperation.Trim() == "ArTransExp")
+				{
+					for (int i1 = 0; i1 <= dt.Rows.Count - 1; i1++)
+					{
+						oWrite.WriteLine(Convert.ToString(dt.Rows[i1]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[i1]["BILLADATE"]) + "," + Convert.ToString(dt.Rows[i1]["CHQAMT"]) + "," + Convert.ToString(dt.Rows[i1]["DESCRIPTION"]) + "," + Convert.ToString(dt.Rows[i1]["BILLNO"]) + ",");
+						
+					}
+				}
+				else
+				{
+					for (int m = 0; m <= dt.Rows.Count - 1; m++)
+					{
+						string mDate1;
+						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[m]["BILLDATE"])))
+							mDate1 = "";
+						else
+
+						{
+							DateTime invoicedate;
+							invoicedate = Convert.ToDateTime(dt.Rows[m]["BILLDATE"]);
+							DateTime result = DateTime.ParseExact(invoicedate.ToString("dd-MMM-yy", new System.Globalization.CultureInfo("en-GB")), "dd-MMM-yy", new System.Globalization.CultureInfo("en-GB"));
+							mDate1 = result.ToString("yyyyMMdd");
+						}
+						string PaymentDate;
+						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[m]["PAYMENTDATE"])))
+							PaymentDate = "";
+						else
+						{
+							DateTime invoicedate;
+							invoicedate = Convert.ToDateTime(dt.Rows[m]["PAYMENTDATE"]);
+							DateTime result = DateTime.ParseExact(invoicedate.ToString("dd-MMM-yy", new System.Globalization.CultureInfo("en-GB")), "dd-MMM-yy", new System.Globalization.CultureInfo("en-GB"));
+							PaymentDate = result.ToString("yyyyMMdd");
+						}
+						oWrite.WriteLine(Convert.ToString(objresult.Rows[0]["EXCPARVAL"]).Trim()+","+agencynoforimport.Trim() + "," + Convert.ToString(dt.Rows[m]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[m]["BILLNO"]) + "," + Convert.ToString(dt.Rows[m]["BILLADATE"]).Trim() + "," + Convert.ToString(dt.Rows[m]["DESCRIPTION"]).Trim() + "," + Convert.ToString(dt.Rows[m]["CHQAMT"]).Trim() + "," + PaymentDate + "," + mDate1);
+					}
+
+				}
+				if (oWrite != null) { oWrite.Close(); }
+				loLdcommon.gcErrormessage = "OK";
+				dt?.Rows?.Clear();
+				dt?.Dispose();
+				dt = null;
+				objresult?.Rows?.Clear();
+				objresult?.Dispose();
+				objresult = null;
+				dtfirm?.Rows?.Clear();
+				dtfirm?.Dispose();
+				dtfirm = null;
+				sqlfirm = null;
+				oWrite?.Dispose();
+				oWrite = null;
+				return s;
+			}
+			catch (Exception ex)
+			{
+				int errorcode = 0;
+				if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @":\bline\s\d+$"))
+				{
+					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":\bline\s\d+$").Index > 0)
+						errorcode = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6).Trim());
+				}
+				loLdcommon.gcErrormessage = "Failed at " + ex.Message + System.Environment.NewLine + "with StackTrace Error " +
+				MethodInfo.GetCurrentMethod().Name + " And Errorcode " + errorcode.ToString();
+				loLdcommon.WriteToErrorLog("genericfunction-Apdetailsexport", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, erpath);
+				if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
+				{
+					loLdcommon.gcConn.Close();
+				}
+				if (oWrite != null) { oWrite.Close(); }
+				return null;
+			}
+			finally
+			{
+				loLdcommon.moDataadapter.Dispose();
+				loLdcommon.moDataadapter = null;
+				loLdcommon.gcConn.Dispose();
+				loLdcommon.gcConn = null;
+			}
+		}
+	}
+}
