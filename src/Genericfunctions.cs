@@ -12,7 +12,7 @@ using Microsoft.VisualBasic;
 using EmbeddedAssets;
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable  {
+    public partial class genfunction : BllDisposable  {
 
         public DataTable generalcharge(Ldcommon.ldclasslibrary loLdcommon, int tnDatasessionid, string tcFilepath, string tcSeriescode, string tcSeriestag, string tcExchcode, string tcNarrationline1, string tcNarrationline2, string tcNarrationline3, string tcNarrationline4, string tcSpecialjv, string tcOffsetaccount, DateTime tdJournaldate  , string tcSpecialbooktypecode, int tnSpecialvallan, out string tcOutputfile  , string tcCgstchargecode  , string tcSgstchargecode , string tcIgstchargecode  , string tcUgstchargecode, string tcServicestate  , string tcXmlFileName)
         {

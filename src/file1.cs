@@ -6,7 +6,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
         public DataTable getDormantaccountdetails(DateTime tdTransactiondate, int tnAngleselection, Ldcommon.ldclasslibrary loLdcommon, int tnEntirebranch, string tcBranchfilter, int tnEntireregion, string tcRegionfilter, int tnEntirezone, string tcZonefilter, int tnTotaldays, int tnIncludepreviousyear)
         {

@@ -1,4 +1,3 @@
-using initconnect;
 using EmbeddedAssets;
 using Microsoft.VisualBasic;
 using System;
@@ -16,7 +15,7 @@ namespace genericfunctions
     /// </summary>
 
     #region  " *************** Class: genfunction  *************** "
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
 
         public DataTable Clientopening(DateTime tdStartdate , DateTime tdEnddate , string tcStatus, Ldcommon.ldclasslibrary loLdcommon , bool tlMobile , string tcClientcode , int tnAngleselection)

@@ -10,14 +10,13 @@ using Microsoft.Win32;
 using System.Diagnostics;
 using System.Security.Policy;
 using BLL;
-using EntityModel;
 using System.Reflection;
 using EmbeddedAssets;
 
 
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
 
         public DataTable getBudgetDetails(int tnEntireexchange, string tcExchangecode, int tnEntirebranch, string tcBranchcode, int tnEntireProduct, string tcProductcode

@@ -11,7 +11,7 @@ using EmbeddedAssets;
 
 namespace genericfunctions
 {
-	public class genfunction : BllDisposable
+	public partial class genfunction : BllDisposable
 	{
 		private static string Joinstrings(params int[] taIds)
 		{

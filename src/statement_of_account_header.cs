@@ -7,7 +7,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         public DataTable getPaymentstopdetails(DateTime tdStartdate, DateTime tdEnddate,int tnAngleselection,ldclasslibrary loLdcommon)
         {

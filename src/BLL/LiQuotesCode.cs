@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Microsoft.VisualBasic;
 using Oracle.ManagedDataAccess.Client;
-using initConnect;
 using Ldcommon;
 using EmbeddedAssets;
 

@@ -7,7 +7,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         public string getIPVDocumnetdownload(Ldcommon.ldclasslibrary loLdcommon, string tcFilepath, string tcClientcode, string tcStatus, DateTime tdRequestdate, string tcPancopyfilename, string tPhotocopyfilename, string tcVideoclipfilename, string tcProof1filename, string tcProof2filename)
         {

@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Reflection;
 using System.Text.RegularExpressions;
-using initconnect;
 using Oracle.ManagedDataAccess.Client;
 using BLL;
 using Microsoft.VisualBasic;

@@ -16,7 +16,7 @@ using EmbeddedAssets;
 namespace genericfunctions
 {
 
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
         public string updatepoanonpoastock(ldclasslibrary loLdcommon, string tcPoaXmlfilename,string tcPoaflag,DateTime  tdTransactiondate)
         {

@@ -11,7 +11,7 @@ using EmbeddedAssets;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         public DataTable Simplybuysell(DateTime tdStartdate, DateTime tdEnddate, DateTime tdLedgerdate, ldclasslibrary loLdcommon, string tcClientcode)
         {

@@ -1,4 +1,3 @@
-using initconnect;
 using System.Xml.Serialization;
 using Microsoft.VisualBasic.CompilerServices;
 using System.Runtime.CompilerServices;

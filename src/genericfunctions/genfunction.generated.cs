@@ -10,7 +10,7 @@ using EmbeddedAssets;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         public DataTable Apclientsdetails(int tnEntiredate, DateTime tdStartdate, DateTime
                                             tdEnddate, Ldcommon.ldclasslibrary loLdcommon, Int32 tnAngleselection, string tcExchangeOperation)

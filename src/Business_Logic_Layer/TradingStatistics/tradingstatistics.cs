@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
-using initconnect;
 using EmbeddedAssets;
 
 namespace genericfunctions

@@ -11,7 +11,7 @@ using BLL;
 
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
         public DataTable getTradingcalldetails(ldclasslibrary loLdcommon)
         {

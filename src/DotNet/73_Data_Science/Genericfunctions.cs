@@ -7,7 +7,7 @@ using Ldcommon;
 
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
         public DataTable getLiendetails(int tnEntiredates, DateTime tdStartdate, DateTime tdEnddate, int tnAngleselection, ldclasslibrary loLdcommon, int tnEntirebranch, string tcBranchfilter, int tnEntireregion, string tcRegionfilter, int tnEntirezone, string tcZonefilter)
         {

@@ -7,8 +7,6 @@ using System.Collections.Generic;
 using System.Text.RegularExpressions;
 using System.Linq;
 using Microsoft.VisualBasic;
-using MarginMainmodule;
-using MarginGuiFunctions;
 
 namespace genericfunctions
 {

@@ -9,7 +9,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         private static bool IsInsideFolder(string tcBasePath, string tcFullPath)
         {

@@ -14,7 +14,7 @@ using Ldcommon;
 
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
         public DataTable CtclExport(Ldcommon.ldclasslibrary loLdcommon, string tcExchange, string tcOperation, int tnchkSuccessflag, string tcFilepath)
         {

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Windows.Forms;
 using System.IO;
 using Ldcommon;
 using Oracle.ManagedDataAccess.Client;
@@ -11,7 +10,7 @@ using System.Reflection;
 
 namespace genericfunctions
 {
-	public class genfunction : BLL.BllDisposable
+	public partial class genfunction : BLL.BllDisposable
 	{
 		public string ApdetailsExport(string tcXmlFileName, Ldcommon.ldclasslibrary loLdcommon, string tcFilePath, string tcExchangeOperation, string tcExchangecode, string tcBackend, LdAddon.ldclasslibrary loLdAddon)
 		{

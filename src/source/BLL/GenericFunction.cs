@@ -7,7 +7,7 @@ using EmbeddedAssets;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         public DataTable MissingPan(DateTime tdStartdate, DateTime tdEnddate, Int32 tnDatasessionid, String tcBackend, String tcMainstring, Ldcommon.ldclasslibrary loLdcommon, Int32 tnMissingpan)
         {

@@ -6,7 +6,6 @@ using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
 using BLL;
-using DLL;
 using EmbeddedAssets;
 using Ldcommon;
 using Oracle.ManagedDataAccess.Client;
@@ -14,7 +13,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace genericfunctions
 {
-	public class genfunction : BllDisposable
+	public partial class genfunction : BllDisposable
 	{
 		public string BulkExport(string tcXmlFileName, ldclasslibrary loLdcommon, string tcFilePath, DateTime tdTransactiondate)
 		{

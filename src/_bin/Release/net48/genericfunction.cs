@@ -7,7 +7,6 @@ using System.IO;
 using Oracle.ManagedDataAccess.Client;
 using Microsoft.VisualBasic;
 using Ldcommon;
-using initconnect;
 using ftpservertransfer;
 using OracleErrortrap;
 using BLL;

@@ -9,14 +9,13 @@ using System.Text.RegularExpressions;
 using System.Reflection;
 using System.Windows;
 using BLL;
-using DLL.dgControl;
 using System.Diagnostics;
 using Oracle.ManagedDataAccess.Client;
 using EmbeddedAssets;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         private static string QuoteLiteralText(object toValue)
         {

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
-using multibsecommon;
 using System.IO;
 using BLL;
 using Microsoft.VisualBasic;

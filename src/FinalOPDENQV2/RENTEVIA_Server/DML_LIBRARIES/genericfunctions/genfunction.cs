@@ -2,14 +2,13 @@ using System;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using loreports;
 using Oracle.ManagedDataAccess.Client;
 using Microsoft.VisualBasic;
 
 
     namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         public System.Data.DataTable getIncomedtexprydetails(DateTime tdTransactiondate,
             int tnAngleselection,

@@ -7,7 +7,7 @@ using Oracle.ManagedDataAccess.Client;
 
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         public DataTable getClientDPIDCreation(System.DateTime tdStartdate, System.DateTime tdEnddate, Ldcommon.ldclasslibrary loLdcommon) //CS2401130002-001067-77436 dt 10/03/2024
         {

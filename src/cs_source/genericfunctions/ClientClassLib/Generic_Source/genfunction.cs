@@ -13,7 +13,7 @@ using Ldcommon;
 using BLL;
 namespace genericfunctions
 { 
-   public  class genfunction : BllDisposable
+   public  partial class genfunction : BllDisposable
    {
       
       public DataTable Neatregistrationexport(int tnEntireclients, string tcClientcode, string tcExportdatafor, int tnIgnoreFirmnumber, int tnTimeselection, string tcExportcriteria,

@@ -9,7 +9,7 @@ using Ldcommon;
 using System.Text.RegularExpressions;
 namespace genericfunctions
 {
-    public class genfunction : BLL.BllDisposable
+    public partial class genfunction : BLL.BllDisposable
     {
         private static string SqlLiteral(string tcValue)
         {

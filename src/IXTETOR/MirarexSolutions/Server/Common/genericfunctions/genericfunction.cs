@@ -10,7 +10,7 @@ using System.Text.RegularExpressions;
 
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
         public string UpdateIpvDetails(ldclasslibrary loLdcommon, string tcClientCode, string tcOccupation, string tcResdstatuscode, long tnAnnualincome, string tcGender, string tcMaritalStatus, string tcfathersousename, string tcMothername, string tcAccounttype, string tcCorresaddresstypeflag, string tcPermaddresstypeflag, string tcRiskcategory, string tcDeclarationplace, DateTime tdDeclarationdate, string tcfhckycresponserefno, string tcCheckerName, string tcCheckerRemarks, DateTime tdCheckerDate, string tcCheckerIpAddress, string tcStatus, DateTime tdDateofReceipt, string tcKraaddressipv)
         {

@@ -15,7 +15,7 @@ using EmbeddedAssets;
 
 namespace genericfunctions
 {
-    public class genfunction : BllDisposable
+    public partial class genfunction : BllDisposable
     {
 
         public DataTable getClientLevelnonusage(int tnAngleselection,

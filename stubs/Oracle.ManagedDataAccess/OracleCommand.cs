@@ -1,0 +1,123 @@
+// Stand-in for Oracle.ManagedDataAccess.Client.OracleCommand, not Oracle's code: the members genericfunctions
+// calls, run as NpgsqlCommands after OracleSql.Translate. Oracle's binds (:name, positional unless BindByName)
+// become $n parameters; ArrayBindCount runs the statement once for each element of the array values.
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Common;
+using Npgsql;
+using NpgsqlTypes;
+
+namespace Oracle.ManagedDataAccess.Client
+{
+    public sealed class OracleCommand : DbCommand
+    {
+        private readonly OracleParameterCollection moParameters = new OracleParameterCollection();
+
+        public OracleCommand() { }
+        public OracleCommand(string tcCommandText) { CommandText = tcCommandText; }
+        public OracleCommand(string tcCommandText, OracleConnection toConnection) { CommandText = tcCommandText; Connection = toConnection; }
+
+        public override string CommandText { get; set; } = string.Empty;
+        public override int CommandTimeout { get; set; } = 0;
+        public override CommandType CommandType { get; set; } = CommandType.Text;
+        public override bool DesignTimeVisible { get; set; }
+        public override UpdateRowSource UpdatedRowSource { get; set; }
+        public bool BindByName { get; set; }
+        public int ArrayBindCount { get; set; }
+
+        public new OracleConnection Connection { get; set; }
+        protected override DbConnection DbConnection { get => Connection; set => Connection = (OracleConnection)value; }
+        public new OracleTransaction Transaction { get; set; }
+        protected override DbTransaction DbTransaction { get => Transaction; set => Transaction = (OracleTransaction)value; }
+        public new OracleParameterCollection Parameters => moParameters;
+        protected override DbParameterCollection DbParameterCollection => moParameters;
+
+        public override void Cancel() { }
+        public override void Prepare() { }
+        public new OracleParameter CreateParameter() => new OracleParameter();
+        protected override DbParameter CreateDbParameter() => CreateParameter();
+
+        public override int ExecuteNonQuery()
+        {
+            if (ArrayBindCount <= 0)
+                return Run(c => c.ExecuteNonQuery(), -1);
+            int lnRows = 0;
+            for (int lnRow = 0; lnRow < ArrayBindCount; lnRow++)
+                lnRows += Math.Max(0, Run(c => c.ExecuteNonQuery(), lnRow));
+            return lnRows;
+        }
+
+        public override object ExecuteScalar() => Run(c => c.ExecuteScalar(), -1);
+
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Run(c => c.ExecuteReader(behavior), -1);
+
+        private T Run<T>(Func<NpgsqlCommand, T> toExecute, int tnArrayRow)
+        {
+            using NpgsqlCommand loCommand = Build(tnArrayRow);
+            try { return toExecute(loCommand); }
+            catch (NpgsqlException ex) { throw new OracleException(ex); }
+        }
+
+        private NpgsqlCommand Build(int tnArrayRow)
+        {
+            List<string> laBinds;
+            string lcSql = OracleSql.Translate(CommandText, out laBinds);
+            var loCommand = new NpgsqlCommand { Connection = Connection?.Inner, Transaction = Transaction?.Inner, CommandTimeout = CommandTimeout };
+            IReadOnlyList<OracleParameter> laParams = moParameters.Items;
+            var laInputs = new List<OracleParameter>();
+            if (CommandType == CommandType.StoredProcedure)
+            {
+                var laPlaces = new List<string>();
+                foreach (OracleParameter loParam in laParams) { laInputs.Add(loParam); laPlaces.Add("$" + laInputs.Count); }
+                lcSql = "CALL " + lcSql.Trim() + "(" + string.Join(", ", laPlaces) + ")";
+            }
+            else if (!BindByName && laParams.Count == laBinds.Count)
+                laInputs.AddRange(laParams);                      // Oracle's default: bound by position
+            else
+            {
+                var laSeen = new Dictionary<string, int>(StringComparer.OrdinalIgnoreCase);
+                var laPositions = new List<int>();
+                foreach (string lcBind in laBinds)
+                {
+                    if (!laSeen.TryGetValue(lcBind, out int lnIndex))
+                    {
+                        int lnParam = moParameters.IndexOf(lcBind);
+                        if (lnParam < 0)
+                            throw new OracleException(new NpgsqlException("ORA-01008: not all variables bound: " + lcBind));
+                        laInputs.Add(laParams[lnParam]);
+                        lnIndex = laInputs.Count;
+                        laSeen[lcBind] = lnIndex;
+                    }
+                    laPositions.Add(lnIndex);
+                }
+                lcSql = OracleSql.Renumber(lcSql, laPositions);
+            }
+            loCommand.CommandText = lcSql;
+            foreach (OracleParameter loParam in laInputs)
+                loCommand.Parameters.Add(ToNpgsql(loParam, tnArrayRow));
+            return loCommand;
+        }
+
+        private static NpgsqlParameter ToNpgsql(OracleParameter toParam, int tnArrayRow)
+        {
+            object loValue = toParam.Value;
+            if (tnArrayRow >= 0 && loValue is Array laValues && !(loValue is byte[]))
+                loValue = laValues.GetValue(tnArrayRow);
+            if (loValue == null || loValue == DBNull.Value)
+                return new NpgsqlParameter { Value = DBNull.Value, NpgsqlDbType = NpgsqlDbType.Unknown };
+            if (loValue is string lcValue)
+            {
+                // Oracle converts a character bind to the type the statement needs: let PostgreSQL infer it too
+                if (toParam.TypeSet && toParam.OracleDbType == OracleDbType.Date && DateTime.TryParse(lcValue, out DateTime ldValue))
+                    return new NpgsqlParameter { Value = ldValue, NpgsqlDbType = NpgsqlDbType.Timestamp };
+                return new NpgsqlParameter { Value = lcValue, NpgsqlDbType = NpgsqlDbType.Unknown };
+            }
+            if (loValue is DateTime ldDate)
+                return new NpgsqlParameter { Value = DateTime.SpecifyKind(ldDate, DateTimeKind.Unspecified), NpgsqlDbType = NpgsqlDbType.Timestamp };
+            if (toParam.TypeSet && (toParam.OracleDbType == OracleDbType.Char || toParam.OracleDbType == OracleDbType.NChar || toParam.OracleDbType == OracleDbType.Varchar2))
+                return new NpgsqlParameter { Value = Convert.ToString(loValue, System.Globalization.CultureInfo.InvariantCulture), NpgsqlDbType = NpgsqlDbType.Unknown };
+            return new NpgsqlParameter { Value = loValue };
+        }
+    }
+}

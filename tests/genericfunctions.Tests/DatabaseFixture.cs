@@ -1,0 +1,80 @@
+using System;
+using System.IO;
+using Npgsql;
+using Oracle.ManagedDataAccess.Client;
+using Xunit;
+
+namespace genericfunctions.Tests
+{
+    // A database built from db/schema.sql for the whole test run, and a fresh session (open connection)
+    // per call: the jobs close and dispose it. The server comes from the setting GENFUNC_TEST_CONNECTION.
+    public sealed class DatabaseFixture : IDisposable
+    {
+        public const string DefaultConnection = "Host=localhost;Port=5432;Username=postgres;Password=postgres;Database=genfunc_test";
+        public readonly string ConnectionString;
+
+        public DatabaseFixture()
+        {
+            var loBuilder = new NpgsqlConnectionStringBuilder(Environment.GetEnvironmentVariable("GENFUNC_TEST_CONNECTION") ?? DefaultConnection);
+            string lcDatabase = loBuilder.Database;
+            ConnectionString = loBuilder.ConnectionString;
+            loBuilder.Database = "postgres";
+            using (var loAdmin = new NpgsqlConnection(loBuilder.ConnectionString))
+            {
+                loAdmin.Open();
+                new NpgsqlCommand("DROP DATABASE IF EXISTS \"" + lcDatabase + "\" WITH (FORCE)", loAdmin).ExecuteNonQuery();
+                new NpgsqlCommand("CREATE DATABASE \"" + lcDatabase + "\"", loAdmin).ExecuteNonQuery();
+            }
+            Execute(File.ReadAllText(FindRepoFile("db/schema.sql")));
+            NpgsqlConnection.ClearAllPools();
+        }
+
+        public static string FindRepoFile(string tcRelative)
+        {
+            for (var loDir = new DirectoryInfo(AppContext.BaseDirectory); loDir != null; loDir = loDir.Parent)
+                if (File.Exists(Path.Combine(loDir.FullName, tcRelative)))
+                    return Path.Combine(loDir.FullName, tcRelative);
+            throw new FileNotFoundException(tcRelative);
+        }
+
+        // Runs SQL (rows a test sets up, or reads back) straight on PostgreSQL.
+        public void Execute(string tcSql)
+        {
+            using var loConn = new NpgsqlConnection(ConnectionString);
+            loConn.Open();
+            new NpgsqlCommand("SET search_path = oracle, \"$user\", public, pg_catalog; " + tcSql, loConn).ExecuteNonQuery();
+        }
+
+        public object Scalar(string tcSql)
+        {
+            using var loConn = new NpgsqlConnection(ConnectionString);
+            loConn.Open();
+            return new NpgsqlCommand(tcSql, loConn).ExecuteScalar();
+        }
+
+        // A head-office session as the callers fill it; the sub-branch arrays end with an empty entry.
+        public Ldcommon.ldclasslibrary Session()
+        {
+            var loConn = new OracleConnection(ConnectionString);
+            loConn.Open();
+            return new Ldcommon.ldclasslibrary
+            {
+                gcConn = loConn,
+                gcFirmnumber = "1",
+                gcUserid = "ADMIN",
+                gcLoginipaddress = "127.0.0.1",
+                gcBranchid = "HO",
+                gcBranchcode = "HO",
+                gcFinancialyear = "2024-2025",
+                gnFinancialyear = 2024,
+                gaSubbranchcode = new[] { "" },
+                gaSubbranchho = new[] { "" },
+            };
+        }
+
+        public void Dispose() { }
+    }
+
+    [CollectionDefinition("db")]
+    public class DatabaseCollection : ICollectionFixture<DatabaseFixture> { }
+}
