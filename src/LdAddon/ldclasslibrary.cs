@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using Oracle.ManagedDataAccess.Client;
 
 namespace LdAddon
 {
@@ -7,10 +8,55 @@ namespace LdAddon
     // Each sets gcErrormessage to a text starting "OK" on success, as the callers test.
     public class ldclasslibrary
     {
+        // tcSelect is either a whole SELECT statement (run as given) or the code of an exchange parameter
+        // (e.g. "GENRACC"), read from exchange_parameter for the login's firm and, with tnWhereclauses = 1,
+        // for the exchange tcExchangecode; its value is in the column EXCPARVAL. The result is named tcTablename.
+        // No row is an error, as the callers read the first row.
         public DataTable getExchangeparameter(int tnWhereclauses, int tnAccessall, string tcSelect, string tcAccessname, string tcBackend,
                                               string tcTablename, string tcExchangecode, string tcExchangeoperation, Ldcommon.ldclasslibrary loLdcommon)
         {
-            throw new NotImplementedException("getExchangeparameter: issue 6");
+            DataTable loResult = new DataTable(string.IsNullOrWhiteSpace(tcTablename) ? "Exchangeparameter" : tcTablename);
+            string lcSql = string.Empty;
+            try
+            {
+                OracleCommand loCommand;
+                if (tcSelect.TrimStart().StartsWith("select", StringComparison.OrdinalIgnoreCase))
+                {
+                    lcSql = tcSelect;
+                    loCommand = new OracleCommand(lcSql, loLdcommon.gcConn);
+                }
+                else
+                {
+                    lcSql = "SELECT EXCHANGE_CODE, EXCPARCOD, EXCPARVAL FROM EXCHANGE_PARAMETER WHERE FIRMNUMBER = :FIRMNUMBER AND EXCPARCOD = :EXCPARCOD";
+                    if (tnWhereclauses == 1)
+                    {
+                        lcSql = lcSql + " AND EXCHANGE_CODE = :EXCHANGE_CODE";
+                    }
+                    loCommand = new OracleCommand(lcSql, loLdcommon.gcConn);
+                    loCommand.BindByName = true;
+                    loCommand.Parameters.Add(new OracleParameter("FIRMNUMBER", loLdcommon.gcFirmnumber));
+                    loCommand.Parameters.Add(new OracleParameter("EXCPARCOD", tcSelect.Trim()));
+                    loCommand.Parameters.Add(new OracleParameter("EXCHANGE_CODE", (tcExchangecode ?? string.Empty).Trim()));
+                }
+                using (OracleDataAdapter loAdapter = new OracleDataAdapter(loCommand))
+                {
+                    loAdapter.Fill(loResult);
+                }
+                if (loResult.Rows.Count == 0)
+                {
+                    loLdcommon.gcErrormessage = "Exchange parameter " + (string.IsNullOrWhiteSpace(tcAccessname) ? "" : tcAccessname.Trim() + " ")
+                        + "not defined for exchange " + tcExchangecode + " (" + tcExchangeoperation + ")";
+                    return loResult;
+                }
+                loLdcommon.gcErrormessage = "OK";
+                return loResult;
+            }
+            catch (Exception ex)
+            {
+                loLdcommon.gcErrormessage = "Error while reading the exchange parameters: " + ex.Message;
+                loLdcommon.WriteToErrorLog("LdAddon-getExchangeparameter", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSql);
+                return null;
+            }
         }
 
         public DataTable getSettlementmaster(int tnDatasessionid, int tnMode, string tcExchangecode, string tcBooktypecode, int tnSettlement,

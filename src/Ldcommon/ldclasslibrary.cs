@@ -9,7 +9,7 @@ namespace Ldcommon
     public class ldclasslibrary
     {
         public OracleConnection gcConn;
-        public OracleDataAdapter moDataadapter;
+        public OracleDataAdapter moDataadapter = new OracleDataAdapter();   // the jobs dispose it in their finally
 
         public string gcErrormessage = string.Empty;
         public string gcWarningmessage = string.Empty;
@@ -93,16 +93,68 @@ namespace Ldcommon
             return 1;
         }
     
+        // The stock exchange code (e.g. "NSE") of an exchange operation, from stock_exchange_code for the login's firm;
+        // an empty string when the operation has none (gcErrormessage tells why).
         public string getStockexchangecode(string tcExchangeoperation)
         {
-            throw new NotImplementedException("getStockexchangecode: issue 5");
+            string lcSql = "SELECT STOCK_EXCHANGE_CODE FROM STOCK_EXCHANGE_CODE WHERE FIRMNUMBER = :FIRMNUMBER AND EXCHANGE_OPERATION = :EXCHANGE_OPERATION";
+            try
+            {
+                OracleCommand loCommand = new OracleCommand(lcSql, gcConn);
+                loCommand.Parameters.Add(new OracleParameter("FIRMNUMBER", gcFirmnumber));
+                loCommand.Parameters.Add(new OracleParameter("EXCHANGE_OPERATION", (tcExchangeoperation ?? string.Empty).Trim()));
+                object loCode = loCommand.ExecuteScalar();
+                if (loCode == null || loCode == DBNull.Value)
+                {
+                    gcWarningmessage = "No stock exchange code for the exchange operation " + tcExchangeoperation;
+                    return string.Empty;
+                }
+                return Convert.ToString(loCode).Trim();
+            }
+            catch (Exception ex)
+            {
+                gcWarningmessage = "Unable to read the stock exchange code of " + tcExchangeoperation + " : " + ex.Message;
+                WriteToErrorLog("Ldcommon-getStockexchangecode", ex.StackTrace, gcWarningmessage, gcFirmnumber, gcUserid, lcSql);
+                return string.Empty;
+            }
         }
 
+        // Records a file imported or exported in user_import_filesstat (read by FileImportExportstat) for the
+        // login's firm and user; gives "OK", or the error's text.
         public string setUserImportFilesstat(DateTime tdTransactiondate, string tcFiletype, string tcFilename, string tcImportmode, string tcFilemode,
                                              int tnSkipped, long tnTotalrecords, long tnProcessedrecords, long tnFilesize, DateTime tdFiledatetime,
                                              int tnRejected, int tnDuplicates)
         {
-            throw new NotImplementedException("setUserImportFilesstat: issue 6");
+            string lcSql = "INSERT INTO USER_IMPORT_FILESSTAT (FIRMNUMBER, USERID, TRANSACTIONDATE, FILETYPE, FILENAME, IMPORTMODE, FILEMODE, SKIPPEDRECORDS,"
+                         + " TOTALRECORDS, PROCESSEDRECORDS, FILESIZE, FILEDATETIME, REJECTEDRECORDS, DUPLICATERECORDS, CREATEDDATE)"
+                         + " VALUES (:FIRMNUMBER, :USERID, :TRANSACTIONDATE, :FILETYPE, :FILENAME, :IMPORTMODE, :FILEMODE, :SKIPPEDRECORDS,"
+                         + " :TOTALRECORDS, :PROCESSEDRECORDS, :FILESIZE, :FILEDATETIME, :REJECTEDRECORDS, :DUPLICATERECORDS, SYSDATE)";
+            try
+            {
+                OracleCommand loCommand = new OracleCommand(lcSql, gcConn);
+                loCommand.Parameters.Add(new OracleParameter("FIRMNUMBER", gcFirmnumber));
+                loCommand.Parameters.Add(new OracleParameter("USERID", gcUserid));
+                loCommand.Parameters.Add(new OracleParameter("TRANSACTIONDATE", tdTransactiondate.Date));
+                loCommand.Parameters.Add(new OracleParameter("FILETYPE", tcFiletype));
+                loCommand.Parameters.Add(new OracleParameter("FILENAME", tcFilename));
+                loCommand.Parameters.Add(new OracleParameter("IMPORTMODE", tcImportmode));
+                loCommand.Parameters.Add(new OracleParameter("FILEMODE", tcFilemode));
+                loCommand.Parameters.Add(new OracleParameter("SKIPPEDRECORDS", tnSkipped));
+                loCommand.Parameters.Add(new OracleParameter("TOTALRECORDS", tnTotalrecords));
+                loCommand.Parameters.Add(new OracleParameter("PROCESSEDRECORDS", tnProcessedrecords));
+                loCommand.Parameters.Add(new OracleParameter("FILESIZE", tnFilesize));
+                loCommand.Parameters.Add(new OracleParameter("FILEDATETIME", tdFiledatetime));
+                loCommand.Parameters.Add(new OracleParameter("REJECTEDRECORDS", tnRejected));
+                loCommand.Parameters.Add(new OracleParameter("DUPLICATERECORDS", tnDuplicates));
+                loCommand.ExecuteNonQuery();
+                return "OK";
+            }
+            catch (Exception ex)
+            {
+                gcErrormessage = "Unable to record the file " + tcFilename + " : " + ex.Message;
+                WriteToErrorLog("Ldcommon-setUserImportFilesstat", ex.StackTrace, gcErrormessage, gcFirmnumber, gcUserid, lcSql);
+                return gcErrormessage;
+            }
         }
     }
 }

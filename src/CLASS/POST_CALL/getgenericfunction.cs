@@ -144,7 +144,7 @@ namespace genericfunctions
                         return null;
                     }
                 }
-                lcSql = " select filebyte FILEBYTE, filename,localfilename ";
+                lcSql = " select filebyte FILEBYTE, filename,localfilename, documenttype DOCUMENTTYPE ";
                 lcSql += " from rsrctradingcall.RS_DOCUMENT_UPLOAD_TBL a ";
                 lcSql += " where firmnumber =:firmnumber";
                 lcSql += " and scripcode =:scripcode";
@@ -176,7 +176,7 @@ namespace genericfunctions
                     dtblTradingcallreport?.Dispose(); dtblTradingcallreport = null;
                     return null;
                 }
-                FileStream fs = new FileStream(tcFilepath + "\\" + lcfile, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream fs = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcfile, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                 byte[] blob = (byte[])dtblTradingcallreport.Rows[0]["FILEBYTE"];
                 fs.Write(blob, 0, blob.Length);
                 fs?.Close(); fs = null;

@@ -13,7 +13,7 @@ namespace genericfunctions
     {
         private static bool IsInsideFolder(string tcBasePath, string tcFullPath)
         {
-            string lcBase = Path.GetFullPath((tcBasePath ?? string.Empty) + "\\");
+            string lcBase = Path.GetFullPath((tcBasePath ?? string.Empty) + Path.DirectorySeparatorChar);
             string lcTarget = Path.GetFullPath(tcFullPath);
             return lcTarget.Length > lcBase.Length && lcTarget.StartsWith(lcBase, StringComparison.OrdinalIgnoreCase);
         }
@@ -139,7 +139,7 @@ namespace genericfunctions
                 //Request to save the file in folder
 
                 //File path to store the file in the server
-                string lcFilepath = tcFilepath + "\\" + loLdcommon.gcUserid.Trim() + "\\" + tcFilename;
+                string lcFilepath = tcFilepath + Path.DirectorySeparatorChar + loLdcommon.gcUserid.Trim() + "\\" + tcFilename;
 
                 if (!IsInsideFolder(tcFilepath, lcFilepath))
                 {
@@ -717,7 +717,7 @@ namespace genericfunctions
                 string lcFileName = tcScripcode.Trim() + "\\"+ DateTime.Now.ToString("dd-MM-yyyyHH:mm:ss:ff") +"\\" + Convert.ToString(loTable.Rows[0]["pdf_document_file"]).Trim();
 
                 //File path to store the file in the server
-                if (!IsInsideFolder(tcFilepath, tcFilepath + "\\" + lcFileName))
+                if (!IsInsideFolder(tcFilepath, tcFilepath + Path.DirectorySeparatorChar + lcFileName))
                 {
                     loLdcommon.gcErrormessage = "Internal Error Occurred!";
                     if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
@@ -725,7 +725,7 @@ namespace genericfunctions
                     return null;
                 }
 
-                FileStream loFileStream = new FileStream(tcFilepath + "\\" + lcFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream loFileStream = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
                 byte[] data = (byte[])loTable.Rows[0]["pdf_document_file"];
                 loFileStream.Write(data, 0, data.Length);
                 loFileStream?.Close();
