@@ -33,6 +33,31 @@ CREATE TABLE client_master (
   relationship_id   varchar(20),
   subbrokerage_id   varchar(20),
   pan_no            varchar(10),
+  -- status, opening and contact details (Clientopening, Clientinactive, getBulkdealdetails, getSubbrokeragecheck)
+  client_status     varchar(1) DEFAULT 'A',   -- A active, I inactive, C closed
+  client_type       varchar(2),               -- I individual, C corporate, H HUF, N NRI, P pro, E error account
+  account_opendate  date,
+  closure_date      date,
+  ucc_code          varchar(20),              -- the trading (UCC) code at the exchanges
+  mobile_no         varchar(20),
+  email_id          varchar(100),
+  address1          varchar(100),
+  address2          varchar(100),
+  address3          varchar(100),
+  city              varchar(50),
+  state             varchar(50),
+  pincode           varchar(10),
+  country           varchar(50),
+  phone_res         varchar(20),
+  dob               date,
+  gender            varchar(1),
+  occupation        varchar(50),
+  bank_name         varchar(100),
+  bank_acno         varchar(30),
+  ifsc_code         varchar(20),
+  dp_id             varchar(8),
+  dp_clientid       varchar(16),
+  nominee_name      varchar(100),
   PRIMARY KEY (firmnumber, client_code)
 );
 
@@ -388,3 +413,962 @@ CREATE FUNCTION brmain_useris_brmanager(tcBrcode varchar, tcUserid varchar) RETU
 -- ISNULL(value, default): the first when it is not null (the database's own function, as SQL Server's).
 CREATE FUNCTION isnull(tvValue anycompatible, tvDefault anycompatible) RETURNS anycompatible
   LANGUAGE sql IMMUTABLE AS $$ SELECT coalesce(tvValue, tvDefault) $$;
+
+-- ===== ValreniaTally: Tally export of bills, ledger vouchers and exchange money (issue 15) =====
+-- The books' accounts and their Tally ledgers; HEAD_CODE is the column of the bill-wise export an account goes to.
+CREATE TABLE account_master (
+  firmnumber     varchar(10)  NOT NULL,
+  account_code   varchar(20)  NOT NULL,
+  account_name   varchar(100),
+  tally_ledger   varchar(100),
+  head_code      varchar(20),
+  account_group  varchar(20),            -- BANK, CASH, CHARGES, EXCHANGE, CLEARING (bank), CUSTODIAN, BRANCH, ...
+  branch_num     varchar(20),
+  PRIMARY KEY (firmnumber, account_code)
+);
+
+-- Bills of a settlement to a client: segment CM (cash) or FO (derivatives); BILL_AMOUNT > 0 is due from the client.
+CREATE TABLE bill_master (
+  firmnumber     varchar(10)  NOT NULL,
+  bill_no        varchar(20)  NOT NULL,
+  bill_date      date,
+  exchange_code  varchar(10),
+  segment_code   varchar(10),
+  settlement_no  varchar(20),
+  client_code    varchar(20),
+  bill_amount    numeric(15,2) DEFAULT 0,
+  custodian      numeric(1)    DEFAULT 0,  -- 1: settled through the client's custodian
+  pay_date       date,
+  financial_year varchar(10),
+  PRIMARY KEY (firmnumber, bill_no)
+);
+
+-- A bill's amounts by account (trade value, brokerage, taxes, charges): > 0 debit, < 0 credit to the account.
+CREATE TABLE bill_charges (
+  firmnumber     varchar(10)  NOT NULL,
+  bill_no        varchar(20)  NOT NULL,
+  account_code   varchar(20)  NOT NULL,
+  amount         numeric(15,2) DEFAULT 0
+);
+
+-- Vouchers of the books (receipts, payments, journals), a row a ledger line; CLIENT_CODE set on a client's line.
+CREATE TABLE voucher_details (
+  firmnumber     varchar(10)  NOT NULL,
+  financial_year varchar(10),
+  voucher_type   varchar(10)  NOT NULL,   -- BR, BP, CR, CP, JV
+  voucher_no     varchar(20)  NOT NULL,
+  voucher_date   date,
+  line_no        numeric(5),
+  account_code   varchar(20),
+  client_code    varchar(20),
+  branch_num     varchar(20),
+  exchange_code  varchar(10),
+  dr_amount      numeric(15,2) DEFAULT 0,
+  cr_amount      numeric(15,2) DEFAULT 0,
+  cheque_no      varchar(20),
+  bill_no        varchar(20),             -- the bill a receipt or payment is against
+  narration      varchar(200)
+);
+-- getPaymentstopdetails: chit customers (tbl_customerdtl), their payment-stop dates (tbl_dates), users,
+-- interest plans, dealers, loose codes and addresses.
+CREATE TABLE tbl_customerdtl (
+  cod_customerid varchar(20), cod_relationshipcode varchar(20), cod_loancatgcode varchar(20), cod_branch_code varchar(20),
+  cod_dealerbranchcode varchar(20), cod_sbdealercd varchar(20), cod_firmnumber varchar(10), cod_brcode varchar(20),
+  cod_chqueexistno varchar(20), cod_compgrpcode varchar(20), cod_superviserempid varchar(20), flg_statustype varchar(2),
+  cod_departedempid varchar(20), cod_cusualempid varchar(20), flg_custactive varchar(1), cod_customeridref varchar(20),
+  cod_acctnoref varchar(20), cod_bbcustcd varchar(20), cod_bbmembercd varchar(20), cod_custrefmembcode varchar(20),
+  cod_introduceracctno varchar(20), cod_family varchar(20), cod_majcode varchar(20), cod_nmemstatuscode varchar(20),
+  cod_sector varchar(20), cod_teamempid varchar(20), cod_chittylagreement varchar(20), cod_agentid varchar(20),
+  cod_maturitypaymode varchar(20), cod_custpaygroup varchar(20), cod_ghoareacode varchar(20), cod_custarea varchar(20),
+  cod_empgrpid varchar(20), cod_kalitype varchar(20), cod_kathabookid varchar(20), cod_kathacatgid varchar(20),
+  cod_crossghono varchar(20), cod_crosstickno varchar(20), cod_customertype varchar(20), flg_isedited varchar(1),
+  flg_externalcust varchar(1), flg_reflevel varchar(1), flg_approwardfrombranch varchar(1), flg_cashpaygencode varchar(1),
+  num_applnumber numeric(12), flg_approvedstat varchar(1), flg_trasactionfrom varchar(1), cod_hmshumcode varchar(20),
+  flg_hmshumflg varchar(1), flg_isdeferred varchar(1), flg_custagree varchar(1), dat_agrmntno date,
+  dat_deferredtopaydate date, dat_kathastartmonth date, dat_ndemanddate date, flg_extchangeflg varchar(1),
+  num_kathalastcontribno numeric(6), num_suspendedperiod numeric(6), cod_schemegroup varchar(20),
+  dat_opendate date, dat_auction date, dat_awarded date, dat_initldeposit date, dat_demand date, dat_prevclosedate date,
+  dat_maturitydate date, dat_lastpayment date, num_totalcustreferred numeric(6), num_totaldebtorreferred numeric(6),
+  num_noofinstallmntremain numeric(6), num_chittylamt numeric(15,2), num_commission numeric(15,2),
+  num_branchcommission numeric(15,2), num_netvalue numeric(15,2), num_pcvalue numeric(15,2), num_amtpaidestd numeric(15,2),
+  num_amtpaidstd numeric(15,2), num_amtreceiptedstd numeric(15,2), num_amtreceiptedestd numeric(15,2),
+  num_estdamt numeric(15,2), num_installmentamt numeric(15,2), num_inmtypaid numeric(15,2), num_dividendpig numeric(15,2),
+  num_dividmpig numeric(15,2), num_rebatepig numeric(15,2), num_refundamt numeric(15,2), num_rebaterefunded numeric(15,2),
+  num_returnpay numeric(15,2), num_pendingpay numeric(15,2), num_intpig numeric(15,2), num_pbonus numeric(15,2),
+  num_mpbonus numeric(15,2), num_noofinstallmntpaid numeric(6), num_noofinstallmntrcvd numeric(6),
+  num_predpaidamt numeric(15,2), num_fineamt numeric(15,2), num_dividamt numeric(15,2), num_excessint numeric(15,2),
+  num_totalamt numeric(15,2), num_initialdeposit numeric(15,2), num_noofinstallmnttotal numeric(6),
+  num_amtreceived numeric(15,2), num_bonusamt numeric(15,2), num_dividamtpaystop numeric(15,2), num_extcharges numeric(15,2),
+  num_graceperiod numeric(6), num_grouprefno numeric(12), num_interest numeric(15,2), num_intamtpaidtilldate numeric(15,2),
+  num_interestbalance numeric(15,2), num_kathatotalcontribamt numeric(15,2), num_katiacommission numeric(15,2),
+  num_noofinstallmntmissed numeric(6), num_paydepositint numeric(15,2), num_networth numeric(15,2), num_tpp numeric(15,2),
+  num_reserved numeric(15,2), dat_paiddate date, num_maturepayamt numeric(15,2), bytea_winphoto bytea,
+  flg_agrmntchanged varchar(1)
+);
+CREATE TABLE tbl_dates (
+  cod_customerid  varchar(20),
+  dat_datevalue   date,
+  cod_userid      varchar(30),
+  num_planid      numeric(6)
+);
+CREATE TABLE tbl_usermst (
+  cod_userid     varchar(30),
+  cod_usergroup  varchar(20)
+);
+CREATE TABLE tbl_interestdtl (
+  cod_userid  varchar(30),
+  num_planid  numeric(6),
+  plancash    numeric(15,2),
+  plangold    numeric(15,2)
+);
+CREATE TABLE tbl_dealermst (
+  cod_sbdealercd  varchar(20),
+  nam_dealername  varchar(100)
+);
+CREATE TABLE tbl_mismst (
+  cod_loosecode  varchar(20),
+  cod_loosedesc  varchar(100)
+);
+CREATE TABLE tbl_address (
+  cod_customerid    varchar(20),
+  nam_customername  varchar(100),
+  flg_mailflg       varchar(1)
+);
+
+-- getClientDPIDCreation: the policies' premium rows (prpw_clientdpid_prem_nch), the branches of a sub-HO user
+-- (prpo_branch_ho) and the premium and "insight USA" functions of schemas prem and iiudtg.
+CREATE TABLE prpw_clientdpid_prem_nch (
+  firmnumber                   varchar(10),
+  branchid                     varchar(20),
+  branchfamilycode             varchar(20),
+  branchsubfamilycode          varchar(20),
+  dealerlevel1branchcode       varchar(20),
+  dealerlevel2branchcode       varchar(20),
+  teamleaderbranchcode         varchar(20),
+  dealerorintrobranchcode      varchar(20),
+  relationshipbranchcode       varchar(20),
+  policyno                     varchar(30),
+  policyholdercode             varchar(20),
+  trans_date                   date,
+  authorised                   varchar(1),
+  statuscode                   numeric(2),
+  unissuedpeday                numeric(1) DEFAULT 0,
+  revision_reserve_transcode   varchar(20),
+  updateviatrans               varchar(20),
+  premiuminsamount             numeric(15,2) DEFAULT 0,
+  premiumincentrate            numeric(7,3) DEFAULT 0,
+  reinsurancecalculatedamount  numeric(15,2) DEFAULT 0,
+  freeservicesamount           numeric(15,2) DEFAULT 0,
+  withdrawalsamount            numeric(15,2) DEFAULT 0,
+  otherexpensesamount          numeric(15,2),
+  maturityindate               date,
+  declardate                   date,
+  period_day                   numeric(6),
+  policytypeid                 numeric(6),
+  policytypeindate             date,
+  basedproductid               numeric(6),
+  commonbranchid               varchar(20),
+  intermediaryid               varchar(20),
+  callingfrom                  varchar(20),
+  packagetype                  varchar(20),
+  perapyrcod                   varchar(10),
+  broadclass                   varchar(10),
+  proposer_cntry_code1         varchar(10)
+);
+CREATE TABLE prpo_branch_ho (
+  firmnumber   varchar(10),
+  userid       varchar(30),
+  user_serial  numeric(10)
+);
+CREATE SCHEMA IF NOT EXISTS prem;
+-- The policy's premium for the DPID: the insured premium with its incentive, less reinsurance, free services
+-- and withdrawals; nothing for a cancelled policy (status 6) or one not yet in force at the transaction date.
+CREATE FUNCTION prem.utiwget_clientdpidprem(tnPremium numeric, tnIncentrate numeric, tnReinsurance numeric, tnFreeservices numeric,
+    tnWithdrawals numeric, tdMaturityin timestamp, tdDeclar timestamp, tdTrans timestamp, tnPeriodday numeric, tnStatus numeric,
+    tnPolicytype numeric, tdPolicytypein timestamp) RETURNS numeric
+  LANGUAGE sql IMMUTABLE AS $$
+  SELECT CASE WHEN tnStatus = 6 OR (tdPolicytypein IS NOT NULL AND tdPolicytypein > tdTrans) THEN 0
+              ELSE round(coalesce(tnPremium, 0) * (1 + coalesce(tnIncentrate, 0) / 100)
+                         - coalesce(tnReinsurance, 0) - coalesce(tnFreeservices, 0) - coalesce(tnWithdrawals, 0), 2) END $$;
+-- The same for a (non-cash) channel: the product, branch and intermediary do not change it; tnMode 1 gives
+-- the premium per day of the policy's period.
+CREATE FUNCTION prem.utiwget_clientdpidprem_nch(tnPremium numeric, tnIncentrate numeric, tnReinsurance numeric, tnFreeservices numeric,
+    tnWithdrawals numeric, tdMaturityin timestamp, tdDeclar timestamp, tdTrans timestamp, tnPeriodday numeric, tnStatus numeric,
+    tnPolicytype numeric, tdPolicytypein timestamp, tnProduct numeric, tcBranch varchar, tcIntermediary varchar,
+    tnMode numeric, tcSpare1 varchar, tcSpare2 varchar) RETURNS numeric
+  LANGUAGE sql IMMUTABLE AS $$
+  SELECT CASE WHEN tnMode = 1 AND coalesce(tnPeriodday, 0) > 0
+              THEN round(prem.utiwget_clientdpidprem(tnPremium, tnIncentrate, tnReinsurance, tnFreeservices, tnWithdrawals,
+                         tdMaturityin, tdDeclar, tdTrans, tnPeriodday, tnStatus, tnPolicytype, tdPolicytypein) / tnPeriodday, 2)
+              ELSE prem.utiwget_clientdpidprem(tnPremium, tnIncentrate, tnReinsurance, tnFreeservices, tnWithdrawals,
+                         tdMaturityin, tdDeclar, tdTrans, tnPeriodday, tnStatus, tnPolicytype, tdPolicytypein) END $$;
+CREATE SCHEMA IF NOT EXISTS iiudtg;
+-- 'Y' when an authorised policy's proposer is in the USA, else 'N'.
+CREATE FUNCTION iiudtg.func_insight_usa_status(tcAuthorised varchar, tnStatus numeric, tcCallingfrom varchar, tcPackagetype varchar,
+    tcPolicyno varchar, tcPolicyholder varchar, tcPerapyrcod varchar, tcBroadclass varchar, tcCountry varchar) RETURNS varchar
+  LANGUAGE sql IMMUTABLE AS $$
+  SELECT CASE WHEN tcAuthorised = 'Y' AND upper(coalesce(tcCountry, '')) IN ('US', 'USA') THEN 'Y' ELSE 'N' END $$;
+
+-- getFinEarlypayindetails / getEarlypayindetails: NSE cash trades (info and confirmations), the ledger,
+-- the clients' scrip master and the sub-brokers (branches).
+CREATE TABLE nsecashtradeinfo (
+  firmnumber    varchar(10),
+  netnumber     varchar(20),
+  contractno    varchar(20),
+  markerate     varchar(10),
+  nametype      varchar(10),
+  clearingbank  varchar(20),
+  deleted       varchar(1) DEFAULT 'N'
+);
+CREATE TABLE nsecashtradeconf (
+  firmnumber     varchar(10),
+  netnumber      varchar(20),
+  contractno     varchar(20),
+  markerate      varchar(10),
+  nametype       varchar(10),
+  name6          varchar(10),
+  namecode       varchar(20),
+  exchangecode   varchar(5),
+  tradeaccno     varchar(20),
+  tradedate      date,
+  payin          date,
+  netsettval     numeric(15,2) DEFAULT 0,
+  deliverychgs   numeric(15,2) DEFAULT 0,
+  netobligation  numeric(15,2) DEFAULT 0,
+  totalcharges   numeric(15,2) DEFAULT 0,
+  deleted        varchar(1) DEFAULT 'N',
+  isdate         varchar(8) DEFAULT '00010101',
+  amendflag      varchar(1) DEFAULT 'N',
+  markettype     varchar(1),
+  settlement     varchar(10),
+  nmanual        varchar(1)
+);
+CREATE TABLE ledger (
+  firmnumber      varchar(10),
+  tradeaccno      varchar(20),
+  accountcode     varchar(10),
+  billtype        numeric(2),
+  ctradedate      date,
+  ledgerbalance   numeric(15,2)
+);
+CREATE TABLE scripmaster (
+  firmnumber    varchar(10),
+  tradeaccno    varchar(20),
+  scode         varchar(20),
+  branchcode    varchar(20),
+  name          varchar(100),
+  family        varchar(20),
+  subfamily     varchar(20),
+  relationship  varchar(20),
+  dealer        varchar(20),
+  introducer    varchar(20),
+  clearingbank  varchar(20),
+  teamleader    varchar(20),
+  sebicode      varchar(20),
+  mobile        varchar(20)
+);
+CREATE TABLE subbrokers (
+  firmnumber  varchar(10),
+  scode       varchar(20),
+  branchcode  varchar(20),
+  name        varchar(100),
+  -- the sub-broker's registration and brokerage share (getSubbrokeragecheck)
+  regn_no        varchar(30),
+  regn_validupto date,
+  pan_no         varchar(10),
+  sharing_pct    numeric(6,2),
+  status         varchar(1) DEFAULT 'A'
+);
+-- TO_DATE of a value that is already a date (Oracle converts it to text and back): the date itself.
+CREATE OR REPLACE FUNCTION to_date(tdValue timestamp, tcFormat text) RETURNS oracle.date
+  LANGUAGE sql IMMUTABLE AS $$ SELECT tdValue::oracle.date $$;
+
+-- ===== ApdetailsExport, CtclExport, CopyFiletoServer (issue 6) =====
+-- The firm's record (ApdetailsExport reads its agency code).
+CREATE TABLE lsfirm (
+  firmnumber             varchar(10) PRIMARY KEY,
+  firmname               varchar(100),
+  agencycodeforapexport  varchar(20)
+);
+
+-- CTCL machine claims: the claims to export (CTCLIM) and the claim master they update (CMCLIM).
+CREATE TABLE ctclim (
+  cvfirm             varchar(10) NOT NULL,
+  cvmachineclaimid   varchar(30) NOT NULL,
+  cvuniquesysdate    varchar(30) NOT NULL,
+  cdreceiptdatetime  date,
+  cvauthorisedby     varchar(30),
+  cvamendedby        varchar(30),
+  cvmachinemodel     varchar(30),
+  cvrouterno         varchar(30),
+  cvdealer           varchar(30),
+  cvstatus           varchar(1) DEFAULT 'N'
+);
+CREATE TABLE cmclim (
+  cvfirm                 varchar(10) NOT NULL,
+  cvmodulename           varchar(20),
+  cvmachineclaimid       varchar(30) NOT NULL,
+  cvuniquesysdate        varchar(30) NOT NULL,
+  cdreceiptdatetime      date,
+  cvauthorisedby         varchar(30),
+  cvamendedby            varchar(30),
+  cvmachineno            varchar(30),
+  cvcontractno           varchar(30),
+  cvmachinemodel         varchar(30),
+  cvrouterno             varchar(30),
+  cvdealer               varchar(30),
+  cdpaymentdate          date,
+  clclaimstatus          varchar(10),
+  cvcomments             varchar(200),
+  cdmachineclaimid       varchar(30),
+  cvcontacttel           varchar(20),
+  ctreportingtime        varchar(10),
+  ctmachineclaimidtime   varchar(10),
+  ctarrivaltime          varchar(10),
+  ctcalculationtime      varchar(10),
+  ctcompletiontime       varchar(10),
+  cvdealerprice          numeric(15,2),
+  cvinsurancenumber      varchar(30),
+  cvauthorisedcenterid   varchar(20),
+  cdauthoriseddate       date,
+  cvauthorisedtime       varchar(10),
+  cvauthorisedusername   varchar(30),
+  cvauthorisedsysdate    varchar(30),
+  cdamendeddate          date,
+  cvamendedcenterid      varchar(20),
+  cvamendedtime          varchar(10),
+  cvstatus               varchar(1) DEFAULT 'N',
+  cvamendedusername      varchar(30),
+  cvamendedsysdate       varchar(30),
+  cvresponsiblecenterid  varchar(20),
+  cvuniquecenterid       varchar(20),
+  cvuniqueusername       varchar(30),
+  cvuniquetime           varchar(10),
+  cluniquedate           date,
+  cvauthorisationstatus  varchar(10),
+  cvfloorno              varchar(10),
+  cvappanual             varchar(10),
+  cvreceiptno            varchar(30),
+  cvpayee                varchar(100)
+);
+
+-- The stock files copied from the branches (br_process.br_stockfilecopy loads them, one row a line).
+CREATE SCHEMA IF NOT EXISTS br_process;
+CREATE TABLE br_stockfile (
+  firmnumber      varchar(10) NOT NULL,
+  financial_year  varchar(9)  NOT NULL,
+  exchange_code   varchar(4)  NOT NULL,
+  booktype        varchar(15),
+  booktype_code   varchar(2)  NOT NULL,
+  settlement      numeric(9)  NOT NULL,
+  filename        varchar(100),
+  line_no         numeric(9),
+  record_type     varchar(10),
+  branch_code     varchar(20),
+  isin_code       varchar(20),
+  quantity        numeric(18,3),
+  line_text       varchar(4000),
+  created_date    date DEFAULT sysdate()
+);
+-- Reads the file lcFilename from the folder lcOracledmpdir (where Serverfileupload put it) and replaces the
+-- settlement's stock lines with its lines ('|'-separated: record type, ..., branch 5th, ISIN 8th, quantity 15th).
+CREATE OR REPLACE PROCEDURE br_process.br_stockfilecopy(lcFirmnumber varchar, lcFincyear varchar, lcExchcode varchar,
+    lcBooktype varchar, lcBookcode varchar, lnSettlement integer, lcFilename varchar, lcOracledmpdir varchar)
+LANGUAGE plpgsql AS $$
+DECLARE
+  lcLine text;
+  lnLine integer := 0;
+BEGIN
+  DELETE FROM br_stockfile WHERE firmnumber = trim(lcFirmnumber) AND financial_year = trim(lcFincyear)
+     AND exchange_code = trim(lcExchcode) AND booktype_code = trim(lcBookcode) AND settlement = lnSettlement;
+  FOR lcLine IN SELECT regexp_split_to_table(pg_read_file(rtrim(trim(lcOracledmpdir), '/') || '/' || trim(lcFilename)), E'\r?\n') LOOP
+    CONTINUE WHEN trim(lcLine) = '';
+    lnLine := lnLine + 1;
+    INSERT INTO br_stockfile (firmnumber, financial_year, exchange_code, booktype, booktype_code, settlement, filename, line_no,
+                              record_type, branch_code, isin_code, quantity, line_text)
+    VALUES (trim(lcFirmnumber), trim(lcFincyear), trim(lcExchcode), trim(lcBooktype), trim(lcBookcode), lnSettlement, trim(lcFilename), lnLine,
+            split_part(lcLine, '|', 1), split_part(lcLine, '|', 5), split_part(lcLine, '|', 8),
+            CASE WHEN split_part(lcLine, '|', 15) ~ '^-?[0-9.]+$' THEN split_part(lcLine, '|', 15)::numeric END, lcLine);
+  END LOOP;
+END $$;
+
+-- ===== UpdatePoaMarginshortfall, OTPNonConfSqOffsave, impMTFvalfactor, getPledgeExecutiondt, getreferral (issue 5) =====
+-- Oracle's TO_DATE of a DATE without a format: the date goes to text by the default format DD-MON-RR and
+-- back, which keeps the day.
+CREATE OR REPLACE FUNCTION oracle.to_date(oracle.date) RETURNS oracle.date
+  LANGUAGE sql IMMUTABLE AS $$ SELECT date_trunc('day', $1)::oracle.date $$;
+
+-- The stock exchange code of each exchange operation (Ldcommon.getStockexchangecode).
+CREATE TABLE stock_exchange_code (
+  firmnumber           varchar(10) NOT NULL,
+  exchange_operation   varchar(20) NOT NULL,
+  stock_exchange_code  varchar(10) NOT NULL,
+  PRIMARY KEY (firmnumber, exchange_operation)
+);
+
+-- Margin shortfall and haircut per trading account and day, from the POA margin file.
+CREATE SEQUENCE cmdv_tms_marginshortfall_seq;
+CREATE TABLE cmdv_tms_marginshortfall (
+  tms_id                   numeric(12) PRIMARY KEY,
+  akshar_tradeac_no        varchar(20) NOT NULL,
+  akshar_trans_date        date NOT NULL,
+  tms_haircut_value        numeric(18,2),
+  tms_marginshortfall_amt  numeric(18,2),
+  akshar_firm_number       numeric(5) NOT NULL,
+  created_by               varchar(30),
+  created_date             date,
+  last_updated_by          varchar(30),
+  CONSTRAINT ak_cmdv_tms_marginshortfall UNIQUE (akshar_tradeac_no, akshar_trans_date, akshar_firm_number)
+);
+
+-- MTF value factors; PADT is the name its import gives the table (the flag padt_orgnsllr marks a fresh upload).
+CREATE TABLE mtf_factor_mst (
+  padt_orgnsllr        numeric(1) DEFAULT 0,
+  padt_upload_update   date,
+  firm_number          numeric(5),
+  mtfvaluefactor       varchar(20),
+  mtfvaluefactorseqno  numeric(12,4)
+);
+CREATE VIEW padt AS SELECT * FROM mtf_factor_mst;
+
+-- Loan types and their other parameters (getPledgeExecutiondt: PLEDGE_EXECUTE_DT, FIELD5 years, FIELD6 a date).
+CREATE SCHEMA IF NOT EXISTS firmlakh;
+CREATE TABLE firmlakh.loantypemaster (
+  firm_number    varchar(10) NOT NULL,
+  financialyear  varchar(9)  NOT NULL,
+  loantypecode   varchar(10) NOT NULL,
+  assetcode      varchar(10) NOT NULL,
+  description    varchar(100)
+);
+CREATE TABLE firmlakh.others (
+  parent_code  varchar(10),
+  child_code   varchar(10),
+  value_type   varchar(30),
+  field5       varchar(20),
+  field6       varchar(20)
+);
+
+-- Leads and clients (personalinfo), their branches (customerreference) and statuses (customerstatus).
+CREATE SCHEMA IF NOT EXISTS firmsaas;
+CREATE TABLE firmsaas.customerreference (code varchar(20) PRIMARY KEY, name varchar(100));
+CREATE TABLE firmsaas.customerstatus (code varchar(10) PRIMARY KEY, description varchar(50), isclient numeric(1) DEFAULT 0);
+CREATE TABLE personalinfo (
+  firm_number       numeric(5)  NOT NULL,
+  code              varchar(20) NOT NULL,
+  clientname        varchar(100),
+  fatherspousename  varchar(100),
+  proprietorship    varchar(1),
+  branch_code       varchar(20),
+  referralcode      varchar(20),
+  referalstartdate  date,
+  lmscode           varchar(1) DEFAULT 'N',
+  dormantstatus     varchar(1) DEFAULT 'N',
+  isactive          numeric(1) DEFAULT 1,
+  custstatus        varchar(10),
+  PRIMARY KEY (firm_number, code)
+);
+
+-- ===== Clientopening, Clientinactive (issue 10); getSubbrokeragecheck, getBulkdealdetails (issue 16) =====
+-- Flags that keep a client out of the client reports: <segment>_<kind>, the kind DEB (debarred by the
+-- regulator), SUS (suspended), CLO (closed), FRZ (frozen) or LEG (under legal hold); the segment e.g. NSECM.
+CREATE TABLE client_flag (
+  firmnumber   varchar(10) NOT NULL,
+  client_code  varchar(20) NOT NULL,
+  flag_code    varchar(20) NOT NULL,
+  flag_date    date DEFAULT sysdate(),
+  PRIMARY KEY (firmnumber, client_code, flag_code)
+);
+-- FN_CLIENTFLAG(firm, client, flag): 1 when the client carries the flag, else 0.
+CREATE FUNCTION fn_clientflag(tcFirmnumber varchar, tcClientcode varchar, tcFlagcode varchar) RETURNS numeric
+  LANGUAGE sql STABLE AS $$
+  SELECT COUNT(*)::numeric FROM client_flag
+   WHERE firmnumber = tcFirmnumber AND client_code = tcClientcode AND flag_code = tcFlagcode $$;
+
+-- Names of the client's hierarchy: BR branch, FM family, SF sub-family, DL dealer, TL team leader,
+-- IN introducer, RM relationship manager, SB sub-broker.
+CREATE TABLE hierarchy_master (
+  firmnumber      varchar(10) NOT NULL,
+  hierarchy_type  varchar(2)  NOT NULL,
+  hierarchy_code  varchar(20) NOT NULL,
+  hierarchy_name  varchar(100),
+  parent_code     varchar(20),              -- the level above (a branch's region, a region's zone, a dealer's team leader)
+  state_code      varchar(10),              -- a branch's state (GST)
+  headoffice      numeric(1) DEFAULT 0,     -- 1 on the firm's head-office branch
+  PRIMARY KEY (firmnumber, hierarchy_type, hierarchy_code)
+);
+-- FN_HIERNAME(firm, type, code): the name of a hierarchy code ('' when the code is unknown).
+CREATE FUNCTION fn_hiername(tcFirmnumber varchar, tcType varchar, tcCode varchar) RETURNS varchar
+  LANGUAGE sql STABLE AS $$
+  SELECT COALESCE((SELECT hierarchy_name::varchar FROM hierarchy_master
+                    WHERE firmnumber = tcFirmnumber AND hierarchy_type = tcType AND hierarchy_code = tcCode), ''::varchar) $$;
+
+-- Trades: cash segment (alias C in the reports) and derivatives (alias FO). SQUAREOFF = 1 marks an
+-- intraday squared-off trade (net zero for the day).
+CREATE TABLE cash_trades (
+  firmnumber     varchar(10) NOT NULL,
+  exchange_code  varchar(10) NOT NULL,
+  settlement_no  varchar(20),
+  trade_date     date NOT NULL,
+  client_code    varchar(20) NOT NULL,
+  branchcode     varchar(20),
+  scrip_code     varchar(20) NOT NULL,
+  buy_sell       varchar(1) NOT NULL,
+  quantity       numeric(15) DEFAULT 0,
+  rate           numeric(15,4) DEFAULT 0,
+  trade_value    numeric(18,2) DEFAULT 0,
+  squareoff      numeric(1) DEFAULT 0
+);
+CREATE TABLE fo_trades (
+  firmnumber     varchar(10) NOT NULL,
+  exchange_code  varchar(10) NOT NULL,
+  trade_date     date NOT NULL,
+  client_code    varchar(20) NOT NULL,
+  branchcode     varchar(20),
+  contract_code  varchar(40) NOT NULL,
+  buy_sell       varchar(1) NOT NULL,
+  quantity       numeric(15) DEFAULT 0,
+  rate           numeric(15,4) DEFAULT 0,
+  trade_value    numeric(18,2) DEFAULT 0,
+  squareoff      numeric(1) DEFAULT 0
+);
+-- Listed securities: the listed (issued) shares decide a bulk deal (0.5% of them, or the percentage asked).
+CREATE TABLE security_master (
+  exchange_code  varchar(10) NOT NULL,
+  scrip_code     varchar(20) NOT NULL,
+  scrip_name     varchar(100),
+  isin           varchar(12),
+  listed_shares  numeric(18),
+  PRIMARY KEY (exchange_code, scrip_code)
+);
+
+-- System parameters (e.g. NSZ = Y: an intraday square-off, net zero, still counts as trading activity).
+CREATE TABLE sysparm (
+  parameter_code   varchar(30) PRIMARY KEY,
+  parameter_value  varchar(100),
+  description      varchar(200)
+);
+
+-- The firm's SMS gateway for each message (ACTION_CODE, e.g. ACOPEN for a new account) and financial year:
+-- PROCESSID picks the gateway's line break; ACTION_QUERY_1 is the message, #1 #2 #3 its place-holders.
+CREATE TABLE sms_setup (
+  firmnumber      varchar(10) NOT NULL,
+  financialyear   varchar(9)  NOT NULL,
+  action_code     varchar(20) NOT NULL,
+  processid       numeric(3)  DEFAULT 1,
+  sms_url         varchar(300),
+  sms_userid      varchar(50),
+  sms_password    varchar(50),
+  sender_id       varchar(20),
+  action_query_1  varchar(1000),
+  active          numeric(1) DEFAULT 1
+);
+
+-- ===== getIpvDetails, UpdateIpvDetails, getIPVDocumnetdownload, CkycStatusUpdate (issue 4) =====
+-- getIpvDetails: the clients' agreements (alias A) and their registration (alias AX); an agreement
+-- waits for the in-person verification (IPV) that KRA_AWL_IPV records.
+CREATE TABLE client_agreement (
+  firm_number       varchar(10) NOT NULL,
+  cr_code           varchar(10) NOT NULL,
+  agreement_number  varchar(20) NOT NULL,
+  agreement_date    date,
+  agreement_status  varchar(2),            -- 00 pending, 01 approved, 02 rejected
+  agreement_type    varchar(10),           -- NEW, MODIFY
+  deleted_flag      char(1) DEFAULT 'N'
+);
+CREATE TABLE client_registration (
+  firm_number               varchar(10) NOT NULL,
+  cr_code                   varchar(10) NOT NULL,
+  cr_name                   varchar(100),
+  cr_pan                    varchar(10),
+  cr_mobile                 varchar(20),
+  cr_email                  varchar(100),
+  cr_branch_code            varchar(20),
+  cr_allotment_branch_code  varchar(20),
+  cr_sub_family_code        varchar(20),
+  cr_intro_code             varchar(20),
+  dn_distcode               varchar(20),
+  dn_sub_dist_code          varchar(20)
+);
+-- KRA records of a client (code padded to 10 in SLCD_GLSL_CLCD / BROKERCLIENTCODE, as the IPV screen keys them).
+CREATE TABLE kra_awl_ipv (
+  firm_number           varchar(10),
+  slcd_glsl_clcd        char(10) NOT NULL,
+  ipv_entrydate         date,
+  ipv_name              varchar(100),        -- who did the in-person verification
+  ipv_place             varchar(50),
+  ipv_yn                char(1) DEFAULT 'N',
+  ipv_checkername       varchar(50),
+  ipv_checkerremarks    varchar(200),
+  ipv_checkerdate       date,
+  ipv_checkeripaddress  varchar(40),
+  ipv_status            varchar(2)           -- 01 approved, 02 rejected; null until checked
+);
+CREATE TABLE kra_upload (
+  firm_number       varchar(10),
+  brokerclientcode  char(10) NOT NULL,
+  ipv_flag          char(1) DEFAULT 'N',
+  ipv_date          date,
+  upload_status     char(1) DEFAULT 'N'      -- N new, P ready to upload to the KRA
+);
+CREATE TABLE kra_awl_clientproof (
+  dpai_dpid             varchar(10),
+  slcd_glsl_clcd        char(10) NOT NULL,
+  clpf_proofofidentity  varchar(10),
+  clpf_proofofaddress   varchar(10),
+  clpf_proofofage       varchar(50),
+  clpf_ipv_flag         char(1) DEFAULT 'N',
+  clpf_ipv_date         date,
+  clpf_modifieddate     date
+);
+CREATE TABLE kra_advnbi (
+  firm_number                  varchar(10),
+  slcd_glsl_clcd               char(10) NOT NULL,
+  advnb_fathersousename        varchar(100),
+  advnb_mothername             varchar(100),
+  advnb_resdstatuscode         varchar(5),
+  advnb_riskcategory           varchar(5),
+  advnb_permaddresstypeflag    varchar(5),
+  advnb_corresaddresstypeflag  varchar(5),
+  advnb_declarationdate        date,
+  advnb_declarationplace       varchar(50),
+  advnb_fhfhckycresponserefno  varchar(30)
+);
+-- The annual income a client declared, by financial year (UpdateIpvDetails keeps it).
+CREATE TABLE kra_client_income (
+  slcd_glsl_clcd  char(10) NOT NULL,
+  client_code     varchar(10) NOT NULL,
+  firm_number     varchar(10) NOT NULL,
+  fin_year        varchar(4)  NOT NULL,
+  annual_income     numeric(15),
+  resdstatuscode    varchar(5),
+  riskcategory      varchar(5),
+  declarationdate   date,
+  declarationplace  varchar(50),
+  fathersousename   varchar(100),
+  mothername        varchar(100),
+  entry_date        date,
+  modified_date     date
+);
+-- Income ranges: the KRA code and the depository's (NDSL) code of a range; OCCUPATION_CODE '*' for every
+-- occupation, else the ranges of that occupation come first.
+CREATE TABLE kra_income_range (
+  range_code       varchar(5),
+  ndsl_range_code  varchar(5),
+  min_income       numeric(15),
+  max_income       numeric(15),
+  occupation_code  varchar(10) DEFAULT '*',
+  active           char(1) DEFAULT 'Y'
+);
+-- The depository's client master: online (DMAT_CMF_ONLINE) and back office (DMAT_CMF).
+CREATE TABLE dmat_cmf_online (
+  dpcm_dpai_dpid            varchar(10),
+  slcd_glsl_clcd            char(10) NOT NULL,
+  dpcm_income               varchar(5),
+  dpcm_resi_status          varchar(5),
+  dpcm_mother_name          varchar(100),
+  dpcm_annual_income        varchar(5),
+  dpcm_father_name          varchar(100),
+  dpcm_gender               char(1),
+  dpcm_maritalstatus        char(1),
+  dpcm_account_type         varchar(5),
+  dpcm_corresadd_typecd     varchar(5),
+  dpcm_permanentadd_typecd  varchar(5),
+  dpcm_risk_cat             varchar(5),
+  dpcm_piis_plce            varchar(50),
+  dpcm_piis_date            date,
+  fhckyc_response_refno     varchar(30),
+  dpcm_ipv_flag             char(1) DEFAULT 'N',
+  dpcm_ipv_date             date,
+  dpcm_kyc_status           varchar(2),
+  dpcm_status               char(1) DEFAULT 'A'
+);
+CREATE TABLE dmat_cmf (
+  dpcm_dpai_dpid     varchar(10),
+  slcd_glsl_clcd     char(10) NOT NULL,
+  dpcm_ipv_flag      char(1) DEFAULT 'N',
+  dpcm_ipv_date      date,
+  dpcm_modifiedby    varchar(30),
+  dpcm_modifieddate  date
+);
+
+-- getIPVDocumnetdownload: the documents a client's request carried.
+CREATE TABLE dtodptransextdata (
+  firmnumber  varchar(10) NOT NULL,
+  clientcode  varchar(20) NOT NULL,
+  rqstdate    date NOT NULL,
+  status      varchar(2),
+  pancopy     bytea,
+  photocopy   bytea,
+  videoclip   bytea,
+  proof1      bytea,
+  proof2      bytea
+);
+-- TRIM of a document (bytea): Oracle's TRIM, the spaces at both ends removed (the SQL reads TRIM(A.PROOF1)).
+CREATE FUNCTION pg_catalog.btrim(bytea) RETURNS bytea LANGUAGE sql IMMUTABLE STRICT
+  AS $$ SELECT pg_catalog.btrim($1, '\x20'::bytea) $$;
+
+-- CkycStatusUpdate: the policies in force (INLIFE; LRETAILLIFE the 10-character policy number the CKYC
+-- files carry), the policy master it updates (KRETAILLIFE the policy), and the rejected lines (schema MSC).
+CREATE TABLE inlife (
+  cfirmnumber   varchar(10),
+  lretaillife   char(10) NOT NULL,
+  age           numeric(3),
+  cover         numeric(15,2),
+  target        numeric(15,2),
+  rider         varchar(10),
+  medicalsum    numeric(15,2),
+  ageproof      varchar(10),
+  riderprem     numeric(15,2),
+  class         varchar(10),
+  premtype      varchar(10),
+  rcd           date,
+  medical_date  date,
+  modalprem     numeric(15,2),
+  installprem   numeric(15,2),
+  osector       varchar(10),
+  plancode      varchar(10),
+  pta           numeric(5),
+  pptr          numeric(5),
+  sparec3       varchar(20),
+  sparec5       varchar(20),
+  sparec1       varchar(20),
+  sparec2       varchar(20),
+  pwvr          varchar(5),
+  pwop          varchar(5),
+  pdab          varchar(5),
+  nop           numeric(5)
+);
+CREATE TABLE policytypemaster (
+  cfirmnumber         varchar(10),
+  kretaillife         char(12) NOT NULL,
+  ckycrefno           char(10),
+  kycrefno            char(10),
+  dnewkycrefrecvd     date,
+  ncersaedcode        numeric(5),
+  nstatuscsbt         numeric(5),
+  dstatusckyc         date,
+  nstatusckyc         numeric(5),
+  nrectype            numeric(5),
+  cnamekeystaffretu1  varchar(30),
+  medb                date,
+  musername           varchar(30)
+);
+CREATE SCHEMA IF NOT EXISTS msc;
+CREATE TABLE msc.csbt_reject_policymaster (
+  cpolicyno         varchar(30),
+  crejectionreason  varchar(200),
+  dcreateddate      date
+);
+
+-- ===== getpoanonpoastock, updatepoanonpoastock (issue 5) =====
+-- Clients' stock lines held under a POA (POA_STOCK) or without one (NONPOA_STOCK), as imported from the POA files.
+CREATE TABLE poa_stock (
+  firmnumber    varchar(10) NOT NULL,
+  client_code   char(10)    NOT NULL,
+  orderref      char(12),
+  dpid          char(10),
+  dp_clientid   char(10),
+  isin_code     char(12)    NOT NULL,
+  trandate      date        NOT NULL,
+  quantity      numeric(15,3) DEFAULT 0,
+  rate          numeric(15,4) DEFAULT 0,
+  rate_bf       numeric(15,4) DEFAULT 0,
+  haircut_per   numeric(5)    DEFAULT 0,
+  haircut_amt   numeric(18,2) DEFAULT 0,
+  net_value     numeric(18,2) DEFAULT 0,
+  stock_type    varchar(10),
+  created_by    varchar(30),
+  created_date  date,
+  updated_by    varchar(30),
+  updated_date  date
+);
+CREATE TABLE nonpoa_stock (LIKE poa_stock INCLUDING DEFAULTS);
+-- Stock lines already picked up for audit (POAFLAG Y: POA stock, D: non-POA stock).
+CREATE TABLE poa_stock_audit (
+  poaflag       varchar(1)  NOT NULL,
+  firmnumber    varchar(10) NOT NULL,
+  client_code   char(10)    NOT NULL,
+  isin_code     char(12)    NOT NULL,
+  trandate      date        NOT NULL,
+  orderref      char(12),
+  audited_by    varchar(30),
+  audited_date  date
+);
+-- Branches and their groups (a sub-HO login's merge filter on families, dealers, team leaders, managers).
+CREATE TABLE t_branch (
+  branchcode           varchar(20) PRIMARY KEY,
+  branchname           varchar(100),
+  familycode           varchar(20),
+  subfamilycode        varchar(20),
+  dealercode           varchar(20),
+  currentdealercode    varchar(20),
+  teamleadercode       varchar(20),
+  relationshipmgrcode  varchar(20)
+);
+
+-- ===== FetchItrAisData, UpdateValuationRange (issue 6) =====
+-- Entries of the clients' Annual Information Statements (SFT-017/018 purchase/sale of securities, TDS-194 dividend,
+-- TDS-194A interest), by PAN, and the AIS downloads (one a PAN; OPTED_OUT Y keeps the PAN out of the ITR data).
+CREATE TABLE itr_ais_data (
+  firmnumber        varchar(10) NOT NULL,
+  pan_no            varchar(10) NOT NULL,
+  information_code  varchar(10) NOT NULL,
+  transaction_date  date NOT NULL,
+  amount            numeric(18,2),
+  tds_amount        numeric(18,2),
+  feedback          varchar(200),
+  status            varchar(1) DEFAULT 'A'
+);
+CREATE TABLE itr_ais_download (
+  firmnumber       varchar(10) NOT NULL,
+  pan_no           varchar(10) NOT NULL,
+  assessment_year  varchar(9),
+  download_date    date,
+  opted_out        varchar(1) DEFAULT 'N',
+  PRIMARY KEY (firmnumber, pan_no)
+);
+-- The firm's valuation ranges and the IFA rate of each (from the Ldiclientmaster_Valuationrange XML file).
+CREATE TABLE tbl_ldiclientmaster_valuationrange (
+  firmnumber    varchar(10) NOT NULL,
+  lbound        numeric(18,2) NOT NULL,
+  ubound        numeric(18,2) NOT NULL,
+  ifarate       numeric(9,4),
+  created_by    varchar(30),
+  created_date  date,
+  updated_by    varchar(30),
+  updated_date  date
+);
+
+-- ===== Clientpiecomparision, Clientjobdelvolcomparision (issue 9); TradingStatistics, Simplybuysell, generalcharge (issue 13) =====
+-- The client hierarchy of these reports is HIERARCHY_MASTER joined once per level: BR branch (A.BRANCH_NUM),
+-- RG its region (BR.PARENT_CODE), ZN the region's zone, SB sub-broker, HB the firm's head-office branch,
+-- FM/SF/DL/PD/CD/TL/IT/RM the client's family, sub-family, dealer, previous and current dealer, team leader,
+-- introducer and relationship manager, FG/SG/DM/TM/RH the parents of FM, SF, DL, TL and RM.
+-- Trades moved out of CASH_TRADES / FO_TRADES after the year's close (TradingStatistics reads both).
+CREATE TABLE cash_trades_hist (LIKE cash_trades INCLUDING DEFAULTS);
+CREATE TABLE fo_trades_hist (LIKE fo_trades INCLUDING DEFAULTS);
+
+-- ===== Neatregistrationexport (issue 6) =====
+-- NEAT clients (CLIENTS), their NEAT registrations with the partner solution and API key (NU_COMPANY), and the
+-- clients who opted out of the registration export (NEAT_OPTOUT).
+CREATE TABLE clients (
+  cfirmnumber  varchar(10) NOT NULL,
+  cclientcode  varchar(20) NOT NULL,
+  cclientid    varchar(20) NOT NULL,
+  cclientname  varchar(100),
+  cpan         varchar(10),
+  cemail       varchar(100),
+  cmobile      varchar(20),
+  ncloud       numeric(1) DEFAULT 0,
+  nactive      numeric(1) DEFAULT 1,
+  ndeleted     numeric(1) DEFAULT 0,
+  dlastlogin   date,
+  PRIMARY KEY (cfirmnumber, cclientcode)
+);
+CREATE TABLE nu_company (
+  nregid             numeric(12) PRIMARY KEY,
+  cfirmnumber        varchar(10) NOT NULL,
+  client_code        varchar(20) NOT NULL,
+  ccompanyname       varchar(100),
+  partnersolutionid  varchar(20),
+  neatversion        varchar(10),
+  capikey            varchar(100),
+  capikey_en         varchar(200),
+  dregistered        date,
+  cstatus            varchar(1) DEFAULT 'A'
+);
+CREATE TABLE neat_optout (
+  cclientid  varchar(20) PRIMARY KEY,
+  dopted     date
+);
+
+-- ===== getDormantaccountdetails, getClientLevelnonusage (issue 8); getClientInternalTrades, MissingPan (issue 11) =====
+-- Trades: CASH_TRADES / FO_TRADES (and *_HIST for the previous year); ledger: LEDGER; SMS text: SMS_SETUP.
+-- A branch with its region and zone, from HIERARCHY_MASTER (BR branch, RG region whose parent is the zone).
+CREATE VIEW branch_hierarchy AS
+  SELECT br.firmnumber, br.hierarchy_code AS branch_code, br.hierarchy_name AS branch_name,
+         rg.hierarchy_code AS region, rg.parent_code AS zone
+    FROM hierarchy_master br
+    LEFT JOIN hierarchy_master rg ON rg.firmnumber = br.firmnumber AND rg.hierarchy_type = 'RG' AND rg.hierarchy_code = br.parent_code
+   WHERE br.hierarchy_type = 'BR';
+
+-- ===== Apclientsdetails (issue 12) =====
+-- Authorised persons (sub-brokers); a client's AP is client_master.subbrokerage_id.
+CREATE TABLE ap_master (
+  firmnumber      varchar(10) NOT NULL,
+  ap_code         varchar(20) NOT NULL,
+  ap_name         varchar(100),
+  branch_num      varchar(20),
+  ap_regno        varchar(30),
+  ap_pan          varchar(10),
+  ap_status       varchar(1) DEFAULT 'A',     -- A active, S suspended, C cancelled
+  sharing_pct     numeric(5,2) DEFAULT 0,     -- the AP's share of the brokerage
+  fo_sharing_pct  numeric(5,2),               -- its share on F&O, when it differs
+  ap_startdate    date,
+  ap_enddate      date,
+  PRIMARY KEY (firmnumber, ap_code)
+);
+-- Exchange-wise mapping of clients to APs.
+CREATE TABLE ap_client_map (
+  firmnumber      varchar(10) NOT NULL,
+  client_code     varchar(20) NOT NULL,
+  ap_code         varchar(20) NOT NULL,
+  exchange_code   varchar(10),
+  mapped_date     date,
+  unmapped_date   date,
+  sharing_pct     numeric(5,2),
+  mapping_status  varchar(1) DEFAULT 'A',
+  dormant         numeric(1) DEFAULT 0
+);
+-- The clients' trades per day, exchange and segment (CM cash, FO derivatives), with the AP they were booked under.
+CREATE TABLE ap_trades (
+  firmnumber       varchar(10) NOT NULL,
+  client_code      varchar(20) NOT NULL,
+  ap_code          varchar(20),
+  trade_date       date,
+  exchange_code    varchar(10),
+  segment          varchar(5),
+  settlement_no    varchar(20),
+  trade_status     varchar(1) DEFAULT 'N',    -- N normal, C cancelled, R reversed
+  cancel_date      date,
+  cancel_reason    varchar(60),
+  buy_qty          numeric(15) DEFAULT 0,
+  buy_value        numeric(15,2) DEFAULT 0,
+  sell_qty         numeric(15) DEFAULT 0,
+  sell_value       numeric(15,2) DEFAULT 0,
+  cash_turnover    numeric(15,2) DEFAULT 0,
+  fo_turnover      numeric(15,2) DEFAULT 0,
+  cash_brokerage   numeric(15,2) DEFAULT 0,
+  fo_brokerage     numeric(15,2) DEFAULT 0,
+  other_brokerage  numeric(15,2) DEFAULT 0,
+  cash_trades      numeric(8) DEFAULT 0,
+  fo_trades        numeric(8) DEFAULT 0,
+  cash_stt         numeric(15,2) DEFAULT 0,
+  fo_stt           numeric(15,2) DEFAULT 0,
+  cash_charges     numeric(15,2) DEFAULT 0,
+  fo_charges       numeric(15,2) DEFAULT 0,
+  stamp_duty       numeric(15,2) DEFAULT 0,
+  gst_amount       numeric(15,2) DEFAULT 0
+);
+CREATE TABLE ap_ledger (
+  firmnumber     varchar(10) NOT NULL,
+  client_code    varchar(20) NOT NULL,
+  exchange_code  varchar(10),
+  voucher_date   date,
+  debit_amount   numeric(15,2) DEFAULT 0,
+  credit_amount  numeric(15,2) DEFAULT 0
+);
+-- The clients' holdings (and what of them is pledged) with the haircut taken on them as collateral.
+CREATE TABLE ap_holdings (
+  firmnumber     varchar(10) NOT NULL,
+  client_code    varchar(20) NOT NULL,
+  exchange_code  varchar(10),
+  isin           varchar(12),
+  scrip_name     varchar(60),
+  holding_date   date,
+  quantity       numeric(15) DEFAULT 0,
+  pledged_qty    numeric(15) DEFAULT 0,
+  closing_rate   numeric(15,4) DEFAULT 0,
+  cash_haircut   numeric(5,2),
+  fo_haircut     numeric(5,2)
+);

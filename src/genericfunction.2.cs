@@ -52,7 +52,7 @@ namespace genericfunctions
                             if (loLdcommon.gaSubbranchho.Length > 75 && loLdcommon.gnIndividuallogin != 1)
                             {
                                 lcValidbranches = StringTable.GetString(714);
-                                lcValidbranches = lcValidbranches + StringTable.GetString(888) + loLdcommon.gcFirmnumber + StringTable.GetString(961) + loLdcommon.gcUserid + "''" + ",";
+                                lcValidbranches = lcValidbranches + StringTable.GetString(888) + loLdcommon.gcFirmnumber + StringTable.GetString(961) + loLdcommon.gcUserid + "'";
                                 lcValidbranches += StringTable.GetString(1022);
                             }
                             else
@@ -131,7 +131,7 @@ namespace genericfunctions
                         }
                         else
                         {
-                            lcValidbranches = StringTable.GetString(1107) + loLdcommon.gcBranchcode + "''" + ",";
+                            lcValidbranches = StringTable.GetString(1107) + loLdcommon.gcBranchcode + "'";
                         }
                     }
                 }
@@ -185,33 +185,33 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(23165) + StringTable.GetString(23220) + StringTable.GetString(23347);
                     lcSqlStatement += StringTable.GetString(23450) + StringTable.GetString(23511) + StringTable.GetString(23598);
                     lcSqlStatement += StringTable.GetString(23713);
-                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(23885) + StringTable.GetString(23962) + StringTable.GetString(24110);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(16955)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(24217) + StringTable.GetString(24282);
                     lcSqlStatement += StringTable.GetString(24333) + StringTable.GetString(24465) + StringTable.GetString(24572);
-                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(24718) + StringTable.GetString(24821) + StringTable.GetString(24902);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(17968)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(24971) + StringTable.GetString(25006) + StringTable.GetString(25073);
                     lcSqlStatement += StringTable.GetString(23220) + StringTable.GetString(23347) + StringTable.GetString(25136);
                     lcSqlStatement += StringTable.GetString(23511) + StringTable.GetString(23598) + StringTable.GetString(23713);
-                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(23885) + StringTable.GetString(23962) + StringTable.GetString(24110);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(16955)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(24217) + StringTable.GetString(25282);
                     lcSqlStatement += StringTable.GetString(24333) + StringTable.GetString(24465) + StringTable.GetString(25341);
-                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(24718) + StringTable.GetString(24821) + StringTable.GetString(24902);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(17968)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
                     lcSqlStatement += StringTable.GetString(24971) + StringTable.GetString(25006) + StringTable.GetString(25458);
                     lcSqlStatement += StringTable.GetString(25517) + StringTable.GetString(25602) + StringTable.GetString(25721);
-                    lcSqlStatement += StringTable.GetString(25826) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(25826) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(25923) + StringTable.GetString(26042) + StringTable.GetString(26149);
                     lcSqlStatement += StringTable.GetString(25517) + StringTable.GetString(25602) + StringTable.GetString(25721);
-                    lcSqlStatement += StringTable.GetString(25826) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(25826) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(26204) + StringTable.GetString(26338) + StringTable.GetString(26443);
                     lcSqlStatement += StringTable.GetString(26522) + StringTable.GetString(26613) + StringTable.GetString(26688);
                     lcSqlStatement += StringTable.GetString(26771) + StringTable.GetString(26854) + StringTable.GetString(26955);
@@ -250,7 +250,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(13479) + StringTable.GetString(36329) + StringTable.GetString(36473);
                     lcSqlStatement += StringTable.GetString(13926) + StringTable.GetString(36653) + StringTable.GetString(36799);
                     lcSqlStatement += StringTable.GetString(14345) + StringTable.GetString(36961) + StringTable.GetString(37101);
-                    lcSqlStatement += StringTable.GetString(14752) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(14752) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(37257) + StringTable.GetString(37360) + StringTable.GetString(37427);
                     lcSqlStatement += StringTable.GetString(37508);
                     lcSqlStatement = lcSqlStatement + lcClientfilter + lcClientdate + lcValidbranches + StringTable.GetString(15175) + lcValidfilters;
@@ -292,7 +292,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(13479) + StringTable.GetString(36329) + StringTable.GetString(36473);
                     lcSqlStatement += StringTable.GetString(13926) + StringTable.GetString(36653) + StringTable.GetString(36799);
                     lcSqlStatement += StringTable.GetString(14345) + StringTable.GetString(36961) + StringTable.GetString(37101);
-                    lcSqlStatement += StringTable.GetString(14752) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(14752) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(37257) + StringTable.GetString(37360) + StringTable.GetString(37427);
                     lcSqlStatement = lcSqlStatement + StringTable.GetString(37508) + lcValidfilters;
                 }
@@ -301,12 +301,12 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(40429) + StringTable.GetString(23220) + StringTable.GetString(23347);
                     lcSqlStatement += StringTable.GetString(23450) + StringTable.GetString(23511) + StringTable.GetString(23598);
                     lcSqlStatement += StringTable.GetString(23713);
-                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(23885) + StringTable.GetString(40476) + StringTable.GetString(23962);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(16955)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(17251) + StringTable.GetString(40575);
                     lcSqlStatement += StringTable.GetString(40608) + StringTable.GetString(24465) + StringTable.GetString(24572);
-                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(24718) + StringTable.GetString(24821) + StringTable.GetString(24902);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(17968)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(24971) + StringTable.GetString(25006) + StringTable.GetString(40701);
@@ -315,13 +315,13 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(41241) + StringTable.GetString(23220) + StringTable.GetString(23347);
                     lcSqlStatement += StringTable.GetString(25136) + StringTable.GetString(23511) + StringTable.GetString(23598);
                     lcSqlStatement += StringTable.GetString(23713);
-                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(23885) + StringTable.GetString(40476) + StringTable.GetString(23962);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(16955)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(17251) + StringTable.GetString(40575);
                     lcSqlStatement += StringTable.GetString(40608) + StringTable.GetString(24465) + StringTable.GetString(25341);
-                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(24718) + StringTable.GetString(24821) + StringTable.GetString(24902);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(17968)) + StringTable.GetString(15175);
                     lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
@@ -330,7 +330,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(41772) + StringTable.GetString(41222);
                     lcSqlStatement += StringTable.GetString(41865) + StringTable.GetString(25517) + StringTable.GetString(25602);
                     lcSqlStatement += StringTable.GetString(25721);
-                    lcSqlStatement += StringTable.GetString(25826) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(25826) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(26338) + StringTable.GetString(26443) + StringTable.GetString(26522);
                     lcSqlStatement += StringTable.GetString(26613) + StringTable.GetString(26688) + StringTable.GetString(26771);
                     lcSqlStatement += StringTable.GetString(26854) + StringTable.GetString(26955) + StringTable.GetString(27064);
@@ -369,7 +369,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(13479) + StringTable.GetString(36329) + StringTable.GetString(36473);
                     lcSqlStatement += StringTable.GetString(13926) + StringTable.GetString(36653) + StringTable.GetString(36799);
                     lcSqlStatement += StringTable.GetString(14345) + StringTable.GetString(36961) + StringTable.GetString(37101);
-                    lcSqlStatement += StringTable.GetString(14752) + loLdcommon.gcFirmnumber + "''" + ",";
+                    lcSqlStatement += StringTable.GetString(14752) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(37257) + StringTable.GetString(37360) + StringTable.GetString(37427);
                     lcSqlStatement += StringTable.GetString(37508);
                 }

@@ -227,7 +227,7 @@ namespace genericfunctions
                 lcSqlstring +=  ",NUM_FINEAMT ";
                 lcSqlstring +=  ",NUM_DIVIDAMT ";
                 lcSqlstring +=  ",NUM_EXCESSINT ";
-                lcSqlstring +=  ",NUM_PLANID ";
+                lcSqlstring +=  ",DT.NUM_PLANID ";
                 lcSqlstring +=  ",NUM_TOTALAMT ";
                 lcSqlstring +=  ",NUM_INITIALDEPOSIT ";
                 lcSqlstring +=  ",NUM_NOOFINSTALLMNTTOTAL ";

@@ -195,7 +195,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
@@ -204,8 +204,8 @@ namespace genericfunctions
 
         private static string GetDocumentPath(string tcFilepath, string tcFilename)
         {
-            string lcBase = Path.GetFullPath(tcFilepath + "\\");
-            string lcFull = Path.GetFullPath(tcFilepath + "\\" + tcFilename);
+            string lcBase = Path.GetFullPath(tcFilepath + Path.DirectorySeparatorChar);
+            string lcFull = Path.GetFullPath(tcFilepath + Path.DirectorySeparatorChar + tcFilename);
             if (lcFull.Length <= lcBase.Length || !lcFull.StartsWith(lcBase, StringComparison.OrdinalIgnoreCase))
             {
                 throw new ArgumentException("Invalid document file name : " + tcFilename);

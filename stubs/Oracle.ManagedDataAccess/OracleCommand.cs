@@ -1,6 +1,7 @@
 // Stand-in for Oracle.ManagedDataAccess.Client.OracleCommand, not Oracle's code: the members genericfunctions
 // calls, run as NpgsqlCommands after OracleSql.Translate. Oracle's binds (:name, positional unless BindByName)
 // become $n parameters; ArrayBindCount runs the statement once for each element of the array values.
+// A statement followed by an anonymous block (OracleSql.SplitBlock) runs, then the block.
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -41,10 +42,23 @@ namespace Oracle.ManagedDataAccess.Client
         public override int ExecuteNonQuery()
         {
             if (ArrayBindCount <= 0)
-                return Run(c => c.ExecuteNonQuery(), -1);
+                return Run(NonQuery, -1);
             int lnRows = 0;
             for (int lnRow = 0; lnRow < ArrayBindCount; lnRow++)
-                lnRows += Math.Max(0, Run(c => c.ExecuteNonQuery(), lnRow));
+                lnRows += Math.Max(0, Run(NonQuery, lnRow));
+            return lnRows;
+        }
+
+        // the statement, then the anonymous block that followed it in CommandText, if any
+        private int NonQuery(NpgsqlCommand toCommand)
+        {
+            int lnRows = toCommand.ExecuteNonQuery();
+            OracleSql.SplitBlock(CommandText, out string lcBlock);
+            if (lcBlock != null)
+            {
+                using var loBlock = new NpgsqlCommand(lcBlock, toCommand.Connection, toCommand.Transaction);
+                loBlock.ExecuteNonQuery();
+            }
             return lnRows;
         }
 
@@ -62,7 +76,7 @@ namespace Oracle.ManagedDataAccess.Client
         private NpgsqlCommand Build(int tnArrayRow)
         {
             List<string> laBinds;
-            string lcSql = OracleSql.Translate(CommandText, out laBinds);
+            string lcSql = OracleSql.Translate(OracleSql.SplitBlock(CommandText, out _), out laBinds);
             var loCommand = new NpgsqlCommand { Connection = Connection?.Inner, Transaction = Transaction?.Inner, CommandTimeout = CommandTimeout };
             IReadOnlyList<OracleParameter> laParams = moParameters.Items;
             var laInputs = new List<OracleParameter>();

@@ -7,6 +7,8 @@
 //   MINUS                  -> EXCEPT
 //   a, b WHERE a.x = b.x(+) -> a LEFT JOIN b ON a.x = b.x   (Oracle's outer-join marker)
 //   FROM (SELECT ...) WHERE -> FROM (SELECT ...) sq_n WHERE (PostgreSQL 15 wants an alias on a subquery)
+//   INSERT INTO t alias (  -> INSERT INTO t AS alias (   (PostgreSQL wants AS before an INSERT's alias)
+//   statement DECLARE/BEGIN ... END; -> the statement, then the anonymous block as a DO block (SplitBlock; OracleCommand runs both)
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -21,6 +23,7 @@ namespace Oracle.ManagedDataAccess.Client
         private static readonly Regex moSequence = new Regex(@"\b([A-Za-z_][\w$#]*(?:\.[A-Za-z_][\w$#]*)?)\.(nextval|currval)\b", RegexOptions.IgnoreCase);
         private static readonly Regex moBind = new Regex(@"(?<![:\w]):([A-Za-z_][\w$#]*|\d+)(?!=)");
         private static readonly Regex moPlace = new Regex(@"\$(\d+)");
+        private static readonly Regex moInsertAlias = new Regex(@"\b(INSERT\s+INTO\s+[\w$#.]+\s+)(?!(?:VALUES|SELECT|WITH|DEFAULT|AS|OVERRIDING)\b)([A-Za-z_][\w$#]*)(?=\s*(?:\(|VALUES\b|SELECT\b))", RegexOptions.IgnoreCase);
         private static readonly Regex moMinus = new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase);
         private static readonly Regex moDecode = new Regex(@"\bdecode\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex moOuterMark = new Regex(@"\(\s*\+\s*\)");
@@ -72,6 +75,7 @@ namespace Oracle.ManagedDataAccess.Client
             lcSql = moSysdate.Replace(lcSql, "sysdate()");
             lcSql = moSequence.Replace(lcSql, m => m.Groups[2].Value.ToLowerInvariant() + "('" + m.Groups[1].Value + "')");
             lcSql = moMinus.Replace(lcSql, "EXCEPT");
+            lcSql = moInsertAlias.Replace(lcSql, "$1AS $2");
             lcSql = Decode(lcSql);
             int lnAlias = 0;
             lcSql = Blocks(moOuterMark.Replace(lcSql, Plus.ToString()), ref lnAlias);
@@ -79,6 +83,30 @@ namespace Oracle.ManagedDataAccess.Client
             lcSql = moBind.Replace(lcSql, m => { laBinds.Add(m.Groups[1].Value); return "$" + laBinds.Count; });
             taBinds = laBinds;
             return Unmask(lcSql, laHidden);
+        }
+
+        // A statement followed by an anonymous PL/SQL block ("... DECLARE BEGIN ... END;"): gives the statement and,
+        // in tcBlock, the block as a PostgreSQL DO statement (null when there is none).
+        public static string SplitBlock(string tcSql, out string tcBlock)
+        {
+            tcBlock = null;
+            var laHidden = new List<string>();
+            string lcSql = Mask(tcSql.TrimEnd().TrimEnd(';'), laHidden);
+            if (!Regex.IsMatch(lcSql, @"\bEND\s*$", RegexOptions.IgnoreCase) || Regex.IsMatch(lcSql, @"^\s*(DECLARE|BEGIN|CREATE)\b", RegexOptions.IgnoreCase))
+                return tcSql;
+            int lnDepth = 0;
+            for (int i = 1; i < lcSql.Length; i++)
+            {
+                if (lcSql[i] == '(') lnDepth++;
+                else if (lcSql[i] == ')') lnDepth--;
+                else if (lnDepth == 0 && !char.IsLetterOrDigit(lcSql[i - 1]) && lcSql[i - 1] != '_'
+                         && Regex.IsMatch(lcSql.Substring(i), @"^(DECLARE|BEGIN)\b", RegexOptions.IgnoreCase))
+                {
+                    tcBlock = "DO $gf$ " + Translate(Unmask(lcSql.Substring(i), laHidden), out _) + "; $gf$";
+                    return Unmask(lcSql.Substring(0, i), laHidden);
+                }
+            }
+            return tcSql;
         }
 
         // $k (the k-th bind as written) -> $n, where n = taPositions[k-1]

@@ -204,7 +204,7 @@ namespace genericfunctions
 
                 lcSqlstring = lcSqlstring + "  AND (ag.new_Agreementtypepolicynumber='Overpayment') ";
                 lcSqlstring = lcSqlstring + "  AND (ag.new_mandatorid is null) ";
-                lcSqlstring = lcSqlstring + "ORDER BY agreementdate DESC ";
+                lcSqlstring = lcSqlstring + "ORDER BY new_agreementdate DESC ";
 
                 var loAdapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
                 loAdapter.SelectCommand.BindByName = true;

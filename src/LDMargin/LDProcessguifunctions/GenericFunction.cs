@@ -318,7 +318,7 @@ namespace genericfunctions
                 }
               
                 string lcOutputfile = string.Empty;
-                lcOutputfile = lcFilefullpath + @"\" + Path.GetRandomFileName() + "OTP_SQ_MARGIN.TXT";
+                lcOutputfile = Path.Combine(lcFilefullpath, Path.GetRandomFileName() + "OTP_SQ_MARGIN.TXT");
                 try
                 {
                     if (File.Exists(lcOutputfile))

@@ -175,13 +175,14 @@ namespace genericfunctions
                                             continue;
                                         }
 
-                                        var loFindrow = tblinlife.Select("crosref='"+
+                                        var loFindrow = tblinlife.Select("LRETAILLIFE='"+
                                                                           lcKycReferenceLinearray[3].Trim().PadRight(10, ' ').Replace("'", "''") + "'");
                                         if (loFindrow != null && Enumerable.Count(loFindrow) > 0)
                                         {
                                             if (Regex.IsMatch(lcKycReferenceLinearray[3], "^[a-zA-Z0-9\\\\]+$"))
                                             {
                                                 lcpolicytypemasterlist.Add(lcKycReferenceLinearray[3]);
+                                                lckycrefnolist.Add(lcKycReferenceLinearray[0]);
                                                 lcstatuslist.Add(Convert.ToInt64(lcKycReferenceLinearray[4]));
                                                 continue;
                                             }
@@ -216,7 +217,7 @@ namespace genericfunctions
                                 {
                                     if (lcKycReferenceLinearray[0].Length == 10)
                                     {
-                                        var loFindrow = tblinlife.Select("crosref='"+
+                                        var loFindrow = tblinlife.Select("LRETAILLIFE='"+
                                                                           lcKycReferenceLinearray[0].Trim()
                                                                               .PadRight(10, ' ').Replace("'", "''") + "'");
 
@@ -383,8 +384,10 @@ namespace genericfunctions
                     loCommand.CommandText = lcPath;
 
                     loCommand.ArrayBindCount = Convert.ToInt32(lcstatuslist.Count);
+                    loCommand.BindByName = true;
                     loCommand.Parameters.Clear();
                     loCommand.Parameters.Add(lcInitSQLUpdate).Value = lcpolicytypemasterlist.ToArray();
+                    loCommand.Parameters.Add("CKYCREFNO", OracleDbType.Char).Value = lckycrefnolist.ToArray();
                     loCommand.Parameters.Add(loParam3update).Value = lcstatuslist.ToArray();
                     loCommand.Parameters.Add("firmnumber", OracleDbType.Char).Value =
                         Enumerable.Repeat((object)loLdcommon.gcFirmnumber ?? DBNull.Value, lcstatuslist.Count).ToArray();
@@ -484,7 +487,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
 

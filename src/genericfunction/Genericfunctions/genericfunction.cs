@@ -197,7 +197,7 @@ namespace genericfunctions
                 loSeries = null;
                 loStatus = null;
                 loIds = null;
-                w = new StreamWriter(lcFilepath + @"\" + loLdcommon.gcUserid.Trim() + @"_" + DateTime.Now.ToString(@"yyyyMMdd_HHmmss") + ".DAT");
+                w = new StreamWriter(Path.Combine(lcFilepath, loLdcommon.gcUserid.Trim()) + @"_" + DateTime.Now.ToString(@"yyyyMMdd_HHmmss") + ".DAT");
                 string lcText = string.Empty;
                 for (int i = 0; i <= loDttable.Rows.Count - 1; i++)
                 {

@@ -118,7 +118,7 @@ namespace genericfunctions
 				DataTable dt = new DataTable();
 				System.Data.XmlReadMode xmlread = dt.ReadXml(tcXmlFileName);
 				string artj = "APTRANSREPORT" + DateTime.Today.ToString("ddMMMMyyyy") + ".txt";
-				string s = Path + @"\" + artj;
+				string s = System.IO.Path.Combine(Path, artj);
 
 				oWrite = new StreamWriter(s);
 				if (tcExchangeOperation.Trim() == "ApDetailsExp" || tcExchangeOperation.Trim() == "ArTransExp")

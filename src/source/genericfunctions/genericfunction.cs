@@ -70,7 +70,7 @@ namespace genericfunctions
 				DataTable dataTable = new DataTable();
 				dataTable.ReadXml(tcXmlFileName);
 				string fileName = StringTable.GetString(386514) + DateTime.Today.ToString(StringTable.GetString(216765)) + StringTable.GetString(386523);
-				string filePath = directoryPath + "\\" + fileName;
+				string filePath = Path.Combine(directoryPath, fileName);
 				streamWriter = new StreamWriter(filePath);
 				int rowIndex = 0;
 				while (rowIndex < dataTable.Rows.Count)

@@ -151,7 +151,7 @@ namespace genericfunctions
                 lcTsql += "NSECASHTRADEINFO.NETNUMBER = NSECASHTRADECONF.NETNUMBER AND NSECASHTRADEINFO.CONTRACTNO = NSECASHTRADECONF.CONTRACTNO ";
                 lcTsql += "WHERE  NSECASHTRADECONF.FIRMNUMBER = :2  ";
                 lcTsql += "AND CLEARINGBANK IS NOT NULL   AND NSECASHTRADECONF.DELETED = 'N' ";
-                lcTsql += "AND NSETRADEDONE.DELETED = 'N' AND NSECASHTRADECONF.ISDATE = '00010101' ";
+                lcTsql += "AND NSECASHTRADEINFO.DELETED = 'N' AND NSECASHTRADECONF.ISDATE = '00010101' ";
                 lcTsql += "AND NSECASHTRADECONF.AMENDFLAG = 'N'  AND CASE  WHEN NSECASHTRADECONF.DELETED = 'N' ";
                 lcTsql += "AND NSECASHTRADECONF.AMENDFLAG <> 'A' AND NSECASHTRADECONF.MARKETTYPE IN ('N','D') ";
                 lcTsql += "AND NSECASHTRADECONF.SETTLEMENT NOT IN ('N','Z') THEN 1  ELSE 0  END = 1  ";
@@ -174,6 +174,8 @@ namespace genericfunctions
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcTsql, loLdcommon.gcConn);
                 loParam = new OracleParameter("firmnumber", OracleDbType.Char, 10);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(loParam).Value = loLdcommon.gcFirmnumber;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber2", OracleDbType.Char, 10)).Value = loLdcommon.gcFirmnumber;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber5", OracleDbType.Char, 10)).Value = loLdcommon.gcFirmnumber;
                 int lnRowcount = loLdcommon.moDataadapter.Fill(loDt);
                 loLdcommon.gcErrormessage = "Fetched " + loDt.Rows.Count.ToString();
                 if(loLdcommon.gcConn.State == ConnectionState.Open)

@@ -112,7 +112,7 @@ namespace genericfunctions
                         if (loLdcommon.gnSubho == 1)
                         {
                             int lnLoop = 0;
-                            lsSubbranchobq = "(";
+                            lsSubbranchobq = " IN (";
                             for (lnLoop = 0; lnLoop <= loLdcommon.gaSubbranchho.Length - 1; lnLoop++)
                             {
                                 lsSubbranchobq = lsSubbranchobq + "'" + loLdcommon.gaSubbranchho[lnLoop] + "'";
@@ -182,7 +182,7 @@ namespace genericfunctions
                 if (!string.IsNullOrWhiteSpace(tcrefclientcode))
                     lcSpName = lcSpName + " and lld.referralcode = :refclientcode";
 
-                lcSpName = lcSpName + " and lld.BRANCH_CODE " + lsSubbranchobq;
+                if (lsSubbranchobq != string.Empty) lcSpName = lcSpName + " and lld.BRANCH_CODE " + lsSubbranchobq;
                 lcSpName = lcSpName + " and lld.code <> 'WALKIN'";
                 lcSpName = lcSpName + " order by lld.code";
 

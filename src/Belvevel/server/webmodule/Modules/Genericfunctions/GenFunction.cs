@@ -244,6 +244,7 @@ namespace genericfunctions
                 }
 
 
+                lcSqlstring = lcSqlstring.Replace("Position.", "Xposition."); // the position table is Xposition (no alias Position)
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
 
                 int lnResult = loLdcommon.moDataadapter.Fill(loDatatabletorecords);
