@@ -58,6 +58,7 @@ CREATE TABLE client_master (
   dp_id             varchar(8),
   dp_clientid       varchar(16),
   nominee_name      varchar(100),
+  annual_income     numeric(15,2),            -- declared gross annual income
   PRIMARY KEY (firmnumber, client_code)
 );
 
@@ -278,7 +279,7 @@ CREATE TABLE crmschema.filteredsystemuser (
 -- The same users, named without the schema (the sub-HO filter's subquery).
 CREATE VIEW filteredsystemuser AS SELECT * FROM crmschema.filteredsystemuser;
 
--- getIncomedtexprydetails: the report's work table (its layout is what the report returns).
+-- getIncomedtexprydetails: its work table, read only for its layout (WHERE 1=2); the report's own SQL is lost in the code.
 CREATE TABLE gftempstorement (
   firmnumber      varchar(10),
   branchname      varchar(20),
@@ -436,6 +437,7 @@ CREATE TABLE bill_master (
   segment_code   varchar(10),
   settlement_no  varchar(20),
   client_code    varchar(20),
+  branch_num     varchar(20),             -- the client's branch when billed
   bill_amount    numeric(15,2) DEFAULT 0,
   custodian      numeric(1)    DEFAULT 0,  -- 1: settled through the client's custodian
   pay_date       date,
@@ -869,31 +871,16 @@ CREATE TABLE personalinfo (
 );
 
 -- ===== Clientopening, Clientinactive (issue 10); getSubbrokeragecheck, getBulkdealdetails (issue 16) =====
--- Flags that keep a client out of the client reports: <segment>_<kind>, the kind DEB (debarred by the
--- regulator), SUS (suspended), CLO (closed), FRZ (frozen) or LEG (under legal hold); the segment e.g. NSECM.
-CREATE TABLE client_flag (
-  firmnumber   varchar(10) NOT NULL,
-  client_code  varchar(20) NOT NULL,
-  flag_code    varchar(20) NOT NULL,
-  flag_date    date DEFAULT sysdate(),
-  PRIMARY KEY (firmnumber, client_code, flag_code)
-);
--- FN_CLIENTFLAG(firm, client, flag): 1 when the client carries the flag, else 0.
-CREATE FUNCTION fn_clientflag(tcFirmnumber varchar, tcClientcode varchar, tcFlagcode varchar) RETURNS numeric
-  LANGUAGE sql STABLE AS $$
-  SELECT COUNT(*)::numeric FROM client_flag
-   WHERE firmnumber = tcFirmnumber AND client_code = tcClientcode AND flag_code = tcFlagcode $$;
-
 -- Names of the client's hierarchy: BR branch, FM family, SF sub-family, DL dealer, TL team leader,
--- IN introducer, RM relationship manager, SB sub-broker.
+-- IN introducer, RM relationship manager, SB sub-broker (RG region, its PARENT_CODE the zone).
 CREATE TABLE hierarchy_master (
   firmnumber      varchar(10) NOT NULL,
   hierarchy_type  varchar(2)  NOT NULL,
   hierarchy_code  varchar(20) NOT NULL,
   hierarchy_name  varchar(100),
-  parent_code     varchar(20),              -- the level above (a branch's region, a region's zone, a dealer's team leader)
-  state_code      varchar(10),              -- a branch's state (GST)
-  headoffice      numeric(1) DEFAULT 0,     -- 1 on the firm's head-office branch
+  parent_code     varchar(20),
+  state_code      varchar(10),              -- a branch's state (GST, generalcharge)
+  headoffice      numeric(1) DEFAULT 0,     -- 1 on the firm's head-office branch (generalcharge)
   PRIMARY KEY (firmnumber, hierarchy_type, hierarchy_code)
 );
 -- FN_HIERNAME(firm, type, code): the name of a hierarchy code ('' when the code is unknown).
@@ -902,8 +889,7 @@ CREATE FUNCTION fn_hiername(tcFirmnumber varchar, tcType varchar, tcCode varchar
   SELECT COALESCE((SELECT hierarchy_name::varchar FROM hierarchy_master
                     WHERE firmnumber = tcFirmnumber AND hierarchy_type = tcType AND hierarchy_code = tcCode), ''::varchar) $$;
 
--- Trades: cash segment (alias C in the reports) and derivatives (alias FO). SQUAREOFF = 1 marks an
--- intraday squared-off trade (net zero for the day).
+-- Trades: cash segment and derivatives. SQUAREOFF = 1 marks an intraday squared-off trade (net zero for the day).
 CREATE TABLE cash_trades (
   firmnumber     varchar(10) NOT NULL,
   exchange_code  varchar(10) NOT NULL,
@@ -931,6 +917,14 @@ CREATE TABLE fo_trades (
   trade_value    numeric(18,2) DEFAULT 0,
   squareoff      numeric(1) DEFAULT 0
 );
+-- The trades as the client reports join them to CLIENT_MASTER A (alias C cash, F derivatives): the client's
+-- code as TRADEACCNO and the branch as BRANCH_NUM, so that the client master's CLIENT_CODE stays unambiguous.
+CREATE VIEW cash_tradebook AS
+  SELECT firmnumber, exchange_code, settlement_no, trade_date, client_code AS tradeaccno, branchcode AS branch_num,
+         scrip_code, buy_sell, quantity, rate, trade_value, squareoff FROM cash_trades;
+CREATE VIEW fo_tradebook AS
+  SELECT firmnumber, exchange_code, trade_date, client_code AS tradeaccno, branchcode AS branch_num,
+         contract_code, buy_sell, quantity, rate, trade_value, squareoff FROM fo_trades;
 -- Listed securities: the listed (issued) shares decide a bulk deal (0.5% of them, or the percentage asked).
 CREATE TABLE security_master (
   exchange_code  varchar(10) NOT NULL,
@@ -941,15 +935,8 @@ CREATE TABLE security_master (
   PRIMARY KEY (exchange_code, scrip_code)
 );
 
--- System parameters (e.g. NSZ = Y: an intraday square-off, net zero, still counts as trading activity).
-CREATE TABLE sysparm (
-  parameter_code   varchar(30) PRIMARY KEY,
-  parameter_value  varchar(100),
-  description      varchar(200)
-);
-
 -- The firm's SMS gateway for each message (ACTION_CODE, e.g. ACOPEN for a new account) and financial year:
--- PROCESSID picks the gateway's line break; ACTION_QUERY_1 is the message, #1 #2 #3 its place-holders.
+-- PROCESSID picks the gateway; ACTION_QUERY_1 is the message, #1 #2 #3 its place-holders.
 CREATE TABLE sms_setup (
   firmnumber      varchar(10) NOT NULL,
   financialyear   varchar(9)  NOT NULL,
@@ -1248,6 +1235,46 @@ CREATE TABLE tbl_ldiclientmaster_valuationrange (
 CREATE TABLE cash_trades_hist (LIKE cash_trades INCLUDING DEFAULTS);
 CREATE TABLE fo_trades_hist (LIKE fo_trades INCLUDING DEFAULTS);
 
+-- generalcharge: the session's clearing cheques (an Oracle global temporary table there), the cheques' bookings,
+-- the firm's GST rates, the states (UT_FLAG 1: a union territory, UGST instead of SGST) and the journal series.
+CREATE TABLE tmprepgenerate (
+  tempint1   numeric(12),
+  temptext1  varchar(100),
+  temptext2  varchar(100),
+  tempnum1   numeric(18,2),
+  tempnum2   numeric(18,2),
+  tempdate1  date
+);
+CREATE TABLE clearing_cheques (
+  firmnumber    varchar(10) NOT NULL,
+  chequenumber  varchar(20) NOT NULL,
+  client_code   varchar(20) NOT NULL,
+  bookingentry  varchar(30),
+  chequedate    date,
+  amount        numeric(18,2),
+  PRIMARY KEY (firmnumber, chequenumber)
+);
+CREATE TABLE gst_master (
+  firmnumber  varchar(10) PRIMARY KEY,
+  cgst_rate   numeric(6,2) DEFAULT 0,
+  sgst_rate   numeric(6,2) DEFAULT 0,
+  igst_rate   numeric(6,2) DEFAULT 0
+);
+CREATE TABLE state_master (
+  state_code  varchar(10) PRIMARY KEY,
+  state_name  varchar(50),
+  ut_flag     numeric(1) DEFAULT 0,
+  active      numeric(1) DEFAULT 1
+);
+CREATE TABLE series_master (
+  firmnumber     varchar(10) NOT NULL,
+  financialyear  varchar(9)  NOT NULL,
+  seriescode     varchar(5)  NOT NULL,
+  seriestag      varchar(5)  NOT NULL,
+  lastdocno      numeric(7)  DEFAULT 0,
+  PRIMARY KEY (firmnumber, financialyear, seriescode, seriestag)
+);
+
 -- ===== Neatregistrationexport (issue 6) =====
 -- NEAT clients (CLIENTS), their NEAT registrations with the partner solution and API key (NU_COMPANY), and the
 -- clients who opted out of the registration export (NEAT_OPTOUT).
@@ -1371,4 +1398,262 @@ CREATE TABLE ap_holdings (
   closing_rate   numeric(15,4) DEFAULT 0,
   cash_haircut   numeric(5,2),
   fo_haircut     numeric(5,2)
+);
+
+-- ===== getBranchIncome, getBudgetDetails, Sendbirthdaysms, getusedunusedchequedetails, FileImportExportstat, Rmmessagerequest (issue 17) =====
+-- Rmmessagerequest: the RM's requests for messengers (TMESSAGEREQUESTLOG) and the dealers (SYDEALER: name, rank,
+-- contact). The request's own CFIRMNUMBER and CDEALERCODE are the ones the report lists; the dealer's firm and
+-- code are SYDEALER.CFIRMNUMBER / SYDEALER.CDEALERCODE through the two functions below (PostgreSQL's
+-- table.function notation), so that the report's unqualified CFIRMNUMBER and CDEALERCODE name one column each.
+CREATE TABLE tmessagerequestlog (
+  cfirmnumber                 varchar(10),
+  vfirmho                     varchar(30),
+  cselect                     varchar(30),
+  cbranchid                   varchar(30),
+  crequest_id                 varchar(30),
+  ctype                       varchar(30),
+  csname                      varchar(100),
+  caddress1                   varchar(200),
+  caddress2                   varchar(200),
+  ccity                       varchar(30),
+  cdistrict                   varchar(30),
+  cstate                      varchar(30),
+  ccountry                    varchar(30),
+  cpincode                    varchar(30),
+  ctelres                     varchar(30),
+  ctelout                     varchar(30),
+  coffice_fax                 varchar(30),
+  cmobile                     varchar(30),
+  coffice_email               varchar(100),
+  crlationship                varchar(30),
+  cremarks                    varchar(200),
+  cassignto                   varchar(30),
+  creqstatus                  varchar(30),
+  cerrornumber                varchar(30),
+  cerrordescription           varchar(200),
+  nadvancepay                 numeric(15,2),
+  coldrequest_id              varchar(30),
+  drequestdt                  date,
+  cbranch                     varchar(30),
+  cmesapplyfor                varchar(30),
+  cattendby                   varchar(30),
+  drequest_date               date,
+  drequest_time               date,
+  dsrn_issuedate              date,
+  cweeklyoff                  varchar(30),
+  dmarriagedt                 date,
+  cfamilytype                 varchar(30),
+  clastentryby                varchar(30),
+  dlastentrydt                date,
+  clastmodifiedby             varchar(30),
+  dlastmodifieddt             date,
+  clanguagecode               varchar(30),
+  ctel_office_countrycode     varchar(30),
+  ctel_office_areacode        varchar(30),
+  ctel_office_no              varchar(30),
+  ctel_residencecountrycode   varchar(30),
+  ctel_residence_areacode     varchar(30),
+  ctel_residence_no           varchar(30),
+  ctel_mobile_countrycode     varchar(30),
+  ctel_mobile_areacode        varchar(30),
+  ctel_mobile_no              varchar(30),
+  cpager_countrycode          varchar(30),
+  cpager_areacode             varchar(30),
+  cpager_no                   varchar(30),
+  ccanvassercode              varchar(30),
+  ccanvassersurname           varchar(100),
+  cmescode                    varchar(30),
+  cmessengername              varchar(100),
+  cregistercode               varchar(30),
+  cregistername               varchar(100),
+  cdealercode                 varchar(30),
+  nadjustable_advance         numeric(15,2),
+  nadvance_iou                numeric(15,2),
+  nadjustable_cash            numeric(15,2),
+  ncash_iou                   numeric(15,2),
+  nrecovery_amount            numeric(15,2),
+  cbank_countrycode           varchar(30),
+  cbank_statecode             varchar(30),
+  cbank_citycode              varchar(30),
+  cbank_code                  varchar(30),
+  cbank_name                  varchar(100),
+  cbank_countryname           varchar(100),
+  cbank_statename             varchar(100),
+  cbank_cityname              varchar(100),
+  cbankbranchcode             varchar(30),
+  cbankbranchname             varchar(100),
+  cbank_accountno             varchar(30),
+  cbank_signatorytype         varchar(30),
+  cbank_signatoryname         varchar(100),
+  cebank_signatoryname        varchar(100),
+  caccount_address_1          varchar(200),
+  caccount_address_2          varchar(200),
+  ccountrycode                varchar(30),
+  ccountryname                varchar(100),
+  cstatecode                  varchar(30),
+  cstatename                  varchar(100),
+  ccitycode                   varchar(30),
+  ccityname                   varchar(100),
+  csrn_sentadd                varchar(30),
+  csrn_courierno              varchar(30),
+  dsrn_courier_date           date,
+  csrn_couriername            varchar(100),
+  csrn_address1               varchar(200),
+  csrn_address2               varchar(200),
+  csrn_countrycode            varchar(30),
+  csrn_countryname            varchar(100),
+  csrn_statecode              varchar(30),
+  csrn_statename              varchar(100),
+  csrn_citycode               varchar(30),
+  csrn_cityname               varchar(100),
+  csrn_pincode                varchar(30),
+  csrn_phone_no               varchar(30),
+  cbook_sentadd               varchar(30),
+  cbook_courierno             varchar(30),
+  dbook_courier_date          date,
+  cbook_couriername           varchar(100),
+  cbook_address1              varchar(200),
+  cbook_address2              varchar(200),
+  cbook_countrycode           varchar(30),
+  cbook_countryname           varchar(100),
+  cbook_statecode             varchar(30),
+  cbook_statename             varchar(100),
+  cbook_citycode              varchar(30),
+  cbook_cityname              varchar(100),
+  cbook_pincode               varchar(30),
+  cbook_phone_no              varchar(30),
+  canexbook_sentadd           varchar(30),
+  canexbook_courierno         varchar(30),
+  danexbook_courier_date      date,
+  canexbook_couriername       varchar(100),
+  canexbook_address1          varchar(200),
+  canexbook_address2          varchar(200),
+  canexbook_countrycode       varchar(30),
+  canexbook_countryname       varchar(100),
+  canexbook_statecode         varchar(30),
+  canexbook_statename         varchar(100),
+  canexbook_citycode          varchar(30),
+  canexbook_cityname          varchar(100),
+  canexbook_pincode           varchar(30),
+  canexbook_phone_no          varchar(30)
+);
+CREATE TABLE sydealer (
+  dlr_firmnumber   varchar(10) NOT NULL,
+  dlr_dealercode   varchar(30) NOT NULL,
+  cdealername      varchar(100),
+  cdealer_surname  varchar(100),
+  crankname        varchar(50),
+  cmobileno        varchar(20),
+  cemailaddress    varchar(100)
+);
+CREATE FUNCTION cfirmnumber(sydealer) RETURNS varchar LANGUAGE sql IMMUTABLE AS $$ SELECT $1.dlr_firmnumber $$;
+CREATE FUNCTION cdealercode(sydealer) RETURNS varchar LANGUAGE sql IMMUTABLE AS $$ SELECT $1.dlr_dealercode $$;
+
+-- getusedunusedchequedetails: the firm's cheque books (MASFIRM_D; the *_RIGHT columns are the branch and
+-- hierarchy codes that may see a book) and the cheques written from them (TRNFIRM_D).
+CREATE TABLE masfirm_d (
+  firmnumber              varchar(10) NOT NULL,
+  financialyear           numeric(4),
+  bank_code               varchar(20),
+  bank_name               varchar(100),
+  account_no              varchar(30),
+  client_code             varchar(20),      -- the bank's ledger account
+  b_book_no               varchar(20) NOT NULL,
+  b_startnumber           numeric(10),
+  b_endnumber             numeric(10),
+  issue_date              date,
+  issued_to               varchar(50),
+  remarks                 varchar(200),
+  book_status             char(1) DEFAULT 'A',   -- A active, C cancelled
+  ho_id                   varchar(10),
+  branch_right            varchar(20),
+  family_right            varchar(20),
+  subfamily_right         varchar(20),
+  dealer_right            varchar(20),
+  currentdealer_right     varchar(20),
+  teamleader_right        varchar(20),
+  introducer_right        varchar(20),
+  relationship_mgr_right  varchar(20)
+);
+CREATE TABLE trnfirm_d (
+  firmnumber     varchar(10) NOT NULL,
+  b_book_no      varchar(20) NOT NULL,
+  b_startnumber  numeric(10),
+  b_endnumber    numeric(10),
+  cheque_no      numeric(10),
+  cheque_date    date,
+  client_code    varchar(20),
+  amount         numeric(15,2),
+  voucherno      varchar(20),
+  cancelled      char(1) DEFAULT 'N',
+  ho_id          varchar(10)
+);
+
+-- getBudgetDetails: brokerage earned (CLIENT_BROKERAGE, alias B) against the budget (BUDGET_MASTER, alias T),
+-- by month, exchange, branch and product (BUDGET_PRODUCT, joined on PRODUCT_CODE).
+CREATE TABLE client_brokerage (
+  firmnumber     varchar(10) NOT NULL,
+  financialyear  numeric(4),
+  trade_date     date,
+  client_code    varchar(20),
+  exchange_code  varchar(10),
+  branch_code    varchar(20),
+  product_code   numeric(4),
+  turnover       numeric(18,2) DEFAULT 0,
+  brokerage      numeric(15,2) DEFAULT 0
+);
+CREATE TABLE budget_master (
+  firmnumber     varchar(10) NOT NULL,
+  budget_month   varchar(6),                -- YYYYMM
+  exchange_code  varchar(10),
+  branch_code    varchar(20),
+  product_code   numeric(4),
+  budget_amount  numeric(15,2) DEFAULT 0,
+  active         numeric(1) DEFAULT 1       -- the budget in force
+);
+CREATE TABLE budget_product (
+  product_code   numeric(4) PRIMARY KEY,
+  product_name   varchar(100),
+  active         numeric(1) DEFAULT 1
+);
+
+-- getBranchIncome: the branches' income vouchers (alias a; FIRMNUMBER is the branch), their heads and segments,
+-- and the branches' expenses.
+CREATE TABLE branch_income_ledger (
+  firmnumber       varchar(10) NOT NULL,
+  financialyear    numeric(4),
+  transactiondate  date,
+  voucherno        varchar(20),
+  clientcode       varchar(20),
+  incomehead       varchar(20),
+  segmentcode      varchar(10),
+  drcr             char(1),                 -- C income, D reversal
+  amount           numeric(15,2) DEFAULT 0,
+  status           char(1) DEFAULT 'A',     -- A approved
+  sharingflag      char(1) DEFAULT 'N'      -- Y: the part shared with sub-brokers
+);
+CREATE TABLE income_head_master (
+  incomehead  varchar(20) PRIMARY KEY,
+  headname    varchar(100),
+  headtype    varchar(20)                   -- BROKERAGE, OTHER
+);
+CREATE TABLE income_segment_master (
+  segmentcode  varchar(10) PRIMARY KEY,
+  segmentname  varchar(50),
+  segmenttype  varchar(10)                  -- DP for the depository, else the exchange segments
+);
+CREATE TABLE branch_expense (
+  firmnumber     varchar(10) NOT NULL,
+  financialyear  numeric(4),
+  expensedate    date,
+  expensehead    varchar(20),
+  amount         numeric(15,2) DEFAULT 0,
+  status         char(1) DEFAULT 'A'
+);
+-- Sendbirthdaysms: the clients who asked for no SMS of a kind (ACTION_CODE as in SMS_SETUP, e.g. BIRTHDAY).
+CREATE TABLE sms_optout (
+  firmnumber   varchar(10) NOT NULL,
+  client_code  varchar(20) NOT NULL,
+  action_code  varchar(20) NOT NULL,
+  optout_date  date DEFAULT sysdate()
 );

@@ -143,8 +143,8 @@ namespace genericfunctions
 
                 if (laChequenumber.Count > 0)
                 {
-                    OracleParameter lochequeno = new OracleParameter("Temptext1", OracleDbType.Char, 10, ParameterDirection.Input);
-                    OracleParameter lopaymenttype = new OracleParameter("Temptext2", OracleDbType.Double);
+                    OracleParameter lochequeno = new OracleParameter("Chequenumber", OracleDbType.Char, 10, ParameterDirection.Input);
+                    OracleParameter lopaymenttype = new OracleParameter("Paidamount", OracleDbType.Double);
 
                     lcSqlcmd = "INSERT INTO tmprepgenerate (Tempint1,temptext1,tempnum1) " +
                                            "SELECT :Datasessionid,:Chequenumber,:Paidamount " +
@@ -163,6 +163,7 @@ namespace genericfunctions
                     lcOracmd.Parameters.Clear();
                     lcOracmd.Parameters.Add(lochequeno);
                     lcOracmd.Parameters.Add(lopaymenttype);
+                    lcOracmd.Parameters.Add(new OracleParameter("Datasessionid", tnDatasessionid));
 
                     int j = lcOracmd.ExecuteNonQuery();
 

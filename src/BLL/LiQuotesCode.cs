@@ -161,7 +161,7 @@ namespace genericfunctions
                         {
                             int i = 0;
 
-                            lcBranchidfilter = "(";
+                            lcBranchidfilter = " AND TMESSAGEREQUESTLOG.CBRANCHID IN (";
 
                             for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                             {
@@ -234,7 +234,7 @@ namespace genericfunctions
                         }
                         else
                         {
-                            lcBranchidfilter = "'" + QuoteLiteralValue(loLdcommon.gcBranchcode) + "'";
+                            lcBranchidfilter = " AND TMESSAGEREQUESTLOG.CBRANCHID = '" + QuoteLiteralValue(loLdcommon.gcBranchcode) + "'";
                         }
                     }
 

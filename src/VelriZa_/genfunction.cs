@@ -186,7 +186,7 @@ namespace genericfunctions
 
                 for (int i = 0; i <= dataTable.Rows.Count - 1; i++)
                 {
-                    dataTable.Rows[i]["NO_OF_CHQS"] = Convert.ToDouble( dataTable.Rows[i]["START_NUMBER"]) - Convert.ToDouble(dataTable.Rows[i]["END_NUMBER"]) + 1 - Convert.ToDouble(dataTable.Rows[i]["TOT_CHQS"]);
+                    dataTable.Rows[i]["NO_OF_CHQS"] = Convert.ToDouble( dataTable.Rows[i]["END_NUMBER"]) - Convert.ToDouble(dataTable.Rows[i]["START_NUMBER"]) + 1 - Convert.ToDouble(dataTable.Rows[i]["TOT_CHQS"]);
                 }
 
                 loLdcommon.gcErrormessage = "Success;Rec Count " + dataTable.Rows.Count;

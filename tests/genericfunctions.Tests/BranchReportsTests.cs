@@ -92,6 +92,8 @@ namespace genericfunctions.Tests
         {
             Liens();
             Assert.Equal(new[] { "AG-1" }, Column(Liendetails(Branch("V101", "V101")), "CONTRACTNUMBER"));
+            // more than 75 sub-branches: the agencies of the login user's system users
+            Assert.Equal(new[] { "AG-1" }, Column(Liendetails(Branch("V101", "V101", Enumerable.Range(1, 80).Select(i => "G" + i).ToArray())), "CONTRACTNUMBER"));
         }
 
         [Fact]
@@ -159,6 +161,9 @@ namespace genericfunctions.Tests
             Turnover();
             Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, Branch("A101", "A101")), "CUSTOMERTAG"));
             Assert.Equal(new[] { "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, Branch("A202", "A202", "A202")), "CUSTOMERTAG"));
+            // more than 75 sub-branches: the firm's sub-HO branches that the user manages
+            moDb.Execute("UPDATE xbranch SET subho = 1, brmanager = 'ADMIN' WHERE brcode = 'A101'");
+            Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, Branch("A202", "A202", Enumerable.Range(1, 80).Select(i => "X" + i).ToArray())), "CUSTOMERTAG"));
         }
 
         [Fact]
@@ -304,6 +309,50 @@ namespace genericfunctions.Tests
             var loSession = Closed(moDb.Session());
             Assert.Null(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, loSession));
             Assert.Equal("No connection to database", loSession.gcErrormessage);
+        }
+
+        // ---- getEarlypayindetails: clients' pay-ins bucketed by amount, per branch
+        private void Payins()
+        {
+            moDb.Execute("DELETE FROM nsecashtradeconf; DELETE FROM client_master; DELETE FROM subbrokers; DELETE FROM hierarchy_master WHERE firmnumber = '1';"
+                + "INSERT INTO hierarchy_master (firmnumber, hierarchy_type, hierarchy_code, hierarchy_name, parent_code) VALUES ('1','BR','S101','Sub Branch One','RG1'),('1','RG','RG1','Region One','Z1');"
+                + "INSERT INTO client_master (firmnumber, client_code, client_name, branch_num, subbrokerage_id) VALUES ('1','C1','Client One','S101','SB1'),('1','C2','Client Two','S101',NULL);"
+                + "INSERT INTO subbrokers VALUES ('1','SB1','S101','Sub One');"
+                + "INSERT INTO nsecashtradeconf (firmnumber, contractno, exchangecode, tradeaccno, tradedate, payin, netsettval, deliverychgs, netobligation, deleted, markettype, settlement) VALUES "
+                + "('1','K1','1','C1','2024-05-08','2024-05-10',3000,100,3000,'N','N','2024001'),('1','K2','2','C1','2024-05-17','2024-05-20',8000,0,8000,'N','N','2024002'),"
+                + "('1','K3','1','C2','2024-05-09','2024-05-11',120000,0,120000,'N','D','2024003'),('1','K4','1','C2','2024-05-09','2024-05-11',500,0,500,'Y','N','2024003'),"
+                + "('1','K5','1','C2','2024-06-03','2024-06-05',700,0,700,'N','N','2024009')");
+        }
+
+        [Fact]
+        public void Earlypayindetails_counts_each_branchs_clients_by_payin_amount()
+        {
+            Payins();
+            var loSession = moDb.Session();
+            DataTable loTable = new genfunction().getEarlypayindetails(mdMay1, mdMay31, 1, loSession);
+
+            DataRow loRow = Assert.Single(loTable.Rows.Cast<DataRow>());
+            Assert.Equal(("Z1", "RG1", "S101", "Sub Branch One"), ((string)loRow["ZONE"], (string)loRow["REGION"], (string)loRow["BRANCH_CODE"], (string)loRow["BRANCH_NAME"]));
+            Assert.Equal(new long[] { 2, 1, 1, 0, 1 }, new[] { "TOTALCLIENTS", "BUCKET1CLIENTS", "BUCKET2CLIENTS", "BUCKET3CLIENTS", "BUCKET6CLIENTS" }.Select(c => Convert.ToInt64(loRow[c])));
+            Assert.Equal((11100m, 120000m, 131100m, 3L, 1L), ((decimal)loRow["UPTO1LAKHAMOUNT"], (decimal)loRow["ABOVE1LAKHAMOUNT"], (decimal)loRow["TOTALPAYINAMOUNT"],
+                Convert.ToInt64(loRow["NOOFRECORDS"]), Convert.ToInt64(loRow["SUBBROKERS"])));
+            Assert.Equal("No. of record found =1", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void Earlypayindetails_keeps_the_payins_of_the_period()
+        {
+            Payins();
+            DataRow loRow = Assert.Single(new genfunction().getEarlypayindetails(new DateTime(2024, 6, 1), mdJun30, 1, moDb.Session()).Rows.Cast<DataRow>());
+            Assert.Equal((700m, 1L), ((decimal)loRow["TOTALPAYINAMOUNT"], Convert.ToInt64(loRow["TOTALCLIENTS"])));
+        }
+
+        [Fact]
+        public void Earlypayindetails_refuses_a_closed_connection()
+        {
+            var loSession = Closed(moDb.Session());
+            Assert.Null(new genfunction().getEarlypayindetails(mdMay1, mdMay31, 1, loSession));
+            Assert.Equal("Connection State is Closed, Please try to login Again!!", loSession.gcErrormessage);
         }
     }
 }
