@@ -279,7 +279,7 @@ CREATE TABLE crmschema.filteredsystemuser (
 -- The same users, named without the schema (the sub-HO filter's subquery).
 CREATE VIEW filteredsystemuser AS SELECT * FROM crmschema.filteredsystemuser;
 
--- getIncomedtexprydetails: its work table, read only for its layout (WHERE 1=2); the report's own SQL is lost in the code.
+-- getIncomedtexprydetails: its work table, read only for its layout (WHERE 1=2: empty, so the history is read).
 CREATE TABLE gftempstorement (
   firmnumber      varchar(10),
   branchname      varchar(20),
@@ -290,6 +290,23 @@ CREATE TABLE gftempstorement (
   incomeamount    numeric(15,2),
   expirydate      date
 );
+-- getIncomedtexprydetails: the income details a client declared and the date they lapse (EXPIRYDATE, a year on);
+-- BRANCHNAME the client's branch, FAMILYNAME the branch its family is held at, DEAL_BRANCHNAME its dealer's branch
+-- (branch names, what a "*" branch login's gcBranchcode holds). Earlier years' declarations move to the _HIST table.
+CREATE TABLE incomedetails (
+  firmnumber       varchar(10) NOT NULL,
+  clientcode       varchar(20) NOT NULL,
+  branchname       varchar(50),
+  familycode       varchar(20),
+  familyname       varchar(50),
+  dealercode       varchar(20),
+  deal_branchname  varchar(50),
+  incomerange      varchar(5),
+  incomeamount     numeric(15,2),
+  declarationdate  date NOT NULL,
+  expirydate       date NOT NULL
+);
+CREATE TABLE incomedetails_hist (LIKE incomedetails INCLUDING DEFAULTS);
 
 -- ItTurnover: sales vouchers (xssales), their general company (xgenco), positions (xposition),
 -- voucher summary and codes, sub-ledger (xledgersub), customers, agents and sales owners.
@@ -456,15 +473,13 @@ CREATE TABLE bill_charges (
 -- Vouchers of the books (receipts, payments, journals), a row a ledger line; CLIENT_CODE set on a client's line.
 CREATE TABLE voucher_details (
   firmnumber     varchar(10)  NOT NULL,
-  financial_year varchar(10),
-  voucher_type   varchar(10)  NOT NULL,   -- BR, BP, CR, CP, JV
+  voucher_type   varchar(10)  NOT NULL,   -- BR, BP, CR, CP, JV, CT; BL: a bill posted by the billing
   voucher_no     varchar(20)  NOT NULL,
   voucher_date   date,
   line_no        numeric(5),
   account_code   varchar(20),
   client_code    varchar(20),
   branch_num     varchar(20),
-  exchange_code  varchar(10),
   dr_amount      numeric(15,2) DEFAULT 0,
   cr_amount      numeric(15,2) DEFAULT 0,
   cheque_no      varchar(20),
@@ -950,6 +965,26 @@ CREATE TABLE sms_setup (
   active          numeric(1) DEFAULT 1
 );
 
+-- A client's brokerage in a segment (CM cash, FO, CD, CO ...) as a percentage of the turnover, and the sub-broker's
+-- share of it (percent); the sub-broker's own agreed share is SUBBROKERS.SHARING_PCT.
+CREATE TABLE client_brokerage_slab (
+  firmnumber     varchar(10) NOT NULL,
+  client_code    varchar(20) NOT NULL,
+  segment        varchar(5)  NOT NULL,
+  brokerage_pct  numeric(8,4),
+  subbroker_pct  numeric(6,2),
+  PRIMARY KEY (firmnumber, client_code, segment)
+);
+-- getSubbrokeragecheck: each client with its sub-broker and, a row a segment, its brokerage and the share.
+CREATE VIEW client_subbrokerage AS
+  SELECT a.firmnumber, a.client_code, a.client_name, a.branch_num, a.family_code, a.subfamily_code, a.dealer_code,
+         a.prev_dealer_code, a.cur_dealer_code, a.team_leader, a.introducer_code, a.relationship_id, a.subbrokerage_id,
+         a.client_status, sb.branchcode AS subbroker_branch, sb.name AS subbroker_name, sb.status AS subbroker_status,
+         sb.regn_no, sb.regn_validupto, sb.sharing_pct, cb.segment, cb.brokerage_pct, cb.subbroker_pct
+    FROM client_master a
+    LEFT JOIN subbrokers sb ON sb.firmnumber = a.firmnumber AND sb.scode = a.subbrokerage_id
+    LEFT JOIN client_brokerage_slab cb ON cb.firmnumber = a.firmnumber AND cb.client_code = a.client_code;
+
 -- ===== getIpvDetails, UpdateIpvDetails, getIPVDocumnetdownload, CkycStatusUpdate (issue 4) =====
 -- getIpvDetails: the clients' agreements (alias A) and their registration (alias AX); an agreement
 -- waits for the in-person verification (IPV) that KRA_AWL_IPV records.
@@ -1234,6 +1269,42 @@ CREATE TABLE tbl_ldiclientmaster_valuationrange (
 -- Trades moved out of CASH_TRADES / FO_TRADES after the year's close (TradingStatistics reads both).
 CREATE TABLE cash_trades_hist (LIKE cash_trades INCLUDING DEFAULTS);
 CREATE TABLE fo_trades_hist (LIKE fo_trades INCLUDING DEFAULTS);
+
+-- Clientjobdelvolcomparision: the volume credited to each sales user (dealer) per client and day (DELIVERY_FLAG 1
+-- delivery, 0 intraday jobbing), the users' tree (branch, family / sub-family / dealer uplines, team leader,
+-- introducer, relationship) and the users.
+CREATE TABLE sales_credit (
+  firm_number        varchar(10) NOT NULL,
+  user_id_code       varchar(30) NOT NULL,
+  sales_credit_date  date NOT NULL,
+  client_code        varchar(20),
+  exchange_code      varchar(10),
+  scrip_code         varchar(20),
+  buy_sell           varchar(1),
+  delivery_flag      numeric(1) DEFAULT 0,
+  quantity           numeric(15) DEFAULT 0,
+  credit_value       numeric(18,2) DEFAULT 0
+);
+CREATE TABLE user_tree (
+  firm_number         varchar(10) NOT NULL,
+  user_for_code       varchar(30) NOT NULL,
+  branch_id_code      varchar(20),
+  upline_min_1        varchar(20),
+  upline_min_2        varchar(20),
+  upline_min_3        varchar(20),
+  dealer_code         varchar(20),
+  team_leader_code    varchar(20),
+  dealer_intro_code   varchar(20),
+  cash_relation_code  varchar(20),
+  PRIMARY KEY (firm_number, user_for_code)
+);
+CREATE TABLE user_master (
+  firm_number   varchar(10) NOT NULL,
+  user_id_code  varchar(30) NOT NULL,
+  user_name     varchar(100),
+  active        numeric(1) DEFAULT 1,
+  PRIMARY KEY (firm_number, user_id_code)
+);
 
 -- generalcharge: the session's clearing cheques (an Oracle global temporary table there), the cheques' bookings,
 -- the firm's GST rates, the states (UT_FLAG 1: a union territory, UGST instead of SGST) and the journal series.
@@ -1630,7 +1701,9 @@ CREATE TABLE branch_income_ledger (
   drcr             char(1),                 -- C income, D reversal
   amount           numeric(15,2) DEFAULT 0,
   status           char(1) DEFAULT 'A',     -- A approved
-  sharingflag      char(1) DEFAULT 'N'      -- Y: the part shared with sub-brokers
+  sharingflag      char(1) DEFAULT 'N',     -- Y: the part shared with sub-brokers
+  dealer_code      varchar(20),
+  relationship_id  varchar(20)
 );
 CREATE TABLE income_head_master (
   incomehead  varchar(20) PRIMARY KEY,
@@ -1646,7 +1719,8 @@ CREATE TABLE branch_expense (
   firmnumber     varchar(10) NOT NULL,
   financialyear  numeric(4),
   expensedate    date,
-  expensehead    varchar(20),
+  expensehead    varchar(20),              -- RECOVERY: recovered from the dealer, taken off
+  dealer_code    varchar(20),
   amount         numeric(15,2) DEFAULT 0,
   status         char(1) DEFAULT 'A'
 );
@@ -1656,4 +1730,13 @@ CREATE TABLE sms_optout (
   client_code  varchar(20) NOT NULL,
   action_code  varchar(20) NOT NULL,
   optout_date  date DEFAULT sysdate()
+);
+-- A client's flags (issue 11): RP related party (left out of MissingPan), PANEXEMPT (needs no PAN), NOINTERNAL,
+-- ERROR, PRO ... (accounts left out of getClientInternalTrades).
+CREATE TABLE client_flags (
+  firmnumber   varchar(10) NOT NULL,
+  client_code  varchar(20) NOT NULL,
+  flag_code    varchar(20) NOT NULL,
+  flag_date    date DEFAULT sysdate(),
+  PRIMARY KEY (firmnumber, client_code, flag_code)
 );

@@ -68,7 +68,7 @@ namespace genericfunctions
                                             }
                                         else
                                             {
-                                            lcParam = lcParam + " ";
+                                            lcParam = lcParam + ") ";
                                             break;
                                             }
                                         }
@@ -84,7 +84,7 @@ namespace genericfunctions
                         }
                         else
                         {
-                            lcParam = " and a.FirmNumber in ('" + loLdcommon.gcBranchcode + StringTable.GetString(386);
+                            lcParam = " and a.FirmNumber in ('" + loLdcommon.gcBranchcode + StringTable.GetString(386) + ")";
                         }
                     }
                 }

@@ -63,14 +63,14 @@ namespace genericfunctions
                                 for (m = 0; m <= loLdcommon.gaSubbranchho.Length - 1; m++)
                                 {
                                     lcBranches = lcBranches + " '" + loLdcommon.gaSubbranchho[m] + "'";
-                                    lcBranchheadoffice = lcBranchheadoffice + " to_char(vc.sales_credit_date,'YYYY')||to_char(vc.sales_credit_date,'MM') = '" + loLdcommon.gaSubbranchho[m] + "'";
+                                    lcBranchheadoffice = lcBranchheadoffice + " '" + loLdcommon.gaSubbranchho[m] + "'";
 
                                     if (m + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[m + 1].Trim() != string.Empty)
                                         {
                                             lcBranches += ",";
-                                            lcBranchheadoffice += " or ";
+                                            lcBranchheadoffice += ",";
                                         }
                                         else
                                         {

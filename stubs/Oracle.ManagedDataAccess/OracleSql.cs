@@ -6,6 +6,8 @@
 //   DECODE(e, s1, r1, ..., d) -> CASE (orafce's decode takes few arguments and one type only)
 //   MINUS                  -> EXCEPT
 //   DELETE table WHERE ... -> DELETE FROM table WHERE ... (Oracle's FROM is optional, PostgreSQL's is not)
+//   column = 123           -> column = '123'  (Oracle converts between a character column and a number;
+//                             PostgreSQL takes the quoted literal as the column's type)
 //   a, b WHERE a.x = b.x(+) -> a LEFT JOIN b ON a.x = b.x   (Oracle's outer-join marker)
 //   FROM (SELECT ...) WHERE -> FROM (SELECT ...) sq_n WHERE (PostgreSQL 15 wants an alias on a subquery)
 //   INSERT INTO t alias (  -> INSERT INTO t AS alias (   (PostgreSQL wants AS before an INSERT's alias)
@@ -27,6 +29,7 @@ namespace Oracle.ManagedDataAccess.Client
         private static readonly Regex moInsertAlias = new Regex(@"\b(INSERT\s+INTO\s+[\w$#.]+\s+)(?!(?:VALUES|SELECT|WITH|DEFAULT|AS|OVERRIDING)\b)([A-Za-z_][\w$#]*)(?=\s*(?:\(|VALUES\b|SELECT\b))", RegexOptions.IgnoreCase);
         private static readonly Regex moMinus = new Regex(@"\bMINUS\b", RegexOptions.IgnoreCase);
         private static readonly Regex moDeleteFrom = new Regex(@"^(\s*DELETE)\s+(?!FROM\b)(?=[A-Za-z_])", RegexOptions.IgnoreCase);
+        private static readonly Regex moColumnNumber = new Regex(@"(?<=(?<![\w$#.])[A-Za-z_][\w$#]*(?:\.[A-Za-z_][\w$#]*)?\s*)=(\s*)(\d+)(?![\w.$#])");
         private static readonly Regex moDecode = new Regex(@"\bdecode\s*\(", RegexOptions.IgnoreCase);
         private static readonly Regex moOuterMark = new Regex(@"\(\s*\+\s*\)");
         private static readonly Regex moClauseEnd = new Regex(@"^(GROUP\s+BY|ORDER\s+BY|HAVING|UNION|INTERSECT|EXCEPT|MINUS|CONNECT\s+BY|START\s+WITH|FOR\s+UPDATE)\b", RegexOptions.IgnoreCase);
@@ -78,6 +81,7 @@ namespace Oracle.ManagedDataAccess.Client
             lcSql = moSequence.Replace(lcSql, m => m.Groups[2].Value.ToLowerInvariant() + "('" + m.Groups[1].Value + "')");
             lcSql = moMinus.Replace(lcSql, "EXCEPT");
             lcSql = moDeleteFrom.Replace(lcSql, "$1 FROM ");
+            lcSql = moColumnNumber.Replace(lcSql, "=$1'$2'");
             lcSql = moInsertAlias.Replace(lcSql, "$1AS $2");
             lcSql = Decode(lcSql);
             int lnAlias = 0;

@@ -30,6 +30,14 @@ namespace genericfunctions.Tests
         private string Rows(string tcSql) => Convert.ToString(moDb.Scalar("SELECT string_agg(x, '|' ORDER BY x) FROM (" + tcSql + ") q(x)"));
 
         // ---- getIpvDetails ----
+        // its head office signs in as "HOB"; "H..." ids are its sub-HO logins
+        private Ldcommon.ldclasslibrary HeadOffice()
+        {
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "HOB";
+            return loSession;
+        }
+
         private void Agreements()
         {
             moDb.Execute("DELETE FROM client_agreement; DELETE FROM client_registration; DELETE FROM kra_awl_ipv; "
@@ -45,7 +53,7 @@ namespace genericfunctions.Tests
         public void getIpvDetails_lists_the_firms_agreements_of_the_period_with_their_ipv()
         {
             Agreements();
-            DataTable loTable = new genfunction().getIpvDetails(moDb.Session(), new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL");
+            DataTable loTable = new genfunction().getIpvDetails(HeadOffice(), new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL");
 
             Assert.Equal(new[] { "AG001:C000000002:Ravi Iyer:APPROVED:IPV NOT DONE", "AG002:C000000001:Asha Rao:PENDING:AWAITING CHECKER" },
                 loTable.Rows.Cast<DataRow>().Select(r => r["AGREEMENT_NUMBER"] + ":" + r["CLIENT_CODE"] + ":" + r["CLIENT_NAME"] + ":" + r["AGREEMENT_STATUS_DESC"] + ":" + r["IPV_STAGE"]));
@@ -57,7 +65,7 @@ namespace genericfunctions.Tests
         public void getIpvDetails_selects_one_client_and_one_status()
         {
             Agreements();
-            DataTable loTable = new genfunction().getIpvDetails(moDb.Session(), new DateTime(2024, 4, 1), new DateTime(2024, 6, 30), "C000000002", "00");
+            DataTable loTable = new genfunction().getIpvDetails(HeadOffice(), new DateTime(2024, 4, 1), new DateTime(2024, 6, 30), "C000000002", "00");
 
             Assert.Equal("AG003", Assert.Single(loTable.Rows.Cast<DataRow>())["AGREEMENT_NUMBER"]);
         }

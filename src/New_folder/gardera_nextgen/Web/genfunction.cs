@@ -30,7 +30,7 @@ public partial class genfunction : BllDisposable {
               return null;
           }
           string lcSubbranchSns = string.Empty;
-          if (loLdcommon.gcBranchid.Substring(0, 1) == "H" && Operators.CompareString(loLdcommon.gcBranchid, "HO", false) != 0) {
+          if (loLdcommon.gcBranchid.Substring(0, 1) == "H" && Operators.CompareString(loLdcommon.gcBranchid, "HOB", false) != 0) {
               if (loLdcommon.gnSubho == 1) {
                   int i = 0;
                   if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1) {
