@@ -1270,6 +1270,15 @@ CREATE TABLE tbl_ldiclientmaster_valuationrange (
 CREATE TABLE cash_trades_hist (LIKE cash_trades INCLUDING DEFAULTS);
 CREATE TABLE fo_trades_hist (LIKE fo_trades INCLUDING DEFAULTS);
 
+-- Simplybuysell: the firm's financial years (the first one's start bounds the dates a report may ask for).
+CREATE TABLE firm_years (
+  firmnumber     varchar(10) NOT NULL,
+  financialyear  varchar(9)  NOT NULL,
+  yearstartdt    date NOT NULL,
+  yearenddt      date,
+  PRIMARY KEY (firmnumber, financialyear)
+);
+
 -- Clientjobdelvolcomparision: the volume credited to each sales user (dealer) per client and day (DELIVERY_FLAG 1
 -- delivery, 0 intraday jobbing), the users' tree (branch, family / sub-family / dealer uplines, team leader,
 -- introducer, relationship) and the users.
@@ -1389,6 +1398,15 @@ CREATE VIEW branch_hierarchy AS
     FROM hierarchy_master br
     LEFT JOIN hierarchy_master rg ON rg.firmnumber = br.firmnumber AND rg.hierarchy_type = 'RG' AND rg.hierarchy_code = br.parent_code
    WHERE br.hierarchy_type = 'BR';
+-- A client's flags (issue 11): RP related party (left out of MissingPan), PANEXEMPT (needs no PAN), NOINTERNAL,
+-- ERROR, PRO ... (accounts left out of getClientInternalTrades).
+CREATE TABLE client_flags (
+  firmnumber   varchar(10) NOT NULL,
+  client_code  varchar(20) NOT NULL,
+  flag_code    varchar(20) NOT NULL,
+  flag_date    date DEFAULT sysdate(),
+  PRIMARY KEY (firmnumber, client_code, flag_code)
+);
 
 -- ===== Apclientsdetails (issue 12) =====
 -- Authorised persons (sub-brokers); a client's AP is client_master.subbrokerage_id.
@@ -1730,13 +1748,4 @@ CREATE TABLE sms_optout (
   client_code  varchar(20) NOT NULL,
   action_code  varchar(20) NOT NULL,
   optout_date  date DEFAULT sysdate()
-);
--- A client's flags (issue 11): RP related party (left out of MissingPan), PANEXEMPT (needs no PAN), NOINTERNAL,
--- ERROR, PRO ... (accounts left out of getClientInternalTrades).
-CREATE TABLE client_flags (
-  firmnumber   varchar(10) NOT NULL,
-  client_code  varchar(20) NOT NULL,
-  flag_code    varchar(20) NOT NULL,
-  flag_date    date DEFAULT sysdate(),
-  PRIMARY KEY (firmnumber, client_code, flag_code)
 );

@@ -54,7 +54,7 @@ namespace genericfunctions
                             //check with subho branches because named is only for 100
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcFilter = "(";
+                                lcFilter = " and (";
                                 for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
                                     lcFilter = lcFilter + "sl_custom.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchho[i]) + "'";
@@ -66,7 +66,7 @@ namespace genericfunctions
                                         }
                                         else
                                         {
-                                            lcFilter = lcFilter + ") and ";
+                                            lcFilter = lcFilter + ")";
                                             break;
                                         }
                                     }
@@ -76,7 +76,7 @@ namespace genericfunctions
                                        loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1) //intranet
                                 {
                                     i = 0;
-                                    lcFilter += "(";
+                                    lcFilter += " and (";
                                     for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
@@ -115,7 +115,7 @@ namespace genericfunctions
                                             }
                                             else
                                             {
-                                                lcFilter = lcFilter + ") and ";
+                                                lcFilter = lcFilter + ")";
                                                 break;
                                             }
                                         }

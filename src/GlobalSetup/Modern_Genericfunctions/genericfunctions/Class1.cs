@@ -81,10 +81,10 @@ namespace genericfunctions
                                     }
                                     else
                                     {
-                                        gcBranchidfilter += "";
-                                        gcRelationshipfilter += "";
-                                        gcDealerfilter += "";
-                                        gcTeamleaderfilter += "";
+                                        gcBranchidfilter += " 1 = 0)";
+                                        gcRelationshipfilter += " 1 = 0)";
+                                        gcDealerfilter += " 1 = 0)";
+                                        gcTeamleaderfilter += " 1 = 0)";
                                         break;
                                     }
                                 }
@@ -131,7 +131,7 @@ namespace genericfunctions
                                         }
                                         else
                                         {
-                                            gcIntroducerfilter += "";
+                                            gcIntroducerfilter += " 1 = 0)";
                                             break;
                                         }
                                     }

@@ -327,7 +327,7 @@ using Microsoft.VisualBasic;
                 lcsql += "), EXPIRY AS (SELECT A.FIRMNUMBER, B.BRANCHNAME, A.BRANCH_NUM AS BRANCHCODE, B.REGION, B.ZONE,";
                 lcsql += " A.CLIENT_CODE AS CLIENTCODE, NVL(F.INCOMEAMOUNT, D.INCOMEAMOUNT) AS INCOMEAMOUNT, X.EXPIRYDATE,";
                 lcsql += " A.CLIENT_NAME AS CLIENTNAME,";
-                lcsql = lcsql + " CASE WHEN X.EXPIRYDATE - TO_DATE('" + tdTransactiondate.ToString("dd/MMM/yyyy") + "','DD/MON/YYYY') BETWEEN 0 AND " + tnTotaldays + " THEN 'EXPIRING' ELSE 'EXPIRED' END AS EXPIRYSTATUS";
+                lcsql = lcsql + " CASE WHEN CAST(X.EXPIRYDATE AS DATE) - TO_DATE('" + tdTransactiondate.ToString("dd/MMM/yyyy") + "','DD/MON/YYYY') BETWEEN 0 AND " + tnTotaldays + " THEN 'EXPIRING' ELSE 'EXPIRED' END AS EXPIRYSTATUS";
                 lcsql += ", NVL(F.INCOMERANGE, D.INCOMERANGE) AS INCOMERANGE";
                 lcsql += ", NVL(F.DECLARATIONDATE, D.DECLARATIONDATE) AS DECLARATIONDATE";
                 lcsql += ", NVL(F.FAMILYCODE, A.FAMILY_CODE) AS FAMILYCODE, F.FAMILYNAME";
