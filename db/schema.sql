@@ -59,6 +59,7 @@ CREATE TABLE client_master (
   dp_clientid       varchar(16),
   nominee_name      varchar(100),
   annual_income     numeric(15,2),            -- declared gross annual income
+  premium           numeric(1) DEFAULT 0,     -- 1 for a premium client (Clientpiecomparision)
   PRIMARY KEY (firmnumber, client_code)
 );
 
@@ -1269,6 +1270,13 @@ CREATE TABLE tbl_ldiclientmaster_valuationrange (
 -- Trades moved out of CASH_TRADES / FO_TRADES after the year's close (TradingStatistics reads both).
 CREATE TABLE cash_trades_hist (LIKE cash_trades INCLUDING DEFAULTS);
 CREATE TABLE fo_trades_hist (LIKE fo_trades INCLUDING DEFAULTS);
+-- Clientpiecomparision: the archived cash and F&O trades together.
+CREATE VIEW trades_hist_v AS
+  SELECT 'CASH'::varchar AS segment, firmnumber, exchange_code, trade_date, client_code, branchcode, scrip_code AS scrip,
+         buy_sell, quantity, rate, trade_value, squareoff FROM cash_trades_hist
+  UNION ALL
+  SELECT 'FO', firmnumber, exchange_code, trade_date, client_code, branchcode, contract_code,
+         buy_sell, quantity, rate, trade_value, squareoff FROM fo_trades_hist;
 
 -- Simplybuysell: the firm's financial years (the first one's start bounds the dates a report may ask for).
 CREATE TABLE firm_years (
@@ -1748,4 +1756,75 @@ CREATE TABLE sms_optout (
   client_code  varchar(20) NOT NULL,
   action_code  varchar(20) NOT NULL,
   optout_date  date DEFAULT sysdate()
+);
+
+-- ===== getsettleclosedetails (issue 14) =====
+-- Settlement master: one row per settlement (book type and number) of an exchange; LdAddon.getSettlementmaster
+-- reads it. auction_flag marks the auction-type books (an auction, a close-out of an auction).
+CREATE TABLE settlement_master (
+  firmnumber     varchar(10) NOT NULL,
+  exchange_code  varchar(10) NOT NULL,
+  booktype_code  varchar(10) NOT NULL,
+  settlement_no  numeric(10) NOT NULL,
+  start_date     date,
+  end_date       date,
+  payin_date     date,
+  payout_date    date,
+  auction_flag   numeric(1) DEFAULT 0,
+  PRIMARY KEY (firmnumber, exchange_code, booktype_code, settlement_no)
+);
+-- The exchanges of a financial year and the version of their bill files.
+CREATE TABLE l_exchange (
+  exchange_code              varchar(10) NOT NULL,
+  financial_year             varchar(9)  NOT NULL,
+  exchange_version_billsoft  varchar(10),
+  PRIMARY KEY (exchange_code, financial_year)
+);
+-- A client's obligation in a scrip in a settlement (normal, reversal, provisional, auction, close-out books):
+-- quantities bought and sold, and the part settled internally against another client (internal shortage).
+-- cln_impclicod is the client's code in the exchange's files.
+CREATE TABLE settlement_obligation (
+  firmnumber     varchar(10) NOT NULL,
+  exchange_code  varchar(10) NOT NULL,
+  booktype_code  varchar(10) NOT NULL,
+  settlement_no  numeric(10) NOT NULL,
+  client_code    varchar(20) NOT NULL,
+  cln_impclicod  varchar(20),
+  scrip_code     varchar(20) NOT NULL,
+  isin           varchar(12),
+  buy_qty        numeric(15) DEFAULT 0,
+  sell_qty       numeric(15) DEFAULT 0,
+  internal_qty   numeric(15) DEFAULT 0,
+  buy_value      numeric(18,2) DEFAULT 0,
+  sell_value     numeric(18,2) DEFAULT 0
+);
+-- Shares a client delivered to (pay-in) or received from (pay-out) the broker for a settlement, by day.
+CREATE TABLE settlement_delivery (
+  firmnumber     varchar(10) NOT NULL,
+  exchange_code  varchar(10) NOT NULL,
+  booktype_code  varchar(10) NOT NULL,
+  settlement_no  numeric(10) NOT NULL,
+  client_code    varchar(20) NOT NULL,
+  cln_impclicod  varchar(20),
+  scrip_code     varchar(20) NOT NULL,
+  delivery_date  date,
+  delivered_qty  numeric(15) DEFAULT 0,
+  received_qty   numeric(15) DEFAULT 0
+);
+-- A scrip's closing rate (and the previous close) on a market day.
+CREATE TABLE closing_rate (
+  firmnumber     varchar(10) NOT NULL,
+  exchange_code  varchar(10) NOT NULL,
+  scrip_code     varchar(20) NOT NULL,
+  market_date    date NOT NULL,
+  close_rate     numeric(15,4),
+  prev_close     numeric(15,4)
+);
+-- The exchange's scrips.
+CREATE TABLE scrip_master (
+  firmnumber     varchar(10) NOT NULL,
+  exchange_code  varchar(10) NOT NULL,
+  scrip_code     varchar(20) NOT NULL,
+  isin           varchar(12),
+  scrip_name     varchar(100)
 );

@@ -59,10 +59,48 @@ namespace LdAddon
             }
         }
 
+        // Mode 5, the one its callers use: the settlement tnSettlement of the book type tcBooktypecode of the exchange,
+        // for the login's firm, from settlement_master. A settlement that is not there is an error, as the callers go on
+        // only with "OK".
         public DataTable getSettlementmaster(int tnDatasessionid, int tnMode, string tcExchangecode, string tcBooktypecode, int tnSettlement,
                                              DateTime tdDate, Ldcommon.ldclasslibrary loLdcommon)
         {
-            throw new NotImplementedException("getSettlementmaster: issue 14");
+            DataTable loResult = new DataTable("Settlementmaster");
+            string lcSql = "SELECT FIRMNUMBER, EXCHANGE_CODE, BOOKTYPE_CODE, SETTLEMENT_NO, START_DATE, END_DATE, PAYIN_DATE, PAYOUT_DATE, AUCTION_FLAG"
+                         + " FROM SETTLEMENT_MASTER WHERE FIRMNUMBER = :FIRMNUMBER AND EXCHANGE_CODE = :EXCHANGE_CODE"
+                         + " AND BOOKTYPE_CODE = :BOOKTYPE_CODE AND SETTLEMENT_NO = :SETTLEMENT_NO";
+            try
+            {
+                if (tnMode != 5)
+                {
+                    loLdcommon.gcErrormessage = "Settlement master: mode " + tnMode + " is not supported";
+                    return loResult;
+                }
+                OracleCommand loCommand = new OracleCommand(lcSql, loLdcommon.gcConn);
+                loCommand.BindByName = true;
+                loCommand.Parameters.Add(new OracleParameter("FIRMNUMBER", loLdcommon.gcFirmnumber));
+                loCommand.Parameters.Add(new OracleParameter("EXCHANGE_CODE", (tcExchangecode ?? string.Empty).Trim()));
+                loCommand.Parameters.Add(new OracleParameter("BOOKTYPE_CODE", (tcBooktypecode ?? string.Empty).Trim()));
+                loCommand.Parameters.Add(new OracleParameter("SETTLEMENT_NO", tnSettlement));
+                using (OracleDataAdapter loAdapter = new OracleDataAdapter(loCommand))
+                {
+                    loAdapter.Fill(loResult);
+                }
+                if (loResult.Rows.Count == 0)
+                {
+                    loLdcommon.gcErrormessage = "Settlement " + (tcBooktypecode ?? string.Empty).Trim() + " " + tnSettlement
+                        + " of exchange " + tcExchangecode + " is not in the settlement master";
+                    return loResult;
+                }
+                loLdcommon.gcErrormessage = "OK";
+                return loResult;
+            }
+            catch (Exception ex)
+            {
+                loLdcommon.gcErrormessage = "Error while reading the settlement master: " + ex.Message;
+                loLdcommon.WriteToErrorLog("LdAddon-getSettlementmaster", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSql);
+                return null;
+            }
         }
     }
 }
