@@ -31,8 +31,8 @@ namespace genericfunctions.Tests
                   ('1','NSE','2024-04-20','C3','B101','INFY','S',3,45000);");
         }
 
-        private DataTable Run(Ldcommon.ldclasslibrary toSession, int tnPremium = 0, string tcBranches = null, string tcRegions = null, string tcZones = null, int tnEndmonth = 5)
-            => new genfunction().Clientpiecomparision(new DateTime(2024, 4, 1), new DateTime(2024, tnEndmonth, 31 - (tnEndmonth == 4 ? 1 : 0)), 1, toSession, tnPremium,
+        private DataTable Run(Ldcommon.ldclasslibrary toSession, int tnPremium = 0, string tcBranches = null, string tcRegions = null, string tcZones = null)
+            => new genfunction().Clientpiecomparision(new DateTime(2024, 4, 1), new DateTime(2024, 5, 31), 1, toSession, tnPremium,
                 tcBranches == null ? 1 : 0, tcBranches ?? "", tcRegions == null ? 1 : 0, tcRegions ?? "", tcZones == null ? 1 : 0, tcZones ?? "");
 
         private static string Row(DataRow toRow) => string.Join("|", new[] { "BRANCHCODE", "CLIENTS", "TRADES", "TURNOVER", "BUCKET1CLIENTS", "BUCKET2CLIENTS", "BUCKET3CLIENTS", "BUCKET5CLIENTS", "TOPBUCKET" }.Select(c => toRow[c]));
