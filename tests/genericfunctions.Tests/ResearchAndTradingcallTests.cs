@@ -68,6 +68,15 @@ namespace genericfunctions.Tests
             Assert.Equal("Internal Error Occurred!", loSession.gcErrormessage);
         }
 
+        [Fact]
+        public void Research_details_on_a_closed_connection_give_null_and_the_message()
+        {
+            var loSession = moDb.Session();
+            loSession.gcConn.Close();
+            Assert.Null(new genfunction().getResearchdetails(loSession));
+            Assert.Equal("DB Error occurred while calling the Fetchcircular_data", loSession.gcErrormessage);
+        }
+
         private void TradingCalls()
         {
             moDb.Execute("DELETE FROM rsrctradingcall.rs_tradingcall_new; DELETE FROM rsrctradingcall.rs_research_authority;"
