@@ -262,6 +262,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Sendbirthdaysms_of_a_sub_ho_login_with_a_family_filter_keeps_those_families()
+        {
+            Birthdays(null, 1);
+            moDb.Execute("UPDATE client_master SET family_code = CASE client_code WHEN 'C1' THEN 'F1' WHEN 'C2' THEN 'F3' ELSE 'F2' END");
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "0100";
+            loSession.gnSubho = loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchho = new[] { "B101", "B102", "" };
+            loSession.gaSubbranchcode = new[] { "F1", "F3", "" };
+
+            Assert.Equal("C1|C2", Join(new genfunction().Sendbirthdaysms(new DateTime(2024, 4, 15), 1, loSession, 0, ""), r => r["CLIENTCODE"]));
+        }
+
+        [Fact]
         public void Sendbirthdaysms_needs_the_firms_sms_setup_for_the_year()
         {
             Birthdays(null, 1);

@@ -295,6 +295,11 @@ namespace genericfunctions.Tests
             loSession.gnSubho = loSession.gnFamilyfilter = 1;
             loSession.gaSubbranchcode = new[] { "B3", "" };
             Assert.Equal("C1:R1|C1:R4", Stock(new genfunction().getpoanonpoastock(loSession, "", "", "", "Y", new DateTime(2024, 6, 3), 1)));
+            loSession = moDb.Session();
+            loSession.gcBranchid = "H01";
+            loSession.gnSubho = loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchcode = new[] { "B3", "B2", "" };
+            Assert.Equal("C1:R1|C1:R4|C2:R5", Stock(new genfunction().getpoanonpoastock(loSession, "", "", "", "Y", new DateTime(2024, 6, 3), 1)));
         }
 
         [Fact]

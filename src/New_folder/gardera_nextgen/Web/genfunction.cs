@@ -36,14 +36,14 @@ public partial class genfunction : BllDisposable {
                   if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1) {
                       lcSubbranchSns = StringTable.GetString(340);
                       for (i = 0; i <= (loLdcommon.gaSubbranchho.Length - 1); i++) {
-                          lcSubbranchSns = lcSubbranchSns + '\'';
+                          lcSubbranchSns = lcSubbranchSns + " AX.CR_BRANCH_CODE = '";
                           lcSubbranchSns = lcSubbranchSns + loLdcommon.gaSubbranchho[i];
                           lcSubbranchSns = lcSubbranchSns + '\'';
                           if ((i + 1) <= (loLdcommon.gaSubbranchho.Length - 1)) {
                               if (Operators.CompareString(loLdcommon.gaSubbranchho[i + 1].Trim(), string.Empty, false) != 0) {
                                   lcSubbranchSns = lcSubbranchSns + StringTable.GetString(391);
                               } else {
-                                  lcSubbranchSns = lcSubbranchSns + "''";
+                                  lcSubbranchSns = lcSubbranchSns + ")";
                                   break;
                               }
                           }
@@ -85,7 +85,7 @@ public partial class genfunction : BllDisposable {
                                   if (Operators.CompareString(loLdcommon.gaSubbranchcode[i + 1].Trim(), string.Empty, false) != 0) {
                                       lcSubbranchSns = lcSubbranchSns + StringTable.GetString(391);
                                   } else {
-                                      lcSubbranchSns = lcSubbranchSns + "''";
+                                      lcSubbranchSns = lcSubbranchSns + ")";
                                       break;
                                   }
                               }

@@ -87,7 +87,7 @@ namespace genericfunctions
                                 {
                                     if (loLdcommon.gaSubbranchcode[lnFilter + 1].Trim() != string.Empty)
                                     {
-                                        lcMergefilter += ",";
+                                        lcMergefilter += " or MergeClient.Branchcode in (";
                                     }
                                     else
                                     {

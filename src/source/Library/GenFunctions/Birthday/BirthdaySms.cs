@@ -67,7 +67,7 @@ namespace genericfunctions
            loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 ||
             loLdcommon.gnCurDealerfilter == 1)
                                 {
-                                    lcBranchfliter = lcBranchfliter + " and TBL.BRANCHID in (";
+                                    lcBranchfliter = lcBranchfliter + " and (";
                                     for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
@@ -89,7 +89,7 @@ namespace genericfunctions
                                         {
                                             if (loLdcommon.gaSubbranchcode[i + 1].Trim() != "")
                                             {
-                                                lcBranchfliter += ",";
+                                                lcBranchfliter += " OR ";
                                             }
                                             else
                                             {
