@@ -94,6 +94,8 @@ namespace genericfunctions.Tests
             Assert.Equal(new[] { "AG-1" }, Column(Liendetails(Branch("V101", "V101")), "CONTRACTNUMBER"));
             // more than 75 sub-branches: the agencies of the login user's system users
             Assert.Equal(new[] { "AG-1" }, Column(Liendetails(Branch("V101", "V101", Enumerable.Range(1, 80).Select(i => "G" + i).ToArray())), "CONTRACTNUMBER"));
+            // up to 75 sub-branches: the agencies of those firm groups
+            Assert.Equal(new[] { "AG-1" }, Column(Liendetails(Branch("V101", "V101", "G1", "G3")), "CONTRACTNUMBER"));
         }
 
         [Fact]
@@ -258,6 +260,12 @@ namespace genericfunctions.Tests
             Assert.Equal(new[] { "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, Branch("T101", "101", "202")), "POLICYNO"));
             string[] laMany = Enumerable.Range(1, 80).Select(i => "9" + i).ToArray();
             Assert.Equal(new[] { "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, Branch("T101", "101", laMany)), "POLICYNO"));
+            // sub-branches with a family filter: only the policies of those branch families
+            moDb.Execute("UPDATE prpw_clientdpid_prem_nch SET branchfamilycode = 'FAM1' WHERE policyno = 'P4'");
+            var loFamily = Branch("T101", "101", "101", "202");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "FAM1", "FAM2", "" };
+            Assert.Equal(new[] { "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, loFamily), "POLICYNO"));
         }
 
         [Fact]

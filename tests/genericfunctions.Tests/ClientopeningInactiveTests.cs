@@ -168,14 +168,18 @@ namespace genericfunctions.Tests
         public void Clientinactive_across_segments_and_for_a_branch_login()
         {
             Setup();
+            moDb.Execute($"INSERT INTO cash_trades (firmnumber, exchange_code, trade_date, client_code, branchcode, scrip_code, buy_sell, quantity, trade_value, squareoff) VALUES ('1','NSE',{D(2)},'C1','B102','INFY','B',5,7000,0)");
 
             DataTable loAcross = Inactive(moDb.Session(), tnAcross: 1);
             DataTable loBranch = Inactive(Branch(moDb.Session(), "A101"));
+            DataTable loAcrossBranch = Inactive(Branch(moDb.Session(), "A101"), tnAcross: 1);
 
             Assert.Equal(new[] { "C1|ALL", "C3|ALL", "C4|", "C2|ALL" },
                 loAcross.Rows.Cast<DataRow>().Select(r => r["CLIENT_CODE"] + "|" + r["SEGMENT"]).ToArray());
             Assert.Equal("NEVER TRADED", loAcross.Rows[2]["REMARKS"]);
             Assert.Equal(new[] { "C1", "C3", "C4" }, Clients(loBranch, "CLIENT_CODE"));
+            // C1's last trade: the one of B102 for the head office; for B101 its own before the squared-off sale
+            Assert.Equal((Dmy(2), Dmy(10)), ((string)loAcross.Rows[0]["LASTTRADEDATE"], (string)loAcrossBranch.Rows[0]["LASTTRADEDATE"]));
         }
 
         [Fact]

@@ -61,7 +61,7 @@ namespace genericfunctions
                                     }
                                     else
                                     {
-                                        lcAuthorisedbranches = lcAuthorisedbranches + ')';
+                                        lcAuthorisedbranches = lcAuthorisedbranches + "))";
                                         break;
                                     }
                                 }

@@ -66,7 +66,7 @@ namespace genericfunctions
                                 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 lnBranch = 0;
-                                lcBranchfilter = lcBranchfilter + " and branchid in(";
+                                lcBranchfilter = lcBranchfilter + " and (";
                                 lnBranch = 0;
                                 for (lnBranch = 0; lnBranch <= loLdcommon.gaSubbranchcode.Length - 1; lnBranch++)
                                 {
@@ -106,7 +106,7 @@ namespace genericfunctions
                                     if (lnBranch + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchcode[lnBranch + 1].Trim() != string.Empty)
-                                            lcBranchfilter += " ,";
+                                            lcBranchfilter += " or";
                                         else
                                         {
                                             lcBranchfilter += " )";
