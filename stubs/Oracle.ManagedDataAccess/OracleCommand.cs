@@ -41,43 +41,52 @@ namespace Oracle.ManagedDataAccess.Client
 
         public override int ExecuteNonQuery()
         {
+            Statement loStatement = Plan();
             if (ArrayBindCount <= 0)
-                return Run(NonQuery, -1);
+                return Run(loStatement, -1, c => NonQuery(c, loStatement.Block));
             int lnRows = 0;
             for (int lnRow = 0; lnRow < ArrayBindCount; lnRow++)
-                lnRows += Math.Max(0, Run(NonQuery, lnRow));
+                lnRows += Math.Max(0, Run(loStatement, lnRow, c => NonQuery(c, loStatement.Block)));
             return lnRows;
         }
 
         // the statement, then the anonymous block that followed it in CommandText, if any
-        private int NonQuery(NpgsqlCommand toCommand)
+        private static int NonQuery(NpgsqlCommand toCommand, string tcBlock)
         {
             int lnRows = toCommand.ExecuteNonQuery();
-            OracleSql.SplitBlock(CommandText, out string lcBlock);
-            if (lcBlock != null)
+            if (tcBlock != null)
             {
-                using var loBlock = new NpgsqlCommand(lcBlock, toCommand.Connection, toCommand.Transaction);
+                using var loBlock = new NpgsqlCommand(tcBlock, toCommand.Connection, toCommand.Transaction);
                 loBlock.ExecuteNonQuery();
             }
             return lnRows;
         }
 
-        public override object ExecuteScalar() => Run(c => c.ExecuteScalar(), -1);
+        public override object ExecuteScalar() => Run(Plan(), -1, c => c.ExecuteScalar());
 
-        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Run(c => c.ExecuteReader(behavior), -1);
+        protected override DbDataReader ExecuteDbDataReader(CommandBehavior behavior) => Run(Plan(), -1, c => c.ExecuteReader(behavior));
 
-        private T Run<T>(Func<NpgsqlCommand, T> toExecute, int tnArrayRow)
+        // The translated statement and the parameters its $n take, worked out once for every array row.
+        private sealed class Statement
         {
-            using NpgsqlCommand loCommand = Build(tnArrayRow);
+            public string Sql;
+            public string Block;
+            public List<OracleParameter> Inputs;
+        }
+
+        private T Run<T>(Statement toStatement, int tnArrayRow, Func<NpgsqlCommand, T> toExecute)
+        {
+            using var loCommand = new NpgsqlCommand(toStatement.Sql) { Connection = Connection?.Inner, Transaction = Transaction?.Inner, CommandTimeout = CommandTimeout };
+            foreach (OracleParameter loParam in toStatement.Inputs)
+                loCommand.Parameters.Add(ToNpgsql(loParam, tnArrayRow));
             try { return toExecute(loCommand); }
             catch (NpgsqlException ex) { throw new OracleException(ex); }
         }
 
-        private NpgsqlCommand Build(int tnArrayRow)
+        private Statement Plan()
         {
             List<string> laBinds;
-            string lcSql = OracleSql.Translate(OracleSql.SplitBlock(CommandText, out _), out laBinds);
-            var loCommand = new NpgsqlCommand { Connection = Connection?.Inner, Transaction = Transaction?.Inner, CommandTimeout = CommandTimeout };
+            string lcSql = OracleSql.Translate(OracleSql.SplitBlock(CommandText, out string lcBlock), out laBinds);
             IReadOnlyList<OracleParameter> laParams = moParameters.Items;
             var laInputs = new List<OracleParameter>();
             if (CommandType == CommandType.StoredProcedure)
@@ -107,10 +116,7 @@ namespace Oracle.ManagedDataAccess.Client
                 }
                 lcSql = OracleSql.Renumber(lcSql, laPositions);
             }
-            loCommand.CommandText = lcSql;
-            foreach (OracleParameter loParam in laInputs)
-                loCommand.Parameters.Add(ToNpgsql(loParam, tnArrayRow));
-            return loCommand;
+            return new Statement { Sql = lcSql, Block = lcBlock, Inputs = laInputs };
         }
 
         private static NpgsqlParameter ToNpgsql(OracleParameter toParam, int tnArrayRow)
