@@ -38,18 +38,8 @@ namespace LdAddon
                     loCommand.Parameters.Add(new OracleParameter("EXCPARCOD", tcSelect.Trim()));
                     loCommand.Parameters.Add(new OracleParameter("EXCHANGE_CODE", (tcExchangecode ?? string.Empty).Trim()));
                 }
-                using (OracleDataAdapter loAdapter = new OracleDataAdapter(loCommand))
-                {
-                    loAdapter.Fill(loResult);
-                }
-                if (loResult.Rows.Count == 0)
-                {
-                    loLdcommon.gcErrormessage = "Exchange parameter " + (string.IsNullOrWhiteSpace(tcAccessname) ? "" : tcAccessname.Trim() + " ")
-                        + "not defined for exchange " + tcExchangecode + " (" + tcExchangeoperation + ")";
-                    return loResult;
-                }
-                loLdcommon.gcErrormessage = "OK";
-                return loResult;
+                return Read(loCommand, loResult, "Exchange parameter " + (string.IsNullOrWhiteSpace(tcAccessname) ? "" : tcAccessname.Trim() + " ")
+                    + "not defined for exchange " + tcExchangecode + " (" + tcExchangeoperation + ")", loLdcommon);
             }
             catch (Exception ex)
             {
@@ -82,18 +72,8 @@ namespace LdAddon
                 loCommand.Parameters.Add(new OracleParameter("EXCHANGE_CODE", (tcExchangecode ?? string.Empty).Trim()));
                 loCommand.Parameters.Add(new OracleParameter("BOOKTYPE_CODE", (tcBooktypecode ?? string.Empty).Trim()));
                 loCommand.Parameters.Add(new OracleParameter("SETTLEMENT_NO", tnSettlement));
-                using (OracleDataAdapter loAdapter = new OracleDataAdapter(loCommand))
-                {
-                    loAdapter.Fill(loResult);
-                }
-                if (loResult.Rows.Count == 0)
-                {
-                    loLdcommon.gcErrormessage = "Settlement " + (tcBooktypecode ?? string.Empty).Trim() + " " + tnSettlement
-                        + " of exchange " + tcExchangecode + " is not in the settlement master";
-                    return loResult;
-                }
-                loLdcommon.gcErrormessage = "OK";
-                return loResult;
+                return Read(loCommand, loResult, "Settlement " + (tcBooktypecode ?? string.Empty).Trim() + " " + tnSettlement
+                    + " of exchange " + tcExchangecode + " is not in the settlement master", loLdcommon);
             }
             catch (Exception ex)
             {
@@ -101,6 +81,17 @@ namespace LdAddon
                 loLdcommon.WriteToErrorLog("LdAddon-getSettlementmaster", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSql);
                 return null;
             }
+        }
+
+        // Fills toResult from toCommand; gcErrormessage is "OK", or tcMissing when no row came back.
+        private static DataTable Read(OracleCommand toCommand, DataTable toResult, string tcMissing, Ldcommon.ldclasslibrary loLdcommon)
+        {
+            using (OracleDataAdapter loAdapter = new OracleDataAdapter(toCommand))
+            {
+                loAdapter.Fill(toResult);
+            }
+            loLdcommon.gcErrormessage = toResult.Rows.Count == 0 ? tcMissing : "OK";
+            return toResult;
         }
     }
 }
