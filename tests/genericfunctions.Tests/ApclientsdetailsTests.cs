@@ -38,18 +38,7 @@ namespace genericfunctions.Tests
 
         private static DataRow[] Of(DataTable toTable, string tcRecordtype) => toTable.Rows.Cast<DataRow>().Where(r => (string)r["RECORDTYPE"] == tcRecordtype).ToArray();
 
-        private Ldcommon.ldclasslibrary Branch(string tcBranch, params string[] taSubho)
-        {
-            var loSession = moDb.Session();
-            loSession.gcBranchid = tcBranch;
-            loSession.gcBranchcode = tcBranch;
-            if (taSubho.Length > 0)
-            {
-                loSession.gnSubho = 1;
-                loSession.gaSubbranchho = taSubho.Append("").ToArray();
-            }
-            return loSession;
-        }
+        private Ldcommon.ldclasslibrary Branch(string tcBranch, params string[] taSubho) => moDb.Branch(tcBranch, tcBranch, taSubho);
 
         [Fact]
         public void Clientwise_cash_report_gives_each_clients_trades_shares_and_the_aps_without_clients()

@@ -14,12 +14,6 @@ namespace genericfunctions.Tests
 
         private static string Join(DataTable toTable, Func<DataRow, object> toValue) => string.Join("|", toTable.Rows.Cast<DataRow>().Select(toValue));
 
-        private static Ldcommon.ldclasslibrary Closed(Ldcommon.ldclasslibrary toSession)
-        {
-            toSession.gcConn.Close();
-            return toSession;
-        }
-
         // ---- FileImportExportstat ----
         private void FileStats()
         {
@@ -54,7 +48,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void FileImportExportstat_needs_an_open_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().FileImportExportstat(1, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), loSession));
             Assert.Equal("Oracle database connection failed. Please check the connection and try again.", loSession.gcErrormessage);
         }
@@ -107,7 +101,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void Rmmessagerequest_needs_an_open_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().Rmmessagerequest("P", loSession));
             Assert.Equal("Oracle database connection failed. Please check the connection and try again.", loSession.gcErrormessage);
         }
@@ -194,7 +188,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void getBudgetDetails_needs_an_open_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().getBudgetDetails(1, "", 1, "", 1, "", 1, loSession));
             Assert.Equal("Oracle database connection failed. Please check the connection and try again.", loSession.gcErrormessage);
         }

@@ -16,24 +16,7 @@ namespace genericfunctions.Tests
 
         private static string[] Column(DataTable toTable, string tcColumn) => toTable.Rows.Cast<DataRow>().Select(r => Convert.ToString(r[tcColumn])).ToArray();
 
-        private Ldcommon.ldclasslibrary Branch(string tcBranchid, string tcBranchcode, params string[] taSubho)
-        {
-            var loSession = moDb.Session();
-            loSession.gcBranchid = tcBranchid;
-            loSession.gcBranchcode = tcBranchcode;
-            if (taSubho.Length > 0)
-            {
-                loSession.gnSubho = 1;
-                loSession.gaSubbranchho = taSubho.Append("").ToArray();
-            }
-            return loSession;
-        }
-
-        private static Ldcommon.ldclasslibrary Closed(Ldcommon.ldclasslibrary toSession)
-        {
-            toSession.gcConn.Close();
-            return toSession;
-        }
+        private Ldcommon.ldclasslibrary Branch(string tcBranchid, string tcBranchcode, params string[] taSubho) => moDb.Branch(tcBranchid, tcBranchcode, taSubho);
 
         // ---- getLiendetails: two overpayment statements (May: agency F1 in branch MB1/region MR1/zone Z1, June: F2 in MB2/MR2/Z2)
         private void Liens()
@@ -101,7 +84,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void Liendetails_refuses_a_closed_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(Liendetails(loSession));
             Assert.Equal("Unauthorised Connection#", loSession.gcErrormessage);
         }
@@ -110,7 +93,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void Incomedtexprydetails_refuses_a_closed_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().getIncomedtexprydetails(mdMay31, 1, loSession, 1, "", 1, "", 1, "", 30, 0));
             Assert.Equal("Connection Failed, Please Check Connection", loSession.gcErrormessage);
         }
@@ -171,7 +154,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void ItTurnover_refuses_a_closed_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loSession));
             Assert.Equal("Error Connecting To Server", loSession.gcErrormessage);
         }
@@ -216,7 +199,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void Paymentstopdetails_refuses_a_closed_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().getPaymentstopdetails(mdMay1, mdMay31, 1, loSession));
             Assert.StartsWith("B2B Server is busy.Please try again after sometime.", loSession.gcErrormessage);
         }
@@ -271,7 +254,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void ClientDPIDCreation_refuses_a_closed_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, loSession));
             Assert.Equal("ERROR! There are currently no connections available to the database", loSession.gcErrormessage);
         }
@@ -314,7 +297,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void FinEarlypayindetails_refuses_a_closed_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, loSession));
             Assert.Equal("No connection to database", loSession.gcErrormessage);
         }
@@ -358,7 +341,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void Earlypayindetails_refuses_a_closed_connection()
         {
-            var loSession = Closed(moDb.Session());
+            var loSession = DatabaseFixture.Closed(moDb.Session());
             Assert.Null(new genfunction().getEarlypayindetails(mdMay1, mdMay31, 1, loSession));
             Assert.Equal("Connection State is Closed, Please try to login Again!!", loSession.gcErrormessage);
         }

@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Npgsql;
 using Oracle.ManagedDataAccess.Client;
 using Xunit;
@@ -52,6 +53,29 @@ namespace genericfunctions.Tests
             return new NpgsqlCommand(tcSql, loConn).ExecuteScalar();
         }
 
+        // A new empty folder for the files a job reads or writes.
+        public static string NewFolder()
+        {
+            string lcFolder = Path.Combine(Path.GetTempPath(), "gf_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lcFolder);
+            return lcFolder;
+        }
+
+        // An input file with tcText, in a new folder.
+        public static string WriteFile(string tcText)
+        {
+            string lcFile = Path.Combine(NewFolder(), "in.txt");
+            File.WriteAllText(lcFile, tcText);
+            return lcFile;
+        }
+
+        // The session with its connection closed, for the jobs' connection check.
+        public static Ldcommon.ldclasslibrary Closed(Ldcommon.ldclasslibrary toSession)
+        {
+            toSession.gcConn.Close();
+            return toSession;
+        }
+
         // A head-office session as the callers fill it; the sub-branch arrays end with an empty entry.
         public Ldcommon.ldclasslibrary Session()
         {
@@ -70,6 +94,20 @@ namespace genericfunctions.Tests
                 gaSubbranchcode = new[] { "" },
                 gaSubbranchho = new[] { "" },
             };
+        }
+
+        // A branch login; with sub-branches, a sub-HO login whose list ends with the empty entry, as the callers fill it.
+        public Ldcommon.ldclasslibrary Branch(string tcBranchid, string tcBranchcode, params string[] taSubho)
+        {
+            var loSession = Session();
+            loSession.gcBranchid = tcBranchid;
+            loSession.gcBranchcode = tcBranchcode;
+            if (taSubho.Length > 0)
+            {
+                loSession.gnSubho = 1;
+                loSession.gaSubbranchho = taSubho.Append("").ToArray();
+            }
+            return loSession;
         }
 
         public void Dispose() { }

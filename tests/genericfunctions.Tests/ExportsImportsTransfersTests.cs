@@ -13,13 +13,6 @@ namespace genericfunctions.Tests
         private readonly DatabaseFixture moDb;
         public ExportsImportsTransfersTests(DatabaseFixture toDb) { moDb = toDb; }
 
-        private static string NewFolder()
-        {
-            string lcFolder = Path.Combine(Path.GetTempPath(), "gf_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lcFolder);
-            return lcFolder;
-        }
-
         private static string Xml(string tcColumns, params object[][] taRows) => PoaMarginMtfPledgeTests.WriteXml(tcColumns, taRows);
 
         private void ApRows()
@@ -37,7 +30,7 @@ namespace genericfunctions.Tests
             ApRows();
             string lcXml = Xml(mcApColumns, new object[] { "C1", "01-06-2024", "1500", "Bill one", "B1", new DateTime(2024, 6, 1), new DateTime(2024, 6, 5) },
                                             new object[] { "C2", "02-06-2024", "250", "Bill two", "B2", DBNull.Value, new DateTime(2024, 6, 7) });
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
             var loSession = moDb.Session();
 
             string lcFile = new genfunction().ApdetailsExport(lcXml, loSession, lcFolder, "PaymentExp", "NSE", "ORACLE", new LdAddon.ldclasslibrary());
@@ -53,7 +46,7 @@ namespace genericfunctions.Tests
         {
             ApRows();
             string lcXml = Xml(mcApColumns, new object[] { "C1", "01-06-2024", "1500", "Bill one", "B1", new DateTime(2024, 6, 1), DBNull.Value });
-            string lcFile = new genfunction().ApdetailsExport(lcXml, moDb.Session(), NewFolder(), "ApDetailsExp", "NSE", "ORACLE", new LdAddon.ldclasslibrary());
+            string lcFile = new genfunction().ApdetailsExport(lcXml, moDb.Session(), DatabaseFixture.NewFolder(), "ApDetailsExp", "NSE", "ORACLE", new LdAddon.ldclasslibrary());
             Assert.Equal(new[] { "C1,01-06-2024,1500,Bill one,B1," }, File.ReadAllLines(lcFile));
         }
 
@@ -63,7 +56,7 @@ namespace genericfunctions.Tests
             ApRows();
             var loSession = moDb.Session();
             string lcXml = Xml(mcApColumns, new object[] { "C1", "x", "1", "d", "B1", DBNull.Value, DBNull.Value });
-            Assert.Null(new genfunction().ApdetailsExport(lcXml, loSession, NewFolder(), "PaymentExp", "MCX", "ORACLE", new LdAddon.ldclasslibrary()));
+            Assert.Null(new genfunction().ApdetailsExport(lcXml, loSession, DatabaseFixture.NewFolder(), "PaymentExp", "MCX", "ORACLE", new LdAddon.ldclasslibrary()));
             Assert.Equal("Exchange parameter GENRACC not defined for exchange MCX (PaymentExp)", loSession.gcErrormessage);
         }
 
@@ -74,7 +67,7 @@ namespace genericfunctions.Tests
                 new object[] { "C", "GL1", "Rent", "R1", 100.0, 0.0, 8300.0, 0.0 },
                 new object[] { "C", "GL2", "Bank", "R1", 0.0, 100.0, 0.0, 8300.0 },
                 new object[] { "D", "GL3", "Skipped", "R2", 50.0, 0.0, 1.0, 0.0 });
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
             var loSession = moDb.Session();
 
             string lcFile = new genfunction().BulkExport(lcXml, loSession, lcFolder, new DateTime(2024, 6, 3));
@@ -88,7 +81,7 @@ namespace genericfunctions.Tests
         public void BulkExport_says_when_the_xml_file_is_missing()
         {
             var loSession = moDb.Session();
-            Assert.Null(new genfunction().BulkExport("/nonexistent/bulk.xml", loSession, NewFolder(), DateTime.Today));
+            Assert.Null(new genfunction().BulkExport("/nonexistent/bulk.xml", loSession, DatabaseFixture.NewFolder(), DateTime.Today));
             Assert.Equal("BACKUP FILE SELECTED (/nonexistent/bulk.xml) NOT EXISTS FOR RETRIVAL ...", loSession.gcErrormessage);
         }
 
@@ -100,7 +93,7 @@ namespace genericfunctions.Tests
                 + "INSERT INTO cmclim (cvfirm, cvmodulename, cvmachineclaimid, cvuniquesysdate, cvmachineno, cvdealer, cvstatus, cvpayee) VALUES "
                 + "('1','NSE','M1','S1','MC1','D1','N','P1'), ('1','BSE','M1','S1','MC1','D1','N','P2'), ('1','NSE','M4','S4','MC4','D4','N','P4'),"
                 + "('1','NSE','M5','S5','MC5','D5','C','P5'), ('2','NSE','M2','S2','MC2','D2','N','P6')");
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
 
             DataTable loTable = new genfunction().CtclExport(moDb.Session(), "NSE", "Export", 1, lcFolder);
 
@@ -116,10 +109,10 @@ namespace genericfunctions.Tests
         public void CtclExport_has_nothing_to_export_without_the_success_check_and_refuses_other_operations()
         {
             var loSession = moDb.Session();
-            Assert.Null(new genfunction().CtclExport(loSession, "NSE", "Export", 0, NewFolder()));
+            Assert.Null(new genfunction().CtclExport(loSession, "NSE", "Export", 0, DatabaseFixture.NewFolder()));
             Assert.Equal("Nothing to Export", loSession.gcErrormessage);
             loSession = moDb.Session();
-            Assert.Null(new genfunction().CtclExport(loSession, "NSE", "Import", 1, NewFolder()));
+            Assert.Null(new genfunction().CtclExport(loSession, "NSE", "Import", 1, DatabaseFixture.NewFolder()));
             Assert.Equal("Unknown Operation transferred.", loSession.gcErrormessage);
         }
 
@@ -128,10 +121,10 @@ namespace genericfunctions.Tests
         {
             moDb.Execute("DELETE FROM br_stockfile; INSERT INTO br_stockfile (firmnumber, financial_year, exchange_code, booktype_code, settlement, line_text) "
                 + "VALUES ('1','2024-2025','NSE','07',5,'old line'), ('1','2024-2025','NSE','07',6,'other settlement')");
-            string lcStock = Path.Combine(NewFolder(), "stock.txt");
+            string lcStock = Path.Combine(DatabaseFixture.NewFolder(), "stock.txt");
             File.WriteAllText(lcStock, "MAR|NSE|07|5|B1|NSE|DR|INE001|DR|0|0|DC|||10|20|\n\nMAR|NSE|07|5|B2|NSE|CR|INE002|CR|0|0|DC|||-4|20|\n");
             var loSession = moDb.Session();
-            loSession.gcOracledmpdir = NewFolder();
+            loSession.gcOracledmpdir = DatabaseFixture.NewFolder();
 
             Assert.True(new genfunction().CopyFiletoServer(lcStock, loSession, "NSE", "MARGIN", "07", 5));
 
@@ -144,7 +137,7 @@ namespace genericfunctions.Tests
         [Fact]
         public void CopyFiletoServer_fails_without_the_database_folder()
         {
-            string lcStock = Path.Combine(NewFolder(), "stock.txt");
+            string lcStock = Path.Combine(DatabaseFixture.NewFolder(), "stock.txt");
             File.WriteAllText(lcStock, "MAR|\n");
             var loSession = moDb.Session();
             Assert.False(new genfunction().CopyFiletoServer(lcStock, loSession, "NSE", "MARGIN", "07", 5));
@@ -233,7 +226,7 @@ namespace genericfunctions.Tests
         public void Neatregistrationexport_writes_a_file_per_partner_solution_and_records_the_export()
         {
             NeatClients();
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
             var loSession = moDb.Session();
 
             DataTable loFiles = Neat(loSession, 1, "", "ALL", lcFolder, out DataTable loClients);
@@ -253,13 +246,13 @@ namespace genericfunctions.Tests
         {
             NeatClients();
             DataTable loClients;
-            Neat(moDb.Session(), 1, "", "SELECTED-DATES", NewFolder(), out loClients);
+            Neat(moDb.Session(), 1, "", "SELECTED-DATES", DatabaseFixture.NewFolder(), out loClients);
             Assert.Equal("C1,C3", Codes(loClients));
-            Neat(moDb.Session(), 0, "ID2", "ALL", NewFolder(), out loClients);
+            Neat(moDb.Session(), 0, "ID2", "ALL", DatabaseFixture.NewFolder(), out loClients);
             Assert.Equal("C2", Codes(loClients));
-            Neat(moDb.Session(), 1, "", "ALL", NewFolder(), out loClients, 1);
+            Neat(moDb.Session(), 1, "", "ALL", DatabaseFixture.NewFolder(), out loClients, 1);
             Assert.Equal("C1,C2,C5", Codes(loClients));
-            Neat(moDb.Session(), 1, "", "ALL", NewFolder(), out loClients, 0, 1);
+            Neat(moDb.Session(), 1, "", "ALL", DatabaseFixture.NewFolder(), out loClients, 0, 1);
             Assert.Equal("C1,C2,C3,C5", Codes(loClients));
         }
 
@@ -268,7 +261,7 @@ namespace genericfunctions.Tests
         {
             NeatClients();
             var loSession = moDb.Session();
-            Assert.Null(Neat(loSession, 0, "C9", "ALL", NewFolder(), out DataTable loClients));
+            Assert.Null(Neat(loSession, 0, "C9", "ALL", DatabaseFixture.NewFolder(), out DataTable loClients));
             Assert.Equal("There were no clients matching your export criteria - please select another set of clients.", loSession.gcErrormessage);
         }
     }

@@ -30,8 +30,7 @@ namespace genericfunctions.Tests
             loXml.Columns.Add("Paidamount", typeof(double));
             loXml.Columns.Add("Servicetag", typeof(string));
             foreach (var loCheque in taCheques) loXml.Rows.Add(loCheque.Cheque, loCheque.Paid, loCheque.Tag);
-            string lcDir = Path.Combine(Path.GetTempPath(), "gc_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lcDir);
+            string lcDir = DatabaseFixture.NewFolder();
             loXml.WriteXml(Path.Combine(lcDir, "cheques.xml"), XmlWriteMode.WriteSchema);
             return lcDir;
         }

@@ -41,18 +41,7 @@ namespace genericfunctions.Tests
 
         private static string[] Clients(DataTable toTable) => toTable.Rows.Cast<DataRow>().Select(r => (string)r["CLIENTCODE"]).ToArray();
 
-        private Ldcommon.ldclasslibrary Branch(string tcBranchcode, params string[] taSubho)
-        {
-            var loSession = moDb.Session();
-            loSession.gcBranchid = "*" + tcBranchcode;
-            loSession.gcBranchcode = tcBranchcode;
-            if (taSubho.Length > 0)
-            {
-                loSession.gnSubho = 1;
-                loSession.gaSubbranchho = taSubho.Append("").ToArray();
-            }
-            return loSession;
-        }
+        private Ldcommon.ldclasslibrary Branch(string tcBranchcode, params string[] taSubho) => moDb.Branch("*" + tcBranchcode, tcBranchcode, taSubho);
 
         [Fact]
         public void Incomedtexpry_lists_lapsed_and_lapsing_declarations_with_family_and_dealer_counts()

@@ -13,20 +13,6 @@ namespace genericfunctions.Tests
         private readonly DatabaseFixture moDb;
         public IpvKycTests(DatabaseFixture toDb) { moDb = toDb; }
 
-        private static string NewFolder()
-        {
-            string lcFolder = Path.Combine(Path.GetTempPath(), "gf_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lcFolder);
-            return lcFolder;
-        }
-
-        private static string WriteFile(string tcText)
-        {
-            string lcFile = Path.Combine(NewFolder(), "in.txt");
-            File.WriteAllText(lcFile, tcText);
-            return lcFile;
-        }
-
         private string Rows(string tcSql) => Convert.ToString(moDb.Scalar("SELECT string_agg(x, '|' ORDER BY x) FROM (" + tcSql + ") q(x)"));
 
         // ---- getIpvDetails ----
@@ -186,7 +172,7 @@ namespace genericfunctions.Tests
             moDb.Execute("DELETE FROM dtodptransextdata; INSERT INTO dtodptransextdata VALUES "
                 + "('1','C1',DATE '2024-05-02','01','\\x50414e'::bytea,'\\x2050484f544f20'::bytea,'\\x564944'::bytea,'\\x5031'::bytea,NULL), "
                 + "('1','C1',DATE '2024-05-03','01','\\x58'::bytea,NULL,NULL,NULL,NULL)");
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
 
             string lcNames = new genfunction().getIPVDocumnetdownload(moDb.Session(), lcFolder, "C1", "ALL", new DateTime(2024, 5, 2),
                 "pan.pdf", "photo.jpg", "video.mp4", "proof1.pdf", "proof2.pdf");
@@ -205,7 +191,7 @@ namespace genericfunctions.Tests
                 + "('1','C1',DATE '2024-05-02','01','\\x50'::bytea)");
             var loSession = moDb.Session();
 
-            Assert.Null(new genfunction().getIPVDocumnetdownload(loSession, NewFolder(), "C1", "02", new DateTime(2024, 5, 2), "a", "b", "c", "d", "e"));
+            Assert.Null(new genfunction().getIPVDocumnetdownload(loSession, DatabaseFixture.NewFolder(), "C1", "02", new DateTime(2024, 5, 2), "a", "b", "c", "d", "e"));
             Assert.Equal("No IPV Documents Found!", loSession.gcErrormessage);
         }
 
@@ -223,8 +209,8 @@ namespace genericfunctions.Tests
         public void CkycStatusUpdate_sets_the_reference_and_status_of_the_policies_in_both_files()
         {
             Policies();
-            string lcRefFile = WriteFile("P000000001|CKYC000001\nP000000002|CKYC000002\nP-00000003|CKYC000003\nP000000009|CKYC000009\nP1|CKYC000010\n");
-            string lcResponse = WriteFile("H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11\n" + "a|b|c|d|e|f|g|CKYC000001|7|j|k\n" + "a|b|c|d|e|f|g|CKYC000005|X1|j|k\n");
+            string lcRefFile = DatabaseFixture.WriteFile("P000000001|CKYC000001\nP000000002|CKYC000002\nP-00000003|CKYC000003\nP000000009|CKYC000009\nP1|CKYC000010\n");
+            string lcResponse = DatabaseFixture.WriteFile("H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11\n" + "a|b|c|d|e|f|g|CKYC000001|7|j|k\n" + "a|b|c|d|e|f|g|CKYC000005|X1|j|k\n");
 
             string lcResult = new genfunction().CkycStatusUpdate(moDb.Session(), lcRefFile, lcResponse, 0, out DataTable loError);
 
@@ -239,7 +225,7 @@ namespace genericfunctions.Tests
         public void CkycStatusUpdate_reads_the_single_file_format()
         {
             Policies();
-            string lcFile = WriteFile("H0|H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11|H12|H13|H14|H15|H16\n"
+            string lcFile = DatabaseFixture.WriteFile("H0|H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11|H12|H13|H14|H15|H16\n"
                 + "CKYC000002|x|x|P000000002|5|x|x|x|x|x|x|x|x|x|x|x|x\n" + "CKYC000001|x|x|P000000001||x|x|x|x|x|x|x|x|x|x|x|x\n"
                 + "CKYC000007|x|x|P000000007|5|x|x|x|x|x|x|x|x|x|x|x|x\n");
 
@@ -255,7 +241,7 @@ namespace genericfunctions.Tests
         {
             Policies();
             var loSession = moDb.Session();
-            string lcRefFile = WriteFile("P000000001|CKYC000001|extra\n");
+            string lcRefFile = DatabaseFixture.WriteFile("P000000001|CKYC000001|extra\n");
 
             Assert.Null(new genfunction().CkycStatusUpdate(loSession, lcRefFile, lcRefFile, 0, out DataTable loError));
             Assert.Equal("The File[" + lcRefFile + "] does not have correct Format Please modify it and please try again", loSession.gcErrormessage);
@@ -265,7 +251,7 @@ namespace genericfunctions.Tests
         public void CkycStatusUpdate_needs_the_reference_file()
         {
             var loSession = moDb.Session();
-            string lcMissing = Path.Combine(NewFolder(), "none.txt");
+            string lcMissing = Path.Combine(DatabaseFixture.NewFolder(), "none.txt");
 
             Assert.Null(new genfunction().CkycStatusUpdate(loSession, lcMissing, lcMissing, 0, out DataTable loError));
             Assert.Equal("File Check 'ckycref' : File[" + lcMissing + "] Does Not Exists", loSession.gcErrormessage);

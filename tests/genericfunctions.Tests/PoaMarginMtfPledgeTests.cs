@@ -13,20 +13,6 @@ namespace genericfunctions.Tests
         private readonly DatabaseFixture moDb;
         public PoaMarginMtfPledgeTests(DatabaseFixture toDb) { moDb = toDb; }
 
-        private static string NewFolder()
-        {
-            string lcFolder = Path.Combine(Path.GetTempPath(), "gf_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lcFolder);
-            return lcFolder;
-        }
-
-        private static string WriteFile(string tcText)
-        {
-            string lcFile = Path.Combine(NewFolder(), "in.txt");
-            File.WriteAllText(lcFile, tcText);
-            return lcFile;
-        }
-
         // an XML file as the callers write it: a DataTable with its schema
         internal static string WriteXml(string tcColumns, params object[][] taRows)
         {
@@ -35,7 +21,7 @@ namespace genericfunctions.Tests
                 loTable.Columns.Add(lcColumn.Split(':')[0], lcColumn.EndsWith(":n") ? typeof(double) : lcColumn.EndsWith(":d") ? typeof(DateTime) : typeof(string));
             foreach (object[] laRow in taRows)
                 loTable.Rows.Add(laRow);
-            string lcFile = Path.Combine(NewFolder(), "in.xml");
+            string lcFile = Path.Combine(DatabaseFixture.NewFolder(), "in.xml");
             loTable.WriteXml(lcFile, XmlWriteMode.WriteSchema);
             return lcFile;
         }
@@ -45,7 +31,7 @@ namespace genericfunctions.Tests
         {
             moDb.Execute("DELETE FROM cmdv_tms_marginshortfall; INSERT INTO cmdv_tms_marginshortfall VALUES "
                 + "(900, 'AC1', DATE '2024-06-03', 1, 2, 1, 'X', DATE '2024-06-03', NULL)");
-            string lcFile = WriteFile("TRADEAC|DATE|HAIRCUT|SHORTFALL\nAC1|2024-06-03|150.5|20\nAC2|2024-06-03|75|0\n");
+            string lcFile = DatabaseFixture.WriteFile("TRADEAC|DATE|HAIRCUT|SHORTFALL\nAC1|2024-06-03|150.5|20\nAC2|2024-06-03|75|0\n");
 
             var loSession = moDb.Session();
             Assert.Equal("OK", new genfunction().UpdatePoaMarginshortfall(loSession, new DateTime(2024, 6, 3), lcFile));
@@ -60,7 +46,7 @@ namespace genericfunctions.Tests
         {
             moDb.Execute("DELETE FROM cmdv_tms_marginshortfall");
             var loSession = moDb.Session();
-            Assert.Null(new genfunction().UpdatePoaMarginshortfall(loSession, new DateTime(2024, 6, 3), WriteFile("H\nAC1|2024-06-04|1|2\n")));
+            Assert.Null(new genfunction().UpdatePoaMarginshortfall(loSession, new DateTime(2024, 6, 3), DatabaseFixture.WriteFile("H\nAC1|2024-06-04|1|2\n")));
             Assert.Equal("File uploaded with invalid business date. Transaction date 2024-06-04", loSession.gcErrormessage);
             Assert.Equal(0L, moDb.Scalar("SELECT count(*) FROM cmdv_tms_marginshortfall"));
         }
@@ -70,7 +56,7 @@ namespace genericfunctions.Tests
         {
             moDb.Execute("DELETE FROM mtf_factor_mst");
             var loSession = moDb.Session();
-            Assert.Equal("Succesfully inserted records.", new genfunction().impMTFvalfactor(loSession, WriteFile("GRP1,1.25\nGRP2,2.5\n")));
+            Assert.Equal("Succesfully inserted records.", new genfunction().impMTFvalfactor(loSession, DatabaseFixture.WriteFile("GRP1,1.25\nGRP2,2.5\n")));
 
             Assert.Equal("GRP1:1.2500:0:1|GRP2:2.5000:0:1", moDb.Scalar("SELECT string_agg(mtfvaluefactor || ':' || mtfvaluefactorseqno || ':' "
                 + "|| padt_orgnsllr || ':' || firm_number, '|' ORDER BY 1) FROM mtf_factor_mst WHERE trunc(padt_upload_update) = trunc(sysdate())"));
@@ -81,7 +67,7 @@ namespace genericfunctions.Tests
         {
             moDb.Execute("DELETE FROM mtf_factor_mst");
             var loSession = moDb.Session();
-            Assert.Null(new genfunction().impMTFvalfactor(loSession, WriteFile("GRP1,1.25,9\n")));
+            Assert.Null(new genfunction().impMTFvalfactor(loSession, DatabaseFixture.WriteFile("GRP1,1.25,9\n")));
             Assert.Equal("Invalid format in data row :", loSession.gcErrormessage);
         }
 
@@ -176,8 +162,8 @@ namespace genericfunctions.Tests
             string lcXml = WriteXml("BRANCH,ISINCODE,SECID,POSNQTY:n", new object[] { "B1", "INE001", "S1", 10.0 }, new object[] { "B2", "INE002", "S2", 0.0 },
                                     new object[] { "B3", "INE003", "S3", -4.0 });
             var loSession = moDb.Session();
-            loSession.gcOracledmpdir = NewFolder();
-            string lcFolder = NewFolder();
+            loSession.gcOracledmpdir = DatabaseFixture.NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
 
             Assert.Equal("OK", new genfunction().OTPNonConfSqOffsave(loSession, lcXml, lcFolder, "E", new DateTime(2024, 6, 3), 11, "NSE", "MARGIN", "07", 5, "C"));
 
@@ -192,7 +178,7 @@ namespace genericfunctions.Tests
         public void OTPNonConfSqOffsave_takes_only_the_default_and_client_position_book()
         {
             var loSession = moDb.Session();
-            Assert.Null(new genfunction().OTPNonConfSqOffsave(loSession, WriteXml("POSNQTY:n", new object[] { 1.0 }), NewFolder(), "E", DateTime.Today, 11, "NSE", "MARGIN", "01", 5, "C"));
+            Assert.Null(new genfunction().OTPNonConfSqOffsave(loSession, WriteXml("POSNQTY:n", new object[] { 1.0 }), DatabaseFixture.NewFolder(), "E", DateTime.Today, 11, "NSE", "MARGIN", "01", 5, "C"));
             Assert.Equal("Only default and client position allowed to insert", loSession.gcErrormessage);
         }
 

@@ -12,13 +12,6 @@ namespace genericfunctions.Tests
         private readonly DatabaseFixture moDb;
         public ResearchAndTradingcallTests(DatabaseFixture toDb) { moDb = toDb; }
 
-        private static string NewFolder()
-        {
-            string lcFolder = Path.Combine(Path.GetTempPath(), "gf_" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(lcFolder);
-            return lcFolder;
-        }
-
         [Fact]
         public void Circulars_lists_the_active_ones_and_downloads_one_into_the_folder()
         {
@@ -30,7 +23,7 @@ namespace genericfunctions.Tests
             Assert.Equal(new[] { "C1", "C2" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CIRCULAR_ID"]).OrderBy(x => x));
             Assert.Equal("Rows returned :2", loSession.gcErrormessage);
 
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
             string lcPath = new genfunction().getCirculardownload(moDb.Session(), "C1", lcFolder, "circular.pdf");
             Assert.Equal("ADMIN\\circular.pdf", lcPath);
             Assert.Equal(new byte[] { 0x25, 0x50, 0x44 }, File.ReadAllBytes(Path.Combine(lcFolder, lcPath)));
@@ -42,10 +35,10 @@ namespace genericfunctions.Tests
             moDb.Execute("DELETE FROM ucidatabase1.customized_circular;"
                 + "INSERT INTO ucidatabase1.customized_circular VALUES ('C1','NSE','CASH','NSE/1','c1.pdf','\\x01'::bytea,'1')");
             var loSession = moDb.Session();
-            Assert.Null(new genfunction().getCirculardownload(loSession, "C9", NewFolder(), "x.pdf"));
+            Assert.Null(new genfunction().getCirculardownload(loSession, "C9", DatabaseFixture.NewFolder(), "x.pdf"));
             Assert.Equal("Internal Error Occurred!", loSession.gcErrormessage);
 
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
             loSession = moDb.Session();
             Assert.Null(new genfunction().getCirculardownload(loSession, "C1", lcFolder, "../../../outside.pdf"));
             Assert.Equal("Internal Error Occurred!", loSession.gcErrormessage);
@@ -57,7 +50,7 @@ namespace genericfunctions.Tests
         {
             moDb.Execute("DELETE FROM ucidatabase1.customized_research_report;"
                 + "INSERT INTO ucidatabase1.customized_research_report VALUES ('R1','INFY',0,'\\x0a0b0c'::bytea)");
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
             string lcName = new genfunction().getResearchdetdownload(moDb.Session(), "INFY", "R1", lcFolder);
 
             Assert.StartsWith("INFY\\", lcName);
@@ -126,7 +119,7 @@ namespace genericfunctions.Tests
         {
             moDb.Execute("DELETE FROM rsrctradingcall.rs_document_upload_tbl;"
                 + "INSERT INTO rsrctradingcall.rs_document_upload_tbl VALUES ('1','TCS','102','tcs.pdf','tcs_local.pdf','pdf','\\x0102'::bytea)");
-            string lcFolder = NewFolder();
+            string lcFolder = DatabaseFixture.NewFolder();
             string lcFile = new genfunction().getTradingcalldetdownload(moDb.Session(), "TCS", "102", lcFolder);
 
             Assert.StartsWith("TCS_", lcFile);
