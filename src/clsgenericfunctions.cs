@@ -90,7 +90,7 @@ namespace genericfunctions
                         lnMTFvalFactor = new List<double>();
 
                         lcSql = string.Empty;
-                        lcSql += "select * from MTF_FACTOR_MST padt ";
+                        lcSql += "select * from MTF_FACTOR_MST padt where 1 = 0 ";
 
                         dt = new DataTable();
                         loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);

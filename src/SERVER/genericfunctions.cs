@@ -85,7 +85,7 @@ namespace genericfunctions
 
                 //>> Proof1
                 Byte[] lnbyte = null;
-                FileStream loStream = new FileStream(lcProof1path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream loStream = new FileStream(lcProof1path, FileMode.Create, FileAccess.ReadWrite);
 
                 if (string.IsNullOrWhiteSpace(Convert.ToString(loDatatable.Rows[0]["PROOF1"])))
                 {
@@ -102,7 +102,7 @@ namespace genericfunctions
                 //<<
 
                 //>> Proof2
-                loStream = new FileStream(lcProof2path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                loStream = new FileStream(lcProof2path, FileMode.Create, FileAccess.ReadWrite);
                 if (string.IsNullOrWhiteSpace(Convert.ToString(loDatatable.Rows[0]["PROOF2"])))
                 {
                     lcProofname2 = "";
@@ -118,7 +118,7 @@ namespace genericfunctions
                 //<<
 
                 //>> Photo Copy
-                loStream = new FileStream(lcPhotocopypath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                loStream = new FileStream(lcPhotocopypath, FileMode.Create, FileAccess.ReadWrite);
                 if (string.IsNullOrWhiteSpace(Convert.ToString(loDatatable.Rows[0]["PHOTOCOPY"])))
                 {
                     lcPhotocopyname = "";
@@ -134,7 +134,7 @@ namespace genericfunctions
                 //<<
 
                 //>> Pan Copy
-                loStream = new FileStream(lcPancopypath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                loStream = new FileStream(lcPancopypath, FileMode.Create, FileAccess.ReadWrite);
                 if (string.IsNullOrWhiteSpace(Convert.ToString(loDatatable.Rows[0]["PANCOPY"])))
                 {
                     lcPancopyname = "";
@@ -151,7 +151,7 @@ namespace genericfunctions
                 //<<
 
                 //>> Video Clip
-                loStream = new FileStream(lcVideopath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                loStream = new FileStream(lcVideopath, FileMode.Create, FileAccess.ReadWrite);
                 if (string.IsNullOrWhiteSpace(Convert.ToString(loDatatable.Rows[0]["VIDEOCLIP"])))
                 {
                     lcVideoname = "";

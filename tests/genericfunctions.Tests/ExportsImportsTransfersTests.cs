@@ -78,6 +78,16 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void BulkExport_writes_amounts_under_one()
+        {
+            string lcXml = Xml("tsf_typ,glmast_id,description,ref_no,dr_amt:n,cr_amt:n,dr_amt_inr:n,cr_amt_inr:n",
+                new object[] { "C", "GL1", "Fee", "R1", 0.4, 0.0, 33.2, 0.0 },
+                new object[] { "C", "GL2", "Bank", "R1", 0.0, 0.5, 0.0, 41.5 });
+            string lcFile = new genfunction().BulkExport(lcXml, moDb.Session(), DatabaseFixture.NewFolder(), new DateTime(2024, 6, 3));
+            Assert.Equal(new[] { "GL1,GL1,Fee,R1,GEN-JV,0.4,33.2,03-Jun-2024", "GL2,GL2,Bank,R1,GEN-JV,0,0.5,41.5,03-Jun-2024" }, File.ReadAllLines(lcFile));
+        }
+
+        [Fact]
         public void BulkExport_says_when_the_xml_file_is_missing()
         {
             var loSession = moDb.Session();
@@ -254,6 +264,15 @@ namespace genericfunctions.Tests
             Assert.Equal("C1,C2,C5", Codes(loClients));
             Neat(moDb.Session(), 1, "", "ALL", DatabaseFixture.NewFolder(), out loClients, 0, 1);
             Assert.Equal("C1,C2,C3,C5", Codes(loClients));
+        }
+
+        [Fact]
+        public void Neatregistrationexport_without_a_firm_to_exclude_takes_every_firm()
+        {
+            NeatClients();
+            new genfunction().Neatregistrationexport(1, "", "NEAT", 1, 1, "ALL", new DateTime(2024, 6, 1), new DateTime(2024, 6, 30), DatabaseFixture.NewFolder(),
+                                                     "id3.txt", "id4.txt", moDb.Session(), "id1.txt", "", 0, "V2", out DataTable loClients);
+            Assert.Equal("C1,C2,C3,C5,C6", Codes(loClients));
         }
 
         [Fact]

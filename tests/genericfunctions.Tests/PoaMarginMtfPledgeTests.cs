@@ -63,6 +63,14 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void impMTFvalfactor_inserts_only_the_rows_of_the_file()
+        {
+            moDb.Execute("DELETE FROM mtf_factor_mst; INSERT INTO mtf_factor_mst VALUES (0, DATE '2024-01-02', 1, 'OLD1', 1), (0, DATE '2024-01-02', 2, 'OTH2', 2)");
+            Assert.Equal("Succesfully inserted records.", new genfunction().impMTFvalfactor(moDb.Session(), DatabaseFixture.WriteFile("GRPA,1.25\nGRPB,2.5\n")));
+            Assert.Equal("GRPA:1|GRPB:1|OLD1:1|OTH2:2", moDb.Scalar("SELECT string_agg(mtfvaluefactor || ':' || firm_number, '|' ORDER BY mtfvaluefactor) FROM mtf_factor_mst"));
+        }
+
+        [Fact]
         public void impMTFvalfactor_refuses_a_row_without_two_values()
         {
             moDb.Execute("DELETE FROM mtf_factor_mst");

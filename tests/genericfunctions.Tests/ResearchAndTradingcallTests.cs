@@ -30,6 +30,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Circular_downloaded_over_a_longer_file_leaves_only_the_stored_document()
+        {
+            moDb.Execute("DELETE FROM ucidatabase1.customized_circular;"
+                + "INSERT INTO ucidatabase1.customized_circular VALUES ('C1','NSE','CASH','NSE/1','c1.pdf','\\x25504425504425'::bytea,'1')");
+            string lcFolder = DatabaseFixture.NewFolder();
+            new genfunction().getCirculardownload(moDb.Session(), "C1", lcFolder, "circular.pdf");
+            moDb.Execute("UPDATE ucidatabase1.customized_circular SET pdf_file_source = '\\x0102'::bytea");
+
+            string lcPath = new genfunction().getCirculardownload(moDb.Session(), "C1", lcFolder, "circular.pdf");
+
+            Assert.Equal(new byte[] { 0x01, 0x02 }, File.ReadAllBytes(Path.Combine(lcFolder, lcPath)));
+        }
+
+        [Fact]
         public void Circular_download_refuses_an_unknown_circular_and_a_name_leaving_the_folder()
         {
             moDb.Execute("DELETE FROM ucidatabase1.customized_circular;"

@@ -176,7 +176,7 @@ namespace genericfunctions
                     dtblTradingcallreport?.Dispose(); dtblTradingcallreport = null;
                     return null;
                 }
-                FileStream fs = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcfile, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream fs = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcfile, FileMode.Create, FileAccess.ReadWrite);
                 byte[] blob = (byte[])dtblTradingcallreport.Rows[0]["FILEBYTE"];
                 fs.Write(blob, 0, blob.Length);
                 fs?.Close(); fs = null;

@@ -149,7 +149,7 @@ namespace genericfunctions
                     return null;
                 }
 
-                FileStream loFileStream = new FileStream(lcFilepath, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream loFileStream = new FileStream(lcFilepath, FileMode.Create, FileAccess.ReadWrite);
                 byte[] data = (byte[])loTable.Rows[0]["PDF_FILE_SOURCE"];
                 loFileStream.Write(data, 0, data.Length);
                 loFileStream.Close(); loFileStream?.Dispose();
@@ -725,7 +725,7 @@ namespace genericfunctions
                     return null;
                 }
 
-                FileStream loFileStream = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcFileName, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+                FileStream loFileStream = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcFileName, FileMode.Create, FileAccess.ReadWrite);
                 byte[] data = (byte[])loTable.Rows[0]["pdf_document_file"];
                 loFileStream.Write(data, 0, data.Length);
                 loFileStream?.Close();

@@ -77,11 +77,11 @@ namespace genericfunctions
 				{
 					if (Convert.ToString(dataTable.Rows[rowIndex]["tsf_typ"]).Trim() == "C")
 					{
-						if (Convert.ToInt64(dataTable.Rows[rowIndex]["dr_amt"]) > 0L)
+						if (Convert.ToDouble(dataTable.Rows[rowIndex]["dr_amt"]) > 0.0)
 						{
 							streamWriter.WriteLine(Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["description"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["ref_no"]) + ",GEN-JV," + Convert.ToDouble(dataTable.Rows[rowIndex]["dr_amt"]).ToString() + "," + Convert.ToDouble(dataTable.Rows[rowIndex][StringTable.GetString(386626)]).ToString() + "," + tdTransactiondate.ToString("dd-MMM-yyyy"));
 						}
-						if (Convert.ToInt64(dataTable.Rows[rowIndex]["cr_amt"]) > 0L)
+						if (Convert.ToDouble(dataTable.Rows[rowIndex]["cr_amt"]) > 0.0)
 						{
 							streamWriter.WriteLine(Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["description"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["ref_no"]) + ",GEN-JV,0" + "," + Convert.ToDouble(dataTable.Rows[rowIndex]["cr_amt"]).ToString() + "," + Convert.ToDouble(dataTable.Rows[rowIndex][StringTable.GetString(386677)]).ToString() + "," + tdTransactiondate.ToString("dd-MMM-yyyy"));
 						}

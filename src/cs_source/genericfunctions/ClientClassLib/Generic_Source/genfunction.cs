@@ -220,7 +220,7 @@ namespace genericfunctions
                lcSqlcommand = lcSqlcommand + StringTable.GetString(506847);
             }
 
-            lcSqlcommand = lcSqlcommand + StringTable.GetString(506987) + tcFirmfilter.Replace(",", StringTable.GetString(507060)) + ")";
+            lcSqlcommand = lcSqlcommand + (string.IsNullOrEmpty(tcFirmfilter.Trim()) ? "))" : StringTable.GetString(506987) + tcFirmfilter.Replace(",", StringTable.GetString(507060)) + ")");
 
             if (tnExportactiveclients == 1)
             {
