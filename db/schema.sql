@@ -1325,7 +1325,10 @@ CREATE TABLE user_master (
 
 -- generalcharge: the session's clearing cheques (an Oracle global temporary table there), the cheques' bookings,
 -- the firm's GST rates, the states (UT_FLAG 1: a union territory, UGST instead of SGST) and the journal series.
-CREATE TABLE tmprepgenerate (
+-- Oracle's global temporary tables (rows kept across commits, seen by their session alone) are defined in the schema
+-- global_temporary: the Oracle stand-in gives each new session its own temporary copy of each.
+CREATE SCHEMA IF NOT EXISTS global_temporary;
+CREATE TABLE global_temporary.tmprepgenerate (
   tempint1   numeric(12),
   temptext1  varchar(100),
   temptext2  varchar(100),

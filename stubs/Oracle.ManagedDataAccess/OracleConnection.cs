@@ -26,9 +26,21 @@ namespace Oracle.ManagedDataAccess.Client
 
         public override void Open()
         {
-            try { Inner.Open(); }
+            try
+            {
+                Inner.Open();
+                using var loCommand = new NpgsqlCommand(GlobalTemporaryTables, Inner);
+                loCommand.ExecuteNonQuery();
+            }
             catch (NpgsqlException ex) { throw new OracleException(ex); }
         }
+
+        // Oracle's global temporary tables, whose rows each session sees alone: db/schema.sql keeps their definitions
+        // in the schema global_temporary, and each session gets its own temporary copy of each (found before the
+        // schemas of search_path), which the connection's reset (DISCARD ALL) drops when it goes back to the pool.
+        private const string GlobalTemporaryTables = "DO $$ DECLARE t name; BEGIN FOR t IN SELECT tablename FROM pg_tables "
+            + "WHERE schemaname = 'global_temporary' LOOP EXECUTE format('CREATE TEMP TABLE IF NOT EXISTS %I "
+            + "(LIKE global_temporary.%I INCLUDING ALL)', t, t); END LOOP; END $$";
         public override void Close() => Inner.Close();
         public override void ChangeDatabase(string databaseName) => Inner.ChangeDatabase(databaseName);
 

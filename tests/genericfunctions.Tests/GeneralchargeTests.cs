@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace genericfunctions.Tests
@@ -14,7 +15,7 @@ namespace genericfunctions.Tests
 
         private string Setup(params (string Cheque, double Paid, string Tag)[] taCheques)
         {
-            moDb.Execute(@"DELETE FROM tmprepgenerate; DELETE FROM clearing_cheques; DELETE FROM client_master; DELETE FROM hierarchy_master;
+            moDb.Execute(@"DELETE FROM clearing_cheques; DELETE FROM client_master; DELETE FROM hierarchy_master;
                 DELETE FROM gst_master; DELETE FROM state_master; DELETE FROM series_master;
                 INSERT INTO client_master (firmnumber, client_code, client_name, branch_num, state) VALUES
                   ('1','C1','One','B101','MH'), ('1','C2','Two','B102',NULL), ('1','C4','Four','B101','CH');
@@ -51,7 +52,6 @@ namespace genericfunctions.Tests
 
             Assert.Equal("Records No :2", loSession.gcErrormessage);
             Assert.Equal(new[] { "100001", "100002" }, new[] { loOut.Rows[0]["CHEQUENUMBER"], loOut.Rows[1]["CHEQUENUMBER"] });
-            Assert.Equal(2L, Convert.ToInt64(moDb.Scalar("SELECT COUNT(*) FROM tmprepgenerate WHERE tempint1 = 7")));
             string lcHead = "WGC   0000042,10/05/2024,NSE,1,JV,";
             Assert.Equal(new[] {
                 lcHead + "BK1,SJV,100001,118,C,n1,n2,n3,n4,",
@@ -62,12 +62,24 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void A_second_session_lists_only_its_own_cheques()
+        {
+            string lcDir = Setup(("100001", 100, "C"), ("100002", 50, "P"));
+            Run(lcDir, "", out _, out _);
+            string lcSecond = Setup(("100004", 100, "C"));
+
+            DataTable loOut = Run(lcSecond, "", out string lcFile, out _);
+
+            Assert.Equal("100004", Assert.Single(loOut.Rows.Cast<DataRow>())["CHEQUENUMBER"]);
+            Assert.Equal(3, File.ReadAllLines(lcFile).Length);
+        }
+
+        [Fact]
         public void A_given_service_state_decides_the_gst_and_a_union_territory_has_ugst()
         {
             string lcDir = Setup(("100001", 100, "C"), ("100002", 100, "C"), ("100004", 100, "C"));
 
             DataTable loKa = Run(lcDir, "KA", out _, out _);
-            moDb.Execute("DELETE FROM tmprepgenerate");
             DataTable loCh = Run(lcDir, "CH", out _, out _);
 
             Assert.Equal("18.00|0|0|0", Rates(loKa.Rows[0]));      // MH client, KA service: IGST
