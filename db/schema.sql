@@ -906,6 +906,8 @@ CREATE FUNCTION fn_hiername(tcFirmnumber varchar, tcType varchar, tcCode varchar
                     WHERE firmnumber = tcFirmnumber AND hierarchy_type = tcType AND hierarchy_code = tcCode), ''::varchar) $$;
 
 -- Trades: cash segment and derivatives. SQUAREOFF = 1 marks an intraday squared-off trade (net zero for the day).
+-- TRADE_NO tells two trades of the same values apart, as a trade book's trade number does (one series for all).
+CREATE SEQUENCE trade_no_seq;
 CREATE TABLE cash_trades (
   firmnumber     varchar(10) NOT NULL,
   exchange_code  varchar(10) NOT NULL,
@@ -918,7 +920,8 @@ CREATE TABLE cash_trades (
   quantity       numeric(15) DEFAULT 0,
   rate           numeric(15,4) DEFAULT 0,
   trade_value    numeric(18,2) DEFAULT 0,
-  squareoff      numeric(1) DEFAULT 0
+  squareoff      numeric(1) DEFAULT 0,
+  trade_no       numeric(15) DEFAULT nextval('trade_no_seq')
 );
 CREATE TABLE fo_trades (
   firmnumber     varchar(10) NOT NULL,
@@ -931,7 +934,8 @@ CREATE TABLE fo_trades (
   quantity       numeric(15) DEFAULT 0,
   rate           numeric(15,4) DEFAULT 0,
   trade_value    numeric(18,2) DEFAULT 0,
-  squareoff      numeric(1) DEFAULT 0
+  squareoff      numeric(1) DEFAULT 0,
+  trade_no       numeric(15) DEFAULT nextval('trade_no_seq')
 );
 -- The trades as the client reports join them to CLIENT_MASTER A (alias C cash, F derivatives): the client's
 -- code as TRADEACCNO and the branch as BRANCH_NUM, so that the client master's CLIENT_CODE stays unambiguous.
@@ -1273,10 +1277,10 @@ CREATE TABLE fo_trades_hist (LIKE fo_trades INCLUDING DEFAULTS);
 -- Clientpiecomparision: the archived cash and F&O trades together.
 CREATE VIEW trades_hist_v AS
   SELECT 'CASH'::varchar AS segment, firmnumber, exchange_code, trade_date, client_code, branchcode, scrip_code AS scrip,
-         buy_sell, quantity, rate, trade_value, squareoff FROM cash_trades_hist
+         buy_sell, quantity, rate, trade_value, squareoff, trade_no FROM cash_trades_hist
   UNION ALL
   SELECT 'FO', firmnumber, exchange_code, trade_date, client_code, branchcode, contract_code,
-         buy_sell, quantity, rate, trade_value, squareoff FROM fo_trades_hist;
+         buy_sell, quantity, rate, trade_value, squareoff, trade_no FROM fo_trades_hist;
 
 -- Simplybuysell: the firm's financial years (the first one's start bounds the dates a report may ask for).
 CREATE TABLE firm_years (

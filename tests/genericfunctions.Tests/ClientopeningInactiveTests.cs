@@ -104,6 +104,26 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Clientopening_angle_3_of_a_sub_ho_login_keeps_the_clients_of_its_families()
+        {
+            Setup();
+            moDb.Execute(@"INSERT INTO client_master (firmnumber, client_code, client_name, branch_num, family_code, client_status, account_opendate) VALUES
+                  ('1','K1','FAMILY ONE','B701','F1','A',DATE '2024-05-10'), ('1','K2','FAMILY TWO','B701','F2','A',DATE '2024-05-11');
+                INSERT INTO hierarchy_master (firmnumber, hierarchy_type, hierarchy_code, hierarchy_name) VALUES ('1','BR','B701','PUNE');
+                INSERT INTO cash_trades (firmnumber, exchange_code, trade_date, client_code, branchcode, scrip_code, buy_sell, quantity, trade_value) VALUES
+                  ('1','NSE',DATE '2024-06-03','K1','B701','INFY','B',1,1500), ('1','NSE',DATE '2024-06-03','K2','B701','INFY','B',1,1500);
+                INSERT INTO fo_trades (firmnumber, exchange_code, trade_date, client_code, branchcode, contract_code, buy_sell, quantity, trade_value) VALUES
+                  ('1','NSE',DATE '2024-06-04','K1','B701','NIFTYFUT','B',50,1000), ('1','NSE',DATE '2024-06-04','K2','B701','NIFTYFUT','B',50,1000);");
+            var loSession = moDb.Branch("B700", "B700", "B701");
+            loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchcode = new[] { "F1", "" };
+
+            DataTable loTable = new genfunction().Clientopening(mdStart, mdEnd, "ALL", loSession, false, "", 3);
+
+            Assert.Equal("B701|PUNE|1|1|1|1", string.Join("|", Assert.Single(loTable.Rows.Cast<DataRow>()).ItemArray.Take(6)));
+        }
+
+        [Fact]
         public void Clientopening_without_the_firms_details_gives_null_and_the_message()
         {
             Setup();

@@ -55,6 +55,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Two_identical_trades_count_twice()
+        {
+            Setup();
+            moDb.Execute(@"INSERT INTO client_master (firmnumber, client_code, client_name, branch_num, premium) VALUES ('3','K9','Nine','B301',0);
+                INSERT INTO hierarchy_master (firmnumber, hierarchy_type, hierarchy_code, hierarchy_name) VALUES ('3','BR','B301','Branch 301');
+                INSERT INTO cash_trades (firmnumber, exchange_code, trade_date, client_code, branchcode, scrip_code, buy_sell, quantity, rate, trade_value) VALUES
+                  ('3','NSE','2024-05-02','K9','B301','INFY','B',5,1600,8000), ('3','NSE','2024-05-02','K9','B301','INFY','B',5,1600,8000);");
+            var loSession = moDb.Session();
+            loSession.gcFirmnumber = "3";
+
+            Assert.Equal(new[] { "B301|1|2|16000.00|1|0|0|0|1" }, Run(loSession).Rows.Cast<DataRow>().Select(Row).ToArray());
+        }
+
+        [Fact]
         public void Premium_clients_and_a_branch_list_narrow_the_pie()
         {
             Setup();
