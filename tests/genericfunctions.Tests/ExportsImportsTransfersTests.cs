@@ -226,9 +226,9 @@ namespace genericfunctions.Tests
                 + "INSERT INTO neat_optout VALUES ('ID4', DATE '2024-02-01'), ('ID5', DATE '2024-02-01')");
         }
 
-        private DataTable Neat(Ldcommon.ldclasslibrary toSession, int tnEntire, string tcClient, string tcCriteria, string tcFolder, out DataTable toClients, int tnActive = 0, int tnIgnorefirm = 0)
+        private DataTable Neat(Ldcommon.ldclasslibrary toSession, int tnEntire, string tcClient, string tcCriteria, string tcFolder, out DataTable toClients, int tnActive = 0, int tnIgnorefirm = 0, string tcFirmfilter = "'80'")
             => new genfunction().Neatregistrationexport(tnEntire, tcClient, "NEAT", tnIgnorefirm, 1, tcCriteria, new DateTime(2024, 6, 1), new DateTime(2024, 6, 30), tcFolder,
-                                                         "id3.txt", "id4.txt", toSession, "id1.txt", "'80'", tnActive, "V2", out toClients);
+                                                         "id3.txt", "id4.txt", toSession, "id1.txt", tcFirmfilter, tnActive, "V2", out toClients);
 
         private static string Codes(DataTable toTable) => string.Join(",", toTable.Rows.Cast<DataRow>().Select(r => (string)r["CCLIENTCODE"]).OrderBy(x => x));
 
@@ -270,8 +270,7 @@ namespace genericfunctions.Tests
         public void Neatregistrationexport_without_a_firm_to_exclude_takes_every_firm()
         {
             NeatClients();
-            new genfunction().Neatregistrationexport(1, "", "NEAT", 1, 1, "ALL", new DateTime(2024, 6, 1), new DateTime(2024, 6, 30), DatabaseFixture.NewFolder(),
-                                                     "id3.txt", "id4.txt", moDb.Session(), "id1.txt", "", 0, "V2", out DataTable loClients);
+            Neat(moDb.Session(), 1, "", "ALL", DatabaseFixture.NewFolder(), out DataTable loClients, 0, 1, "");
             Assert.Equal("C1,C2,C3,C5,C6", Codes(loClients));
         }
 
