@@ -220,7 +220,7 @@ namespace genericfunctions
                 {
                     if (Conversion.Val(Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index) > 0)
                     {
-                        lnErrorFound = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.GetString(22458), 0) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrorFound);
                     }
                 }
 

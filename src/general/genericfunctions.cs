@@ -269,7 +269,7 @@ namespace genericfunctions
                     bool temp1 = System.Text.RegularExpressions.Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index > 0;
                     if ((temp1 == true))
                     {
-                        lnLineNo = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.GetString(22458), 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineNo);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error Detail : " + ex.Message + System.Environment.NewLine + " Error In " + System.Reflection.MethodBase.GetCurrentMethod().Name + " In Line Number" + lnLineNo;
