@@ -256,8 +256,8 @@ namespace genericfunctions
                 lcSqlStatement = lcSqlStatement + " ,'' panelmore_clickdet";
                 lcSqlStatement = lcSqlStatement + " ,'' paneldownload_clickdet";
                 lcSqlStatement = lcSqlStatement + " ,'' panelview_clickdet";
-                lcSqlStatement = lcSqlStatement + " ,0 monthdays none ";
-                lcSqlStatement = lcSqlStatement + " , 0 remove_clicks none ";
+                lcSqlStatement = lcSqlStatement + " ,0 monthdays ";
+                lcSqlStatement = lcSqlStatement + " , 0 remove_clicks ";
                 lcSqlStatement = lcSqlStatement + " FROM ";
                 lcSqlStatement = lcSqlStatement + "ucidatabase" + loLdcommon.gcFirmnumber + ".customized_research_report cr ";
                 lcSqlStatement = lcSqlStatement + ", (SELECT ";
