@@ -112,7 +112,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null;
             }
@@ -213,7 +213,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null;
             }
