@@ -68,6 +68,8 @@ namespace genericfunctions.Tests
             string lcName = new genfunction().getResearchdetdownload(moDb.Session(), "INFY", "R1", lcFolder);
 
             Assert.StartsWith("INFY\\", lcName);
+            Assert.EndsWith("\\R1.pdf", lcName);
+            Assert.DoesNotContain(":", lcName);
             Assert.Equal(new byte[] { 0x0a, 0x0b, 0x0c }, File.ReadAllBytes(Path.Combine(lcFolder, lcName)));
 
             var loSession = moDb.Session();
@@ -129,6 +131,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Trading_call_jobs_on_a_closed_connection_after_a_cleared_adapter_give_null_and_the_message()
+        {
+            var loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().getTradingcalldetails(loSession));
+            Assert.StartsWith("Database connection not established", loSession.gcErrormessage);
+
+            loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().getTradingcalldetdownload(loSession, "TCS", "102", DatabaseFixture.NewFolder()));
+            Assert.StartsWith("Database connection not established", loSession.gcErrormessage);
+        }
+
+        [Fact]
         public void Trading_call_document_is_written_with_its_document_type()
         {
             moDb.Execute("DELETE FROM rsrctradingcall.rs_document_upload_tbl;"
@@ -138,6 +154,7 @@ namespace genericfunctions.Tests
 
             Assert.StartsWith("TCS_", lcFile);
             Assert.EndsWith(".pdf", lcFile);
+            Assert.DoesNotContain(":", lcFile);
             Assert.Equal(new byte[] { 1, 2 }, File.ReadAllBytes(Path.Combine(lcFolder, lcFile)));
 
             var loSession = moDb.Session();

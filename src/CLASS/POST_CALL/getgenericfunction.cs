@@ -165,7 +165,7 @@ namespace genericfunctions
                     dtblTradingcallreport?.Dispose(); dtblTradingcallreport = null;
                     return null;
                 }
-                lcfile = tcScripcode.Trim() + "_" + System.DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss") + "." + System.Convert.ToString(dtblTradingcallreport.Rows[0]["DOCUMENTTYPE"]).Trim();
+                lcfile = tcScripcode.Trim() + "_" + System.DateTime.Now.ToString("dd-MMM-yyyy hhmmss") + "." + System.Convert.ToString(dtblTradingcallreport.Rows[0]["DOCUMENTTYPE"]).Trim();
                 if (lcfile.IndexOfAny(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) >= 0)
                 {
                     loLdcommon.gcErrormessage = "Invalid file name. ";
