@@ -714,7 +714,7 @@ namespace genericfunctions
                 }
 
                 //Request to save the file in folder
-                string lcFileName = tcScripcode.Trim() + "\\"+ DateTime.Now.ToString("dd-MM-yyyyHH:mm:ss:ff") +"\\" + Convert.ToString(loTable.Rows[0]["pdf_document_file"]).Trim();
+                string lcFileName = tcScripcode.Trim() + "\\"+ DateTime.Now.ToString("dd-MM-yyyyHHmmssff") +"\\" + tcResearchId.Trim() + ".pdf";
 
                 //File path to store the file in the server
                 if (!IsInsideFolder(tcFilepath, tcFilepath + Path.DirectorySeparatorChar + lcFileName))
@@ -725,6 +725,7 @@ namespace genericfunctions
                     return null;
                 }
 
+                Directory.CreateDirectory(Path.GetDirectoryName(tcFilepath + Path.DirectorySeparatorChar + lcFileName));
                 FileStream loFileStream = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcFileName, FileMode.Create, FileAccess.ReadWrite);
                 byte[] data = (byte[])loTable.Rows[0]["pdf_document_file"];
                 loFileStream.Write(data, 0, data.Length);
