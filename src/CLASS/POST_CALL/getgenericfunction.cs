@@ -96,7 +96,7 @@ namespace genericfunctions
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        liMethodLineNumber = Convert.ToInt32(loDotNetException.StackTrace.Substring(loDotNetException.StackTrace.IndexOf(@":line ", 0) + 6));
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out liMethodLineNumber);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"
@@ -197,7 +197,7 @@ namespace genericfunctions
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        liMethodLineNumber = Convert.ToInt32(loDotNetException.StackTrace.Substring(loDotNetException.StackTrace.IndexOf(@":line ", 0) + 6));
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out liMethodLineNumber);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"

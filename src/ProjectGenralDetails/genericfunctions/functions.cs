@@ -70,7 +70,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
@@ -171,7 +171,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
@@ -645,7 +645,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
@@ -747,7 +747,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
