@@ -96,7 +96,7 @@ namespace genericfunctions
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        liMethodLineNumber = Convert.ToInt32(loDotNetException.StackTrace.Substring(loDotNetException.StackTrace.IndexOf(@":line ", 0) + 6));
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out liMethodLineNumber);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"
@@ -112,7 +112,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null;
             }
@@ -165,7 +165,7 @@ namespace genericfunctions
                     dtblTradingcallreport?.Dispose(); dtblTradingcallreport = null;
                     return null;
                 }
-                lcfile = tcScripcode.Trim() + "_" + System.DateTime.Now.ToString("dd-MMM-yyyy hh:mm:ss") + "." + System.Convert.ToString(dtblTradingcallreport.Rows[0]["DOCUMENTTYPE"]).Trim();
+                lcfile = tcScripcode.Trim() + "_" + System.DateTime.Now.ToString("dd-MMM-yyyy hhmmss") + "." + System.Convert.ToString(dtblTradingcallreport.Rows[0]["DOCUMENTTYPE"]).Trim();
                 if (lcfile.IndexOfAny(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) >= 0)
                 {
                     loLdcommon.gcErrormessage = "Invalid file name. ";
@@ -197,7 +197,7 @@ namespace genericfunctions
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        liMethodLineNumber = Convert.ToInt32(loDotNetException.StackTrace.Substring(loDotNetException.StackTrace.IndexOf(@":line ", 0) + 6));
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out liMethodLineNumber);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"
@@ -213,7 +213,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose(); loLdcommon.gcConn = null;
             }

@@ -70,7 +70,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
@@ -171,7 +171,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
@@ -256,8 +256,8 @@ namespace genericfunctions
                 lcSqlStatement = lcSqlStatement + " ,'' panelmore_clickdet";
                 lcSqlStatement = lcSqlStatement + " ,'' paneldownload_clickdet";
                 lcSqlStatement = lcSqlStatement + " ,'' panelview_clickdet";
-                lcSqlStatement = lcSqlStatement + " ,0 monthdays none ";
-                lcSqlStatement = lcSqlStatement + " , 0 remove_clicks none ";
+                lcSqlStatement = lcSqlStatement + " ,0 monthdays ";
+                lcSqlStatement = lcSqlStatement + " , 0 remove_clicks ";
                 lcSqlStatement = lcSqlStatement + " FROM ";
                 lcSqlStatement = lcSqlStatement + "ucidatabase" + loLdcommon.gcFirmnumber + ".customized_research_report cr ";
                 lcSqlStatement = lcSqlStatement + ", (SELECT ";
@@ -645,7 +645,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
@@ -714,7 +714,7 @@ namespace genericfunctions
                 }
 
                 //Request to save the file in folder
-                string lcFileName = tcScripcode.Trim() + "\\"+ DateTime.Now.ToString("dd-MM-yyyyHH:mm:ss:ff") +"\\" + Convert.ToString(loTable.Rows[0]["pdf_document_file"]).Trim();
+                string lcFileName = tcScripcode.Trim() + "\\"+ DateTime.Now.ToString("dd-MM-yyyyHHmmssff") +"\\" + tcResearchId.Trim() + ".pdf";
 
                 //File path to store the file in the server
                 if (!IsInsideFolder(tcFilepath, tcFilepath + Path.DirectorySeparatorChar + lcFileName))
@@ -725,6 +725,7 @@ namespace genericfunctions
                     return null;
                 }
 
+                Directory.CreateDirectory(Path.GetDirectoryName(tcFilepath + Path.DirectorySeparatorChar + lcFileName));
                 FileStream loFileStream = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcFileName, FileMode.Create, FileAccess.ReadWrite);
                 byte[] data = (byte[])loTable.Rows[0]["pdf_document_file"];
                 loFileStream.Write(data, 0, data.Length);
@@ -746,7 +747,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(oException.StackTrace, @":line\s\d+$"))
                 {
                     if (Regex.Match(oException.StackTrace, @":line\s\d+$").Index > 0)
-                        ln_linenumber = Convert.ToInt32(oException.StackTrace.Substring(oException.StackTrace.IndexOf(@":line", 0) + 6));
+                        int.TryParse(Regex.Match(oException.StackTrace, @":line (\d+)").Groups[1].Value, out ln_linenumber);
                 }
 
                 loLdcommon.gcErrormessage = " Message :" + oException.Message + Environment.NewLine + " Line Number : " + MethodBase.GetCurrentMethod().Name + " - " + ln_linenumber.ToString();
