@@ -146,7 +146,7 @@ namespace genericfunctions
                             lcSql += "MTFValueFactor,MTFValueFactorSeqno";
                             lcSql += ") values (";
 
-                            lcSql += "1,to_date(SYSDATE,'dd/mm/yyyy hh:mi am'),";
+                            lcSql += "1,SYSDATE,";
                             lcSql += loLdcommon.gcFirmnumber + ",";
                             lcSql += ":d101,";
                             lcSql += ":d102";

@@ -110,7 +110,7 @@ namespace genericfunctions
                     lnRate.Add(Convert.ToDouble(dt.Rows[i]["rate"]));
                     lnVatper.Add(Convert.ToInt32(dt.Rows[i][StringTable.GetString(600456)]));
                     lcstrtype.Add(Convert.ToString(dt.Rows[i][StringTable.GetString(600481)]));
-                    lnRate_bf.Add(Convert.ToInt32(dt.Rows[i]["csttax"]));
+                    lnRate_bf.Add(Convert.ToDouble(dt.Rows[i]["csttax"]));
                     lnDiscount.Add(Convert.ToDouble(dt.Rows[i][StringTable.GetString(600535)]));
                     lnNetvalue.Add(Convert.ToDouble(dt.Rows[i][StringTable.GetString(600572)]));
                 }
@@ -272,7 +272,7 @@ namespace genericfunctions
             finally
             {
 
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

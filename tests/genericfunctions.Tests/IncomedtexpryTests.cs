@@ -66,8 +66,7 @@ namespace genericfunctions.Tests
         public void Incomedtexpry_with_previous_year_adds_the_history_and_takes_the_latest_declaration()
         {
             Incomedetails();
-            // the region and zone lists are built by the job but its SQL does not apply them
-            DataTable loTable = Expiry(moDb.Session(), 1, "[QUOTE]R2[QUOTE]", "[QUOTE]Z2[QUOTE]");
+            DataTable loTable = Expiry(moDb.Session(), 1);
 
             Assert.Equal(new[] { "C4", "C2", "C1", "C5" }, Clients(loTable));
             Assert.Equal((300000m, "EXPIRED"), ((decimal)loTable.Rows[0]["INCOMEAMOUNT"], (string)loTable.Rows[0]["EXPIRYSTATUS"]));
@@ -82,6 +81,29 @@ namespace genericfunctions.Tests
             Assert.Equal(new[] { "FAMILY AND DEALER", "FAMILY", "FAMILY AND DEALER" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["EXPIRYSOURCE"]).ToArray());
 
             Assert.Equal(new[] { "C5" }, Clients(Expiry(Branch("SUBHO", "PUNE"))));
+        }
+
+        [Fact]
+        public void Incomedtexpry_keeps_to_the_branches_regions_and_zones_chosen()
+        {
+            Incomedetails();
+            Assert.Equal(new[] { "C5" }, Clients(Expiry(moDb.Session(), 1, "[QUOTE]R2[QUOTE]", "[QUOTE]Z2[QUOTE]")));
+            Assert.Equal(new[] { "C2", "C1" }, Clients(Expiry(moDb.Session(), 0, null, "[QUOTE]Z1[QUOTE]")));
+            Assert.Equal(new[] { "C5" }, Clients(new genfunction().getIncomedtexprydetails(mdMay31, 1, moDb.Session(), 0, "[QUOTE]B102[QUOTE]", 1, null, 1, null, 30, 0)));
+        }
+
+        [Fact]
+        public void Incomedtexpry_for_a_sub_ho_login_whose_lists_have_no_empty_entry()
+        {
+            Incomedetails();
+            var loSession = Branch("SUBHO", "PUNE");
+            loSession.gaSubbranchho = new[] { "PUNE" };
+            Assert.Equal(new[] { "C5" }, Clients(Expiry(loSession)));
+
+            loSession = Branch("SUBHO", "PUNE");
+            loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchcode = new[] { "PUNE" };
+            Assert.Equal(new[] { "C5" }, Clients(Expiry(loSession)));
         }
 
         [Fact]

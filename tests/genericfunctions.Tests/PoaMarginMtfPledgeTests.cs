@@ -52,6 +52,19 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void UpdatePoaMarginshortfall_and_OTPNonConfSqOffsave_without_an_open_connection_say_so()
+        {
+            var loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().UpdatePoaMarginshortfall(loSession, DateTime.Today, "in.txt"));
+            Assert.Equal("No connection", loSession.gcErrormessage);
+            loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().OTPNonConfSqOffsave(loSession, "in.xml", "", "E", DateTime.Today, 11, "NSE", "MARGIN", "07", 5, "C"));
+            Assert.Equal("No connection", loSession.gcErrormessage);
+        }
+
+        [Fact]
         public void impMTFvalfactor_loads_the_factors_of_the_firm_and_clears_the_upload_flag()
         {
             moDb.Execute("DELETE FROM mtf_factor_mst");
@@ -90,6 +103,15 @@ namespace genericfunctions.Tests
             string lcDate = new genfunction().getPledgeExecutiondt(moDb.Session());
 
             Assert.Equal(DateTime.Today.AddDays(-1).AddYears(2).ToString("dd/MM/yyyy"), lcDate);
+        }
+
+        [Fact]
+        public void getPledgeExecutiondt_gives_the_later_execution_date_when_it_comes_first()
+        {
+            moDb.Execute("DELETE FROM firmlakh.loantypemaster; DELETE FROM firmlakh.others;"
+                + "INSERT INTO firmlakh.loantypemaster VALUES ('1','2024-2025','tn','SH','Shares');"
+                + "INSERT INTO firmlakh.others VALUES ('SH','tn','PLEDGE_EXECUTE_DT','3','2024-06-01'), ('SH','tn','PLEDGE_EXECUTE_DT','1','2024-04-01')");
+            Assert.Equal(DateTime.Today.AddDays(-1).AddYears(3).ToString("dd/MM/yyyy"), new genfunction().getPledgeExecutiondt(moDb.Session()));
         }
 
         [Fact]
@@ -152,6 +174,24 @@ namespace genericfunctions.Tests
             loSession.gnSubho = 1;
             loSession.gaSubbranchho = new[] { "D101", "D103", "" };
             Assert.Equal("L1", Codes(new genfunction().getreferral(loSession, "")));
+        }
+
+        [Fact]
+        public void getreferral_for_a_sub_ho_login_whose_lists_have_no_empty_entry_or_a_family_filter()
+        {
+            Referrals();
+            var loSession = moDb.Session();
+            loSession.gcBranchid = loSession.gcBranchcode = "D100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "D101", "D103" };
+            Assert.Equal("L1", Codes(new genfunction().getreferral(loSession, "")));
+
+            loSession = moDb.Session();
+            loSession.gcBranchid = loSession.gcBranchcode = "D100";
+            loSession.gnSubho = loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchho = new[] { "D101", "D102", "" };
+            loSession.gaSubbranchcode = new[] { "D102", "" };
+            Assert.Equal("L2,L3", Codes(new genfunction().getreferral(loSession, "")));
         }
 
         [Fact]
@@ -236,6 +276,25 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void updatepoanonpoastock_keeps_the_fraction_of_the_rate_bf()
+        {
+            moDb.Execute("DELETE FROM poa_stock; DELETE FROM nonpoa_stock");
+            object[] laLine = PoaLine("C1", "R1", "INE001", 3, 10);
+            laLine[14] = 90.25;
+            Assert.Equal("OK:", new genfunction().updatepoanonpoastock(moDb.Session(), PoaXml(true, laLine), "Y", new DateTime(2024, 6, 3)));
+            Assert.Equal(90.25m, moDb.Scalar("SELECT rate_bf FROM poa_stock"));
+        }
+
+        [Fact]
+        public void updatepoanonpoastock_without_an_open_connection_says_so()
+        {
+            var loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().updatepoanonpoastock(loSession, "poa.xml", "Y", DateTime.Today));
+            Assert.Equal("Connection Not Open", loSession.gcErrormessage);
+        }
+
+        [Fact]
         public void updatepoanonpoastock_says_when_the_file_is_missing()
         {
             var loSession = moDb.Session();
@@ -294,6 +353,25 @@ namespace genericfunctions.Tests
             loSession.gnSubho = loSession.gnFamilyfilter = 1;
             loSession.gaSubbranchcode = new[] { "B3", "B2", "" };
             Assert.Equal("C1:R1|C1:R4|C2:R5", Stock(new genfunction().getpoanonpoastock(loSession, "", "", "", "Y", new DateTime(2024, 6, 3), 1)));
+        }
+
+        [Fact]
+        public void getpoanonpoastock_for_a_sub_ho_login_whose_list_has_no_empty_entry_or_no_entry()
+        {
+            PoaStock();
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "H01";
+            loSession.gnSubho = loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchcode = new[] { "B3" };
+            Assert.Equal("C1:R1|C1:R4", Stock(new genfunction().getpoanonpoastock(loSession, "", "", "", "Y", new DateTime(2024, 6, 3), 1)));
+
+            loSession = moDb.Session();
+            loSession.gcBranchid = "H01";
+            loSession.gnSubho = loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchcode = new string[0];
+            Assert.Null(new genfunction().getpoanonpoastock(loSession, "", "", "", "Y", new DateTime(2024, 6, 3), 1));
+            Assert.StartsWith("System Exception :-", loSession.gcErrormessage);
+            Assert.Null(loSession.gcConn);
         }
 
         [Fact]

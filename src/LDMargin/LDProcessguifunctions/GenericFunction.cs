@@ -169,7 +169,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(ex.StackTrace, @":line \d+$"))
                 {
                     if (Regex.Match(ex.StackTrace, @":line \d+$").Index > 0)
-                        lnErrorLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrorLineNumber);
                 }
                 loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "System error in " + MethodBase.GetCurrentMethod().Name + " at line " + lnErrorLineNumber;
 
@@ -184,7 +184,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
@@ -444,7 +444,7 @@ namespace genericfunctions
                 {
                     if (Conversion.Val(Regex.Match(ex.StackTrace, @":line \d+$").Index) > 0)
 
-                        lnErrorLineNumber = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrorLineNumber);
 
                 }
                 loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "System error in " + MethodBase.GetCurrentMethod().Name + " at line " + lnErrorLineNumber;
@@ -458,7 +458,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

@@ -95,6 +95,10 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcMergefilter += ")";
+                                }
                             }
                         }
                     }
@@ -282,7 +286,7 @@ namespace genericfunctions
                     if (System.Text.RegularExpressions.Regex.Match(loExec.StackTrace, ".cs").Index > 0)
                     {
                         //Gets the line number which generated the err0r
-                        lncontrolline = Convert.ToInt32(loExec.StackTrace.Substring(loExec.StackTrace.IndexOf("cs:line ", 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(loExec.StackTrace, @":line (\d+)").Groups[1].Value, out lncontrolline);
                     }
                 }
                 loLdcommon.gcErrormessage = "System Exception :-" + loExec.Message + Environment.NewLine + "Function Name :-"

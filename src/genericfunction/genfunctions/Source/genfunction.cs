@@ -54,7 +54,7 @@ namespace genericfunctions
                     }
                     else
                     {
-                        lsgetpledgeExecutiondt = getpledgeExecutiondealday.Rows[1]["LSEXECUTEDATE"].ToString();
+                        lsgetpledgeExecutiondt = getpledgeExecutiondealday.Rows[0]["LSEXECUTEDATE"].ToString();
                     }
                 }
                 else
@@ -71,7 +71,7 @@ namespace genericfunctions
                 int lnlinenumber = 0;
                 if (Regex.IsMatch(lopax.StackTrace, @":line "))
                     if (Regex.Match(lopax.StackTrace, @":line ").Index > 0)
-                        lnlinenumber = Convert.ToInt32(lopax.StackTrace.Substring(lopax.StackTrace.IndexOf(":line ", 0) + 6));
+                        int.TryParse(Regex.Match(lopax.StackTrace, @":line (\d+)").Groups[1].Value, out lnlinenumber);
                 loLdcommon.gcErrormessage = " Oops. Something I did wasn't good, please take a screenshot" + lopax.Message + System.Environment.NewLine +
                                                 "Please login again.If you are working with nephrite, Please logout then login again -> LDCORE." + MethodBase.GetCurrentMethod().Name + "() at line no " + lnlinenumber.ToString();
                 loLdcommon.WriteToErrorLog("getpledgeExecutiondealday()", lopax.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSpName);
@@ -123,11 +123,13 @@ namespace genericfunctions
                                     else
                                     { lsSubbranchobq = lsSubbranchobq + ")"; break; }
                                 }
+                                else
+                                { lsSubbranchobq = lsSubbranchobq + ")"; }
                             }
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 lnLoop = 0;
-                                lsSubbranchobq = lsSubbranchobq + "(";
+                                lsSubbranchobq = lsSubbranchobq + " and lld.BRANCH_CODE IN (";
                                 for (lnLoop = 0; lnLoop <= loLdcommon.gaSubbranchcode.Length - 1; lnLoop++)
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
@@ -152,6 +154,8 @@ namespace genericfunctions
                                         else
                                         { lsSubbranchobq = lsSubbranchobq + ")"; break; }
                                     }
+                                    else
+                                    { lsSubbranchobq = lsSubbranchobq + ")"; }
                                 }
                             }
                         }
@@ -215,7 +219,7 @@ namespace genericfunctions
                 int lnlinenumber = 0;
                 if (Regex.IsMatch(lopax.StackTrace, @":line "))
                     if (Regex.Match(lopax.StackTrace, @":line ").Index > 0)
-                        lnlinenumber = Convert.ToInt32(lopax.StackTrace.Substring(lopax.StackTrace.IndexOf(":line ", 0) + 6));
+                        int.TryParse(Regex.Match(lopax.StackTrace, @":line (\d+)").Groups[1].Value, out lnlinenumber);
                 loLdcommon.gcErrormessage = " Oops. Something I did wasn't good, please take a screenshot" + lopax.Message + System.Environment.NewLine +
                                                 "Please login again.If you are working with nephrite, Please logout then login again -> LDCORE." + MethodBase.GetCurrentMethod().Name + "() at line no " + lnlinenumber.ToString();
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, lopax.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "getreferral", lcSpName);

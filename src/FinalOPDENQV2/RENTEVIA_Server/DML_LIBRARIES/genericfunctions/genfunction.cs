@@ -99,6 +99,12 @@ using Microsoft.VisualBasic;
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcBranchfilter += "))";
+                                    lcfamilyfilter += "))";
+                                    lcdealerfilter += "))";
+                                }
                             }
 
                             //adding Family filter
@@ -149,6 +155,10 @@ using Microsoft.VisualBasic;
                                             lcBranchfilter += "))";
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcBranchfilter += "))";
                                     }
                                 }
                             }
@@ -448,6 +458,7 @@ using Microsoft.VisualBasic;
                 lcsql += " FROM EXPIRY E";
                 lcsql += " LEFT JOIN FAMCNT FC ON FC.FAMILYCODE = E.FAMILYCODE";
                 lcsql += " LEFT JOIN DEALCNT DC ON DC.DEALERCODE = E.DEALERCODE";
+                lcsql = lcsql + " WHERE E.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'" + lcbranchfilter + lcregionfilter + lczonefilter;
                 lcsql += " ORDER BY E.BRANCHNAME, E.EXPIRYDATE, E.CLIENTCODE";
                 lcsql += "";
                 lcsql += "";
@@ -527,7 +538,7 @@ using Microsoft.VisualBasic;
                 {
                     if (Regex.Match(loEx.StackTrace, "line").Index > 0)
                     {
-                        lcLingNum = loEx.StackTrace.Substring(Regex.Match(loEx.StackTrace, "line").Index + 6);
+                        lcLingNum = Regex.Match(loEx.StackTrace, @":line (\d+)").Groups[1].Value;
                     }
                 }
 
