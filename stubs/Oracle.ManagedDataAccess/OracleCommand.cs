@@ -1,6 +1,7 @@
 // Stand-in for Oracle.ManagedDataAccess.Client.OracleCommand, not Oracle's code: the members genericfunctions
 // calls, run as NpgsqlCommands after OracleSql.Translate. Oracle's binds (:name, positional unless BindByName)
 // become $n parameters; ArrayBindCount runs the statement once for each element of the array values.
+// As Oracle, BindByName refuses a bound parameter that the statement does not name (ORA-01036).
 // A statement followed by an anonymous block (OracleSql.SplitBlock) runs, then the block.
 using System;
 using System.Collections.Generic;
@@ -114,6 +115,9 @@ namespace Oracle.ManagedDataAccess.Client
                     }
                     laPositions.Add(lnIndex);
                 }
+                foreach (OracleParameter loParam in laParams)
+                    if (BindByName && !laSeen.ContainsKey(loParam.ParameterName.TrimStart(':')))
+                        throw new OracleException(new NpgsqlException("ORA-01036: illegal variable name/number: " + loParam.ParameterName));
                 lcSql = OracleSql.Renumber(lcSql, laPositions);
             }
             return new Statement { Sql = lcSql, Block = lcBlock, Inputs = laInputs };

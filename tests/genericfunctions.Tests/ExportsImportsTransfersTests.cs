@@ -61,6 +61,25 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void ApdetailsExport_says_when_the_xml_file_is_missing_after_an_earlier_job()
+        {
+            var loSession = moDb.Session();
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().ApdetailsExport("/nonexistent/ap.xml", loSession, DatabaseFixture.NewFolder(), "PaymentExp", "NSE", "ORACLE", new LdAddon.ldclasslibrary()));
+            Assert.Equal("File '/nonexistent/ap.xml' you are trying to import does not exist ", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void getExchangeparameter_reads_a_parameter_of_every_exchange_without_the_exchange_clause()
+        {
+            ApRows();
+            var loSession = moDb.Session();
+            DataTable loTable = new LdAddon.ldclasslibrary().getExchangeparameter(0, 1, "GENRACC", "GENRACC", "ORACLE", "V", "NSE", "PaymentExp", loSession);
+            Assert.Equal("OK", loSession.gcErrormessage);
+            Assert.Equal("77,88", string.Join(",", loTable.Rows.Cast<DataRow>().Select(r => (string)r["EXCPARVAL"]).OrderBy(x => x)));
+        }
+
+        [Fact]
         public void BulkExport_writes_a_journal_line_for_each_debit_and_credit_of_the_c_transfers()
         {
             string lcXml = Xml("tsf_typ,glmast_id,description,ref_no,dr_amt:n,cr_amt:n,dr_amt_inr:n,cr_amt_inr:n",
@@ -78,6 +97,15 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void BulkExport_quotes_a_description_or_reference_holding_a_comma()
+        {
+            string lcXml = Xml("tsf_typ,glmast_id,description,ref_no,dr_amt:n,cr_amt:n,dr_amt_inr:n,cr_amt_inr:n",
+                new object[] { "C", "GL1", "Rent, June", "R1,R2", 100.0, 0.0, 8300.0, 0.0 });
+            string lcFile = new genfunction().BulkExport(lcXml, moDb.Session(), DatabaseFixture.NewFolder(), new DateTime(2024, 6, 3));
+            Assert.Equal(new[] { "GL1,GL1,\"Rent, June\",\"R1,R2\",GEN-JV,100,8300,03-Jun-2024" }, File.ReadAllLines(lcFile));
+        }
+
+        [Fact]
         public void BulkExport_writes_amounts_under_one()
         {
             string lcXml = Xml("tsf_typ,glmast_id,description,ref_no,dr_amt:n,cr_amt:n,dr_amt_inr:n,cr_amt_inr:n",
@@ -91,6 +119,10 @@ namespace genericfunctions.Tests
         public void BulkExport_says_when_the_xml_file_is_missing()
         {
             var loSession = moDb.Session();
+            Assert.Null(new genfunction().BulkExport("/nonexistent/bulk.xml", loSession, DatabaseFixture.NewFolder(), DateTime.Today));
+            Assert.Equal("BACKUP FILE SELECTED (/nonexistent/bulk.xml) NOT EXISTS FOR RETRIVAL ...", loSession.gcErrormessage);
+            loSession = moDb.Session();
+            loSession.moDataadapter = null;
             Assert.Null(new genfunction().BulkExport("/nonexistent/bulk.xml", loSession, DatabaseFixture.NewFolder(), DateTime.Today));
             Assert.Equal("BACKUP FILE SELECTED (/nonexistent/bulk.xml) NOT EXISTS FOR RETRIVAL ...", loSession.gcErrormessage);
         }
@@ -185,6 +217,19 @@ namespace genericfunctions.Tests
             Assert.Equal("No ITR AIS data found for the client(s)", loSession.gcErrormessage);
         }
 
+        [Fact]
+        public void FetchItrAisData_gives_a_branch_login_only_its_branch_clients()
+        {
+            moDb.Execute("DELETE FROM client_master; DELETE FROM itr_ais_download;"
+                + "INSERT INTO client_master (firmnumber, client_code, client_name, branch_num, pan_no) VALUES ('1','C1','One','B1','PAN1'), ('1','C2','Two','B2','PAN2')");
+            DataTable loTable = new genfunction().FetchItrAisData(new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), moDb.Branch("0101", "B1"), "C1,C2");
+            Assert.Equal(new[] { "C1" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+            var loSubho = moDb.Branch("0101", "B1", "B2");
+            loSubho.gaSubbranchho = new[] { "B2" };
+            loTable = new genfunction().FetchItrAisData(new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), loSubho, "C1,C2");
+            Assert.Equal(new[] { "C2" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+        }
+
         private const string mcRanges = "SELECT string_agg(lbound || '-' || ubound || ':' || ifarate, '|' ORDER BY lbound) FROM tbl_ldiclientmaster_valuationrange WHERE firmnumber = ";
 
         [Fact]
@@ -210,6 +255,15 @@ namespace genericfunctions.Tests
             var loSession = moDb.Session();
             Assert.Null(new genfunction().UpdateValuationRange("/nonexistent/range.xml", loSession, "ALL"));
             Assert.Equal("Ldiclientmaster_Valuationrange.xml File(/nonexistent/range.xml) Not Found", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void UpdateValuationRange_keeps_the_firm_ranges_when_the_file_cannot_be_read()
+        {
+            moDb.Execute("DELETE FROM tbl_ldiclientmaster_valuationrange; INSERT INTO tbl_ldiclientmaster_valuationrange (firmnumber, lbound, ubound, ifarate) VALUES ('1',0,1000,1)");
+            string lcXml = Xml("LBOUND:n,UBOUND:n", new object[] { 0.0, 1.0 });
+            Assert.Null(new genfunction().UpdateValuationRange(lcXml, moDb.Session(), "ALL"));
+            Assert.Equal("0.00-1000.00:1.0000", moDb.Scalar(mcRanges + "'1'"));
         }
 
         private void NeatClients()
@@ -272,6 +326,25 @@ namespace genericfunctions.Tests
             NeatClients();
             Neat(moDb.Session(), 1, "", "ALL", DatabaseFixture.NewFolder(), out DataTable loClients, 0, 1, "");
             Assert.Equal("C1,C2,C3,C5,C6", Codes(loClients));
+        }
+
+        [Fact]
+        public void Neatregistrationexport_finds_a_client_id_holding_a_quote()
+        {
+            NeatClients();
+            moDb.Execute("UPDATE clients SET cclientid = 'O''B2' WHERE cclientcode = 'C2'");
+            Neat(moDb.Session(), 0, "O'B2", "ALL", DatabaseFixture.NewFolder(), out DataTable loClients);
+            Assert.Equal("C2", Codes(loClients));
+        }
+
+        [Fact]
+        public void Neatregistrationexport_says_when_the_folder_cannot_be_made_after_an_earlier_job()
+        {
+            string lcFolder = Path.Combine(DatabaseFixture.WriteFile("x"), "sub");
+            var loSession = moDb.Session();
+            loSession.moDataadapter = null;
+            Assert.Null(Neat(loSession, 1, "", "ALL", lcFolder, out DataTable loClients));
+            Assert.Equal("Error trying to create Directory - " + lcFolder + " - Check user permissions.", loSession.gcErrormessage);
         }
 
         [Fact]

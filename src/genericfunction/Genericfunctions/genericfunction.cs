@@ -179,7 +179,6 @@ namespace genericfunctions
                     NStatus.Value = loStatus.ToArray();
                     OracleParameter pId = loCommand.Parameters.Add(id);
                     OracleParameter pSeries = loCommand.Parameters.Add(Series);
-                    OracleParameter pNStatus = loCommand.Parameters.Add(NStatus);
                     loCommand.Parameters.Add("vFirm", OracleDbType.Char).Value = Enumerable.Repeat(Convert.ToString(loLdcommon.gcFirmnumber), loSeries.Count).ToArray();
                     loCommand.Parameters.Add("vExchange", OracleDbType.Char).Value = Enumerable.Repeat(tcExchange, loSeries.Count).ToArray();
                     loCommand.ExecuteNonQuery();
@@ -225,7 +224,7 @@ namespace genericfunctions
                 var liDupIndex = 0;
                 if (IsMatch(loEx.StackTrace, @":log=<\d+>"))
                     if (Match(loEx.StackTrace, @":log=<\d+>").Index > 0)
-                        liDupIndex = Convert.ToInt32(loEx.StackTrace.Substring(loEx.StackTrace.IndexOf(@":log=<", 0) + 6));
+                        int.TryParse(Match(loEx.StackTrace, @":log=<(\d+)>").Groups[1].Value, out liDupIndex);
                 loLdcommon.gcErrormessage = "Error : " + loEx.Message + Environment.NewLine + "At : " + GetCurrentMethod().Name + " : " + liDupIndex.ToString();
                 loLdcommon.WriteToErrorLog(GetCurrentMethod().Name, loEx.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, "");
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
