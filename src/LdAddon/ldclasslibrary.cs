@@ -36,7 +36,8 @@ namespace LdAddon
                     loCommand.BindByName = true;
                     loCommand.Parameters.Add(new OracleParameter("FIRMNUMBER", loLdcommon.gcFirmnumber));
                     loCommand.Parameters.Add(new OracleParameter("EXCPARCOD", tcSelect.Trim()));
-                    loCommand.Parameters.Add(new OracleParameter("EXCHANGE_CODE", (tcExchangecode ?? string.Empty).Trim()));
+                    if (tnWhereclauses == 1)
+                        loCommand.Parameters.Add(new OracleParameter("EXCHANGE_CODE", (tcExchangecode ?? string.Empty).Trim()));
                 }
                 return Read(loCommand, loResult, "Exchange parameter " + (string.IsNullOrWhiteSpace(tcAccessname) ? "" : tcAccessname.Trim() + " ")
                     + "not defined for exchange " + tcExchangecode + " (" + tcExchangeoperation + ")", loLdcommon);
@@ -86,6 +87,7 @@ namespace LdAddon
         // Fills toResult from toCommand; gcErrormessage is "OK", or tcMissing when no row came back.
         private static DataTable Read(OracleCommand toCommand, DataTable toResult, string tcMissing, Ldcommon.ldclasslibrary loLdcommon)
         {
+            using (toCommand)
             using (OracleDataAdapter loAdapter = new OracleDataAdapter(toCommand))
             {
                 loAdapter.Fill(toResult);

@@ -100,7 +100,7 @@ namespace Ldcommon
             string lcSql = "SELECT STOCK_EXCHANGE_CODE FROM STOCK_EXCHANGE_CODE WHERE FIRMNUMBER = :FIRMNUMBER AND EXCHANGE_OPERATION = :EXCHANGE_OPERATION";
             try
             {
-                OracleCommand loCommand = new OracleCommand(lcSql, gcConn);
+                using OracleCommand loCommand = new OracleCommand(lcSql, gcConn);
                 loCommand.Parameters.Add(new OracleParameter("FIRMNUMBER", gcFirmnumber));
                 loCommand.Parameters.Add(new OracleParameter("EXCHANGE_OPERATION", (tcExchangeoperation ?? string.Empty).Trim()));
                 object loCode = loCommand.ExecuteScalar();
@@ -131,7 +131,7 @@ namespace Ldcommon
                          + " :TOTALRECORDS, :PROCESSEDRECORDS, :FILESIZE, :FILEDATETIME, :REJECTEDRECORDS, :DUPLICATERECORDS, SYSDATE)";
             try
             {
-                OracleCommand loCommand = new OracleCommand(lcSql, gcConn);
+                using OracleCommand loCommand = new OracleCommand(lcSql, gcConn);
                 loCommand.Parameters.Add(new OracleParameter("FIRMNUMBER", gcFirmnumber));
                 loCommand.Parameters.Add(new OracleParameter("USERID", gcUserid));
                 loCommand.Parameters.Add(new OracleParameter("TRANSACTIONDATE", tdTransactiondate.Date));
