@@ -180,7 +180,7 @@ namespace genericfunctions
 				if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @":\bline\s\d+$"))
 				{
 					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":\bline\s\d+$").Index > 0)
-						errorcode = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6).Trim());
+						int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out errorcode);
 				}
 				loLdcommon.gcErrormessage = "Failed at " + ex.Message + System.Environment.NewLine + "with StackTrace Error " +
 				MethodInfo.GetCurrentMethod().Name + " And Errorcode " + errorcode.ToString();
@@ -194,7 +194,7 @@ namespace genericfunctions
 			}
 			finally
 			{
-				loLdcommon.moDataadapter.Dispose();
+				loLdcommon.moDataadapter?.Dispose();
 				loLdcommon.moDataadapter = null;
 				loLdcommon.gcConn.Dispose();
 				loLdcommon.gcConn = null;
