@@ -42,6 +42,8 @@ namespace genericfunctions
          string lcFilter = string.Empty;
          string lcFilter2 = string.Empty;
          string lcFirmfilter = string.Empty;
+         string[] laFirms = new string[0];
+         string lcFirmbinds = string.Empty;
          string lcPath;
          string lcPath2;
          string lcPath3;
@@ -64,7 +66,7 @@ namespace genericfunctions
          {          
             if (tnEntireclients == 0)
             {
-               lcFilter = " AND CLIENTS.CCLIENTID IN( '" + tcClientcode.Trim() + "')";
+               lcFilter = " AND CLIENTS.CCLIENTID IN( :CCLIENTID)";
             }
 
             // time sensitive selection
@@ -138,8 +140,13 @@ namespace genericfunctions
 
             if (!string.IsNullOrEmpty(tcFirmfilter.Trim()))
             {
-               lcFirmfilter = lcFirmfilter + " AND CLIENTS.CFIRMNUMBER NOT IN ( " + tcFirmfilter.Replace(",", "','")  + ")";
-               lcFilter2 = lcFilter2 + " AND NU_COMPANY.CFIRMNUMBER NOT IN ( " + tcFirmfilter.Replace(",", "','80") + ")";
+               laFirms = tcFirmfilter.Trim().Trim('\'').Split(',');
+               for (lnCount = 0; lnCount <= laFirms.Length - 1; lnCount++)
+               {
+                  lcFirmbinds = lcFirmbinds + (lnCount == 0 ? ":FIRM0" : ", :FIRM" + lnCount);
+               }
+               lcFirmfilter = lcFirmfilter + " AND CLIENTS.CFIRMNUMBER NOT IN ( " + lcFirmbinds  + ")";
+               lcFilter2 = lcFilter2 + " AND NU_COMPANY.CFIRMNUMBER NOT IN ( " + lcFirmbinds + ")";
             }
             //--------------------------------------------------------------------------------
             lcSqlcommand = string.Empty;
@@ -220,7 +227,7 @@ namespace genericfunctions
                lcSqlcommand = lcSqlcommand + StringTable.GetString(506847);
             }
 
-            lcSqlcommand = lcSqlcommand + (string.IsNullOrEmpty(tcFirmfilter.Trim()) ? "))" : StringTable.GetString(506987) + tcFirmfilter.Replace(",", StringTable.GetString(507060)) + ")");
+            lcSqlcommand = lcSqlcommand + (string.IsNullOrEmpty(tcFirmfilter.Trim()) ? "))" : StringTable.GetString(506987) + lcFirmbinds + ")");
 
             if (tnExportactiveclients == 1)
             {
@@ -231,6 +238,15 @@ namespace genericfunctions
             lcSqlcommand = lcSqlcommand + StringTable.GetString(507231) + lcFilter;
 
             loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
+            loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+            if (tnEntireclients == 0)
+            {
+               loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("CCLIENTID", tcClientcode.Trim()));
+            }
+            for (lnCount = 0; lnCount <= laFirms.Length - 1; lnCount++)
+            {
+               loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("FIRM" + lnCount, laFirms[lnCount]));
+            }
 
             loLdcommon.moDataadapter.Fill(tblNeatclient);
 
@@ -379,7 +395,7 @@ namespace genericfunctions
          }
          finally
          {
-            loLdcommon.moDataadapter.Dispose();
+            loLdcommon.moDataadapter?.Dispose();
             loLdcommon.moDataadapter = null;
             loLdcommon.gcConn.Dispose();
             loLdcommon.gcConn = null;
