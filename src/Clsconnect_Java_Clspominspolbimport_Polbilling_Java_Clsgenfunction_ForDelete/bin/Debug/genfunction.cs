@@ -70,7 +70,7 @@ namespace genericfunctions
 							//Branch Current
 							for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
 							{
-								lcStrBranch = lcStrBranch + "   A.BRANCHCODE = '" + loLdcommon.gaSubbranchho[i] + "'";
+								lcStrBranch = lcStrBranch + "   A.BRANCH_NUM = '" + loLdcommon.gaSubbranchho[i] + "'";
 								
 								if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
 								{
@@ -84,6 +84,10 @@ namespace genericfunctions
 										break;
 									}
 								}
+								else
+								{
+									lcStrBranch = lcStrBranch + ")";
+								}
 							}
 
 							//Family Code, Branch From Tbl_Ldebranchbankconnect & Filter seleected Or Not
@@ -96,31 +100,31 @@ namespace genericfunctions
 								{
 									if (loLdcommon.gnFamilyfilter == 1)
 									{
-										lcStrBranch = lcStrBranch + " A.BRANCHCODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
+										lcStrBranch = lcStrBranch + " A.FAMILY_CODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
 									}
 									else if (loLdcommon.gnSubFamilyfilter == 1)
 									{
-										lcStrBranch = lcStrBranch + " A.MKTBRANCH = '" + loLdcommon.gaSubbranchcode[i] + "'";
+										lcStrBranch = lcStrBranch + " A.SUBFAMILY_CODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
 									}
 									else if (loLdcommon.gnDealerfilter == 1)
 									{
-										lcStrBranch = lcStrBranch + " A.DEALERCODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
+										lcStrBranch = lcStrBranch + " A.DEALER_CODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
 									}
 									else if (loLdcommon.gnCurDealerfilter == 1)
 									{
-										lcStrBranch = lcStrBranch + " A.OVERRIDEDEALER = '" + loLdcommon.gaSubbranchcode[i] + "'";
+										lcStrBranch = lcStrBranch + " A.CUR_DEALER_CODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
 									}
 									else if (loLdcommon.gnTeamleaderfilter == 1)
 									{
-										lcStrBranch = lcStrBranch + " A.TEAMLEADER = '" + loLdcommon.gaSubbranchcode[i] + "'";
+										lcStrBranch = lcStrBranch + " A.TEAM_LEADER = '" + loLdcommon.gaSubbranchcode[i] + "'";
 									}
 									else if (loLdcommon.gnIntroducerfilter == 1)
 									{
-										lcStrBranch = lcStrBranch + " A.INTRODUCERCODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
+										lcStrBranch = lcStrBranch + " A.INTRODUCER_CODE = '" + loLdcommon.gaSubbranchcode[i] + "'";
 									}
 									else// For Relationship and else condition
 									{
-										lcStrBranch = lcStrBranch + " A.RELATIONSHIP = '" + loLdcommon.gaSubbranchcode[i] + "'";
+										lcStrBranch = lcStrBranch + " A.RELATIONSHIP_ID = '" + loLdcommon.gaSubbranchcode[i] + "'";
 									}
 									
 									if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
@@ -135,12 +139,16 @@ namespace genericfunctions
 											break;
 										}
 									}
+									else
+									{
+										lcStrBranch = lcStrBranch + ")";
+									}
 								}
 							}
 						}
 						else
 						{
-							lcStrBranch = " And A.BRANCHCODE = '" + loLdcommon.gcBranchcode + "'";
+							lcStrBranch = " And A.BRANCH_NUM = '" + loLdcommon.gcBranchcode + "'";
 						}
 					}
 				}
@@ -170,7 +178,7 @@ namespace genericfunctions
 				}
 
 				lcSqlStatement = lcSqlStatement + StringTable.GetString(619267) + loLdcommon.gcFirmnumber + "'";
-				lcSqlStatement = lcSqlStatement + StringTable.GetString(619336);
+				lcSqlStatement = lcSqlStatement + StringTable.GetString(619336) + lcStrBranch;
 				lcSqlStatement = lcSqlStatement + StringTable.GetString(619409) + tcClientcode.Replace(StringTable.GetString(22622), StringTable.GetString(619472)) + StringTable.GetString(22666);
 
 				foreach (int lnLine in new int[] { 619515, 619550, 619621, 619682, 619755, 619941, 619978, 620079, 620178, 620368, 620526, 620672, 620749, 620921, 621024, 621200, 621289, 621439, 621532, 621784, 621885, 622004, 622119, 622224, 622376, 622552, 622762, 622813, 622920, 623070, 623268 })
@@ -307,10 +315,8 @@ namespace genericfunctions
                     moTransaction.ArrayBindCount = Convert.ToInt32("1");
                     moTransaction.Parameters.Add("BiFirmnumber", new string[] { loLdcommon.gcFirmnumber });
                     var lnRetVal1 = moTransaction.ExecuteNonQuery();
-                    lomytransaction.Commit();
                     moTransaction.Dispose();
                     moTransaction = null;
-                    lomytransaction = null;
                 }
 
                 //For Manual Upload Clicking Page Init And Upload & Auto Upload Windows OS 
@@ -329,8 +335,8 @@ namespace genericfunctions
                         moTransaction = loLdcommon.gcConn.CreateCommand();
                     }
 
-                    //txn
-                    lomytransaction = loLdcommon.gcConn.BeginTransaction();
+                    //txn (for ALL, the one the delete runs in)
+                    lomytransaction = lomytransaction ?? loLdcommon.gcConn.BeginTransaction();
                     moTransaction.Transaction = lomytransaction;
 
                     #region Get Values From XML File
@@ -389,7 +395,7 @@ namespace genericfunctions
                 {
                     if (Regex.Match(ex.StackTrace, ":line").Index > 0)
                     {
-                        ExTrace = Convert.ToInt32(ex.StackTrace.Substring((ex.StackTrace.IndexOf(":line", 0) + 6)));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out ExTrace);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error - " + ex.Message + Environment.NewLine + " Source : " + MethodBase.GetCurrentMethod().Name + " Column No : " + ExTrace.ToString();
