@@ -73,17 +73,19 @@ namespace genericfunctions
 				string filePath = Path.Combine(directoryPath, fileName);
 				streamWriter = new StreamWriter(filePath);
 				int rowIndex = 0;
+				// a description or reference holding a comma, quote or line break is quoted, as CSV reads it
+				string CsvField(object value) { string text = Convert.ToString(value); return text.IndexOfAny(new[] { ',', '"', '\r', '\n' }) < 0 ? text : "\"" + text.Replace("\"", "\"\"") + "\""; }
 				while (rowIndex < dataTable.Rows.Count)
 				{
 					if (Convert.ToString(dataTable.Rows[rowIndex]["tsf_typ"]).Trim() == "C")
 					{
 						if (Convert.ToDouble(dataTable.Rows[rowIndex]["dr_amt"]) > 0.0)
 						{
-							streamWriter.WriteLine(Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["description"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["ref_no"]) + ",GEN-JV," + Convert.ToDouble(dataTable.Rows[rowIndex]["dr_amt"]).ToString() + "," + Convert.ToDouble(dataTable.Rows[rowIndex][StringTable.GetString(386626)]).ToString() + "," + tdTransactiondate.ToString("dd-MMM-yyyy"));
+							streamWriter.WriteLine(Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + CsvField(dataTable.Rows[rowIndex]["description"]) + "," + CsvField(dataTable.Rows[rowIndex]["ref_no"]) + ",GEN-JV," + Convert.ToDouble(dataTable.Rows[rowIndex]["dr_amt"]).ToString() + "," + Convert.ToDouble(dataTable.Rows[rowIndex][StringTable.GetString(386626)]).ToString() + "," + tdTransactiondate.ToString("dd-MMM-yyyy"));
 						}
 						if (Convert.ToDouble(dataTable.Rows[rowIndex]["cr_amt"]) > 0.0)
 						{
-							streamWriter.WriteLine(Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["description"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["ref_no"]) + ",GEN-JV,0" + "," + Convert.ToDouble(dataTable.Rows[rowIndex]["cr_amt"]).ToString() + "," + Convert.ToDouble(dataTable.Rows[rowIndex][StringTable.GetString(386677)]).ToString() + "," + tdTransactiondate.ToString("dd-MMM-yyyy"));
+							streamWriter.WriteLine(Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + Convert.ToString(dataTable.Rows[rowIndex]["glmast_id"]) + "," + CsvField(dataTable.Rows[rowIndex]["description"]) + "," + CsvField(dataTable.Rows[rowIndex]["ref_no"]) + ",GEN-JV,0" + "," + Convert.ToDouble(dataTable.Rows[rowIndex]["cr_amt"]).ToString() + "," + Convert.ToDouble(dataTable.Rows[rowIndex][StringTable.GetString(386677)]).ToString() + "," + tdTransactiondate.ToString("dd-MMM-yyyy"));
 						}
 					}
 					rowIndex++;
@@ -131,7 +133,7 @@ namespace genericfunctions
 			}
 			finally
 			{
-				loLdcommon.moDataadapter.Dispose();
+				loLdcommon.moDataadapter?.Dispose();
 				loLdcommon.moDataadapter = null;
 				loLdcommon.gcConn.Dispose();
 				loLdcommon.gcConn = null;

@@ -34,7 +34,7 @@ namespace genericfunctions
                 }
                 else
                 {
-                    OracleCommand cmd = new OracleCommand();
+                    using OracleCommand cmd = new OracleCommand();
                     cmd.CommandText = "br_process.br_stockfilecopy";
                     cmd.CommandType = CommandType.StoredProcedure;
                     cmd.Connection = loLdcommon.gcConn;
