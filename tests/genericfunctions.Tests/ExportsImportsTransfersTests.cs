@@ -230,6 +230,15 @@ namespace genericfunctions.Tests
             Assert.Equal(new[] { "C2" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
         }
 
+        [Fact]
+        public void FetchItrAisData_finds_a_client_code_holding_a_quote()
+        {
+            moDb.Execute("DELETE FROM client_master; DELETE FROM itr_ais_download;"
+                + "INSERT INTO client_master (firmnumber, client_code, client_name, branch_num, pan_no) VALUES ('1','O''B1','One','B1','PAN1'), ('1','C2','Two','B2','PAN2')");
+            DataTable loTable = new genfunction().FetchItrAisData(new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), moDb.Session(), "O'B1,C2");
+            Assert.Equal(new[] { "C2", "O'B1" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+        }
+
         private const string mcRanges = "SELECT string_agg(lbound || '-' || ubound || ':' || ifarate, '|' ORDER BY lbound) FROM tbl_ldiclientmaster_valuationrange WHERE firmnumber = ";
 
         [Fact]

@@ -179,7 +179,13 @@ namespace genericfunctions
 
 				lcSqlStatement = lcSqlStatement + StringTable.GetString(619267) + loLdcommon.gcFirmnumber + "'";
 				lcSqlStatement = lcSqlStatement + StringTable.GetString(619336) + lcStrBranch;
-				lcSqlStatement = lcSqlStatement + StringTable.GetString(619409) + tcClientcode.Replace(StringTable.GetString(22622), StringTable.GetString(619472)) + StringTable.GetString(22666);
+				string[] laClientcodes = tcClientcode.Split(',');
+				string lcClientbinds = string.Empty;
+				for (int lnClient = 0; lnClient <= laClientcodes.Length - 1; lnClient++)
+				{
+					lcClientbinds = lcClientbinds + (lnClient == 0 ? ":CLIENT0" : ", :CLIENT" + lnClient);
+				}
+				lcSqlStatement = lcSqlStatement + StringTable.GetString(619409) + lcClientbinds + ")";
 
 				foreach (int lnLine in new int[] { 619515, 619550, 619621, 619682, 619755, 619941, 619978, 620079, 620178, 620368, 620526, 620672, 620749, 620921, 621024, 621200, 621289, 621439, 621532, 621784, 621885, 622004, 622119, 622224, 622376, 622552, 622762, 622813, 622920, 623070, 623268 })
 				{
@@ -194,6 +200,11 @@ namespace genericfunctions
 				#region Data Adapter
 				//Data Adapter is used as data reader is not used in this system
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
+				loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+				for (int lnClient = 0; lnClient <= laClientcodes.Length - 1; lnClient++)
+				{
+					loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("CLIENT" + lnClient, laClientcodes[lnClient]));
+				}
                 int result = loLdcommon.moDataadapter.Fill(dt);
 
                 if (dt.Rows.Count == 0)
