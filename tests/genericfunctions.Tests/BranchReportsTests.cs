@@ -82,6 +82,25 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Liendetails_closes_the_sub_branch_lists_that_end_without_an_empty_entry()
+        {
+            Liens();
+            var loSession = Branch("V101", "V101");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "G1", "G3" };
+            Assert.Equal(new[] { "AG-1" }, Column(Liendetails(loSession), "CONTRACTNUMBER"));
+            // a family filter: the agencies of those management branches among the sub-branches
+            var loFamily = Branch("V101", "V101", "G1", "G2");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "MB2", "" };
+            Assert.Equal(new[] { "AG-2" }, Column(Liendetails(loFamily), "CONTRACTNUMBER"));
+            loFamily = Branch("V101", "V101", "G1", "G2");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "MB1", "MB2" };
+            Assert.Equal(new[] { "AG-2", "AG-1" }, Column(Liendetails(loFamily), "CONTRACTNUMBER"));
+        }
+
+        [Fact]
         public void Liendetails_refuses_a_closed_connection()
         {
             var loSession = DatabaseFixture.Closed(moDb.Session());
@@ -149,6 +168,45 @@ namespace genericfunctions.Tests
             // more than 75 sub-branches: the firm's sub-HO branches that the user manages
             moDb.Execute("UPDATE xbranch SET subho = 1, brmanager = 'ADMIN' WHERE brcode = 'A101'");
             Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, Branch("A202", "A202", Enumerable.Range(1, 80).Select(i => "X" + i).ToArray())), "CUSTOMERTAG"));
+        }
+
+        [Fact]
+        public void ItTurnover_closes_the_sub_branch_lists_that_end_without_an_empty_entry()
+        {
+            Turnover();
+            var loSession = Branch("A202", "A202");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "A202", "A101" };
+            Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loSession), "CUSTOMERTAG"));
+            // a family filter adds the list of the family codes
+            var loFamily = Branch("A202", "A202", "A101");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "A101", "" };
+            Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loFamily), "CUSTOMERTAG"));
+            loFamily = Branch("A202", "A202", "A101");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "A202", "A101" };
+            Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loFamily), "CUSTOMERTAG"));
+        }
+
+        [Fact]
+        public void ItTurnover_reports_a_failed_query()
+        {
+            Turnover();
+            var loSession = Branch("A202", "A202");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new string[0];
+            Assert.Null(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loSession));
+            Assert.StartsWith("Function: ItTurnover", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void ItTurnover_refuses_a_closed_connection_without_an_adapter()
+        {
+            var loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loSession));
+            Assert.Equal("Error Connecting To Server", loSession.gcErrormessage);
         }
 
         [Fact]
@@ -248,6 +306,21 @@ namespace genericfunctions.Tests
             var loFamily = Branch("T101", "101", "101", "202");
             loFamily.gnFamilyfilter = 1;
             loFamily.gaSubbranchcode = new[] { "FAM1", "FAM2", "" };
+            Assert.Equal(new[] { "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, loFamily), "POLICYNO"));
+        }
+
+        [Fact]
+        public void ClientDPIDCreation_closes_the_sub_branch_lists_that_end_without_an_empty_entry()
+        {
+            Policies();
+            var loSession = Branch("T101", "101");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "101", "202" };
+            Assert.Equal(new[] { "P1", "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, loSession), "POLICYNO"));
+            moDb.Execute("UPDATE prpw_clientdpid_prem_nch SET branchfamilycode = 'FAM1' WHERE policyno = 'P4'");
+            var loFamily = Branch("T101", "101", "101", "202");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "FAM2", "FAM1" };
             Assert.Equal(new[] { "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, loFamily), "POLICYNO"));
         }
 

@@ -60,6 +60,8 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                    lcBranchfilter += " )";
                             }
                             // Start CS1812070001-6667
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1
@@ -113,6 +115,8 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                        lcBranchfilter += " )";
                                     // End CS1812070001-6667
                                 }
                             } //CS1803090001-6206 end
