@@ -65,12 +65,16 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcAuthorisedbranches = lcAuthorisedbranches + "))";
+                                }
                             }
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter==1|| loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 lnCounter = 0;
-                                lcAuthorisedbranches = lcAuthorisedbranches + " AND (f.firmgroup in (";
+                                lcAuthorisedbranches = lcAuthorisedbranches + " AND (";
                                 lnCounter = 0;
                                 for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchcode.Length - 1; lnCounter++)
                                 {
@@ -108,13 +112,17 @@ namespace genericfunctions
                                     {
                                         if (loLdcommon.gaSubbranchcode[lnCounter + 1].Trim() != string.Empty)
                                         {
-                                            lcAuthorisedbranches = lcAuthorisedbranches + ",";
+                                            lcAuthorisedbranches = lcAuthorisedbranches + " OR ";
                                         }
                                         else
                                         {
                                             lcAuthorisedbranches = lcAuthorisedbranches + ')';
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcAuthorisedbranches = lcAuthorisedbranches + ')';
                                     }
                                 }
                             }
@@ -198,8 +206,10 @@ namespace genericfunctions
                 lcSqlstring = lcSqlstring + lcAuthorisedbranches + lcbranchstring + lcregionstring + lczonestring;
                 if (tnEntiredates == 0)
                 {
-                    lcSqlstring = lcSqlstring + " AND (ag.new_agreementdate>='" + tdStartdate.ToString("s") + "') ";
-                    lcSqlstring = lcSqlstring + "     AND (ag.new_agreementdate<='" + tdEnddate.ToString("s") + "') ";
+                    lcSqlstring = lcSqlstring + " AND (ag.new_agreementdate>=:startdate) ";
+                    lcSqlstring = lcSqlstring + "     AND (ag.new_agreementdate<=:enddate) ";
+                    loParameters.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("startdate", tdStartdate));
+                    loParameters.Add(new Oracle.ManagedDataAccess.Client.OracleParameter("enddate", tdEnddate));
                 }
 
                 lcSqlstring = lcSqlstring + "  AND (ag.new_Agreementtypepolicynumber='Overpayment') ";
