@@ -263,7 +263,7 @@ namespace genericfunctions
                 {
                     if (Conversion.Val(Regex.Match(Ex.StackTrace, @"byte|<*>|:").Index) > 0)
                     {
-                        lnerrorpos = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("byte", 0) + 6));
+                        int.TryParse(Regex.Match(Ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnerrorpos);
                     }
                 }
                 loLdcommon.gcErrormessage = "Function: ItTurnover : LINE_ITEM : Position : Customer Location Filter" + Ex.Message + Environment.NewLine + "Class: " + MethodBase.GetCurrentMethod().Name + " | " + "Position :" + lnerrorpos.ToString();
@@ -275,7 +275,7 @@ namespace genericfunctions
             finally
             {
                 // Switch off your objects
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
