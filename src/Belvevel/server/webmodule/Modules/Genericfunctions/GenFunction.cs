@@ -71,6 +71,10 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBrcode = lcBrcode + ")";
+                                    }
                                 }
 
                                 // add the agent value
@@ -82,35 +86,35 @@ namespace genericfunctions
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         else
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
@@ -123,6 +127,10 @@ namespace genericfunctions
                                                 lcBrcode = lcBrcode + ")";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcBrcode = lcBrcode + ")";
                                         }
                                     }
 
