@@ -61,11 +61,15 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcBrcond += ")";
+                                }
                             }
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 I = 0;
-                                lcBrcond += "AND COD_BRCODE IN (";
+                                lcBrcond += "AND (";
                                 for (I = 0; I <= loLdcommon.gaSubbranchcode.Length - 1; I++)
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
@@ -100,7 +104,7 @@ namespace genericfunctions
                                     {
                                         if (loLdcommon.gaSubbranchcode[I + 1].Trim() != string.Empty)
                                         {
-                                            lcBrcond += ",";
+                                            lcBrcond += " OR ";
                                         }
                                         else
                                         {
@@ -108,13 +112,17 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBrcond += ")";
+                                    }
                                 }
                             }
 
                         }
                         else
                         {
-                            lcBrcond = "AND COD_CUSTOMERID IN ( SELECT COD_CUSTOMERID FROM TBL_CUSTOMERDTL WHERE COD_SBDEALERCD='" + loLdcommon.gcBranchcode + "'";
+                            lcBrcond = "AND TBL_CUSTOMERDTL.COD_CUSTOMERID IN ( SELECT COD_CUSTOMERID FROM TBL_CUSTOMERDTL WHERE COD_SBDEALERCD='" + loLdcommon.gcBranchcode + "')";
                         }
                     }
 
@@ -261,7 +269,7 @@ namespace genericfunctions
                 lcSqlstring +=  "AND DT.DAT_DATEVALUE>=:STARTDATE ";
                 lcSqlstring +=  "AND DT.DAT_DATEVALUE<=:ENDDATE ";
                 lcSqlstring +=  "AND TBL_CUSTOMERDTL.COD_CUSTOMERID=DT.COD_CUSTOMERID ";
-                lcSqlstring += " ";
+                lcSqlstring += lcBrcond + " ";
                 lcSqlstring +=  "ORDER BY DT.dat_datevalue ";
 
                 OracleCommand loSelectcommand = new OracleCommand(lcSqlstring, loLdcommon.gcConn);

@@ -248,10 +248,21 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
-        public void Paymentstopdetails_builds_no_filter_into_its_sql_for_a_branch_login()
+        public void Paymentstopdetails_shows_a_branch_login_its_own_customers_only()
         {
             Paymentstops();
-            Assert.Equal(new[] { "C1", "C1" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, Branch("D202", "DL9")), "COD_CUSTOMERID"));
+            moDb.Execute("INSERT INTO tbl_customerdtl (cod_customerid, cod_firmnumber, cod_brcode, cod_sbdealercd) VALUES ('C3','1','D303','DL3');"
+                + "INSERT INTO tbl_dates VALUES ('C3','2024-05-12','U1',3)");
+            Assert.Equal(new[] { "C1", "C1" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, Branch("D202", "DL1")), "COD_CUSTOMERID"));
+            // a sub-HO login: the customers of its sub-branches, and with a dealer filter those of its dealers
+            var loSession = Branch("D202", "DL1");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "D303" };
+            Assert.Equal(new[] { "C3" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, loSession), "COD_CUSTOMERID"));
+            var loDealer = Branch("D202", "DL1", "D101", "D303");
+            loDealer.gnDealerfilter = 1;
+            loDealer.gaSubbranchcode = new[] { "DL3" };
+            Assert.Equal(new[] { "C3" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, loDealer), "COD_CUSTOMERID"));
         }
 
         [Fact]

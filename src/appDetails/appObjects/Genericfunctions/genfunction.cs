@@ -128,7 +128,7 @@ namespace genericfunctions
                     //Get the First Location where line appears
                     if (Regex.Match(ex.StackTrace, @"line \d+").Index > 0)
                     {
-                        lcLineno = ex.StackTrace.Substring((Regex.Match(ex.StackTrace, @"line \d+").Index) + 6);
+                        lcLineno = Regex.Match(ex.StackTrace, @"line (\d+)").Groups[1].Value;
                     }
                 }//if (Regex.IsMatch(ex.StackTrace, @"line \d+"))
 
