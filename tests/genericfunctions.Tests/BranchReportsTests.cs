@@ -372,10 +372,23 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
-        public void FinEarlypayindetails_builds_no_filter_into_its_sql_for_a_branch_login()
+        public void FinEarlypayindetails_shows_a_branch_login_its_own_trading_accounts_only()
         {
             Earlypayins();
-            Assert.Equal(2, new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, Branch("S202", "S202")).Rows.Count);
+            Assert.Equal(new[] { "BSE77" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, Branch("S202", "S202")), "TRADEACCNO"));
+            // a sub-HO login: the accounts of its sub-branches, and with a family filter those of its families
+            var loSession = Branch("S202", "S202");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "S101" };
+            Assert.Equal(new[] { "0001234" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, loSession), "TRADEACCNO"));
+            moDb.Execute("UPDATE scripmaster SET family = 'FAM2' WHERE scode = 'S2'");
+            var loFamily = Branch("S202", "S202", "S101", "S202");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "FAM1", "FAM2" };
+            Assert.Equal(new[] { "BSE77" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, loFamily), "TRADEACCNO"));
+            // more than 75 sub-branches: the branches that are the firm's sub-brokers
+            moDb.Execute("INSERT INTO subbrokers (firmnumber, scode, branchcode, name) VALUES ('1','S202','S202','Branch S202')");
+            Assert.Equal(new[] { "BSE77" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, Branch("S202", "S202", Enumerable.Range(1, 80).Select(i => "X" + i).ToArray())), "TRADEACCNO"));
         }
 
         [Fact]

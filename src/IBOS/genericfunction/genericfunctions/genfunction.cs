@@ -45,7 +45,7 @@ namespace genericfunctions
                         {
                             if(loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcBranchcodes = "AND A.BRANCHCODE IN (";
+                                lcBranchcodes = "AND C.BRANCHCODE IN (";
                                 for(int k = 0; k <= loLdcommon.gaSubbranchho.Length - 1; k ++)
                                 {
                                     lcBranchcodes = lcBranchcodes + "'" + loLdcommon.gaSubbranchho[k] + "'" + "";
@@ -61,10 +61,14 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchcodes += ")";
+                                    }
                                 }
                                 if(loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
-                                    lcBranchcodes += "AND A.BRANCHCODE IN (";
+                                    lcBranchcodes += "AND (1=0";
                                     for(int k = 0; k <= loLdcommon.gaSubbranchcode.Length - 1; k ++)
                                     {
                                         if(loLdcommon.gnFamilyfilter == 1)
@@ -99,7 +103,7 @@ namespace genericfunctions
                                         {
                                             if(loLdcommon.gaSubbranchcode[k + 1].Trim() != string.Empty)
                                             {
-                                                lcBranchcodes += ",";
+                                                lcBranchcodes += " ";
                                             }
                                             else
                                             {
@@ -107,19 +111,23 @@ namespace genericfunctions
                                                 break;
                                             }
                                         }
+                                        else
+                                        {
+                                            lcBranchcodes += ")";
+                                        }
                                     }
                                 }
                             } 
                             else
                             {
-                                lcBranchcodes = "AND  A.branchcode in (SELECT A.SCODE FROM SUBBROKERS A  WHERE  A.FIRMNUMBER in (";
-                                lcBranchcodes = lcBranchcodes + "'" + loLdcommon.gcFirmnumber + "'_60,'" + loLdcommon.gcUserid + "'";
-                                lcBranchcodes += ") ";
+                                lcBranchcodes = "AND  C.branchcode in (SELECT A.SCODE FROM SUBBROKERS A  WHERE  A.FIRMNUMBER in (";
+                                lcBranchcodes = lcBranchcodes + "'" + loLdcommon.gcFirmnumber + "','" + loLdcommon.gcUserid + "'";
+                                lcBranchcodes += ")) ";
                             }
                         }
                         else
                         {
-                            lcBranchcodes = ("AND A.BRANCHCODE ='" + loLdcommon.gcBranchcode + "'");
+                            lcBranchcodes = ("AND C.BRANCHCODE ='" + loLdcommon.gcBranchcode + "'");
                         }
                     }
                 }
@@ -167,6 +175,7 @@ namespace genericfunctions
                 lcTsql += "A.INTRODUCER, A.CLEARINGBANK, A.TEAMLEADER, A.SEBICODE, A.MOBILE FROM SCRIPMASTER A WHERE  ";
                 lcTsql += "A.FIRMNUMBER=:5) C ";
                 lcTsql += "ON C.TRADEACCNO = A.TRADEACCNO LEFT JOIN SUBBROKERS B ON B.SCODE = C.SCODE  ";
+                lcTsql += "WHERE 1=1 " + lcBranchcodes + " ";
                 lcTsql += "GROUP BY ";
                 lcTsql += "A.TRADEACCNO,   A.NETSETTVAL,A.DELIVERYCHGS,   TRADEDATE,   A.PAYIN,   B.BRANCHCODE,   B.NAME,A.EXCHANGECODE ";
                 lcTsql += "ORDER BY ";
