@@ -82,6 +82,25 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Liendetails_closes_the_sub_branch_lists_that_end_without_an_empty_entry()
+        {
+            Liens();
+            var loSession = Branch("V101", "V101");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "G1", "G3" };
+            Assert.Equal(new[] { "AG-1" }, Column(Liendetails(loSession), "CONTRACTNUMBER"));
+            // a family filter: the agencies of those management branches among the sub-branches
+            var loFamily = Branch("V101", "V101", "G1", "G2");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "MB2", "" };
+            Assert.Equal(new[] { "AG-2" }, Column(Liendetails(loFamily), "CONTRACTNUMBER"));
+            loFamily = Branch("V101", "V101", "G1", "G2");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "MB1", "MB2" };
+            Assert.Equal(new[] { "AG-2", "AG-1" }, Column(Liendetails(loFamily), "CONTRACTNUMBER"));
+        }
+
+        [Fact]
         public void Liendetails_refuses_a_closed_connection()
         {
             var loSession = DatabaseFixture.Closed(moDb.Session());
@@ -152,6 +171,45 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void ItTurnover_closes_the_sub_branch_lists_that_end_without_an_empty_entry()
+        {
+            Turnover();
+            var loSession = Branch("A202", "A202");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "A202", "A101" };
+            Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loSession), "CUSTOMERTAG"));
+            // a family filter adds the list of the family codes
+            var loFamily = Branch("A202", "A202", "A101");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "A101", "" };
+            Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loFamily), "CUSTOMERTAG"));
+            loFamily = Branch("A202", "A202", "A101");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "A202", "A101" };
+            Assert.Equal(new[] { "AGM_Sagentown", "AGM_SOwner" }, Column(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loFamily), "CUSTOMERTAG"));
+        }
+
+        [Fact]
+        public void ItTurnover_reports_a_failed_query()
+        {
+            Turnover();
+            var loSession = Branch("A202", "A202");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new string[0];
+            Assert.Null(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loSession));
+            Assert.StartsWith("Function: ItTurnover", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void ItTurnover_refuses_a_closed_connection_without_an_adapter()
+        {
+            var loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+            Assert.Null(new genfunction().ItTurnover(mdMay1, mdMay31, 2, loSession));
+            Assert.Equal("Error Connecting To Server", loSession.gcErrormessage);
+        }
+
+        [Fact]
         public void ItTurnover_refuses_a_closed_connection()
         {
             var loSession = DatabaseFixture.Closed(moDb.Session());
@@ -190,10 +248,21 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
-        public void Paymentstopdetails_builds_no_filter_into_its_sql_for_a_branch_login()
+        public void Paymentstopdetails_shows_a_branch_login_its_own_customers_only()
         {
             Paymentstops();
-            Assert.Equal(new[] { "C1", "C1" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, Branch("D202", "DL9")), "COD_CUSTOMERID"));
+            moDb.Execute("INSERT INTO tbl_customerdtl (cod_customerid, cod_firmnumber, cod_brcode, cod_sbdealercd) VALUES ('C3','1','D303','DL3');"
+                + "INSERT INTO tbl_dates VALUES ('C3','2024-05-12','U1',3)");
+            Assert.Equal(new[] { "C1", "C1" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, Branch("D202", "DL1")), "COD_CUSTOMERID"));
+            // a sub-HO login: the customers of its sub-branches, and with a dealer filter those of its dealers
+            var loSession = Branch("D202", "DL1");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "D303" };
+            Assert.Equal(new[] { "C3" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, loSession), "COD_CUSTOMERID"));
+            var loDealer = Branch("D202", "DL1", "D101", "D303");
+            loDealer.gnDealerfilter = 1;
+            loDealer.gaSubbranchcode = new[] { "DL3" };
+            Assert.Equal(new[] { "C3" }, Column(new genfunction().getPaymentstopdetails(mdMay1, mdJun30, 1, loDealer), "COD_CUSTOMERID"));
         }
 
         [Fact]
@@ -252,6 +321,21 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void ClientDPIDCreation_closes_the_sub_branch_lists_that_end_without_an_empty_entry()
+        {
+            Policies();
+            var loSession = Branch("T101", "101");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "101", "202" };
+            Assert.Equal(new[] { "P1", "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, loSession), "POLICYNO"));
+            moDb.Execute("UPDATE prpw_clientdpid_prem_nch SET branchfamilycode = 'FAM1' WHERE policyno = 'P4'");
+            var loFamily = Branch("T101", "101", "101", "202");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "FAM2", "FAM1" };
+            Assert.Equal(new[] { "P4" }, Column(new genfunction().getClientDPIDCreation(mdMay1, mdMay31, loFamily), "POLICYNO"));
+        }
+
+        [Fact]
         public void ClientDPIDCreation_refuses_a_closed_connection()
         {
             var loSession = DatabaseFixture.Closed(moDb.Session());
@@ -288,10 +372,23 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
-        public void FinEarlypayindetails_builds_no_filter_into_its_sql_for_a_branch_login()
+        public void FinEarlypayindetails_shows_a_branch_login_its_own_trading_accounts_only()
         {
             Earlypayins();
-            Assert.Equal(2, new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, Branch("S202", "S202")).Rows.Count);
+            Assert.Equal(new[] { "BSE77" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, Branch("S202", "S202")), "TRADEACCNO"));
+            // a sub-HO login: the accounts of its sub-branches, and with a family filter those of its families
+            var loSession = Branch("S202", "S202");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "S101" };
+            Assert.Equal(new[] { "0001234" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, loSession), "TRADEACCNO"));
+            moDb.Execute("UPDATE scripmaster SET family = 'FAM2' WHERE scode = 'S2'");
+            var loFamily = Branch("S202", "S202", "S101", "S202");
+            loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchcode = new[] { "FAM1", "FAM2" };
+            Assert.Equal(new[] { "BSE77" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, loFamily), "TRADEACCNO"));
+            // more than 75 sub-branches: the branches that are the firm's sub-brokers
+            moDb.Execute("INSERT INTO subbrokers (firmnumber, scode, branchcode, name) VALUES ('1','S202','S202','Branch S202')");
+            Assert.Equal(new[] { "BSE77" }, Column(new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, Branch("S202", "S202", Enumerable.Range(1, 80).Select(i => "X" + i).ToArray())), "TRADEACCNO"));
         }
 
         [Fact]

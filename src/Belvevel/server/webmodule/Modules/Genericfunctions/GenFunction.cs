@@ -71,6 +71,10 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBrcode = lcBrcode + ")";
+                                    }
                                 }
 
                                 // add the agent value
@@ -82,35 +86,35 @@ namespace genericfunctions
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         else
                                         {
-                                            lcBrcode = lcBrcode + " ( '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
@@ -123,6 +127,10 @@ namespace genericfunctions
                                                 lcBrcode = lcBrcode + ")";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcBrcode = lcBrcode + ")";
                                         }
                                     }
 
@@ -263,7 +271,7 @@ namespace genericfunctions
                 {
                     if (Conversion.Val(Regex.Match(Ex.StackTrace, @"byte|<*>|:").Index) > 0)
                     {
-                        lnerrorpos = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("byte", 0) + 6));
+                        int.TryParse(Regex.Match(Ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnerrorpos);
                     }
                 }
                 loLdcommon.gcErrormessage = "Function: ItTurnover : LINE_ITEM : Position : Customer Location Filter" + Ex.Message + Environment.NewLine + "Class: " + MethodBase.GetCurrentMethod().Name + " | " + "Position :" + lnerrorpos.ToString();
@@ -275,7 +283,7 @@ namespace genericfunctions
             finally
             {
                 // Switch off your objects
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;
