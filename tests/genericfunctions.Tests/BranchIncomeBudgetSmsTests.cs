@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -13,6 +14,9 @@ namespace genericfunctions.Tests
         public BranchIncomeBudgetSmsTests(DatabaseFixture toDb) { moDb = toDb; }
 
         private static string Join(DataTable toTable, Func<DataRow, object> toValue) => string.Join("|", toTable.Rows.Cast<DataRow>().Select(toValue));
+
+        // The line of a job's file that holds the text, as a failing job reports it.
+        private static int Line(string tcFile, string tcText) => Array.FindIndex(File.ReadAllLines(DatabaseFixture.FindRepoFile(tcFile)), l => l.Contains(tcText)) + 1;
 
         // ---- FileImportExportstat ----
         private void FileStats()
@@ -96,6 +100,43 @@ namespace genericfunctions.Tests
             loSession.gaSubbranchho = new[] { "B102", "B103", "" };
 
             Assert.Equal("R2", Join(new genfunction().Rmmessagerequest("P", loSession), r => r["CREQUEST_ID"]));
+        }
+
+        [Fact]
+        public void Rmmessagerequest_of_a_sub_ho_login_whose_list_has_no_empty_end()
+        {
+            Requests();
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "0100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B102", "B103" };
+
+            Assert.Equal("R2", Join(new genfunction().Rmmessagerequest("P", loSession), r => r["CREQUEST_ID"]));
+        }
+
+        [Fact]
+        public void Rmmessagerequest_of_a_sub_ho_login_with_a_dealer_filter_keeps_those_dealers()
+        {
+            Requests();
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "0100";
+            loSession.gnSubho = loSession.gnDealerfilter = 1;
+            loSession.gaSubbranchho = new[] { "B101", "B102", "" };
+            loSession.gaSubbranchcode = new[] { "D2" };
+
+            Assert.Equal("R2", Join(new genfunction().Rmmessagerequest("P", loSession), r => r["CREQUEST_ID"]));
+        }
+
+        [Fact]
+        public void Rmmessagerequest_of_a_failing_query_gives_its_line()
+        {
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "0100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new string[0];   // no sub-branch: an empty IN list
+
+            Assert.Null(new genfunction().Rmmessagerequest("P", loSession));
+            Assert.EndsWith("Line No: " + Line("src/BLL/LiQuotesCode.cs", "int lnFilltable"), loSession.gcErrormessage);
         }
 
         [Fact]
@@ -270,6 +311,27 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Sendbirthdaysms_of_a_sub_ho_login_whose_lists_have_no_empty_end()
+        {
+            Birthdays(null, 1);
+            moDb.Execute("UPDATE client_master SET family_code = CASE client_code WHEN 'C1' THEN 'F1' WHEN 'C2' THEN 'F3' ELSE 'F2' END");
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "0100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B102", "B109" };
+
+            Assert.Equal("C2", Join(new genfunction().Sendbirthdaysms(new DateTime(2024, 4, 15), 1, loSession, 0, ""), r => r["CLIENTCODE"]));
+
+            loSession = moDb.Session();
+            loSession.gcBranchid = "0100";
+            loSession.gnSubho = loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchho = new[] { "B101", "B102", "" };
+            loSession.gaSubbranchcode = new[] { "F1", "F3" };
+
+            Assert.Equal("C1|C2", Join(new genfunction().Sendbirthdaysms(new DateTime(2024, 4, 15), 1, loSession, 0, ""), r => r["CLIENTCODE"]));
+        }
+
+        [Fact]
         public void Sendbirthdaysms_needs_the_firms_sms_setup_for_the_year()
         {
             Birthdays(null, 1);
@@ -342,6 +404,18 @@ namespace genericfunctions.Tests
             loSession.gcBranchid = "O100";
             loSession.gnSubho = 1;
             loSession.gaSubbranchho = new[] { "B101", "B109", "" };
+
+            Assert.Equal("B101", Join(Income(loSession), r => r["BRANCHCODE"]));
+        }
+
+        [Fact]
+        public void getBranchIncome_of_a_sub_ho_login_whose_list_has_no_empty_end()
+        {
+            Income();
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "O100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B101", "B109" };
 
             Assert.Equal("B101", Join(Income(loSession), r => r["BRANCHCODE"]));
         }

@@ -1,4 +1,6 @@
+using System;
 using System.Data;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -31,6 +33,9 @@ namespace genericfunctions.Tests
 
         private static string[] Lines(DataTable toTable, params string[] taColumns)
             => toTable.Rows.Cast<DataRow>().Select(r => string.Join("|", taColumns.Select(c => r[c]))).ToArray();
+
+        // The line of a job's file that holds the text, as a failing job reports it.
+        private static int Line(string tcFile, string tcText) => Array.FindIndex(File.ReadAllLines(DatabaseFixture.FindRepoFile(tcFile)), l => l.Contains(tcText)) + 1;
 
         [Fact]
         public void Subbrokeragecheck_angle_1_lists_the_exceptions_with_the_sub_brokers_summary()
@@ -95,6 +100,38 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Subbrokeragecheck_of_a_sub_ho_login_whose_lists_have_no_empty_end()
+        {
+            Setup();
+            var loEnded = moDb.Session();
+            loEnded.gcBranchid = "S101";
+            loEnded.gnSubho = 1;
+            loEnded.gaSubbranchho = new[] { "B101", "B102", "" };
+            var loFull = moDb.Session();
+            loFull.gcBranchid = "S101";
+            loFull.gnSubho = 1;
+            loFull.gaSubbranchho = new[] { "B101", "B102" };
+            var loIntroducer = moDb.Session();
+            loIntroducer.gcBranchid = "S101";
+            loIntroducer.gnSubho = loIntroducer.gnIntroducerfilter = 1;
+            loIntroducer.gaSubbranchho = new[] { "B101", "B102", "" };
+            loIntroducer.gaSubbranchcode = new[] { "SB1" };
+
+            Assert.Equal(Lines(new genfunction().getSubbrokeragecheck(1, loEnded), "CLIENT_CODE", "REMARKS"),
+                Lines(new genfunction().getSubbrokeragecheck(1, loFull), "CLIENT_CODE", "REMARKS"));
+            Assert.Equal(new[] { "C3|INTRODUCED BY ANOTHER SUB-BROKER" }, Lines(new genfunction().getSubbrokeragecheck(2, loIntroducer), "CLIENT_CODE", "REMARKS"));
+        }
+
+        [Fact]
+        public void Subbrokeragecheck_of_another_angle_gives_null_and_its_line()
+        {
+            var loSession = moDb.Session();
+
+            Assert.Null(new genfunction().getSubbrokeragecheck(4, loSession));
+            Assert.EndsWith(" Line No. : " + Line("src/GlobalSetup/Modern_Genericfunctions/genericfunctions/Class1.cs", "Fill(loTable)"), loSession.gcErrormessage);
+        }
+
+        [Fact]
         public void Subbrokeragecheck_on_a_closed_connection_gives_null_and_the_message()
         {
             var loSession = moDb.Session();
@@ -130,6 +167,34 @@ namespace genericfunctions.Tests
 
             Assert.Equal(new[] { "2024001|C1|INFY", "2024002|C3|TCS" }, Lines(loSmall, "SETTLEMENTNO", "CLIENTCODE", "SCRIPCODE"));
             Assert.Equal(new[] { "2024001|C1|INFY" }, Lines(loLarge, "SETTLEMENTNO", "CLIENTCODE", "SCRIPCODE"));   // bought 1%, sold 0.6%
+        }
+
+        [Fact]
+        public void Bulkdealdetails_for_a_branch_login_and_a_sub_ho_login()
+        {
+            Setup();
+            var loBranch = moDb.Session();
+            loBranch.gcBranchid = "B102";
+            loBranch.gcBranchcode = "B102";
+            var loSubho = moDb.Session();
+            loSubho.gcBranchid = "B100";
+            loSubho.gnSubho = 1;
+            loSubho.gaSubbranchho = new[] { "B101", "B103" };
+
+            Assert.Equal(new[] { "2024002|C3|TCS" }, Lines(new genfunction().getBulkdealdetails("'2024001','2024002'", 1, 0.001, "", "", loBranch), "SETTLEMENTNO", "CLIENTCODE", "SCRIPCODE"));
+            Assert.Equal(new[] { "2024001|C1|INFY" }, Lines(new genfunction().getBulkdealdetails("'2024001','2024002'", 1, 0.001, "", "", loSubho), "SETTLEMENTNO", "CLIENTCODE", "SCRIPCODE"));
+        }
+
+        [Fact]
+        public void Bulkdealdetails_of_a_failing_query_gives_null_and_its_line()
+        {
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "B100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new string[0];   // no sub-branch: an empty IN list
+
+            Assert.Null(new genfunction().getBulkdealdetails("'2024001'", 1, 0.5, "", "", loSession));
+            Assert.EndsWith("lineno :" + Line("src/DRARIVEL/Data_Entry/Bulkdealdetails.cs", "Fill(poDatatable1)"), loSession.gcErrormessage);
         }
 
         [Fact]

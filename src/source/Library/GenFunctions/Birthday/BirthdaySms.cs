@@ -61,6 +61,8 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                        lcBranchfliter += ") ";
 
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 ||
@@ -97,6 +99,8 @@ namespace genericfunctions
                                                 break;
                                             }
                                         }
+                                        else
+                                            lcBranchfliter += ") ";
                                     }
                                 }
                             }
