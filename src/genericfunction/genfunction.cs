@@ -72,6 +72,10 @@ namespace genericfunctions
                                             break;
                                             }
                                         }
+                                    else
+                                        {
+                                        lcParam = lcParam + ") ";
+                                        }
                                     }
                             }
                             else
@@ -138,7 +142,7 @@ namespace genericfunctions
                 {
                     if (Regex.Match(ex.StackTrace, @" \d").Index > 0)
                     {
-                        lnLineno = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.GetString(22458), 0) + 6)); ;
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error: " + ex.Message + System.Environment.NewLine + "Method Name: " + MethodBase.GetCurrentMethod().Name + " Line No:" + lnLineno.ToString();
