@@ -87,7 +87,7 @@ namespace genericfunctions
                 {
                     if (Conversion.Val(Regex.Match(ex.StackTrace, "line").Index) > 0)
                     {
-                        lnError = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnError);
                     }
                 }
 
@@ -179,13 +179,17 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcBranchidfilter = lcBranchidfilter + ")";
+                                }
                             }
 
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                             {
                                 i = 0;
 
-                                lcBranchidfilter = lcBranchidfilter + "(";
+                                lcBranchidfilter = lcBranchidfilter + " AND TMESSAGEREQUESTLOG.CDEALERCODE IN (";
                                 for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
@@ -229,6 +233,10 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchidfilter = lcBranchidfilter + ")";
+                                    }
                                 }
                             }
                         }
@@ -271,7 +279,7 @@ namespace genericfunctions
                 {
                     if (Conversion.Val(Regex.Match(ex.StackTrace, "line").Index) > 0)
                     {
-                        lnError = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnError);
                     }
                 }
 
