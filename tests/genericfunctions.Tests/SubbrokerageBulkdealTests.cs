@@ -103,6 +103,7 @@ namespace genericfunctions.Tests
         public void Subbrokeragecheck_of_a_sub_ho_login_whose_lists_have_no_empty_end()
         {
             Setup();
+            moDb.Execute("UPDATE client_master SET family_code = 'F2' WHERE client_code = 'C2'");
             var loEnded = moDb.Session();
             loEnded.gcBranchid = "S101";
             loEnded.gnSubho = 1;
@@ -111,15 +112,16 @@ namespace genericfunctions.Tests
             loFull.gcBranchid = "S101";
             loFull.gnSubho = 1;
             loFull.gaSubbranchho = new[] { "B101", "B102" };
-            var loIntroducer = moDb.Session();
-            loIntroducer.gcBranchid = "S101";
-            loIntroducer.gnSubho = loIntroducer.gnIntroducerfilter = 1;
-            loIntroducer.gaSubbranchho = new[] { "B101", "B102", "" };
-            loIntroducer.gaSubbranchcode = new[] { "SB1" };
+            var loFamily = moDb.Session();
+            loFamily.gcBranchid = "S101";
+            loFamily.gnSubho = loFamily.gnFamilyfilter = 1;
+            loFamily.gaSubbranchho = new[] { "B101", "B102", "" };
+            loFamily.gaSubbranchcode = new[] { "F2" };
 
             Assert.Equal(Lines(new genfunction().getSubbrokeragecheck(1, loEnded), "CLIENT_CODE", "REMARKS"),
                 Lines(new genfunction().getSubbrokeragecheck(1, loFull), "CLIENT_CODE", "REMARKS"));
-            Assert.Equal(new[] { "C3|INTRODUCED BY ANOTHER SUB-BROKER" }, Lines(new genfunction().getSubbrokeragecheck(2, loIntroducer), "CLIENT_CODE", "REMARKS"));
+            Assert.Equal(new[] { "C2|SUB-BROKER OF ANOTHER BRANCH", "C2|SUB-BROKER REGISTRATION EXPIRED" },
+                Lines(new genfunction().getSubbrokeragecheck(2, loFamily), "CLIENT_CODE", "REMARKS"));
         }
 
         [Fact]

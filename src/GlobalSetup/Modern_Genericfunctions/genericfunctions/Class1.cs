@@ -88,6 +88,13 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    gcBranchidfilter += " 1 = 0)";
+                                    gcRelationshipfilter += " 1 = 0)";
+                                    gcDealerfilter += " 1 = 0)";
+                                    gcTeamleaderfilter += " 1 = 0)";
+                                }
                             }
                             if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1) || (loLdcommon.gnRelationshipfilter == 1) || (loLdcommon.gnCurDealerfilter == 1))
                             {
@@ -134,6 +141,10 @@ namespace genericfunctions
                                             gcIntroducerfilter += " 1 = 0)";
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        gcIntroducerfilter += " 1 = 0)";
                                     }
                                 }
                             }
@@ -250,7 +261,7 @@ namespace genericfunctions
                 {
                     if (Regex.Match(ex.StackTrace, @"line").Index > 0)
                     {
-                        strline = ex.StackTrace.Substring(Regex.Match(ex.StackTrace, @"line").Index + 6);
+                        strline = Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value;
                     }
                 }
 
