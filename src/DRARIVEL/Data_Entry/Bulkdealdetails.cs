@@ -56,7 +56,7 @@ namespace genericfunctions
                             int ln1 = 0;
                             if ((loLdcommon.gaSubbranchho.Length <= 75) || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcBranchcodeFilter = " and branchcode in( ";
+                                lcBranchcodeFilter = " and A.BRANCH_NUM in( ";
                                 for (ln1 = 0; ln1 <= loLdcommon.gaSubbranchho.Length - 1; ln1++)
                                 {
                                     lcBranchcodeFilter = lcBranchcodeFilter + "'" + loLdcommon.gaSubbranchho[ln1] + "'";
@@ -73,19 +73,23 @@ namespace genericfunctions
                                         }
 
                                     }
+                                    else
+                                    {
+                                        lcBranchcodeFilter = lcBranchcodeFilter + ") ";
+                                    }
                                 }
                             }
                             else
                             {
-                                lcBranchcodeFilter = " and branchcode in( select branchcode from genbranchuser ";
-                                lcBranchcodeFilter = lcBranchcodeFilter + " where firmnumber=" + loLdcommon.gcFirmnumber + "  and  userid=" + loLdcommon.gcUserid + "'";
+                                lcBranchcodeFilter = " and A.BRANCH_NUM in( select branchcode from genbranchuser ";
+                                lcBranchcodeFilter = lcBranchcodeFilter + " where firmnumber=" + loLdcommon.gcFirmnumber + "  and  userid='" + loLdcommon.gcUserid + "'";
                                 lcBranchcodeFilter = lcBranchcodeFilter + "  )";
                             }
 
                         }
                         else
                         {
-                            lcBranchcodeFilter = " and branchcode ='" + loLdcommon.gcBranchcode + "'";
+                            lcBranchcodeFilter = " and A.BRANCH_NUM ='" + loLdcommon.gcBranchcode + "'";
                         }
 
                     }
@@ -118,7 +122,7 @@ namespace genericfunctions
                     gcActualselectsql = gcActualselectsql + StringTable.GetString(lnPart);
                 }
 
-                gcActualselectsql = gcActualselectsql + StringTable.GetString(385370) + Convert.ToString(loLdcommon.gcFirmnumber)?.Replace("'", "''") + "'";
+                gcActualselectsql = gcActualselectsql + StringTable.GetString(385370) + Convert.ToString(loLdcommon.gcFirmnumber)?.Replace("'", "''") + "'" + lcBranchcodeFilter;
                 gcActualselectsql = gcActualselectsql + StringTable.GetString(385427) + tcCashsettlementfilter;
 
                 int[] laFirstpercentparts = {
@@ -166,7 +170,7 @@ namespace genericfunctions
               {
                  if (Regex.Match(ex.StackTrace, "[A-Za-z0-9\\S]+[.][A-Za-z0-9\\S]+").Index > 0)
                  {
-                     ln1 = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":ERROR LINE", 0) + 6));
+                     int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out ln1);
                  }
               }
               loLdcommon.gcErrormessage = "Error in :" + ex.Message + Environment.NewLine + "Executed in :" + MethodBase.GetCurrentMethod().Name + "lineno :"+ln1.ToString();
