@@ -71,6 +71,10 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        loCommand = loCommand + StringTable.GetString(400);
+                                    }
                                 }
                                 if ((loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || (loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)))
                                 {
@@ -118,6 +122,10 @@ namespace genericfunctions
                                                 loCommand = loCommand + StringTable.GetString(400);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            loCommand = loCommand + StringTable.GetString(400);
                                         }
                                     }
                                 }
@@ -201,7 +209,7 @@ namespace genericfunctions
                 {
                     if (Conversion.Val(Regex.Match(exe.StackTrace, "Line").Index) > 0)
                     {
-                        lnPos1 = Convert.ToInt32( exe.StackTrace.Substring(exe.StackTrace.IndexOf("Line",0) + 6) );
+                        int.TryParse(Regex.Match(exe.StackTrace, @":line (\d+)").Groups[1].Value, out lnPos1);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error Encountered During Processing" + exe.Message + System.Environment.NewLine + "Occured Within - " + MethodBase.GetCurrentMethod().Name + "Line No :" + lnPos1.ToString();
