@@ -1221,7 +1221,7 @@ CREATE TABLE poa_stock_audit (
   audited_by    varchar(30),
   audited_date  date
 );
--- Branches and their groups (a sub-HO login's merge filter on families, dealers, team leaders, managers).
+-- Branches and their groups (a sub-HO login's merge filter on families, dealers, team leaders, introducers, managers).
 CREATE TABLE t_branch (
   branchcode           varchar(20) PRIMARY KEY,
   branchname           varchar(100),
@@ -1230,6 +1230,7 @@ CREATE TABLE t_branch (
   dealercode           varchar(20),
   currentdealercode    varchar(20),
   teamleadercode       varchar(20),
+  introducercode       varchar(20),
   relationshipmgrcode  varchar(20)
 );
 

@@ -356,6 +356,18 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void getpoanonpoastock_keeps_a_sub_ho_login_to_the_branches_of_its_introducer()
+        {
+            PoaStock();
+            moDb.Execute("UPDATE t_branch SET introducercode = CASE branchcode WHEN 'B2' THEN 'I2' ELSE 'I1' END, relationshipmgrcode = CASE branchcode WHEN 'B1' THEN 'M1' ELSE 'M2' END");
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "H01";
+            loSession.gnSubho = loSession.gnIntroducerfilter = 1;
+            loSession.gaSubbranchcode = new[] { "B3", "" };
+            Assert.Equal("C1:R1|C1:R4", Stock(new genfunction().getpoanonpoastock(loSession, "", "", "", "Y", new DateTime(2024, 6, 3), 1)));
+        }
+
+        [Fact]
         public void getpoanonpoastock_for_a_sub_ho_login_whose_list_has_no_empty_entry_or_no_entry()
         {
             PoaStock();

@@ -74,7 +74,7 @@ namespace genericfunctions
 
                                 else if (loLdcommon.gnIntroducerfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where relationshipmgrcode IN (SELECT relationshipmgrcode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where introducercode IN (SELECT introducercode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
 
                                 }
                                 else
