@@ -15,6 +15,9 @@ namespace genericfunctions.Tests
 
         private string Rows(string tcSql) => Convert.ToString(moDb.Scalar("SELECT string_agg(x, '|' ORDER BY x) FROM (" + tcSql + ") q(x)"));
 
+        // the number of the first line of a job's source file that holds tcText, as its error message should name it
+        private static int SourceLine(string tcFile, string tcText) => Array.FindIndex(File.ReadAllLines(DatabaseFixture.FindRepoFile(tcFile)), l => l.Contains(tcText)) + 1;
+
         // ---- getIpvDetails ----
         // its head office signs in as "HOB"; "H..." ids are its sub-HO logins
         private Ldcommon.ldclasslibrary HeadOffice()
@@ -83,6 +86,19 @@ namespace genericfunctions.Tests
 
             Assert.Null(new genfunction().getIpvDetails(loSession, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL"));
             Assert.Equal("Database engine is not connected.", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void getIpvDetails_names_the_line_of_its_failed_query()
+        {
+            // a sub-HO login whose sub-branch list is empty gives no valid query
+            var loSession = HeadOffice();
+            loSession.gcBranchid = "H01";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new string[0];
+
+            Assert.Null(new genfunction().getIpvDetails(loSession, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL"));
+            Assert.EndsWith("Line     :" + SourceLine("src/New_folder/gardera_nextgen/Web/genfunction.cs", "moDataadapter.Fill(loDataset)"), loSession.gcErrormessage);
         }
 
         // ---- UpdateIpvDetails ----
@@ -165,6 +181,30 @@ namespace genericfunctions.Tests
             Assert.StartsWith("Logerrorsource Server : ", loSession.gcErrormessage);
         }
 
+        [Fact]
+        public void UpdateIpvDetails_stores_names_and_remarks_holding_a_quote()
+        {
+            PendingIpv();
+            Assert.Equal("Success", new genfunction().UpdateIpvDetails(moDb.Session(), "C000000001", "SERVICE", "01", 550000, "FEMALE", "MARRIED", "Suresh D'Souza", "Lata D'Souza",
+                "01", "1", "2", "L", "Bishop's Town", new DateTime(2024, 5, 1), "RF77", "O'Brien", "client's own photo", new DateTime(2024, 5, 3), "10.0.0.7",
+                "01", new DateTime(2024, 5, 2), "F"));
+
+            Assert.Equal("O'Brien:client's own photo", moDb.Scalar("SELECT ipv_checkername || ':' || ipv_checkerremarks FROM kra_awl_ipv"));
+            Assert.Equal("Suresh D'Souza:Lata D'Souza:Bishop's Town", moDb.Scalar("SELECT advnb_fathersousename || ':' || advnb_mothername || ':' || advnb_declarationplace FROM kra_advnbi"));
+            Assert.Equal("Lata D'Souza:Suresh D'Souza:Bishop's Town:S", moDb.Scalar("SELECT dpcm_mother_name || ':' || dpcm_father_name || ':' || dpcm_piis_plce || ':' || dpcm_income FROM dmat_cmf_online"));
+        }
+
+        [Fact]
+        public void UpdateIpvDetails_after_a_cleared_adapter_still_succeeds()
+        {
+            PendingIpv();
+            var loSession = moDb.Session();
+            loSession.moDataadapter = null;
+
+            Assert.Equal("Success", Update(loSession, "02", "F", 550000));
+            Assert.Equal("02", moDb.Scalar("SELECT ipv_status FROM kra_awl_ipv"));
+        }
+
         // ---- getIPVDocumnetdownload ----
         [Fact]
         public void getIPVDocumnetdownload_writes_the_stored_documents_into_the_folder()
@@ -182,6 +222,41 @@ namespace genericfunctions.Tests
             Assert.Equal("PHOTO", File.ReadAllText(Path.Combine(lcFolder, "C1_photo.jpg")));
             Assert.Equal("VID", File.ReadAllText(Path.Combine(lcFolder, "C1_video.mp4")));
             Assert.Equal("P1", File.ReadAllText(Path.Combine(lcFolder, "C1_proof1.pdf")));
+        }
+
+        [Fact]
+        public void getIPVDocumnetdownload_writes_each_document_as_stored()
+        {
+            moDb.Execute("DELETE FROM dtodptransextdata; INSERT INTO dtodptransextdata VALUES "
+                + "('1','C1',DATE '2024-05-02','01','\\x20'::bytea,'\\x20ff20'::bytea,NULL,'\\x0a2031'::bytea,'\\x322020'::bytea)");
+            string lcFolder = DatabaseFixture.NewFolder();
+
+            Assert.Equal("C1_proof1.pdf,C1_proof2.pdf,C1_pan.pdf,C1_photo.jpg,", new genfunction().getIPVDocumnetdownload(moDb.Session(), lcFolder, "C1", "01", new DateTime(2024, 5, 2),
+                "pan.pdf", "photo.jpg", "video.mp4", "proof1.pdf", "proof2.pdf"));
+            Assert.Equal(new byte[] { 0x20, 0xff, 0x20 }, File.ReadAllBytes(Path.Combine(lcFolder, "C1_photo.jpg")));
+            Assert.Equal(new byte[] { 0x0a, 0x20, 0x31 }, File.ReadAllBytes(Path.Combine(lcFolder, "C1_proof1.pdf")));
+            Assert.Equal(new byte[] { 0x32, 0x20, 0x20 }, File.ReadAllBytes(Path.Combine(lcFolder, "C1_proof2.pdf")));
+        }
+
+        [Fact]
+        public void getIPVDocumnetdownload_after_a_cleared_adapter_gives_null_and_the_message()
+        {
+            var loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+
+            Assert.Null(new genfunction().getIPVDocumnetdownload(loSession, DatabaseFixture.NewFolder(), "C1", "ALL", new DateTime(2024, 5, 2), "a", "b", "c", "d", "e"));
+            Assert.Equal("Database Connection Error", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void getIPVDocumnetdownload_names_the_line_where_a_document_could_not_be_written()
+        {
+            moDb.Execute("DELETE FROM dtodptransextdata; INSERT INTO dtodptransextdata (firmnumber, clientcode, rqstdate, status, pancopy) VALUES "
+                + "('1','C1',DATE '2024-05-02','01','\\x50'::bytea)");
+            var loSession = moDb.Session();
+
+            Assert.Null(new genfunction().getIPVDocumnetdownload(loSession, Path.Combine(DatabaseFixture.NewFolder(), "none"), "C1", "ALL", new DateTime(2024, 5, 2), "a", "b", "c", "d", "e"));
+            Assert.EndsWith("Line : " + SourceLine("src/SERVER/genericfunctions.cs", "new FileStream(lcProof1path"), loSession.gcErrormessage);
         }
 
         [Fact]
@@ -255,6 +330,39 @@ namespace genericfunctions.Tests
 
             Assert.Null(new genfunction().CkycStatusUpdate(loSession, lcMissing, lcMissing, 0, out DataTable loError));
             Assert.Equal("File Check 'ckycref' : File[" + lcMissing + "] Does Not Exists", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void CkycStatusUpdate_after_a_cleared_adapter_gives_null_and_the_message()
+        {
+            var loSession = DatabaseFixture.Closed(moDb.Session());
+            loSession.moDataadapter = null;
+
+            Assert.Null(new genfunction().CkycStatusUpdate(loSession, "none.txt", "none.txt", 0, out DataTable loError));
+            Assert.Equal("Database connection is not open", loSession.gcErrormessage);
+        }
+
+        [Fact]
+        public void CkycStatusUpdate_sets_every_policy_of_one_ckyc_number_once_listed_twice_in_the_response()
+        {
+            Policies();
+            string lcRefFile = DatabaseFixture.WriteFile("P000000001|CKYC000001\nP000000002|CKYC000001\n");
+            string lcResponse = DatabaseFixture.WriteFile("H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11\n" + "a|b|c|d|e|f|g|CKYC000001|6|j|k\n" + "a|b|c|d|e|f|g|CKYC000001|7|j|k\n");
+
+            Assert.Equal("Success", new genfunction().CkycStatusUpdate(moDb.Session(), lcRefFile, lcResponse, 0, out DataTable loError));
+            Assert.Equal("P000000001:CKYC000001:7|P000000002:CKYC000001:7|P000000004:-:-", Rows("SELECT TRIM(kretaillife) || ':' || NVL(kycrefno, '-') || ':' "
+                + "|| NVL(TO_CHAR(nstatusckyc), '-') FROM policytypemaster"));
+        }
+
+        [Fact]
+        public void CkycStatusUpdate_names_the_line_of_a_status_that_is_no_number()
+        {
+            Policies();
+            var loSession = moDb.Session();
+            string lcFile = DatabaseFixture.WriteFile("H0|H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11|H12|H13|H14|H15|H16\n" + "CKYC000001|x|x|P000000001|5A|x|x|x|x|x|x|x|x|x|x|x|x\n");
+
+            Assert.Null(new genfunction().CkycStatusUpdate(loSession, lcFile, "", 1, out DataTable loError));
+            Assert.EndsWith("with Linenumber: " + SourceLine("src/dbf_to_msc_core_c/genericfunction_32/genfunction.cs", "lcstatuslist.Add(Convert.ToInt64(lcKycReferenceLinearray[4]))"), loSession.gcErrormessage);
         }
     }
 }
