@@ -177,11 +177,11 @@ namespace genericfunctions
             catch (Exception ex)
             {
                 int lnLine = 0;
-                if (Regex.IsMatch(ex.StackTrace, "( line )([0-9])"))
+                if (Regex.IsMatch(ex.StackTrace, "(:line )([0-9])"))
                 {
-                    if (Regex.Match(ex.StackTrace, "( line )([0-9])").Index > 0)
+                    if (Regex.Match(ex.StackTrace, "(:line )([0-9])").Index > 0)
                     {
-                        lnLine = Int32.Parse(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" line ", 0, StringComparison.Ordinal) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLine);
                     }
                 }
 

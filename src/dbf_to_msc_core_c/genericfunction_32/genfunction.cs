@@ -468,7 +468,7 @@ namespace genericfunctions
                 {
                     if (Regex.Match(e.StackTrace, @":line (\d+)$").Index > 0)
                     {
-                        lcLinenumber = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf("Linenumber", 0) + 6));
+                        lcLinenumber = Regex.Match(e.StackTrace, @":line (\d+)").Groups[1].Value;
                     }
                 }
 

@@ -135,7 +135,7 @@ public partial class genfunction : BllDisposable {
           if (Regex.IsMatch(ex.StackTrace, "line [0-9]"))
               {
               if (Regex.Match(ex.StackTrace, "line [0-9]").Index > 0) {
-                  lnLine = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf("line", 0) + 6));
+                  int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLine);
               }
           }
           loLdcommon.gcErrormessage = "User Error :  " + ex.Message + Environment.NewLine + "Procedure :" + MethodBase.GetCurrentMethod().Name + "Line     :" + lnLine.ToString();

@@ -198,7 +198,7 @@ namespace genericfunctions
                 {
                     if (Regex.Match(loExc.StackTrace, @":line\s+[0-9]+\s*$").Index > 0)
                     {
-                        lnErrorLineno = Convert.ToInt32(loExc.StackTrace.Substring(loExc.StackTrace.IndexOf(":line ", 0) + 6));
+                        int.TryParse(Regex.Match(loExc.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrorLineno);
                     }
                 }
                 loLdcommon.gcErrormessage = "Logerrorsource Server : " + loExc.Message + Environment.NewLine + "Method Name :" + MethodBase.GetCurrentMethod().Name + " - " + lnErrorLineno.ToString();
