@@ -1130,9 +1130,6 @@ CREATE TABLE dtodptransextdata (
   proof1      bytea,
   proof2      bytea
 );
--- TRIM of a document (bytea): Oracle's TRIM, the spaces at both ends removed (the SQL reads TRIM(A.PROOF1)).
-CREATE FUNCTION pg_catalog.btrim(bytea) RETURNS bytea LANGUAGE sql IMMUTABLE STRICT
-  AS $$ SELECT pg_catalog.btrim($1, '\x20'::bytea) $$;
 
 -- CkycStatusUpdate: the policies in force (INLIFE; LRETAILLIFE the 10-character policy number the CKYC
 -- files carry), the policy master it updates (KRETAILLIFE the policy), and the rejected lines (schema MSC).

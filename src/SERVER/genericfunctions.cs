@@ -43,7 +43,7 @@ namespace genericfunctions
 
                 loDatatable = new DataTable();
 
-                lcSqlstr = "SELECT A.PANCOPY, TRIM(A.PHOTOCOPY) AS PHOTOCOPY, A.VIDEOCLIP, TRIM(A.PROOF1) AS PROOF1, TRIM(A.PROOF2) AS PROOF2 ";
+                lcSqlstr = "SELECT A.PANCOPY, A.PHOTOCOPY, A.VIDEOCLIP, A.PROOF1, A.PROOF2 ";
                 lcSqlstr += "FROM DTODPTRANSEXTDATA A ";
                 lcSqlstr += "WHERE A.FIRMNUMBER = :FIRMNUMBER ";
                 lcSqlstr += "AND A.CLIENTCODE = :CLIENTCODE ";

@@ -219,7 +219,7 @@ namespace genericfunctions.Tests
 
             Assert.Equal("C1_proof1.pdf,,C1_pan.pdf,C1_photo.jpg,C1_video.mp4", lcNames);
             Assert.Equal("PAN", File.ReadAllText(Path.Combine(lcFolder, "C1_pan.pdf")));
-            Assert.Equal("PHOTO", File.ReadAllText(Path.Combine(lcFolder, "C1_photo.jpg")));
+            Assert.Equal(" PHOTO ", File.ReadAllText(Path.Combine(lcFolder, "C1_photo.jpg")));
             Assert.Equal("VID", File.ReadAllText(Path.Combine(lcFolder, "C1_video.mp4")));
             Assert.Equal("P1", File.ReadAllText(Path.Combine(lcFolder, "C1_proof1.pdf")));
         }
