@@ -129,7 +129,6 @@ namespace genericfunctions
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcPath, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(tblpolicytypemaster);
-                tblpolicytypemaster.PrimaryKey = new[] { tblpolicytypemaster.Columns["KRETAILLIFE"] };
 
                 var lclinlist = new List<string>();
                 var lcpolicytypemasterlist = new List<string>();
@@ -300,7 +299,7 @@ namespace genericfunctions
                                 {
                                     loDrextra["KRETAILLIFE"] = lcpolicyresponselinearray[7];
                                     loDrextra["NSTATUSCKYC"] = lcpolicyresponselinearray[8];
-                                    tblpolicytypemaster1.Rows.Add(loDrextra);
+                                    tblpolicytypemaster1.LoadDataRow(loDrextra.ItemArray, true);
                                 }
                                 else
                                 {
