@@ -58,7 +58,7 @@ namespace genericfunctions
                 {
                     if (!Environment.Is64BitProcess)
                     {
-                        loLdcommon.gcErrormessage = "Please shift to 32bit Environment Before using Ckyc Status Update";
+                        loLdcommon.gcErrormessage = "Please shift to 64bit Environment Before using Ckyc Status Update";
                         loLdcommon.gcConn.Close();
                         return null;
                     }
