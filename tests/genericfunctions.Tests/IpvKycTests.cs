@@ -79,6 +79,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void getIpvDetails_closes_the_sub_branch_lists_without_a_trailing_empty_entry()
+        {
+            Agreements();
+            moDb.Execute("UPDATE client_registration SET cr_allotment_branch_code = CASE cr_code WHEN 'C000000002' THEN 'A1' ELSE 'A2' END");
+            var loSession = moDb.Session();
+            loSession.gcBranchid = "H01";
+            loSession.gnSubho = loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchho = new[] { "B101", "B102" };
+            loSession.gaSubbranchcode = new[] { "A1", "A3" };
+
+            Assert.Equal("AG001", Assert.Single(new genfunction().getIpvDetails(loSession, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL").Rows.Cast<DataRow>())["AGREEMENT_NUMBER"]);
+        }
+
+        [Fact]
         public void getIpvDetails_needs_an_open_connection()
         {
             var loSession = moDb.Session();

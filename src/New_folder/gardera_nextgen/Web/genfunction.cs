@@ -46,6 +46,8 @@ public partial class genfunction : BllDisposable {
                                   lcSubbranchSns = lcSubbranchSns + ")";
                                   break;
                               }
+                          } else {
+                              lcSubbranchSns = lcSubbranchSns + ")";
                           }
                       }
                       if ((((loLdcommon.gnFamilyfilter == 1) | (loLdcommon.gnSubFamilyfilter == 1)) | (loLdcommon.gnDealerfilter == 1)) | (loLdcommon.gnTeamleaderfilter == 1) | (loLdcommon.gnIntroducerfilter == 1) | (loLdcommon.gnRelationshipfilter == 1) | (loLdcommon.gnCurDealerfilter == 1)) {
@@ -88,6 +90,8 @@ public partial class genfunction : BllDisposable {
                                       lcSubbranchSns = lcSubbranchSns + ")";
                                       break;
                                   }
+                              } else {
+                                  lcSubbranchSns = lcSubbranchSns + ")";
                               }
                           }
                       }
