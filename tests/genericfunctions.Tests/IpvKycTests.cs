@@ -369,6 +369,19 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void CkycStatusUpdate_passes_over_a_policy_that_already_has_a_ckyc_number()
+        {
+            Policies();
+            moDb.Execute("UPDATE policytypemaster SET ckycrefno = 'CKYC000004' WHERE kretaillife = 'P000000004'");
+            string lcRefFile = DatabaseFixture.WriteFile("P000000001|CKYC000001\n");
+            string lcResponse = DatabaseFixture.WriteFile("H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11\n" + "a|b|c|d|e|f|g|CKYC000001|7|j|k\n");
+
+            Assert.Equal("Success", new genfunction().CkycStatusUpdate(moDb.Session(), lcRefFile, lcResponse, 0, out DataTable loError));
+            Assert.Equal("P000000001:CKYC000001:7|P000000002:-:-|P000000004:-:-", Rows("SELECT TRIM(kretaillife) || ':' || NVL(kycrefno, '-') || ':' "
+                + "|| NVL(TO_CHAR(nstatusckyc), '-') FROM policytypemaster"));
+        }
+
+        [Fact]
         public void CkycStatusUpdate_names_the_line_of_a_status_that_is_no_number()
         {
             Policies();

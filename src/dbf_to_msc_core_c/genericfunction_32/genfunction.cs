@@ -341,7 +341,7 @@ namespace genericfunctions
                 {
                     for (var lnloop = 0; lnloop <= tblpolicytypemaster.Rows.Count - 1; lnloop++)
                     {
-                        if (!string.IsNullOrEmpty(Convert.ToString(tblpolicytypemaster.Rows[lnloop]["ckycrefno"])))
+                        if (tblpolicytypemaster.Rows[lnloop].RowState == DataRowState.Added && !string.IsNullOrEmpty(Convert.ToString(tblpolicytypemaster.Rows[lnloop]["ckycrefno"])))
                         {
                             var loDr = tblpolicytypemaster1.Rows.Find(tblpolicytypemaster.Rows[lnloop]["KRETAILLIFE"]);
                             if (loDr != null)
