@@ -43,7 +43,7 @@ namespace genericfunctions
 
                 loDatatable = new DataTable();
 
-                lcSqlstr = "SELECT A.PANCOPY, TRIM(A.PHOTOCOPY) AS PHOTOCOPY, A.VIDEOCLIP, TRIM(A.PROOF1) AS PROOF1, TRIM(A.PROOF2) AS PROOF2 ";
+                lcSqlstr = "SELECT A.PANCOPY, A.PHOTOCOPY, A.VIDEOCLIP, A.PROOF1, A.PROOF2 ";
                 lcSqlstr += "FROM DTODPTRANSEXTDATA A ";
                 lcSqlstr += "WHERE A.FIRMNUMBER = :FIRMNUMBER ";
                 lcSqlstr += "AND A.CLIENTCODE = :CLIENTCODE ";
@@ -177,11 +177,11 @@ namespace genericfunctions
             catch (Exception ex)
             {
                 int lnLine = 0;
-                if (Regex.IsMatch(ex.StackTrace, "( line )([0-9])"))
+                if (Regex.IsMatch(ex.StackTrace, "(:line )([0-9])"))
                 {
-                    if (Regex.Match(ex.StackTrace, "( line )([0-9])").Index > 0)
+                    if (Regex.Match(ex.StackTrace, "(:line )([0-9])").Index > 0)
                     {
-                        lnLine = Int32.Parse(ex.StackTrace.Substring(ex.StackTrace.IndexOf(" line ", 0, StringComparison.Ordinal) + 6));
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLine);
                     }
                 }
 
@@ -195,7 +195,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
                 loLdcommon.gcConn = null;

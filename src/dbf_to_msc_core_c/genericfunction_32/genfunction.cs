@@ -58,7 +58,7 @@ namespace genericfunctions
                 {
                     if (!Environment.Is64BitProcess)
                     {
-                        loLdcommon.gcErrormessage = "Please shift to 32bit Environment Before using Ckyc Status Update";
+                        loLdcommon.gcErrormessage = "Please shift to 64bit Environment Before using Ckyc Status Update";
                         loLdcommon.gcConn.Close();
                         return null;
                     }
@@ -129,7 +129,6 @@ namespace genericfunctions
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcPath, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(tblpolicytypemaster);
-                tblpolicytypemaster.PrimaryKey = new[] { tblpolicytypemaster.Columns["KRETAILLIFE"] };
 
                 var lclinlist = new List<string>();
                 var lcpolicytypemasterlist = new List<string>();
@@ -300,7 +299,7 @@ namespace genericfunctions
                                 {
                                     loDrextra["KRETAILLIFE"] = lcpolicyresponselinearray[7];
                                     loDrextra["NSTATUSCKYC"] = lcpolicyresponselinearray[8];
-                                    tblpolicytypemaster1.Rows.Add(loDrextra);
+                                    tblpolicytypemaster1.LoadDataRow(loDrextra.ItemArray, true);
                                 }
                                 else
                                 {
@@ -342,7 +341,7 @@ namespace genericfunctions
                 {
                     for (var lnloop = 0; lnloop <= tblpolicytypemaster.Rows.Count - 1; lnloop++)
                     {
-                        if (!string.IsNullOrEmpty(Convert.ToString(tblpolicytypemaster.Rows[lnloop]["ckycrefno"])))
+                        if (tblpolicytypemaster.Rows[lnloop].RowState == DataRowState.Added && !string.IsNullOrEmpty(Convert.ToString(tblpolicytypemaster.Rows[lnloop]["ckycrefno"])))
                         {
                             var loDr = tblpolicytypemaster1.Rows.Find(tblpolicytypemaster.Rows[lnloop]["KRETAILLIFE"]);
                             if (loDr != null)
@@ -468,7 +467,7 @@ namespace genericfunctions
                 {
                     if (Regex.Match(e.StackTrace, @":line (\d+)$").Index > 0)
                     {
-                        lcLinenumber = Convert.ToString(e.StackTrace.Substring(e.StackTrace.IndexOf("Linenumber", 0) + 6));
+                        lcLinenumber = Regex.Match(e.StackTrace, @":line (\d+)").Groups[1].Value;
                     }
                 }
 
@@ -487,7 +486,7 @@ namespace genericfunctions
             }
             finally
             {
-                loLdcommon.moDataadapter.Dispose();
+                loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
 
 
