@@ -236,34 +236,34 @@ namespace genericfunctions
                 else
                 {
                     lcSqlcmd = lcSqlcmd + StringTable.GetString(63720) + StringTable.GetString(611520) +
-                                          StringTable.GetString(613168) + tcServicestate + StringTable.GetString(613293) +
+                                          StringTable.GetString(613168) + ":Servicestate" + StringTable.GetString(613293) +
                                           StringTable.GetString(613308) + StringTable.GetString(611520) +
-                                          StringTable.GetString(613395) + tcServicestate + StringTable.GetString(44577) +
+                                          StringTable.GetString(613395) + ":Servicestate AND " +
                                           StringTable.GetString(613000) + StringTable.GetString(612604) +
                                           StringTable.GetString(107408) + StringTable.GetString(612604) +
                                           StringTable.GetString(613522);
 
                     lcSqlcmd = lcSqlcmd + StringTable.GetString(63720) + StringTable.GetString(611520) +
-                                          StringTable.GetString(613579) + tcServicestate + StringTable.GetString(44577) +
+                                          StringTable.GetString(613579) + ":Servicestate AND " +
                                           StringTable.GetString(613000) + StringTable.GetString(613702) +
                                           StringTable.GetString(611520) +
-                                          StringTable.GetString(613789) + tcServicestate + StringTable.GetString(44577) +
+                                          StringTable.GetString(613789) + ":Servicestate AND " +
                                           StringTable.GetString(613000) + StringTable.GetString(612604) +
                                           StringTable.GetString(263248) + StringTable.GetString(613898) +
                                           StringTable.GetString(612547);
 
                     lcSqlcmd = lcSqlcmd + StringTable.GetString(63720) + StringTable.GetString(611520) +
-                                          StringTable.GetString(613168) + tcServicestate + StringTable.GetString(613293) +
+                                          StringTable.GetString(613168) + ":Servicestate" + StringTable.GetString(613293) +
                                           StringTable.GetString(612604) + StringTable.GetString(611520) +
-                                          StringTable.GetString(613395) + tcServicestate + StringTable.GetString(613293) +
+                                          StringTable.GetString(613395) + ":Servicestate" + StringTable.GetString(613293) +
                                           StringTable.GetString(613931) + StringTable.GetString(107408) +
                                           StringTable.GetString(613898) + StringTable.GetString(612726);
 
                     lcSqlcmd = lcSqlcmd + StringTable.GetString(63720) + StringTable.GetString(611520) +
-                                          StringTable.GetString(613168) + tcServicestate + StringTable.GetString(44577) +
+                                          StringTable.GetString(613168) + ":Servicestate AND " +
                                           StringTable.GetString(612783) + StringTable.GetString(612913) +
                                           StringTable.GetString(611520) +
-                                          StringTable.GetString(613395) + tcServicestate + StringTable.GetString(44577) +
+                                          StringTable.GetString(613395) + ":Servicestate AND " +
                                           StringTable.GetString(612255) + StringTable.GetString(612604) +
                                           StringTable.GetString(107408) + StringTable.GetString(612604) +
                                           StringTable.GetString(614036);
@@ -292,7 +292,7 @@ namespace genericfunctions
                                           StringTable.GetString(615409) + StringTable.GetString(52181) +
                                           StringTable.GetString(615504) + StringTable.GetString(615636) +
                                           StringTable.GetString(615759) +
-                                          StringTable.GetString(616113) + tcServicestate + StringTable.GetString(616142) +
+                                          ":Servicestate" +
                                           StringTable.GetString(616151);
                 }
 
@@ -300,6 +300,8 @@ namespace genericfunctions
 
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("Servicestate", tcServicestate));
                 loLdcommon.moDataadapter.Fill(lotableout);
 
                 if (lotableout.Rows.Count == 0)
@@ -394,10 +396,12 @@ namespace genericfunctions
                         lotable1.Clear();
 
                         lcSqlcmd = StringTable.GetString(616563) + loLdcommon.gcFirmnumber + StringTable.GetString(514234);
-                        lcSqlcmd = lcSqlcmd + StringTable.GetString(478309) + loLdcommon.gcFinancialyear + StringTable.GetString(507060) +
-                                        tcSeriescode + StringTable.GetString(507060) + tcSeriestag + StringTable.GetString(616638);
+                        lcSqlcmd = lcSqlcmd + StringTable.GetString(478309) + loLdcommon.gcFinancialyear + "', :Seriescode, :Seriestag" + StringTable.GetString(616638);
 
                         loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
+                        loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                        loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("Seriescode", tcSeriescode));
+                        loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("Seriestag", tcSeriestag));
                         loLdcommon.moDataadapter.Fill(lotable1);
 
                         if (lotable1.Rows.Count == 0)

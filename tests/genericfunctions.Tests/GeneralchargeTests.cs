@@ -87,6 +87,28 @@ namespace genericfunctions.Tests
             Assert.Equal("0|9.00|0.00|9.00", Rates(loCh.Rows[2])); // CH, a union territory: CGST + UGST
         }
 
+        [Fact]
+        public void A_service_state_with_a_quote_in_its_code_is_found()
+        {
+            string lcDir = Setup(("100004", 100, "C"));
+            moDb.Execute("INSERT INTO state_master VALUES ('J''K','Jammu and Kashmir',1,1); UPDATE client_master SET state = 'J''K' WHERE client_code = 'C4'");
+
+            DataTable loOut = Run(lcDir, "J'K", out _, out _);
+
+            Assert.Equal("0|9.00|0.00|9.00", Rates(Assert.Single(loOut.Rows.Cast<DataRow>())));   // its own state, a union territory
+        }
+
+        [Fact]
+        public void A_series_code_with_a_quote_is_found()
+        {
+            string lcDir = Setup(("100001", 100, "C"));
+            moDb.Execute("INSERT INTO series_master VALUES ('1','2024-2025','G''C','W',7)");
+
+            Run(lcDir, "", out string lcFile, out _, tcSeries: "G'C");
+
+            Assert.StartsWith("WG'C  0000008,10/05/2024,NSE,1,JV,BK1,", File.ReadAllLines(lcFile)[0]);
+        }
+
         private static string Rates(DataRow toRow) => string.Join("|", toRow["SURCHAEXPEMATURITYSO2"], toRow["SURCHAEXPEINSURANCESP"], toRow["SURCHAEXPEMATURITYSO1"], toRow["SURCHAEXPESURRENDERSP"]);
 
         [Fact]
