@@ -93,6 +93,32 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Dormant_is_limited_to_the_chosen_branches_regions_and_zones()
+        {
+            DormantRows(null);
+            moDb.Execute("INSERT INTO hierarchy_master (firmnumber, hierarchy_type, hierarchy_code, hierarchy_name, parent_code) VALUES "
+                + "('1','BR','B101','Mumbai','R1'),('1','BR','B102','Pune','R2'),('1','RG','R1','West 1','Z1'),('1','RG','R2','West 2','Z2')");
+            string[] Codes(int tnBranch, string tcBranch, int tnRegion, string tcRegion, int tnZone, string tcZone)
+                => new genfunction().getDormantaccountdetails(mdJan15, 1, moDb.Session(), tnBranch, tcBranch, tnRegion, tcRegion, tnZone, tcZone, 90, 0)
+                    .Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]).ToArray();
+
+            Assert.Equal(new[] { "D2" }, Codes(0, "B102,O'B", 1, "", 1, ""));
+            Assert.Equal(new[] { "D1" }, Codes(1, "", 0, "R1", 1, ""));
+            Assert.Equal(new[] { "D2" }, Codes(1, "", 1, "", 0, "Z2"));
+        }
+
+        [Fact]
+        public void Dormant_for_a_sub_ho_login_whose_list_has_no_blank_end_has_only_its_clients()
+        {
+            DormantRows(null);
+            var loSession = moDb.Branch("B900", "B900");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B102", "B105" };
+
+            Assert.Equal(new[] { "D2" }, Dormant(loSession).Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+        }
+
+        [Fact]
         public void Without_the_sms_setup_of_the_year_the_job_gives_null_and_the_message()
         {
             DormantRows(null);
@@ -151,6 +177,17 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Nonusage_finds_a_branch_region_or_zone_with_a_quote_in_its_code()
+        {
+            NonusageRows();
+            moDb.Execute("UPDATE client_master SET branch_num = 'O''B' WHERE client_code = 'N2'; UPDATE hierarchy_master SET hierarchy_code = 'O''B' WHERE hierarchy_code = 'B102'");
+
+            Assert.Equal(new[] { "N2" }, Nonusage(moDb.Session(), "O'B,B103").Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+            Assert.Equal(0, Nonusage(moDb.Session(), null, "R'1").Rows.Count);
+            Assert.Equal(0, Nonusage(moDb.Session(), null, null, "Z'1").Rows.Count);
+        }
+
+        [Fact]
         public void Nonusage_for_a_branch_login_with_sub_branches_has_only_their_clients()
         {
             NonusageRows();
@@ -159,6 +196,17 @@ namespace genericfunctions.Tests
             loSession.gcBranchcode = "B900";
             loSession.gnSubho = 1;
             loSession.gaSubbranchho = new[] { "B102", "B105", "" };
+
+            Assert.Equal(new[] { "N2" }, Nonusage(loSession).Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+        }
+
+        [Fact]
+        public void Nonusage_for_a_sub_ho_login_whose_list_has_no_blank_end_has_only_its_clients()
+        {
+            NonusageRows();
+            var loSession = moDb.Branch("B900", "B900");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B102", "B105" };
 
             Assert.Equal(new[] { "N2" }, Nonusage(loSession).Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
         }

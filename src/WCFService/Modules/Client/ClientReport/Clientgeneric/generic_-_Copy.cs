@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
 using System.Linq;
@@ -104,6 +105,12 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchfirm = lcBranchfirm + StringTable.GetString(400);
+                                        lcFirm = lcFirm + StringTable.GetString(400);
+                                        lcDealer = lcDealer + StringTable.GetString(400);
+                                    }
                                 }
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 ||
@@ -172,6 +179,10 @@ namespace genericfunctions
 
                                             }
                                         }
+                                        else
+                                        {
+                                            lcBranchfirm = lcBranchfirm + StringTable.GetString(400);
+                                        }
 
 
                                     }
@@ -215,10 +226,11 @@ namespace genericfunctions
 
                 string lcFirm2;
                 lcFirm2 = string.Empty;
+                List<OracleParameter> laFilterparameters = new List<OracleParameter>();
 
                 if (tnEntirebranch == 0)
                 {
-                    lcFirm2 = StringTable.GetString(22579) + tcBranchfilter.Replace(StringTable.GetString(22622), StringTable.GetString(22625)) + StringTable.GetString(56282);
+                    lcFirm2 = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "Branchfilter", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
                 string lcFirm1;
@@ -226,7 +238,7 @@ namespace genericfunctions
 
                 if (tnEntireregion == 0)
                 {
-                    lcFirm1 = StringTable.GetString(307081) + tcRegionfilter.Replace(StringTable.GetString(22622), StringTable.GetString(307126)) + StringTable.GetString(56282);
+                    lcFirm1 = StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "Regionfilter", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
 
@@ -236,7 +248,7 @@ namespace genericfunctions
 
                 if (tnEntirezone == 0)
                 {
-                    lcFirm3 = StringTable.GetString(307169) + tcZonefilter.Replace(StringTable.GetString(22622), StringTable.GetString(307232)) + StringTable.GetString(56282);
+                    lcFirm3 = StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "Zonefilter", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
 
@@ -382,6 +394,8 @@ namespace genericfunctions
 
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlString, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
 
                 loLdcommon.moDataadapter.Fill(curTempbal);
                 loLdcommon.gcErrormessage = StringTable.GetString(22440) + curTempbal.Rows.Count.ToString();
@@ -439,6 +453,18 @@ namespace genericfunctions
         private static string EscapeSqlText(string tcValue)
         {
             return tcValue == null ? null : tcValue.Replace("'", "''");
+        }
+
+        // A caller's comma list as binds joined by tcSeparator (e.g. " OR A.BRANCH_NUM = "), each value a parameter of toParameters.
+        private static string BindFilterlist(string tcList, string tcName, string tcSeparator, List<OracleParameter> toParameters)
+        {
+            string[] laBinds = tcList.Split(',');
+            for (int lnI = 0; lnI <= laBinds.Length - 1; lnI++)
+            {
+                toParameters.Add(new OracleParameter(tcName + lnI, laBinds[lnI]));
+                laBinds[lnI] = ":" + tcName + lnI;
+            }
+            return string.Join(tcSeparator, laBinds);
         }
     }
 }
