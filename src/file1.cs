@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using BLL;
 using System.Data;
 using EmbeddedAssets;
@@ -82,6 +83,12 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranchQry = lcBranchQry + StringTable.GetString(400);
+                                        lcSubbranchquery = lcSubbranchquery + StringTable.GetString(400);
+                                        lcSubbranchquery1 = lcSubbranchquery1 + StringTable.GetString(400);
+                                    }
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
@@ -130,6 +137,10 @@ namespace genericfunctions
                                                 break;
                                             }
                                         }
+                                        else
+                                        {
+                                            lcBranchQry = lcBranchQry + StringTable.GetString(400);
+                                        }
                                     }
                                 }
                             }
@@ -158,19 +169,18 @@ namespace genericfunctions
                     }
                 }
                 lcErrormessage = string.Empty;
+                List<OracleParameter> laFilterparameters = new List<OracleParameter>();
                 if (tnEntirebranch == 0)
                 {
-                    lcErrormessage = StringTable.GetString(22579) + tcBranchfilter.Replace(StringTable.GetString(22622), StringTable.GetString(22625)) + StringTable.GetString(56282);
+                    lcErrormessage = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "Branchfilter", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
-                lcErrormessage = string.Empty;
                 if (tnEntireregion == 0)
                 {
-                    lcErrormessage = StringTable.GetString(307081) + tcRegionfilter.Replace(StringTable.GetString(22622), StringTable.GetString(307126)) + StringTable.GetString(56282);
+                    lcErrormessage = lcErrormessage + StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "Regionfilter", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
-                lcErrormessage = string.Empty;
                 if (tnEntirezone == 0)
                 {
-                    lcErrormessage = StringTable.GetString(307169) + tcZonefilter.Replace(StringTable.GetString(22622), StringTable.GetString(307232)) + StringTable.GetString(56282);
+                    lcErrormessage = lcErrormessage + StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "Zonefilter", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
                 lcLoantypename = StringTable.GetString(307303);
@@ -269,7 +279,7 @@ namespace genericfunctions
                     StringTable.GetString(335307) + StringTable.GetString(15602) +
                     StringTable.GetString(335575) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchQry +
                     StringTable.GetString(335658) + StringTable.GetString(335898) +
-                    StringTable.GetString(335985) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchQry;
+                    StringTable.GetString(335985) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchQry + lcErrormessage;
 
                 lcSqlstr = lcSqlstr + StringTable.GetString(336072) + StringTable.GetString(336316) + StringTable.GetString(336405) + StringTable.GetString(336522) + StringTable.GetString(336631) +
                     StringTable.GetString(336756) + StringTable.GetString(336894) + StringTable.GetString(337017) + StringTable.GetString(337138) + StringTable.GetString(337294) +
@@ -290,6 +300,8 @@ namespace genericfunctions
                     StringTable.GetString(346255) + StringTable.GetString(346370) + StringTable.GetString(346413);
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 loLdcommon.moDataadapter.Fill(aaAccountdetail);
 
                 loReferencetable = new DataTable();
