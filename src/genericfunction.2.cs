@@ -3,6 +3,7 @@ using EmbeddedAssets;
 using Ldcommon;
 using Oracle.ManagedDataAccess.Client;
 using System;
+using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
 using System.Text;
@@ -57,22 +58,26 @@ namespace genericfunctions
                             }
                             else
                             {
-                                lcValidbranches = "select '";
+                                lcValidbranches = StringTable.GetString(340);
                                 lnI = 0;
                                 for (lnI = 0; lnI <= loLdcommon.gaSubbranchho.Length - 1; lnI++)
                                 {
-                                    lcValidbranches = lcValidbranches + "''" + loLdcommon.gaSubbranchho[lnI] + "''" + ",";
+                                    lcValidbranches = lcValidbranches + StringTable.GetString(353) + loLdcommon.gaSubbranchho[lnI] + StringTable.GetString(386);
                                     if (lnI + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[lnI + 1].Trim() != string.Empty)
                                         {
-                                            lcValidbranches = lcValidbranches + "'||''";
+                                            lcValidbranches = lcValidbranches + StringTable.GetString(391);
                                         }
                                         else
                                         {
-                                            lcValidbranches = lcValidbranches + "'";
+                                            lcValidbranches = lcValidbranches + StringTable.GetString(400);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcValidbranches = lcValidbranches + StringTable.GetString(400);
                                     }
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1
@@ -81,49 +86,53 @@ namespace genericfunctions
                                     || loLdcommon.gnCurDealerfilter == 1)
                                 {
                                     lnI = 0;
-                                    lcValidfilters = lcValidfilters + "select '";
+                                    lcValidfilters = lcValidfilters + StringTable.GetString(340);
                                     lnI = 0;
                                     for (lnI = 0; lnI <= loLdcommon.gaSubbranchcode.Length - 1; lnI++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcValidfilters = lcValidfilters + "family = ''" + loLdcommon.gaSubbranchcode[lnI] + "''" + ",";
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(403) + loLdcommon.gaSubbranchcode[lnI] + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcValidfilters = lcValidfilters + "subfamily = ''" + loLdcommon.gaSubbranchcode[lnI] + "''" + ",";
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(436) + loLdcommon.gaSubbranchcode[lnI] + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcValidfilters = lcValidfilters + "dealer = ''" + loLdcommon.gaSubbranchcode[lnI] + "''" + ",";
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(475) + loLdcommon.gaSubbranchcode[lnI] + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcValidfilters = lcValidfilters + "curdealer = ''" + loLdcommon.gaSubbranchcode[lnI] + "''" + ",";
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(516) + loLdcommon.gaSubbranchcode[lnI] + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcValidfilters = lcValidfilters + "teamleader = ''" + loLdcommon.gaSubbranchcode[lnI] + "''" + ",";
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(565) + loLdcommon.gaSubbranchcode[lnI] + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcValidfilters = lcValidfilters + "introducer = ''" + loLdcommon.gaSubbranchcode[lnI] + "''" + ",";
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(608) + loLdcommon.gaSubbranchcode[lnI] + StringTable.GetString(386);
                                         }
                                         else
                                         {
-                                            lcValidfilters = lcValidfilters + "relation = ''" + loLdcommon.gaSubbranchcode[lnI] + "''" + ",";
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(659) + loLdcommon.gaSubbranchcode[lnI] + StringTable.GetString(386);
                                         }
                                         if (lnI + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
                                             if (loLdcommon.gaSubbranchcode[lnI + 1].Trim() != string.Empty)
                                             {
-                                                lcValidfilters = lcValidfilters + "'||''";
+                                                lcValidfilters = lcValidfilters + StringTable.GetString(391);
                                             }
                                             else
                                             {
-                                                lcValidfilters = lcValidfilters + "'";
+                                                lcValidfilters = lcValidfilters + StringTable.GetString(400);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcValidfilters = lcValidfilters + StringTable.GetString(400);
                                         }
                                     }
                                 }
@@ -139,10 +148,11 @@ namespace genericfunctions
 
                 string lcClientfilter = string.Empty;
                 string lcClientdate = string.Empty;
+                List<OracleParameter> laFilterparameters = new List<OracleParameter>();
 
                 if (tnEntirebranch == 0) //client not added if entire/all branch is selected
                 {
-                    lcClientfilter = "and  clbtran.branchcode in (" + tcBranchcode.Replace("|", "'||chr(39)||'") + ") ";
+                    lcClientfilter = "and  clbtran.branchcode in (" + BindFilterlist(string.Join(",", Array.ConvertAll(tcBranchcode.Split(','), lcCode => lcCode.Trim().Trim('\'').Replace("|", "'"))), "Branchcode", ",", laFilterparameters) + ") ";
                 }
 
                 if ((tnEntiredate == 1))
@@ -294,7 +304,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(14345) + StringTable.GetString(36961) + StringTable.GetString(37101);
                     lcSqlStatement += StringTable.GetString(14752) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(37257) + StringTable.GetString(37360) + StringTable.GetString(37427);
-                    lcSqlStatement = lcSqlStatement + StringTable.GetString(37508) + lcValidfilters;
+                    lcSqlStatement += StringTable.GetString(37508);
                 }
                 else
                 {
@@ -381,6 +391,8 @@ namespace genericfunctions
                 DataTable loClientPendingKyc;
                 loClientPendingKyc = new DataTable();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 loLdcommon.moDataadapter.Fill(loClientPendingKyc);
 
                 if (loClientPendingKyc.Rows.Count == 0)

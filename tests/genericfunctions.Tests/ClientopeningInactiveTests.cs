@@ -203,6 +203,27 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Clientinactive_finds_a_branch_with_a_quote_in_its_code()
+        {
+            Setup();
+            moDb.Execute("UPDATE client_master SET branch_num = 'O''B' WHERE client_code = 'C2'; UPDATE fo_trades SET branchcode = 'O''B'");
+
+            Assert.Equal(new[] { "C2" }, Clients(Inactive(moDb.Session(), 1, 0, "'B105', 'O'B'"), "CLIENT_CODE"));
+        }
+
+        [Fact]
+        public void Clientinactive_of_a_sub_ho_login_with_a_family_filter_has_only_the_clients_of_its_families()
+        {
+            Setup();
+            moDb.Execute("UPDATE client_master SET family_code = 'F1' WHERE client_code IN ('C1','C2')");
+            var loSession = moDb.Branch("A700", "A700", "B101");
+            loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchcode = new[] { "F1", "" };
+
+            Assert.Equal(new[] { "C1" }, Clients(Inactive(loSession), "CLIENT_CODE"));
+        }
+
+        [Fact]
         public void Clientinactive_with_the_end_before_the_start_gives_null_and_the_message()
         {
             var loSession = moDb.Session();
