@@ -494,7 +494,7 @@ namespace genericfunctions
                 {
                     if ((Conversion.Val(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index)) > 0)
                     {
-                        lnErrline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.GetString(22458), 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrline);
                     }
                 }
 
