@@ -94,6 +94,26 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Clientopening_of_a_sub_ho_login_whose_lists_have_no_blank_end()
+        {
+            Setup();
+            moDb.Execute("UPDATE client_master SET family_code = 'F1' WHERE client_code = 'C2'");
+            var loSession = Branch(moDb.Session(), "B100");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B101", "B102" };
+            DataTable loBranches = new genfunction().Clientopening(mdStart, mdEnd, "ALL", loSession, false, "", 2);
+            loSession = Branch(moDb.Session(), "B100");
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B101", "B102" };
+            loSession.gnFamilyfilter = 1;
+            loSession.gaSubbranchcode = new[] { "F1" };
+            DataTable loFamily = new genfunction().Clientopening(mdStart, mdEnd, "ALL", loSession, false, "", 2);
+
+            Assert.Equal(new[] { "C1", "C2" }, Clients(loBranches));
+            Assert.Equal(new[] { "C2" }, Clients(loFamily));
+        }
+
+        [Fact]
         public void Clientopening_angle_3_counts_a_branchs_new_accounts_and_those_that_traded()
         {
             Setup();
@@ -219,8 +239,14 @@ namespace genericfunctions.Tests
             var loSession = moDb.Branch("A700", "A700", "B101");
             loSession.gnFamilyfilter = 1;
             loSession.gaSubbranchcode = new[] { "F1", "" };
+            var loNoblankend = moDb.Branch("A700", "A700");
+            loNoblankend.gnSubho = 1;
+            loNoblankend.gaSubbranchho = new[] { "B101" };
+            loNoblankend.gnFamilyfilter = 1;
+            loNoblankend.gaSubbranchcode = new[] { "F1" };
 
             Assert.Equal(new[] { "C1" }, Clients(Inactive(loSession), "CLIENT_CODE"));
+            Assert.Equal(new[] { "C1" }, Clients(Inactive(loNoblankend), "CLIENT_CODE"));
         }
 
         [Fact]
