@@ -301,7 +301,8 @@ namespace genericfunctions
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
-                loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("Servicestate", tcServicestate));
+                if (!string.IsNullOrEmpty(tcServicestate))
+                { loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("Servicestate", tcServicestate)); }
                 loLdcommon.moDataadapter.Fill(lotableout);
 
                 if (lotableout.Rows.Count == 0)
