@@ -76,6 +76,10 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcWhereclient += StringTable.GetString(400);
+                                    }
                                 }
                                 if ((loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1))
                                 {
@@ -126,6 +130,10 @@ namespace genericfunctions
                                                 lcWhereclient += StringTable.GetString(400);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcWhereclient += StringTable.GetString(400);
                                         }
                                     }
                                 }
@@ -494,7 +502,7 @@ namespace genericfunctions
                 {
                     if ((Conversion.Val(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index)) > 0)
                     {
-                        lnErrline = Convert.ToInt32(ex.StackTrace.Substring(ex.StackTrace.IndexOf(StringTable.GetString(22458), 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrline);
                     }
                 }
 
