@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.Reflection;
 using Oracle.ManagedDataAccess.Client;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -30,6 +31,7 @@ namespace genericfunctions
 			string lcF = string.Empty;
 			string lcO = string.Empty;
 			string lcVal1 = string.Empty, lcVal2 = string.Empty, lcVal3 = string.Empty, lcVal4 = string.Empty, lcVal5 = string.Empty, lcVal6 = string.Empty;
+			List<OracleParameter> laFilterparameters = new List<OracleParameter>();
 			try
 			{
 				if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -179,19 +181,22 @@ namespace genericfunctions
 				lcVal1 = string.Empty;
 				if (tnEntirebranch == 0)
 				{
-					lcVal1 = StringTable.GetString(22579) + tcBranchfilter.Replace(StringTable.GetString(22622), StringTable.GetString(22625)) + StringTable.GetString(56282);
+					lcVal1 = " AND (" + string.Join(" OR ", tcBranchfilter.Split(',').Select((lcValue, lnI) => "A.BRANCH_NUM = :branch" + lnI)) + ")";
+					laFilterparameters.AddRange(tcBranchfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("branch" + lnI, lcValue)));
 				}
 
 				lcVal2 = string.Empty;
 				if (tnEntireregion == 0)
 				{
-					lcVal2 = StringTable.GetString(307081) + tcRegionfilter.Replace(StringTable.GetString(22622), StringTable.GetString(307126)) + StringTable.GetString(56282);
+					lcVal2 = " AND (" + string.Join(" OR ", tcRegionfilter.Split(',').Select((lcValue, lnI) => "REGION = :region" + lnI)) + ")";
+					laFilterparameters.AddRange(tcRegionfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("region" + lnI, lcValue)));
 				}
 
 				lcVal3 = string.Empty;
 				if (tnEntirezone == 0)
 				{
-					lcVal3 = StringTable.GetString(307169) + tcZonefilter.Replace(StringTable.GetString(22622), StringTable.GetString(307232)) + StringTable.GetString(56282);
+					lcVal3 = " AND (" + string.Join(" OR ", tcZonefilter.Split(',').Select((lcValue, lnI) => "ZONE = :zone" + lnI)) + ")";
+					laFilterparameters.AddRange(tcZonefilter.Split(',').Select((lcValue, lnI) => new OracleParameter("zone" + lnI, lcValue)));
 				}
 
 				lcVal4 = StringTable.GetString(307293);
@@ -249,6 +254,8 @@ namespace genericfunctions
 				lcSqlstr += Joinstrings(318545, 318582, 318621);
 
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
+				loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+				loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
 				int nResult = loLdcommon.moDataadapter.Fill(loDt);
 
 				loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDt.Rows.Count.ToString();

@@ -78,6 +78,19 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void A_branch_region_or_zone_with_a_quote_is_found()
+        {
+            Setup();
+            moDb.Execute(@"UPDATE client_master SET branch_num = 'O''B' WHERE branch_num = 'B102';
+                UPDATE hierarchy_master SET hierarchy_code = 'O''B', parent_code = 'O''R' WHERE hierarchy_code = 'B102';
+                UPDATE hierarchy_master SET hierarchy_code = 'O''R' WHERE hierarchy_code = 'R2'; UPDATE hierarchy_master SET parent_code = 'O''Z' WHERE hierarchy_code = 'R1';");
+
+            Assert.Equal(new[] { "O'B" }, Branches(Run(moDb.Session(), tcBranches: "O'B,B999")));
+            Assert.Equal("O'B|1|2|23000.00|1|1|0|0|2", Row(Run(moDb.Session(), tcRegions: "O'R").Rows[1]));
+            Assert.Equal("B101|2|4|200000.00|1|0|2|1|5", Row(Run(moDb.Session(), tcZones: "O'Z").Rows[0]));
+        }
+
+        [Fact]
         public void A_region_or_zone_list_keeps_its_slab_for_its_branches_only()
         {
             Setup();
