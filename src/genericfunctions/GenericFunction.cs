@@ -79,6 +79,11 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranches += ")";
+                                        lcBranchheadoffice += ")";
+                                    }
                                 }
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 ||
@@ -128,6 +133,10 @@ namespace genericfunctions
                                                 lcBranches += ")";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcBranches += ")";
                                         }
                                     }
                                 }

@@ -70,6 +70,10 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcFilter = lcFilter + ")";
+                                    }
                                 }
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 ||
@@ -118,6 +122,10 @@ namespace genericfunctions
                                                 lcFilter = lcFilter + ")";
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcFilter = lcFilter + ")";
                                         }
                                     }
                                 }

@@ -77,6 +77,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Sub_ho_lists_without_a_trailing_blank_entry_are_closed()
+        {
+            Setup();
+            var loSubho = moDb.Session();
+            loSubho.gcBranchid = "A100"; loSubho.gnSubho = 1; loSubho.gaSubbranchho = new[] { "B101", "B102" };
+            var loFamily = moDb.Session();
+            loFamily.gcBranchid = "A100"; loFamily.gnSubho = 1; loFamily.gaSubbranchho = new[] { "B101", "B102", "" };
+            loFamily.gnFamilyfilter = 1; loFamily.gaSubbranchcode = new[] { "F1" };
+
+            Assert.Equal(new[] { "COLLATERAL:C2:202405", "DEALER:U1:202404", "DEALER:U1:202405", "DEALER:U2:202405" }, Keys(Run(loSubho)));
+            Assert.Equal(new[] { "COLLATERAL:C2:202405", "DEALER:U1:202404", "DEALER:U1:202405" }, Keys(Run(loFamily)));
+        }
+
+        [Fact]
         public void A_start_after_the_end_gives_null_and_the_message()
         {
             var loSession = moDb.Session();

@@ -67,6 +67,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Sub_ho_lists_without_a_trailing_blank_entry_are_closed()
+        {
+            Setup();
+            var loSubho = moDb.Session();
+            loSubho.gcBranchid = "S100"; loSubho.gnSubho = 1; loSubho.gaSubbranchho = new[] { "B101", "B102" };
+            var loFamily = moDb.Session();
+            loFamily.gcBranchid = "S100"; loFamily.gnSubho = 1; loFamily.gaSubbranchho = new[] { "B101", "B102", "" };
+            loFamily.gnFamilyfilter = 1; loFamily.gaSubbranchcode = new[] { "F1" };
+
+            Assert.Equal(new[] { "C1", "C2" }, Clients(Run(loSubho)));
+            Assert.Equal(new[] { "C1" }, Clients(Run(loFamily)));
+        }
+
+        [Fact]
         public void Dates_outside_the_login_year_or_no_year_give_null_and_the_message()
         {
             Setup();
