@@ -105,6 +105,12 @@ namespace genericfunctions
 											break;
 										}
 									}
+									else
+									{
+										lcM += StringTable.GetString(400);
+										lcF += StringTable.GetString(400);
+										lcO += StringTable.GetString(400);
+									}
 								}
 
 								if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
@@ -152,6 +158,10 @@ namespace genericfunctions
 												lcM += StringTable.GetString(400);
 												break;
 											}
+										}
+										else
+										{
+											lcM += StringTable.GetString(400);
 										}
 									}
 								}

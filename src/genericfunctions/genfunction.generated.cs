@@ -61,6 +61,10 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    gcBranchhoId = gcBranchhoId + StringTable.GetString(400);
+                                }
                             }
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 ||
                                 loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 ||
@@ -94,6 +98,10 @@ namespace genericfunctions
                                             gcBranchhoId = gcBranchhoId + StringTable.GetString(400);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(400);
                                     }
                                 }
                             }

@@ -93,6 +93,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Sub_ho_lists_without_a_trailing_blank_entry_are_closed()
+        {
+            Rows();
+            moDb.Execute("UPDATE client_master SET family_code = 'F1' WHERE client_code = 'C3'");
+            var loSubho = Branch("B101", "B102");
+            loSubho.gaSubbranchho = new[] { "B102" };
+            var loFamily = Branch("B101", "B102");
+            loFamily.gnFamilyfilter = 1; loFamily.gaSubbranchcode = new[] { "F1" };
+
+            Assert.Equal(new[] { "C3" }, Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, loSubho, 2, "C"), "TRADES").Select(r => (string)r["CLIENT_CODE"]));
+            Assert.Equal(new[] { "C3" }, Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, loFamily, 2, "C"), "TRADES").Select(r => (string)r["CLIENT_CODE"]));
+        }
+
+        [Fact]
         public void Entire_date_takes_the_mapped_clients_trades_outside_the_period()
         {
             Rows();

@@ -121,6 +121,20 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Sub_ho_lists_without_a_trailing_blank_entry_are_closed()
+        {
+            Setup();
+            var loSubho = moDb.Session();
+            loSubho.gcBranchid = "B100"; loSubho.gnSubho = 1; loSubho.gaSubbranchho = new[] { "B101", "B102" };
+            var loFamily = moDb.Session();
+            loFamily.gcBranchid = "B100"; loFamily.gnSubho = 1; loFamily.gaSubbranchho = new[] { "B101", "B102", "" };
+            loFamily.gnFamilyfilter = 1; loFamily.gaSubbranchcode = new[] { "F3" };
+
+            Assert.Equal(new[] { "B101", "B102" }, Branches(Run(loSubho)));
+            Assert.Equal(new[] { "B101|1|1|45000.00|0|0|1|0|3" }, Run(loFamily).Rows.Cast<DataRow>().Select(Row).ToArray());
+        }
+
+        [Fact]
         public void A_start_after_the_end_gives_null_and_the_message()
         {
             var loSession = moDb.Session();
