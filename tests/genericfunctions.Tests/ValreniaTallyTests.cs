@@ -156,6 +156,15 @@ INSERT INTO voucher_details (firmnumber, voucher_type, voucher_no, voucher_date,
         }
 
         [Fact]
+        public void Money_angle_filters_vouchers_on_the_vouchers_branch()
+        {
+            Load();
+            moDb.Execute("UPDATE voucher_details SET branch_num = 'B102' WHERE voucher_no = '101'");
+
+            Assert.Equal(1059m, Row(Run(3, "B102", tcCash: PaidOn, tcMoney: PaidOn), "VOUCHERNO", "BR/101", "LEDGERCODE", "C1")["CRAMOUNT"]);
+        }
+
+        [Fact]
         public void Without_custodians_their_bills_stay_out_and_their_money_goes_through_the_clearing_bank()
         {
             Load();

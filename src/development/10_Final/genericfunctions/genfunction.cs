@@ -124,7 +124,7 @@ namespace genericfunctions
                         break;
                     case 03:
                         lcSql += JoinText(93907, 76288, 60112, 60211, 93960, 94069, 60498, 94209, 94286, 94401, 94508, 94603, 94722);
-                        lcSql += StringTable.GetString(60737) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + tcLedgerfilter + lcBranchfilter + lcBranchfilter.Replace(StringTable.GetString(16928), StringTable.GetString(58748));
+                        lcSql += StringTable.GetString(60737) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + tcLedgerfilter + lcBranchfilter.Replace(StringTable.GetString(16928), StringTable.GetString(58748));
                         lcSql += JoinText(60818, 60901, 94833, 24971, 59154, 59217, 59280, 94993, 41222, 95054, 95101, 95259, 95378, 95489, 95663, 95718, 95848, 95990, 96051, 96187, 96296, 96389, 96472, 96612);
                         lcSql += StringTable.GetString(96744) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                         lcSql += StringTable.GetString(15175) + tcBsemoneyfilter + StringTable.GetString(15175);
