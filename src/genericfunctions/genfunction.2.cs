@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -186,21 +187,21 @@ namespace genericfunctions
                 lcCommand += GetFragments(242556, 242593, 242638, 16582, 242725, 242824, 242947);
                 lcCommand = lcCommand + StringTable.GetString(243077) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
                 lcCommand += StringTable.GetString(243146);
-                lcCommand = lcCommand + StringTable.GetString(243328) + tdStartdate.ToString(lcDateformat) + StringTable.GetString(17090);
-                lcCommand = lcCommand + StringTable.GetString(243407) + tdEnddate.ToString(lcDateformat) + StringTable.GetString(17090);
+                lcCommand = lcCommand + StringTable.GetString(243328) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                lcCommand = lcCommand + StringTable.GetString(243407) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand += GetFragments(243486, 243569, 243632, 243739, 243764, 243809, 243900);
                 lcCommand = lcCommand + StringTable.GetString(243965) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
                 lcCommand += GetFragments(244038, 244105);
-                lcCommand = lcCommand + StringTable.GetString(244247) + tdStartdate.ToString(lcDateformat) + StringTable.GetString(17090);
-                lcCommand = lcCommand + StringTable.GetString(244330) + tdEnddate.ToString(lcDateformat) + StringTable.GetString(244413);
+                lcCommand = lcCommand + StringTable.GetString(244247) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                lcCommand = lcCommand + StringTable.GetString(244330) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(244413);
                 lcCommand += GetFragments(244452, 244483, 244574, 244695, 244750, 244843, 244962);
                 lcCommand = lcCommand + StringTable.GetString(245087) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
-                lcCommand = lcCommand + StringTable.GetString(245164) + tdLedgerdate.ToString(lcDateformat) + StringTable.GetString(17090);
+                lcCommand = lcCommand + StringTable.GetString(245164) + tdLedgerdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand = lcCommand + StringTable.GetString(245255) + loLdcommon.gnFinancialyear.ToString() + StringTable.GetString(15175);
                 lcCommand += GetFragments(245342, 115636, 245459, 245522, 245551, 245658, 245723, 245826, 245958);
                 lcCommand = lcCommand + StringTable.GetString(246096) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
-                lcCommand = lcCommand + StringTable.GetString(246163) + tdStartdate.ToString(lcDateformat) + StringTable.GetString(17090);
-                lcCommand = lcCommand + StringTable.GetString(246244) + tdEnddate.ToString(lcDateformat) + StringTable.GetString(17090);
+                lcCommand = lcCommand + StringTable.GetString(246163) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                lcCommand = lcCommand + StringTable.GetString(246244) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand = lcCommand + StringTable.GetString(246325) + loLdcommon.gnFinancialyear.ToString() + StringTable.GetString(15175);
                 lcCommand += GetFragments(243632, 246402, 26443, 26522, 26613, 26688, 26771, 26854, 26955, 27064,
                                           27143, 27228, 27303, 27398, 27485, 27584, 27669, 27766, 27857, 27960,

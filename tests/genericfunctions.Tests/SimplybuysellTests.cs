@@ -81,6 +81,22 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void A_french_culture_gives_the_same_clients()
+        {
+            Setup();
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Assert.Equal(new[] { "C1", "C2" }, Clients(Run(moDb.Session())));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
+        }
+
+        [Fact]
         public void Dates_outside_the_login_year_or_no_year_give_null_and_the_message()
         {
             Setup();
