@@ -1,4 +1,5 @@
 using System.Data;
+using System.Globalization;
 using System.Diagnostics;
 using System.Reflection;
 using Oracle.ManagedDataAccess.Client;
@@ -259,8 +260,8 @@ namespace genericfunctions
 				lcSqlstr += Joinstrings(247751, 10026, 10127, 247824, 10299, 10406, 247909, 10578, 10679, 247982, 10875, 10992,
 					248083, 11218, 11335, 248184, 11578, 11699, 248293, 11950, 12090, 248398, 12353, 12491,
 					248503, 12760, 12902, 248616, 13175, 13317, 248721, 13598, 13744, 248842, 14033, 14181, 248951, 14452, 14594);
-				lcSqlstr = lcSqlstr + StringTable.GetString(318351) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-				lcSqlstr = lcSqlstr + StringTable.GetString(318448) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+				lcSqlstr = lcSqlstr + StringTable.GetString(318351) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+				lcSqlstr = lcSqlstr + StringTable.GetString(318448) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
 				lcSqlstr += Joinstrings(318545, 318582, 318621);
 
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
+using System.Globalization;
 using System.Diagnostics;
 using Microsoft.VisualBasic;
 using System.Reflection;
@@ -184,8 +185,8 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(547223);
                     lcSqlstsmt += StringTable.GetString(547320);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + gcBranchhoId;
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(54860);
                     lcSqlstsmt += StringTable.GetString(547726);
                     lcSqlstsmt += StringTable.GetString(547843);
@@ -253,8 +254,8 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(550206);
                     lcSqlstsmt += StringTable.GetString(547320);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + gcBranchhoId;
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(181406);
                     lcSqlstsmt += StringTable.GetString(550573);
                     lcSqlstsmt += StringTable.GetString(550626);
@@ -273,8 +274,8 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(551483);
                     lcSqlstsmt += StringTable.GetString(551602);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(551713) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(551818) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(551950) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(551818) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(551950) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(552082);
                     lcSqlstsmt += StringTable.GetString(552214);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(552348) + tnEntiredate.ToString() + StringTable.GetString(15175);
@@ -344,8 +345,8 @@ namespace genericfunctions
                         lcSqlstsmt = lcSqlstsmt + StringTable.GetString(546674) + tcExchangeOperation.Trim().Replace("'", "''") + StringTable.GetString(386);
                     }
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555428) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555769) + tnEntiredate.ToString() + StringTable.GetString(15175);
                     lcSqlstsmt += StringTable.GetString(555810);
                     lcSqlstsmt += StringTable.GetString(555905);
@@ -418,8 +419,8 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(556593);
                     lcSqlstsmt += StringTable.GetString(547320);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + gcBranchhoId;
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(556706);
                     lcSqlstsmt += StringTable.GetString(556739);
                     lcSqlstsmt += StringTable.GetString(556812);
@@ -489,8 +490,8 @@ namespace genericfunctions
                     }
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(559002) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                     lcSqlstsmt += StringTable.GetString(559095);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555769) + tnEntiredate.ToString() + StringTable.GetString(15175);
                     lcSqlstsmt += StringTable.GetString(559237);
                     lcSqlstsmt += StringTable.GetString(556706);
@@ -848,9 +849,9 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(547223);
                     lcSqlstsmt += StringTable.GetString(578632);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(22938);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(579003);
                     lcSqlstsmt += StringTable.GetString(579114);
                     lcSqlstsmt += StringTable.GetString(579133);
@@ -923,9 +924,9 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(550093);
                     lcSqlstsmt += StringTable.GetString(578632);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(22938);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(579003);
                     lcSqlstsmt += StringTable.GetString(181406);
                     lcSqlstsmt += StringTable.GetString(550573);
@@ -945,8 +946,8 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(579629);
                     lcSqlstsmt += StringTable.GetString(579744);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(579847) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(579948) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(580075) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(579948) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(580075) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(580202);
                     lcSqlstsmt += StringTable.GetString(580348);
                     lcSqlstsmt += StringTable.GetString(580500);
@@ -1019,8 +1020,8 @@ namespace genericfunctions
                         lcSqlstsmt = lcSqlstsmt + StringTable.GetString(546674) + tcExchangeOperation.Trim().Replace("'", "''") + StringTable.GetString(386);
                     }
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555428) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555769) + tnEntiredate.ToString() + StringTable.GetString(15175);
                     lcSqlstsmt += StringTable.GetString(582949);
                     lcSqlstsmt += StringTable.GetString(583161);
@@ -1097,9 +1098,9 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(556480);
                     lcSqlstsmt += StringTable.GetString(578632);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(22938);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(579003);
                     lcSqlstsmt += StringTable.GetString(556706);
                     lcSqlstsmt += StringTable.GetString(556739);
@@ -1168,8 +1169,8 @@ namespace genericfunctions
                         lcSqlstsmt = lcSqlstsmt + StringTable.GetString(546674) + tcExchangeOperation.Trim().Replace("'", "''") + StringTable.GetString(386);
                     }
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(559002) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555523) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555646) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(555769) + tnEntiredate.ToString() + StringTable.GetString(15175);
                     lcSqlstsmt += StringTable.GetString(582949);
                     lcSqlstsmt += StringTable.GetString(584914);
@@ -1284,10 +1285,10 @@ namespace genericfunctions
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                     lcSqlstsmt += StringTable.GetString(578632);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(22938);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
                     lcSqlstsmt += StringTable.GetString(567226);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(169987);
                     lcSqlstsmt += StringTable.GetString(587021);
                     lcSqlstsmt += StringTable.GetString(567441);

@@ -116,6 +116,23 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void A_french_culture_gives_the_same_trades()
+        {
+            Rows();
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Assert.Equal(2, Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 1, "C"), "TRADES").Length);
+                Assert.Single(Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 2, "F"), "HIGH VALUE TRADES"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
+        }
+
+        [Fact]
         public void A_closed_connection_gives_null_and_the_message()
         {
             var loSession = moDb.Session();

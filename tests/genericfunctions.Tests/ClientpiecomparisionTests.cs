@@ -135,6 +135,22 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void A_french_culture_gives_the_same_pie()
+        {
+            Setup();
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Assert.Equal(new[] { "B101", "B102" }, Branches(Run(moDb.Session())));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
+        }
+
+        [Fact]
         public void A_start_after_the_end_gives_null_and_the_message()
         {
             var loSession = moDb.Session();

@@ -195,6 +195,22 @@ INSERT INTO voucher_details (firmnumber, voucher_type, voucher_no, voucher_date,
         }
 
         [Fact]
+        public void Date_angle_in_a_french_culture_posts_the_same_bills()
+        {
+            Load();
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Assert.Equal(new[] { "BS001", "CM001", "CM002", "FO001", "FO002" }, Column(Run(4, tcBill: "", tcLedger: ""), "VOUCHERNO"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
+        }
+
+        [Fact]
         public void Without_a_bill_or_ledger_filter_it_gives_null_and_the_message()
         {
             var loSession = moDb.Session();
