@@ -1449,7 +1449,7 @@ namespace genericfunctions
                 if (System.Text.RegularExpressions.Regex.IsMatch(Ex.StackTrace, StringTable.GetString(22447)))
                 {
                     if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(Ex.StackTrace, StringTable.GetString(22447)).Index) > 0)
-                        lnError = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf(StringTable.GetString(22458), 0) + 6));
+                        int.TryParse(System.Text.RegularExpressions.Regex.Match(Ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnError);
                 }
                 loLdcommon.gcErrormessage = "Error:" + Ex.Message + System.Environment.NewLine + "Method Name:" + MethodBase.GetCurrentMethod().Name + "   Line Number:" + lnError.ToString();
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
