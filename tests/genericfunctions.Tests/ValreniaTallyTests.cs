@@ -100,6 +100,17 @@ INSERT INTO voucher_details (firmnumber, voucher_type, voucher_no, voucher_date,
         }
 
         [Fact]
+        public void A_branch_with_a_quote_is_found()
+        {
+            Load();
+            moDb.Execute(@"UPDATE client_master SET branch_num = 'O''B' WHERE branch_num = 'B102'; UPDATE bill_master SET branch_num = 'O''B' WHERE branch_num = 'B102';
+                UPDATE voucher_details SET branch_num = 'O''B' WHERE branch_num = 'B102';");
+
+            Assert.Equal(new[] { "BP/7", "FO001", "FO002" }, Column(Run(1, "O'B,B999"), "VOUCHERNO"));
+            Assert.Equal(new[] { "O'B" }, Column(Run(2, "O'B", tcCash: Bills, tcFo: Bills), "COSTCENTRE"));
+        }
+
+        [Fact]
         public void Ledger_angle_posts_a_line_an_account_of_vouchers_bills_and_charges()
         {
             Load();

@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using EmbeddedAssets;
 using Oracle.ManagedDataAccess.Client;
 
@@ -64,7 +65,7 @@ namespace genericfunctions
                 string lcBranchfilter = string.Empty;
                 if (!(String.IsNullOrEmpty(tcBranchfilter)))
                 {
-                    lcBranchfilter = StringTable.GetString(22579) + tcBranchfilter.Replace(StringTable.GetString(22622), StringTable.GetString(22625)) + StringTable.GetString(56282);
+                    lcBranchfilter = " AND (" + string.Join(" OR ", tcBranchfilter.Split(',').Select((lcValue, lnI) => "A.BRANCH_NUM = :branch" + lnI)) + ")";
                 }
                 switch (tnAngleselection)
                 {
@@ -190,6 +191,11 @@ namespace genericfunctions
 
                 DataTable dt = new DataTable();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                if (!(String.IsNullOrEmpty(tcBranchfilter)) && tnAngleselection != 4)
+                {
+                    loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(tcBranchfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("branch" + lnI, lcValue)).ToArray());
+                }
                 int lnRecords = loLdcommon.moDataadapter.Fill(dt);
                 loLdcommon.gcErrormessage = StringTable.GetString(22440) + dt.Rows.Count;
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
