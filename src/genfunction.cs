@@ -1,8 +1,10 @@
 using System.Data;
+using System.Globalization;
 using System.Diagnostics;
 using System.Reflection;
 using Oracle.ManagedDataAccess.Client;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -30,6 +32,7 @@ namespace genericfunctions
 			string lcF = string.Empty;
 			string lcO = string.Empty;
 			string lcVal1 = string.Empty, lcVal2 = string.Empty, lcVal3 = string.Empty, lcVal4 = string.Empty, lcVal5 = string.Empty, lcVal6 = string.Empty;
+			List<OracleParameter> laFilterparameters = new List<OracleParameter>();
 			try
 			{
 				if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -103,6 +106,12 @@ namespace genericfunctions
 											break;
 										}
 									}
+									else
+									{
+										lcM += StringTable.GetString(400);
+										lcF += StringTable.GetString(400);
+										lcO += StringTable.GetString(400);
+									}
 								}
 
 								if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
@@ -151,6 +160,10 @@ namespace genericfunctions
 												break;
 											}
 										}
+										else
+										{
+											lcM += StringTable.GetString(400);
+										}
 									}
 								}
 							}
@@ -179,19 +192,22 @@ namespace genericfunctions
 				lcVal1 = string.Empty;
 				if (tnEntirebranch == 0)
 				{
-					lcVal1 = StringTable.GetString(22579) + tcBranchfilter.Replace(StringTable.GetString(22622), StringTable.GetString(22625)) + StringTable.GetString(56282);
+					lcVal1 = " AND (" + string.Join(" OR ", tcBranchfilter.Split(',').Select((lcValue, lnI) => "A.BRANCH_NUM = :branch" + lnI)) + ")";
+					laFilterparameters.AddRange(tcBranchfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("branch" + lnI, lcValue)));
 				}
 
 				lcVal2 = string.Empty;
 				if (tnEntireregion == 0)
 				{
-					lcVal2 = StringTable.GetString(307081) + tcRegionfilter.Replace(StringTable.GetString(22622), StringTable.GetString(307126)) + StringTable.GetString(56282);
+					lcVal2 = " AND (" + string.Join(" OR ", tcRegionfilter.Split(',').Select((lcValue, lnI) => "REGION = :region" + lnI)) + ")";
+					laFilterparameters.AddRange(tcRegionfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("region" + lnI, lcValue)));
 				}
 
 				lcVal3 = string.Empty;
 				if (tnEntirezone == 0)
 				{
-					lcVal3 = StringTable.GetString(307169) + tcZonefilter.Replace(StringTable.GetString(22622), StringTable.GetString(307232)) + StringTable.GetString(56282);
+					lcVal3 = " AND (" + string.Join(" OR ", tcZonefilter.Split(',').Select((lcValue, lnI) => "ZONE = :zone" + lnI)) + ")";
+					laFilterparameters.AddRange(tcZonefilter.Split(',').Select((lcValue, lnI) => new OracleParameter("zone" + lnI, lcValue)));
 				}
 
 				lcVal4 = StringTable.GetString(307293);
@@ -244,11 +260,13 @@ namespace genericfunctions
 				lcSqlstr += Joinstrings(247751, 10026, 10127, 247824, 10299, 10406, 247909, 10578, 10679, 247982, 10875, 10992,
 					248083, 11218, 11335, 248184, 11578, 11699, 248293, 11950, 12090, 248398, 12353, 12491,
 					248503, 12760, 12902, 248616, 13175, 13317, 248721, 13598, 13744, 248842, 14033, 14181, 248951, 14452, 14594);
-				lcSqlstr = lcSqlstr + StringTable.GetString(318351) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-				lcSqlstr = lcSqlstr + StringTable.GetString(318448) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+				lcSqlstr = lcSqlstr + StringTable.GetString(318351) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+				lcSqlstr = lcSqlstr + StringTable.GetString(318448) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
 				lcSqlstr += Joinstrings(318545, 318582, 318621);
 
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
+				loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+				loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
 				int nResult = loLdcommon.moDataadapter.Fill(loDt);
 
 				loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDt.Rows.Count.ToString();

@@ -93,12 +93,43 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void Sub_ho_lists_without_a_trailing_blank_entry_are_closed()
+        {
+            Rows();
+            moDb.Execute("UPDATE client_master SET family_code = 'F1' WHERE client_code = 'C3'");
+            var loSubho = Branch("B101", "B102");
+            loSubho.gaSubbranchho = new[] { "B102" };
+            var loFamily = Branch("B101", "B102");
+            loFamily.gnFamilyfilter = 1; loFamily.gaSubbranchcode = new[] { "F1" };
+
+            Assert.Equal(new[] { "C3" }, Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, loSubho, 2, "C"), "TRADES").Select(r => (string)r["CLIENT_CODE"]));
+            Assert.Equal(new[] { "C3" }, Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, loFamily, 2, "C"), "TRADES").Select(r => (string)r["CLIENT_CODE"]));
+        }
+
+        [Fact]
         public void Entire_date_takes_the_mapped_clients_trades_outside_the_period()
         {
             Rows();
             DateTime ldJune1 = new DateTime(2024, 6, 1), ldJune30 = new DateTime(2024, 6, 30);
             Assert.Empty(Of(new genfunction().Apclientsdetails(0, ldJune1, ldJune30, moDb.Session(), 1, "C"), "EXCHANGE MAPPED TRADES"));
             Assert.Equal(3, Of(new genfunction().Apclientsdetails(1, ldJune1, ldJune30, moDb.Session(), 1, "C"), "EXCHANGE MAPPED TRADES").Length);
+        }
+
+        [Fact]
+        public void A_french_culture_gives_the_same_trades()
+        {
+            Rows();
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Assert.Equal(2, Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 1, "C"), "TRADES").Length);
+                Assert.Single(Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 2, "F"), "HIGH VALUE TRADES"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
         }
 
         [Fact]

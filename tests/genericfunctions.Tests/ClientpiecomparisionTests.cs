@@ -78,6 +78,19 @@ namespace genericfunctions.Tests
         }
 
         [Fact]
+        public void A_branch_region_or_zone_with_a_quote_is_found()
+        {
+            Setup();
+            moDb.Execute(@"UPDATE client_master SET branch_num = 'O''B' WHERE branch_num = 'B102';
+                UPDATE hierarchy_master SET hierarchy_code = 'O''B', parent_code = 'O''R' WHERE hierarchy_code = 'B102';
+                UPDATE hierarchy_master SET hierarchy_code = 'O''R' WHERE hierarchy_code = 'R2'; UPDATE hierarchy_master SET parent_code = 'O''Z' WHERE hierarchy_code = 'R1';");
+
+            Assert.Equal(new[] { "O'B" }, Branches(Run(moDb.Session(), tcBranches: "O'B,B999")));
+            Assert.Equal("O'B|1|2|23000.00|1|1|0|0|2", Row(Run(moDb.Session(), tcRegions: "O'R").Rows[1]));
+            Assert.Equal("B101|2|4|200000.00|1|0|2|1|5", Row(Run(moDb.Session(), tcZones: "O'Z").Rows[0]));
+        }
+
+        [Fact]
         public void A_region_or_zone_list_keeps_its_slab_for_its_branches_only()
         {
             Setup();
@@ -105,6 +118,36 @@ namespace genericfunctions.Tests
             Assert.Equal(new[] { "B102" }, Branches(Run(loBranch)));
             Assert.Equal(new[] { "B101|1|1|45000.00|0|0|1|0|3" }, Run(loFamily).Rows.Cast<DataRow>().Select(Row).ToArray());
             Assert.Equal(new[] { "B102" }, Branches(Run(loMany)));
+        }
+
+        [Fact]
+        public void Sub_ho_lists_without_a_trailing_blank_entry_are_closed()
+        {
+            Setup();
+            var loSubho = moDb.Session();
+            loSubho.gcBranchid = "B100"; loSubho.gnSubho = 1; loSubho.gaSubbranchho = new[] { "B101", "B102" };
+            var loFamily = moDb.Session();
+            loFamily.gcBranchid = "B100"; loFamily.gnSubho = 1; loFamily.gaSubbranchho = new[] { "B101", "B102", "" };
+            loFamily.gnFamilyfilter = 1; loFamily.gaSubbranchcode = new[] { "F3" };
+
+            Assert.Equal(new[] { "B101", "B102" }, Branches(Run(loSubho)));
+            Assert.Equal(new[] { "B101|1|1|45000.00|0|0|1|0|3" }, Run(loFamily).Rows.Cast<DataRow>().Select(Row).ToArray());
+        }
+
+        [Fact]
+        public void A_french_culture_gives_the_same_pie()
+        {
+            Setup();
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Assert.Equal(new[] { "B101", "B102" }, Branches(Run(moDb.Session())));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
         }
 
         [Fact]

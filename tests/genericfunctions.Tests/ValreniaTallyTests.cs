@@ -100,6 +100,17 @@ INSERT INTO voucher_details (firmnumber, voucher_type, voucher_no, voucher_date,
         }
 
         [Fact]
+        public void A_branch_with_a_quote_is_found()
+        {
+            Load();
+            moDb.Execute(@"UPDATE client_master SET branch_num = 'O''B' WHERE branch_num = 'B102'; UPDATE bill_master SET branch_num = 'O''B' WHERE branch_num = 'B102';
+                UPDATE voucher_details SET branch_num = 'O''B' WHERE branch_num = 'B102';");
+
+            Assert.Equal(new[] { "BP/7", "FO001", "FO002" }, Column(Run(1, "O'B,B999"), "VOUCHERNO"));
+            Assert.Equal(new[] { "O'B" }, Column(Run(2, "O'B", tcCash: Bills, tcFo: Bills), "COSTCENTRE"));
+        }
+
+        [Fact]
         public void Ledger_angle_posts_a_line_an_account_of_vouchers_bills_and_charges()
         {
             Load();
@@ -156,6 +167,15 @@ INSERT INTO voucher_details (firmnumber, voucher_type, voucher_no, voucher_date,
         }
 
         [Fact]
+        public void Money_angle_filters_vouchers_on_the_vouchers_branch()
+        {
+            Load();
+            moDb.Execute("UPDATE voucher_details SET branch_num = 'B102' WHERE voucher_no = '101'");
+
+            Assert.Equal(1059m, Row(Run(3, "B102", tcCash: PaidOn, tcMoney: PaidOn), "VOUCHERNO", "BR/101", "LEDGERCODE", "C1")["CRAMOUNT"]);
+        }
+
+        [Fact]
         public void Without_custodians_their_bills_stay_out_and_their_money_goes_through_the_clearing_bank()
         {
             Load();
@@ -183,6 +203,22 @@ INSERT INTO voucher_details (firmnumber, voucher_type, voucher_no, voucher_date,
             Assert.Equal(790m, loBank["CRAMOUNT"]);
             Assert.Equal(497m, Row(loMoney, "VOUCHERNO", "NSE/F240603", "AP_CODE", "AXIS")["DRAMOUNT"]);
             Assert.Equal(new[] { "AXIS", "NSEFO", "TOC" }, Column(loMoney.Select("VOUCHERNO = 'NSE/F240603'").CopyToDataTable(), "AP_CODE"));
+        }
+
+        [Fact]
+        public void Date_angle_in_a_french_culture_posts_the_same_bills()
+        {
+            Load();
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                Assert.Equal(new[] { "BS001", "CM001", "CM002", "FO001", "FO002" }, Column(Run(4, tcBill: "", tcLedger: ""), "VOUCHERNO"));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
         }
 
         [Fact]

@@ -1,5 +1,7 @@
 using System;
 using System.Data;
+using System.Globalization;
+using System.Linq;
 using EmbeddedAssets;
 using Oracle.ManagedDataAccess.Client;
 
@@ -63,7 +65,7 @@ namespace genericfunctions
                 string lcBranchfilter = string.Empty;
                 if (!(String.IsNullOrEmpty(tcBranchfilter)))
                 {
-                    lcBranchfilter = StringTable.GetString(22579) + tcBranchfilter.Replace(StringTable.GetString(22622), StringTable.GetString(22625)) + StringTable.GetString(56282);
+                    lcBranchfilter = " AND (" + string.Join(" OR ", tcBranchfilter.Split(',').Select((lcValue, lnI) => "A.BRANCH_NUM = :branch" + lnI)) + ")";
                 }
                 switch (tnAngleselection)
                 {
@@ -124,7 +126,7 @@ namespace genericfunctions
                         break;
                     case 03:
                         lcSql += JoinText(93907, 76288, 60112, 60211, 93960, 94069, 60498, 94209, 94286, 94401, 94508, 94603, 94722);
-                        lcSql += StringTable.GetString(60737) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + tcLedgerfilter + lcBranchfilter + lcBranchfilter.Replace(StringTable.GetString(16928), StringTable.GetString(58748));
+                        lcSql += StringTable.GetString(60737) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + tcLedgerfilter + lcBranchfilter.Replace(StringTable.GetString(16928), StringTable.GetString(58748));
                         lcSql += JoinText(60818, 60901, 94833, 24971, 59154, 59217, 59280, 94993, 41222, 95054, 95101, 95259, 95378, 95489, 95663, 95718, 95848, 95990, 96051, 96187, 96296, 96389, 96472, 96612);
                         lcSql += StringTable.GetString(96744) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                         lcSql += StringTable.GetString(15175) + tcBsemoneyfilter + StringTable.GetString(15175);
@@ -160,28 +162,28 @@ namespace genericfunctions
                         lcSql = string.Empty;
                         lcSql += JoinText(112095, 112148, 112298, 112512);
                         lcSql += StringTable.GetString(112607) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-                        lcSql += StringTable.GetString(112704) + tdTransactiondate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090) + tcBillfilter;
+                        lcSql += StringTable.GetString(112704) + tdTransactiondate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090) + tcBillfilter;
                         lcSql += JoinText(112831, 112870, 112963, 113028, 113190, 113410, 113511, 113594, 113734, 113880, 113967, 114113, 114243, 114320, 114454, 114588, 114724);
                         lcSql += StringTable.GetString(114862) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                         lcSql += StringTable.GetString(114931);
-                        lcSql += StringTable.GetString(115018) + tdTransactiondate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                        lcSql += StringTable.GetString(115018) + tdTransactiondate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                         lcSql += JoinText(115099, 115164, 115235, 115425, 115494);
                         lcSql += StringTable.GetString(115565) + tcCashfilter;
                         lcSql += JoinText(115636, 115669, 115766, 115801, 115965, 116179, 116274, 113594, 113734, 113880, 113967, 114113, 114243, 114320, 114454, 114588, 114724);
                         lcSql += StringTable.GetString(114862) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                         lcSql += StringTable.GetString(116353);
-                        lcSql += StringTable.GetString(116448) + tdTransactiondate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                        lcSql += StringTable.GetString(116448) + tdTransactiondate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                         lcSql += JoinText(116537, 116634, 116707, 116784, 116863, 117061);
                         lcSql += StringTable.GetString(117140) + tcCashfilter;
                         lcSql += JoinText(117219, 117262, 117361, 117434, 117594, 117808, 117903, 117996, 118138, 114243, 118286, 118416, 118546, 118678);
                         lcSql += StringTable.GetString(46233) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                         lcSql += JoinText(118812, 118903, 118994, 119085, 119164);
-                        lcSql += StringTable.GetString(119249) + tdTransactiondate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                        lcSql += StringTable.GetString(119249) + tdTransactiondate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                         lcSql += StringTable.GetString(119340) + tcFofilter;
                         lcSql += JoinText(102478, 119423, 119528, 117434, 117594, 117808, 119569, 117996, 118138, 114243, 118286, 118416, 118546, 118678);
                         lcSql += StringTable.GetString(119658) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                         lcSql += JoinText(119735, 119830, 119915, 120000, 120073, 120150);
-                        lcSql += StringTable.GetString(120229) + tdTransactiondate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                        lcSql += StringTable.GetString(120229) + tdTransactiondate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                         lcSql += StringTable.GetString(120314) + tcFofilter;
                         lcSql += JoinText(120411, 120452, 120551, 120590, 120651, 120823, 120979, 121109, 121174, 121328, 121504, 121631, 121758, 121823, 121920, 122056);
                         break;
@@ -189,6 +191,11 @@ namespace genericfunctions
 
                 DataTable dt = new DataTable();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                if (!(String.IsNullOrEmpty(tcBranchfilter)) && tnAngleselection != 4)
+                {
+                    loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(tcBranchfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("branch" + lnI, lcValue)).ToArray());
+                }
                 int lnRecords = loLdcommon.moDataadapter.Fill(dt);
                 loLdcommon.gcErrormessage = StringTable.GetString(22440) + dt.Rows.Count;
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
