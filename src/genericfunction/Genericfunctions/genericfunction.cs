@@ -166,6 +166,7 @@ namespace genericfunctions
                     lcSqlstring = lcSqlstring + "WHERE CVFIRM=:vFirm";
                     lcSqlstring = lcSqlstring + " AND CVMACHINECLAIMID=:vIds";
                     lcSqlstring = lcSqlstring + " AND CVUNIQUESYSDATE=:vSeries";
+                    lcSqlstring = lcSqlstring + " AND CVSTATUS=:vNStatus";
                     lcSqlstring = lcSqlstring + " AND CVMODULENAME=:vExchange";
                     loCommand.CommandType = CommandType.Text;
                     loCommand.CommandText = lcSqlstring;
@@ -179,6 +180,7 @@ namespace genericfunctions
                     NStatus.Value = loStatus.ToArray();
                     OracleParameter pId = loCommand.Parameters.Add(id);
                     OracleParameter pSeries = loCommand.Parameters.Add(Series);
+                    OracleParameter pNStatus = loCommand.Parameters.Add(NStatus);
                     loCommand.Parameters.Add("vFirm", OracleDbType.Char).Value = Enumerable.Repeat(Convert.ToString(loLdcommon.gcFirmnumber), loSeries.Count).ToArray();
                     loCommand.Parameters.Add("vExchange", OracleDbType.Char).Value = Enumerable.Repeat(tcExchange, loSeries.Count).ToArray();
                     loCommand.ExecuteNonQuery();
