@@ -839,7 +839,7 @@ CREATE TABLE cmdv_tms_marginshortfall (
   CONSTRAINT ak_cmdv_tms_marginshortfall UNIQUE (akshar_tradeac_no, akshar_trans_date, akshar_firm_number)
 );
 
--- MTF value factors; PADT is the name its import gives the table (the flag padt_orgnsllr marks a fresh upload).
+-- MTF value factors (the flag padt_orgnsllr marks a fresh upload).
 CREATE TABLE mtf_factor_mst (
   padt_orgnsllr        numeric(1) DEFAULT 0,
   padt_upload_update   date,
@@ -847,7 +847,6 @@ CREATE TABLE mtf_factor_mst (
   mtfvaluefactor       varchar(20),
   mtfvaluefactorseqno  numeric(12,4)
 );
-CREATE VIEW padt AS SELECT * FROM mtf_factor_mst;
 
 -- Loan types and their other parameters (getPledgeExecutiondt: PLEDGE_EXECUTE_DT, FIELD5 years, FIELD6 a date).
 CREATE SCHEMA IF NOT EXISTS firmlakh;

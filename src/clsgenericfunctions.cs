@@ -140,7 +140,7 @@ namespace genericfunctions
                             // insert new data in MTF_FACTOR_MST table
                             lcSql = string.Empty;
 
-                            lcSql += "insert into MTF_FACTOR_MST padt ";
+                            lcSql += "begin insert into MTF_FACTOR_MST padt ";
                             lcSql += "(padt_orgnsllr,padt_upload_update,";
                             lcSql += "firm_number,";
                             lcSql += "MTFValueFactor,MTFValueFactorSeqno";
@@ -150,16 +150,16 @@ namespace genericfunctions
                             lcSql += loLdcommon.gcFirmnumber + ",";
                             lcSql += ":d101,";
                             lcSql += ":d102";
-                            lcSql += ")";
+                            lcSql += ");";
 
                             //update PADT to change the record to indicate MTF Value Factor  data updation is done
                             lcSql += " declare";
                             lcSql += " Begin";
-                            lcSql += " update padt set padt_orgnsllr=0";
+                            lcSql += " update MTF_FACTOR_MST padt set padt_orgnsllr=0";
                             lcSql += " where";
                             lcSql += " padt.firm_number =" + loLdcommon.gcFirmnumber;
                             lcSql += " and padt.padt_orgnsllr=1;";
-                            lcSql += " End;";
+                            lcSql += " End; end;";
 
                             loDatacommand.CommandText = lcSql;
                             loDatacommand.CommandType = CommandType.Text;

@@ -2,7 +2,7 @@
 // calls, run as NpgsqlCommands after OracleSql.Translate. Oracle's binds (:name, positional unless BindByName)
 // become $n parameters; ArrayBindCount runs the statement once for each element of the array values.
 // As Oracle, BindByName refuses a bound parameter that the statement does not name (ORA-01036).
-// A statement followed by an anonymous block (OracleSql.SplitBlock) runs, then the block.
+// An anonymous block runs as a DO block, with the values of its binds written in (OracleSql.Inline).
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -44,22 +44,10 @@ namespace Oracle.ManagedDataAccess.Client
         {
             Statement loStatement = Plan();
             if (ArrayBindCount <= 0)
-                return Run(loStatement, -1, c => NonQuery(c, loStatement.Block));
+                return Run(loStatement, -1, c => c.ExecuteNonQuery());
             int lnRows = 0;
             for (int lnRow = 0; lnRow < ArrayBindCount; lnRow++)
-                lnRows += Math.Max(0, Run(loStatement, lnRow, c => NonQuery(c, loStatement.Block)));
-            return lnRows;
-        }
-
-        // the statement, then the anonymous block that followed it in CommandText, if any
-        private static int NonQuery(NpgsqlCommand toCommand, string tcBlock)
-        {
-            int lnRows = toCommand.ExecuteNonQuery();
-            if (tcBlock != null)
-            {
-                using var loBlock = new NpgsqlCommand(tcBlock, toCommand.Connection, toCommand.Transaction);
-                loBlock.ExecuteNonQuery();
-            }
+                lnRows += Math.Max(0, Run(loStatement, lnRow, c => c.ExecuteNonQuery()));
             return lnRows;
         }
 
@@ -71,7 +59,7 @@ namespace Oracle.ManagedDataAccess.Client
         private sealed class Statement
         {
             public string Sql;
-            public string Block;
+            public bool Block;
             public List<OracleParameter> Inputs;
         }
 
@@ -80,6 +68,11 @@ namespace Oracle.ManagedDataAccess.Client
             using var loCommand = new NpgsqlCommand(toStatement.Sql) { Connection = Connection?.Inner, Transaction = Transaction?.Inner, CommandTimeout = CommandTimeout };
             foreach (OracleParameter loParam in toStatement.Inputs)
                 loCommand.Parameters.Add(ToNpgsql(loParam, tnArrayRow));
+            if (toStatement.Block)
+            {
+                loCommand.CommandText = OracleSql.Inline(toStatement.Sql, n => Literal(loCommand.Parameters[n - 1].Value));
+                loCommand.Parameters.Clear();
+            }
             try { return toExecute(loCommand); }
             catch (NpgsqlException ex) { throw new OracleException(ex); }
         }
@@ -87,7 +80,7 @@ namespace Oracle.ManagedDataAccess.Client
         private Statement Plan()
         {
             List<string> laBinds;
-            string lcSql = OracleSql.Translate(OracleSql.SplitBlock(CommandText, out string lcBlock), out laBinds);
+            string lcSql = OracleSql.Translate(CommandText, out laBinds);
             IReadOnlyList<OracleParameter> laParams = moParameters.Items;
             var laInputs = new List<OracleParameter>();
             if (CommandType == CommandType.StoredProcedure)
@@ -120,7 +113,19 @@ namespace Oracle.ManagedDataAccess.Client
                         throw new OracleException(new NpgsqlException("ORA-01036: illegal variable name/number: " + loParam.ParameterName));
                 lcSql = OracleSql.Renumber(lcSql, laPositions);
             }
-            return new Statement { Sql = lcSql, Block = lcBlock, Inputs = laInputs };
+            return new Statement { Sql = lcSql, Block = OracleSql.IsBlock(CommandText), Inputs = laInputs };
+        }
+
+        // a bound value as a PostgreSQL literal, for a DO block
+        private static string Literal(object toValue)
+        {
+            if (toValue == null || toValue == DBNull.Value)
+                return "NULL";
+            if (toValue is DateTime ldValue)
+                return "TIMESTAMP '" + ldValue.ToString("yyyy-MM-dd HH:mm:ss.ffffff", System.Globalization.CultureInfo.InvariantCulture) + "'";
+            if (toValue is string lcValue)
+                return "'" + lcValue.Replace("'", "''") + "'";
+            return Convert.ToString(toValue, System.Globalization.CultureInfo.InvariantCulture);
         }
 
         private static NpgsqlParameter ToNpgsql(OracleParameter toParam, int tnArrayRow)

@@ -11,7 +11,7 @@
 //   a, b WHERE a.x = b.x(+) -> a LEFT JOIN b ON a.x = b.x   (Oracle's outer-join marker)
 //   FROM (SELECT ...) WHERE -> FROM (SELECT ...) sq_n WHERE (PostgreSQL 15 wants an alias on a subquery)
 //   INSERT INTO t alias (  -> INSERT INTO t AS alias (   (PostgreSQL wants AS before an INSERT's alias)
-//   statement DECLARE/BEGIN ... END; -> the statement, then the anonymous block as a DO block (SplitBlock; OracleCommand runs both)
+//   DECLARE/BEGIN ... END; -> DO block with the bound values written in as literals (IsBlock, Inline; PostgreSQL's DO takes no binds)
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -92,28 +92,15 @@ namespace Oracle.ManagedDataAccess.Client
             return Unmask(lcSql, laHidden);
         }
 
-        // A statement followed by an anonymous PL/SQL block ("... DECLARE BEGIN ... END;"): gives the statement and,
-        // in tcBlock, the block as a PostgreSQL DO statement (null when there is none).
-        public static string SplitBlock(string tcSql, out string tcBlock)
+        // An anonymous PL/SQL block: DECLARE or BEGIN ... END;
+        public static bool IsBlock(string tcSql) => Regex.IsMatch(tcSql, @"^\s*(DECLARE|BEGIN)\b", RegexOptions.IgnoreCase);
+
+        // The translated block as a PostgreSQL DO statement, each $n (outside quotes) replaced by toLiteral(n)
+        public static string Inline(string tcSql, System.Func<int, string> toLiteral)
         {
-            tcBlock = null;
             var laHidden = new List<string>();
-            string lcSql = Mask(tcSql.TrimEnd().TrimEnd(';'), laHidden);
-            if (!Regex.IsMatch(lcSql, @"\bEND\s*$", RegexOptions.IgnoreCase) || Regex.IsMatch(lcSql, @"^\s*(DECLARE|BEGIN|CREATE)\b", RegexOptions.IgnoreCase))
-                return tcSql;
-            int lnDepth = 0;
-            for (int i = 1; i < lcSql.Length; i++)
-            {
-                if (lcSql[i] == '(') lnDepth++;
-                else if (lcSql[i] == ')') lnDepth--;
-                else if (lnDepth == 0 && !char.IsLetterOrDigit(lcSql[i - 1]) && lcSql[i - 1] != '_'
-                         && Regex.IsMatch(lcSql.Substring(i), @"^(DECLARE|BEGIN)\b", RegexOptions.IgnoreCase))
-                {
-                    tcBlock = "DO $gf$ " + Translate(Unmask(lcSql.Substring(i), laHidden), out _) + "; $gf$";
-                    return Unmask(lcSql.Substring(0, i), laHidden);
-                }
-            }
-            return tcSql;
+            string lcSql = moPlace.Replace(Mask(tcSql, laHidden), m => toLiteral(int.Parse(m.Groups[1].Value)));
+            return "DO $gf$ " + Unmask(lcSql, laHidden) + "; $gf$";
         }
 
         // $k (the k-th bind as written) -> $n, where n = taPositions[k-1]
