@@ -192,22 +192,19 @@ namespace genericfunctions
 				lcVal1 = string.Empty;
 				if (tnEntirebranch == 0)
 				{
-					lcVal1 = " AND (" + string.Join(" OR ", tcBranchfilter.Split(',').Select((lcValue, lnI) => "A.BRANCH_NUM = :branch" + lnI)) + ")";
-					laFilterparameters.AddRange(tcBranchfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("branch" + lnI, lcValue)));
+					lcVal1 = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "branch", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
 				}
 
 				lcVal2 = string.Empty;
 				if (tnEntireregion == 0)
 				{
-					lcVal2 = " AND (" + string.Join(" OR ", tcRegionfilter.Split(',').Select((lcValue, lnI) => "REGION = :region" + lnI)) + ")";
-					laFilterparameters.AddRange(tcRegionfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("region" + lnI, lcValue)));
+					lcVal2 = StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "region", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
 				}
 
 				lcVal3 = string.Empty;
 				if (tnEntirezone == 0)
 				{
-					lcVal3 = " AND (" + string.Join(" OR ", tcZonefilter.Split(',').Select((lcValue, lnI) => "ZONE = :zone" + lnI)) + ")";
-					laFilterparameters.AddRange(tcZonefilter.Split(',').Select((lcValue, lnI) => new OracleParameter("zone" + lnI, lcValue)));
+					lcVal3 = StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "zone", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
 				}
 
 				lcVal4 = StringTable.GetString(307293);

@@ -90,6 +90,7 @@ namespace genericfunctions.Tests
             Assert.Equal(new[] { "C5" }, Clients(Expiry(moDb.Session(), 1, "[QUOTE]R2[QUOTE]", "[QUOTE]Z2[QUOTE]")));
             Assert.Equal(new[] { "C2", "C1" }, Clients(Expiry(moDb.Session(), 0, null, "[QUOTE]Z1[QUOTE]")));
             Assert.Equal(new[] { "C5" }, Clients(new genfunction().getIncomedtexprydetails(mdMay31, 1, moDb.Session(), 0, "[QUOTE]B102[QUOTE]", 1, null, 1, null, 30, 0)));
+            Assert.Empty(Clients(new genfunction().getIncomedtexprydetails(mdMay31, 1, moDb.Session(), 0, "[QUOTE]O'B[QUOTE]", 1, null, 1, null, 30, 0)));
         }
 
         [Fact]

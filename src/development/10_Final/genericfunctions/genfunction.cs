@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using System.Linq;
 using EmbeddedAssets;
 using Oracle.ManagedDataAccess.Client;
 
@@ -63,9 +62,10 @@ namespace genericfunctions
                     }
                 }
                 string lcBranchfilter = string.Empty;
+                var laFilterparameters = new System.Collections.Generic.List<OracleParameter>();
                 if (!(String.IsNullOrEmpty(tcBranchfilter)))
                 {
-                    lcBranchfilter = " AND (" + string.Join(" OR ", tcBranchfilter.Split(',').Select((lcValue, lnI) => "A.BRANCH_NUM = :branch" + lnI)) + ")";
+                    lcBranchfilter = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "branch", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
                 switch (tnAngleselection)
                 {
@@ -194,7 +194,7 @@ namespace genericfunctions
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 if (!(String.IsNullOrEmpty(tcBranchfilter)) && tnAngleselection != 4)
                 {
-                    loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(tcBranchfilter.Split(',').Select((lcValue, lnI) => new OracleParameter("branch" + lnI, lcValue)).ToArray());
+                    loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 }
                 int lnRecords = loLdcommon.moDataadapter.Fill(dt);
                 loLdcommon.gcErrormessage = StringTable.GetString(22440) + dt.Rows.Count;

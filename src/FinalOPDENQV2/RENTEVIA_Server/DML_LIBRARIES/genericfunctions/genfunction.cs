@@ -175,24 +175,25 @@ using Microsoft.VisualBasic;
 
 
                 string lcbranchfilter = string.Empty;
+                var laFilterparameters = new System.Collections.Generic.List<OracleParameter>();
 
                 if (tnEntirebranch == 0)
                 {
-                    lcbranchfilter = "  AND BRANCHCODE IN (" + tcBranchfilter.Replace("[QUOTE]", "'") + ") ";
+                    lcbranchfilter = "  AND BRANCHCODE IN (" + BindFilterlist(tcBranchfilter.Replace("[QUOTE]", ""), "Branchfilter", ",", laFilterparameters) + ") ";
                 }
 
                 string lcregionfilter = string.Empty;
 
                 if (tnEntireregion == 0)
                 {
-                    lcregionfilter = "  AND REGION IN (" + tcRegionfilter.Replace("[QUOTE]", "'") + ") ";
+                    lcregionfilter = "  AND REGION IN (" + BindFilterlist(tcRegionfilter.Replace("[QUOTE]", ""), "Regionfilter", ",", laFilterparameters) + ") ";
                 }
 
                 string lczonefilter = string.Empty;
 
                 if (tnEntirezone == 0)
                 {
-                    lczonefilter = " AND  ZONE IN (" + tcZonefilter.Replace("[QUOTE]", "'") + ") ";
+                    lczonefilter = " AND  ZONE IN (" + BindFilterlist(tcZonefilter.Replace("[QUOTE]", ""), "Zonefilter", ",", laFilterparameters) + ") ";
                 }
 
 
@@ -514,6 +515,8 @@ using Microsoft.VisualBasic;
                 lcsql += "";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcsql, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
 
                 int lnCnt2 = loLdcommon.moDataadapter.Fill(lodt_filter);
 
