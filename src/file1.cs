@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using BLL;
 using System.Data;
@@ -200,53 +201,53 @@ namespace genericfunctions
                 {
                     lcSqlstr = lcSqlstr + StringTable.GetString(318826) + StringTable.GetString(318865) + StringTable.GetString(318960) + StringTable.GetString(319057) +
                         StringTable.GetString(319114) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                        StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                        StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(319284) + lcSubbranchquery + lcLoantypename +
                         StringTable.GetString(24971) + StringTable.GetString(319365) +
-                        StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(319473) + tnTotaldays.ToString() + StringTable.GetString(127068) +
+                        StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(319473) + tnTotaldays.ToString() + StringTable.GetString(127068) +
                         StringTable.GetString(319558) + StringTable.GetString(319603) + StringTable.GetString(319704) + StringTable.GetString(319807) +
                         StringTable.GetString(319876) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                        StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                        StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(320058) + lcSubbranchquery1 + lcTablename +
                         StringTable.GetString(112831) + StringTable.GetString(320145) +
-                        StringTable.GetString(320212) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(320263) + tnTotaldays.ToString() + StringTable.GetString(127068);
+                        StringTable.GetString(320212) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(320263) + tnTotaldays.ToString() + StringTable.GetString(127068);
                 }
                 else
                 {
                     lcSqlstr = lcSqlstr + StringTable.GetString(320352) + StringTable.GetString(318865) + StringTable.GetString(318960) + StringTable.GetString(319057) +
                         StringTable.GetString(319114) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                        StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                        StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(319284) + lcSubbranchquery + lcLoantypename +
                         StringTable.GetString(24971) + StringTable.GetString(319365) + StringTable.GetString(172702) + StringTable.GetString(320407) + StringTable.GetString(318960) + StringTable.GetString(320502) +
                         StringTable.GetString(319114) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                        StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                        StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(319284) + lcSubbranchquery + lcLoantypename +
                         StringTable.GetString(320607) + (arereferences == false ? 1 : 0).ToString() +
                         StringTable.GetString(24971) + StringTable.GetString(320650) + StringTable.GetString(320713) + StringTable.GetString(320746) + StringTable.GetString(320867) + StringTable.GetString(320984) + StringTable.GetString(24971) + StringTable.GetString(321077) +
-                        StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(321162) + tnTotaldays.ToString() + StringTable.GetString(127068) +
+                        StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(321162) + tnTotaldays.ToString() + StringTable.GetString(127068) +
                         StringTable.GetString(321267) + StringTable.GetString(319603) + StringTable.GetString(319704) + StringTable.GetString(319807) +
                         StringTable.GetString(319876) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                        StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                        StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(320058) + lcSubbranchquery1 + lcTablename +
                         StringTable.GetString(112831) + StringTable.GetString(320145) + StringTable.GetString(115766) + StringTable.GetString(321328) + StringTable.GetString(319704) + StringTable.GetString(321429) +
                         StringTable.GetString(319876) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                        StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                        StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(320058) + lcSubbranchquery1 + lcTablename +
                         StringTable.GetString(321546) + (arereferences == false ? 1 : 0).ToString() +
                         StringTable.GetString(112831) + StringTable.GetString(320145) + StringTable.GetString(41222) + StringTable.GetString(321591) + StringTable.GetString(321630) + StringTable.GetString(321757) + StringTable.GetString(321880) + StringTable.GetString(24971) + StringTable.GetString(321985) +
-                        StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(322076) + tnTotaldays.ToString() + StringTable.GetString(127068);
+                        StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(322076) + tnTotaldays.ToString() + StringTable.GetString(127068);
                 }
 
                 DateTime ldFromdate = tdTransactiondate.AddDays((double)(tnTotaldays * -1));
 
                 lcSqlstr = lcSqlstr + StringTable.GetString(322187) + StringTable.GetString(322242) + StringTable.GetString(322339) + StringTable.GetString(322475) +
                     StringTable.GetString(322534) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                    StringTable.GetString(322615) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                    StringTable.GetString(322615) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                     StringTable.GetString(322708) + StringTable.GetString(322803) +
                     StringTable.GetString(322890) + lcSubbranchquery + lcLoantypename +
                     StringTable.GetString(24971) + StringTable.GetString(322979) + StringTable.GetString(323048) + StringTable.GetString(323099) + StringTable.GetString(323194) + StringTable.GetString(323332) +
                     StringTable.GetString(243965) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                    StringTable.GetString(323393) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(17090) +
+                    StringTable.GetString(323393) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                     StringTable.GetString(323478) +
                     StringTable.GetString(323557) + lcSubbranchquery1 + lcTablename +
                     StringTable.GetString(24971) + StringTable.GetString(25006) + StringTable.GetString(323638) + StringTable.GetString(323697) + StringTable.GetString(323865) + StringTable.GetString(324019) +
@@ -257,13 +258,13 @@ namespace genericfunctions
                     StringTable.GetString(325139) + tnTotaldays.ToString() + StringTable.GetString(54922) +
                     StringTable.GetString(325317) + StringTable.GetString(325410) + StringTable.GetString(325523) + StringTable.GetString(325572) + StringTable.GetString(325639) + StringTable.GetString(325787) +
                     StringTable.GetString(325914) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                    StringTable.GetString(326027) + ldFromdate.ToString(lcDateformat) + StringTable.GetString(126583) +
-                    StringTable.GetString(326167) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(126583) +
+                    StringTable.GetString(326027) + ldFromdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(126583) +
+                    StringTable.GetString(326167) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(126583) +
                     StringTable.GetString(326307) + StringTable.GetString(326503) + StringTable.GetString(326697) + StringTable.GetString(326891) + StringTable.GetString(327069) + StringTable.GetString(327259) +
                     StringTable.GetString(327441) + StringTable.GetString(327631) + StringTable.GetString(327819) + StringTable.GetString(327856) + StringTable.GetString(328008) +
                     StringTable.GetString(328146) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
-                    StringTable.GetString(328255) + ldFromdate.ToString(lcDateformat) + StringTable.GetString(126583) +
-                    StringTable.GetString(328391) + tdTransactiondate.ToString(lcDateformat) + StringTable.GetString(126583);
+                    StringTable.GetString(328255) + ldFromdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(126583) +
+                    StringTable.GetString(328391) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(126583);
 
                 lcSqlstr = lcSqlstr + StringTable.GetString(328527) + StringTable.GetString(328701) + StringTable.GetString(328720) + StringTable.GetString(328998) + StringTable.GetString(329105) +
                     StringTable.GetString(329190) + StringTable.GetString(329283) + StringTable.GetString(329376) + StringTable.GetString(329487) + StringTable.GetString(329606) +

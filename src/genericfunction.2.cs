@@ -3,6 +3,7 @@ using EmbeddedAssets;
 using Ldcommon;
 using Oracle.ManagedDataAccess.Client;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Data;
 using System.Reflection;
@@ -171,9 +172,9 @@ namespace genericfunctions
                     }
 
                     lcClientdate = "AND clbtran.batchdate between ";
-                    lcClientdate = lcClientdate + "  to_date('" + tdStartdate.ToString("dd-MMM-yyyy") + " 00:00:00'";
+                    lcClientdate = lcClientdate + "  to_date('" + tdStartdate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + " 00:00:00'";
                     lcClientdate = lcClientdate + " ,'dd-Mon-yyyy hh24:mi:ss') ";
-                    lcClientdate = lcClientdate + " and to_date('" + tdEnddate.ToString("dd-MMM-yyyy") + " 23:59:59','dd-Mon-yyyy hh24:mi:ss') ";
+                    lcClientdate = lcClientdate + " and to_date('" + tdEnddate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + " 23:59:59','dd-Mon-yyyy hh24:mi:ss') ";
                 }
                 DataTable loClient;
                 loClient = new DataTable();

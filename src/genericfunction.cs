@@ -1,6 +1,7 @@
 using EmbeddedAssets;
 using Microsoft.VisualBasic;
 using System;
+using System.Globalization;
 using System.Data;
 using System.Linq;
 using System.Text;
@@ -346,8 +347,8 @@ namespace genericfunctions
                         lcQuestion += StringTable.GetString(16750);
                     }
                     lcQuestion = lcQuestion + StringTable.GetString(16853) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcWhereclient.Replace(StringTable.GetString(16928), StringTable.GetString(16955));
-                    lcQuestion = lcQuestion + StringTable.GetString(16980) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcQuestion = lcQuestion + StringTable.GetString(17125) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcQuestion = lcQuestion + StringTable.GetString(16980) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcQuestion = lcQuestion + StringTable.GetString(17125) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcQuestion += StringTable.GetString(17214);
                     lcQuestion += StringTable.GetString(17251);
                     lcQuestion += StringTable.GetString(17312);
@@ -361,8 +362,8 @@ namespace genericfunctions
                         lcQuestion += StringTable.GetString(17782);
                     }
                     lcQuestion = lcQuestion + StringTable.GetString(17889) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcWhereclient.Replace(StringTable.GetString(16928), StringTable.GetString(17968));
-                    lcQuestion = lcQuestion + StringTable.GetString(17997) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                    lcQuestion = lcQuestion + StringTable.GetString(18090) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                    lcQuestion = lcQuestion + StringTable.GetString(17997) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                    lcQuestion = lcQuestion + StringTable.GetString(18090) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcQuestion += StringTable.GetString(17214);
                     lcQuestion += StringTable.GetString(18183);
                     lcQuestion += StringTable.GetString(18248);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Linq;
 using System.Reflection;
@@ -56,13 +57,13 @@ namespace genericfunctions
                 string lcDateclose = StringTable.GetString(126583);
                 if (tnTransactiondate == 1)
                 {
-                    lcCmdString = lcCmdString + StringTable.GetString(489753) + tdStartdate.ToString(lcDateformat) + lcDateclose;
-                    lcCmdString = lcCmdString + StringTable.GetString(489887) + tdEnddate.ToString(lcDateformat) + lcDateclose;
+                    lcCmdString = lcCmdString + StringTable.GetString(489753) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + lcDateclose;
+                    lcCmdString = lcCmdString + StringTable.GetString(489887) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + lcDateclose;
                 }
                 else
                 {
-                    lcCmdString = lcCmdString + StringTable.GetString(490021) + tdStartdate.ToString(lcDateformat) + lcDateclose;
-                    lcCmdString = lcCmdString + StringTable.GetString(490140) + tdEnddate.ToString(lcDateformat) + lcDateclose;
+                    lcCmdString = lcCmdString + StringTable.GetString(490021) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + lcDateclose;
+                    lcCmdString = lcCmdString + StringTable.GetString(490140) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + lcDateclose;
                 }
 
                 lcCmdString += StringTable.GetString(155477);

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using Oracle.ManagedDataAccess.Client;
 using System.Text;
@@ -112,8 +113,8 @@ namespace genericfunctions
                 lcSql += StringTable.GetString(264210);
                 lcSql += StringTable.GetString(264321);
                 lcSql += StringTable.GetString(264465);
-                lcSql = lcSql + StringTable.GetString(264592) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                lcSql = lcSql + StringTable.GetString(264669) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                lcSql = lcSql + StringTable.GetString(264592) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                lcSql = lcSql + StringTable.GetString(264669) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcSql = lcSql + StringTable.GetString(264746) + lcParam + StringTable.GetString(15175);
                 lcSql = lcSql + StringTable.GetString(264829) + loLdcommon.gnFinancialyear.ToString() + StringTable.GetString(15175);
                 lcSql += StringTable.GetString(264902);

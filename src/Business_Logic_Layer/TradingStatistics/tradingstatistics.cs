@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
@@ -173,10 +174,10 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(44506) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery = lcQuery + StringTable.GetString(44716) + lcNSArelatedparty + StringTable.GetString(44577);
 					lcQuery += StringTable.GetString(44781);
-					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(44947);
 					lcQuery += StringTable.GetString(45127);
 					lcQuery = lcQuery + StringTable.GetString(45220) + lcSubbranchcode + StringTable.GetString(15175);
@@ -193,10 +194,10 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(44506) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery = lcQuery + StringTable.GetString(44716) + lcNSArelatedparty + StringTable.GetString(44577);
 					lcQuery += StringTable.GetString(44781);
-					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(45474);
 					lcQuery = lcQuery + StringTable.GetString(45656) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(45699);
 					lcQuery += StringTable.GetString(45127);
@@ -215,8 +216,8 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(46233) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
-					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(46486);
 					lcQuery = lcQuery + StringTable.GetString(46682) + lcSubbranchcode.Replace(":Hierarchychainfilter", "''") + StringTable.GetString(15175);
 					lcQuery += StringTable.GetString(45305);
@@ -232,8 +233,8 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(46233) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
-					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(46486);
 					lcQuery = lcQuery + StringTable.GetString(46975) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(15175);
 					lcQuery = lcQuery + StringTable.GetString(46682) + lcSubbranchcode.Replace(":Hierarchychainfilter", "''") + StringTable.GetString(15175);
@@ -291,10 +292,10 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(44506) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery = lcQuery + StringTable.GetString(44716) + lcNSArelatedparty + StringTable.GetString(44577);
 					lcQuery += StringTable.GetString(44781);
-					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(45474);
 					lcQuery += StringTable.GetString(45127);
 					lcQuery = lcQuery + StringTable.GetString(45220) + lcSubbranchcode + StringTable.GetString(15175);
@@ -311,8 +312,8 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(46233) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
-					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(46486);
 					lcQuery = lcQuery + StringTable.GetString(46682) + lcSubbranchcode.Replace(":Hierarchychainfilter", "''") + StringTable.GetString(15175);
 					lcQuery += StringTable.GetString(54860);
@@ -328,10 +329,10 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(44506) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44590) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery = lcQuery + StringTable.GetString(44716) + lcNSArelatedparty + StringTable.GetString(44577);
 					lcQuery += StringTable.GetString(44781);
-					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(45474);
 					lcQuery += StringTable.GetString(45127);
 					lcQuery = lcQuery + StringTable.GetString(45656) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(45699);
@@ -349,8 +350,8 @@ namespace genericfunctions
 						lcQuery = lcQuery + StringTable.GetString(44423) + lcUserid + StringTable.GetString(386);
 					}
 					lcQuery = lcQuery + StringTable.GetString(46233) + lcFirmnumber + StringTable.GetString(44577);
-					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
-					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
+					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(46486);
 					lcQuery = lcQuery + StringTable.GetString(46975) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(15175);
 					lcQuery = lcQuery + StringTable.GetString(46682) + lcSubbranchcode.Replace(":Hierarchychainfilter", "''") + StringTable.GetString(54922);

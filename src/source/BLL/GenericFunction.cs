@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using Oracle.ManagedDataAccess.Client;
 using System.Data;
 using System.Text.RegularExpressions;
@@ -148,9 +149,9 @@ namespace genericfunctions
                 lcSql = lcSql + StringTable.GetString(386792);
                 lcSql = lcSql + StringTable.GetString(386903);
                 lcSql = lcSql + StringTable.GetString(386964) + loLdcommon.gcFirmnumber + StringTable.GetString(44577);
-                lcSql = lcSql + StringTable.GetString(387043) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+                lcSql = lcSql + StringTable.GetString(387043) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
                 lcSql = lcSql + StringTable.GetString(387136) + lcBranchlist + StringTable.GetString(387209);
-                lcSql = lcSql + StringTable.GetString(387268) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(44675);
+                lcSql = lcSql + StringTable.GetString(387268) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
                 lcSql = lcSql + StringTable.GetString(387361);
                 lcSql = lcSql + StringTable.GetString(387503);
                 lcSql = lcSql + StringTable.GetString(387604) + lcBranch + StringTable.GetString(15175);
@@ -159,8 +160,8 @@ namespace genericfunctions
                 lcSql = lcSql + StringTable.GetString(387857);
                 lcSql = lcSql + StringTable.GetString(314694) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                 lcSql = lcSql + StringTable.GetString(361042);
-                lcSql = lcSql + StringTable.GetString(387934) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(126583);
-                lcSql = lcSql + StringTable.GetString(388029) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(126583);
+                lcSql = lcSql + StringTable.GetString(387934) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(126583);
+                lcSql = lcSql + StringTable.GetString(388029) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(126583);
                 lcSql = lcSql + StringTable.GetString(388124);
                 lcSql = lcSql + StringTable.GetString(388326) + lcBranch.Replace(StringTable.GetString(46842), StringTable.GetString(46855)) + StringTable.GetString(15175);
                 lcSql = lcSql + StringTable.GetString(388421);

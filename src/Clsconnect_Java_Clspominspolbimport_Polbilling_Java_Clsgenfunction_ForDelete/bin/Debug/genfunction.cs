@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
@@ -162,8 +163,8 @@ namespace genericfunctions
 					lcSqlStatement = lcSqlStatement + StringTable.GetString(lnLine);
 				}
 
-				lcSqlStatement = lcSqlStatement + StringTable.GetString(618185) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-				lcSqlStatement = lcSqlStatement + StringTable.GetString(618290) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+				lcSqlStatement = lcSqlStatement + StringTable.GetString(618185) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+				lcSqlStatement = lcSqlStatement + StringTable.GetString(618290) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
 
 				foreach (int lnLine in new int[] { 618395, 618557, 618689, 618794 })
 				{

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using BLL;
 using Oracle.ManagedDataAccess.Client;
@@ -163,8 +164,8 @@ namespace genericfunctions
                 lcTsql += "AND NSECASHTRADECONF.AMENDFLAG = 'N'  AND CASE  WHEN NSECASHTRADECONF.DELETED = 'N' ";
                 lcTsql += "AND NSECASHTRADECONF.AMENDFLAG <> 'A' AND NSECASHTRADECONF.MARKETTYPE IN ('N','D') ";
                 lcTsql += "AND NSECASHTRADECONF.SETTLEMENT NOT IN ('N','Z') THEN 1  ELSE 0  END = 1  ";
-                lcTsql = lcTsql + "AND  NSECASHTRADECONF.PAYIN between to_date('" + tdStartdate.ToString(StringTable.GetString(17069)) + "') ";
-                lcTsql = lcTsql + "and to_date('" + tdEnddate.ToString(StringTable.GetString(17069)) + "') ";
+                lcTsql = lcTsql + "AND  NSECASHTRADECONF.PAYIN between to_date('" + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + "') ";
+                lcTsql = lcTsql + "and to_date('" + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + "') ";
                 lcTsql += "GROUP BY ";
                 lcTsql += "NSECASHTRADECONF.EXCHANGECODE, ";
                 lcTsql += "NSECASHTRADECONF.TRADEDATE, NSECASHTRADECONF.NETSETTVAL, NSECASHTRADECONF.DELIVERYCHGS,NSECASHTRADECONF.NAMECODE, ";

@@ -5,6 +5,7 @@ using Ldcommon;
 using Microsoft.VisualBasic.CompilerServices;
 using Oracle.ManagedDataAccess.Client;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
@@ -122,7 +123,7 @@ public partial class genfunction : BllDisposable {
               lcSqlQuery = lcSqlQuery + " AND AGREEMENT_STATUS = :tcStatus";
               loParameters.Add(new OracleParameter("tcStatus", tcStatus));
           }
-          lcSqlQuery = ((lcSqlQuery + " AND AGREEMENT_DATE >= '" + tdStartDate.ToString("dd-MMM-yyyy") + '\'') + " AND AGREEMENT_DATE <= '" + tdEndDate.ToString("dd-MMM-yyyy") + '\'') + " ORDER BY AGREEMENT_NUMBER";
+          lcSqlQuery = ((lcSqlQuery + " AND AGREEMENT_DATE >= '" + tdStartDate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + '\'') + " AND AGREEMENT_DATE <= '" + tdEndDate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + '\'') + " ORDER BY AGREEMENT_NUMBER";
           loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlQuery, loLdcommon.gcConn);
           loLdcommon.moDataadapter.SelectCommand.BindByName = true;
           foreach (OracleParameter loParameter in loParameters) {

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Linq;
 using System.Text;
@@ -91,8 +92,8 @@ namespace genericfunctions
                 }
 
                 lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358385) + QuoteLiteralText(loLdcommon.gcFirmnumber) + "'    ";
-                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358464) + tdStartdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
-                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358575) + tdEnddate.ToString(StringTable.GetString(17069)) + StringTable.GetString(17090);
+                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358464) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
+                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358575) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
 
                 int[] laQuerytail = { 355377, 358686, 355501 };
                 foreach (int lnPart in laQuerytail)

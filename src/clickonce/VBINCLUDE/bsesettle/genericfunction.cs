@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Data;
@@ -595,7 +596,7 @@ namespace genericfunctions
                         lcsqlstatement = lcsqlstatement + StringTable.GetString(181032);
                         lcsqlstatement = lcsqlstatement + StringTable.GetString(181123);
                         lcsqlstatement = lcsqlstatement + StringTable.GetString(181208) + loLdcommon.gcFirmnumber + "'";
-                        lcsqlstatement = lcsqlstatement + StringTable.GetString(181301) + tdMarketdate.ToString(StringTable.GetString(17069)) + StringTable.GetString(126583);
+                        lcsqlstatement = lcsqlstatement + StringTable.GetString(181301) + tdMarketdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(126583);
                         lcsqlstatement = lcsqlstatement + StringTable.GetString(181406);
                         if (tcOperation.Trim() == StringTable.GetString(181427))
                         {

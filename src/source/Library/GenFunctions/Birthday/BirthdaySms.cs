@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Data;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -178,7 +179,7 @@ namespace genericfunctions
                 lcSqlcmd += StringTable.GetString(397003);
                 lcSqlcmd += StringTable.GetString(397096);
                 lcSqlcmd += StringTable.GetString(397211);
-                lcSqlcmd = lcSqlcmd + StringTable.GetString(397324) + tdTransactiondate.ToString(StringTable.GetString(17069)) + StringTable.GetString(397472) + lcBranchfliter + lcFirmfilterquery;
+                lcSqlcmd = lcSqlcmd + StringTable.GetString(397324) + tdTransactiondate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(397472) + lcBranchfliter + lcFirmfilterquery;
                 lcSqlcmd += StringTable.GetString(397523);
                 lcSqlcmd += StringTable.GetString(397544);
                 lcSqlcmd += StringTable.GetString(397623);
