@@ -34,6 +34,7 @@ namespace genericfunctions.Tests
             FileStats();
             var loSession = moDb.Session();
             DataTable loTable = new genfunction().FileImportExportstat(1, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), loSession);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().FileImportExportstat(1, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), moDb.Session()))));
 
             Assert.Equal("t1.csv:IMPORT:AUTO:5:90.00:2.00|a1.xml:IMPORT:AUTO:40:0.00:1.00", Join(loTable, r => r["FILENAME"] + ":" + r["IMPORTMODE"] + ":" + r["FILEMODE"] + ":"
                 + r["PENDINGRECORDS"] + ":" + r["PROCESSEDPERCENT"] + ":" + r["FILESIZEKB"]));
@@ -255,6 +256,7 @@ namespace genericfunctions.Tests
             Birthdays(null, 7);
             var loSession = moDb.Session();
             DataTable loTable = new genfunction().Sendbirthdaysms(new DateTime(2024, 4, 15), 1, loSession, 0, "");
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().Sendbirthdaysms(new DateTime(2024, 4, 15), 1, moDb.Session(), 0, ""))));
 
             Assert.Equal("C1:B101:Dear Asha Rao%2B971, many happy returns of the day! Warm wishes from Alpha Broking%2B971|C3:B101:|"
                 + "C2:B102:Dear Ravi Iyer%2B971, many happy returns of the day! Warm wishes from Alpha Broking%2B971",
@@ -372,6 +374,7 @@ namespace genericfunctions.Tests
             Income();
             var loSession = moDb.Session();
             DataTable loTable = Income(loSession);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => Income(moDb.Session()))));
 
             Assert.Equal("B101:Pune:D1:1500.00:900.00:300.00:1000.00:300.00:200.00:EARNING:350.00:4|B102:Nashik:D2:50.00:50.00:50.00:0:0:0:EARNING:0:1",
                 Join(loTable, IncomeRow));

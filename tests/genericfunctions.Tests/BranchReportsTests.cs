@@ -363,6 +363,7 @@ namespace genericfunctions.Tests
             Earlypayins();
             var loSession = moDb.Session();
             DataTable loTable = new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, loSession);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().getFinEarlypayindetails(mdMay1, mdMay31, 1, moDb.Session()))));
 
             Assert.Equal(new[] { "0001234", "BSE77" }, Column(loTable, "TRADEACCNO"));
             DataRow loRow = loTable.Rows[0];
@@ -418,6 +419,7 @@ namespace genericfunctions.Tests
             Payins();
             var loSession = moDb.Session();
             DataTable loTable = new genfunction().getEarlypayindetails(mdMay1, mdMay31, 1, loSession);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().getEarlypayindetails(mdMay1, mdMay31, 1, moDb.Session()))));
 
             DataRow loRow = Assert.Single(loTable.Rows.Cast<DataRow>());
             Assert.Equal(("Z1", "RG1", "S101", "Sub Branch One"), ((string)loRow["ZONE"], (string)loRow["REGION"], (string)loRow["BRANCH_CODE"], (string)loRow["BRANCH_NAME"]));

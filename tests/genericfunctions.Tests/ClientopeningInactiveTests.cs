@@ -118,6 +118,7 @@ namespace genericfunctions.Tests
         {
             Setup();
             DataTable loTable = new genfunction().Clientopening(mdStart, mdEnd, "ALL", moDb.Session(), false, "", 3);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().Clientopening(mdStart, mdEnd, "ALL", moDb.Session(), false, "", 3))));
 
             string Row(DataRow r) => string.Join("|", r["BRANCHCODE"], r["BRANCHNAME"], r["OPENED"], r["CASHACTIVE"], r["FOACTIVE"], r["ACTIVATED"], r["TOTALCLIENTS"]);
             Assert.Equal(new[] { "B101|MUMBAI FORT|1|1|0|1|3", "B102||1|0|1|1|1" }, loTable.Rows.Cast<DataRow>().Select(Row).ToArray());
@@ -197,6 +198,7 @@ namespace genericfunctions.Tests
 
             DataTable loSquareoff = Inactive(moDb.Session());
             DataTable loDates = new genfunction().Clientinactive(0, DateTime.Today.AddDays(-7), DateTime.Today, 1, "", DateTime.Today, moDb.Session(), 0);
+            Assert.Equal(DatabaseFixture.Dump(loDates), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().Clientinactive(0, DateTime.Today.AddDays(-7), DateTime.Today, 1, "", DateTime.Today, moDb.Session(), 0))));
             DataTable loBranches = Inactive(moDb.Session(), 1, 0, "'B102'");
 
             Assert.Equal($"C1|CASH|{Dmy(5)}|3|180100.00|-1000.00|1|NO TRADE SINCE {Dmy(5)}", Line(loSquareoff.Rows[0]));

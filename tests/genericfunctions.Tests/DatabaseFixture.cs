@@ -110,6 +110,26 @@ namespace genericfunctions.Tests
             return loSession;
         }
 
+        // A job's rows as text, and the same job called under a culture whose month names aren't English.
+        public static string Dump(System.Data.DataTable toTable) => toTable == null ? "null"
+            : string.Join("|", toTable.Rows.Cast<System.Data.DataRow>().Select(r => string.Join(",", r.ItemArray)));
+
+        public static System.Data.DataTable French(Func<System.Data.DataTable> toJob)
+        {
+            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Data.DataTable loTable;
+            try
+            {
+                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
+                loTable = toJob();
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = loCulture;
+            }
+            return loTable;
+        }
+
         public void Dispose() { }
     }
 

@@ -48,6 +48,7 @@ namespace genericfunctions.Tests
 
             Assert.Equal("OK:2", loSession.gcErrormessage);
             Assert.Equal(new[] { "D1", "D2" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+            Assert.Equal(new[] { "D1", "D2" }, DatabaseFixture.French(() => Dormant(moDb.Session())).Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
             DataRow loD1 = loTable.Rows[0];
             Assert.Equal(new DateTime(2024, 9, 1), loD1["LASTTRADEDATE"]);
             Assert.Equal(new DateTime(2024, 9, 20), loD1["LASTLEDGERDATE"]);

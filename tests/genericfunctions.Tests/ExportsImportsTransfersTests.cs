@@ -200,6 +200,7 @@ namespace genericfunctions.Tests
             var loSession = moDb.Session();
 
             DataTable loTable = new genfunction().FetchItrAisData(new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), loSession, "C1,C2,C3");
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().FetchItrAisData(new DateTime(2024, 4, 1), new DateTime(2025, 3, 31), moDb.Session(), "C1,C2,C3"))));
 
             Assert.Equal("OK2", loSession.gcErrormessage);
             Assert.Equal("C1:4:5000.00:3000.00:2000.00:400.00:100.00:50.00:10-MAY-2024:01-JUN-2025:AVAILABLE|C2:0:0:0:0:0:0:0:::AIS NOT DOWNLOADED",

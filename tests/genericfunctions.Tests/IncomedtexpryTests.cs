@@ -49,6 +49,7 @@ namespace genericfunctions.Tests
             Incomedetails();
             var loSession = moDb.Session();
             DataTable loTable = Expiry(loSession);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => Expiry(moDb.Session()))));
 
             Assert.Equal(new[] { "C2", "C1", "C5" }, Clients(loTable));
             DataRow loRow = loTable.Rows[1];

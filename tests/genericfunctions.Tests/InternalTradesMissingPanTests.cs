@@ -39,6 +39,7 @@ namespace genericfunctions.Tests
             InternalRows();
             var loSession = moDb.Session();
             DataTable loTable = new genfunction().getClientInternalTrades(mdApr1, mdMar31, loSession);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().getClientInternalTrades(mdApr1, mdMar31, moDb.Session()))));
 
             Assert.Equal("Mdata Varibles : Total Table Count : 4", loSession.gcErrormessage);
             Assert.Equal(new[] { "I1/CM", "I1/FO", "I3/FO", "I2/CM" }, Keys(loTable));
@@ -106,6 +107,7 @@ namespace genericfunctions.Tests
             PanRows();
             var loSession = moDb.Session();
             DataTable loTable = Pan(loSession, 0);
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => Pan(moDb.Session(), 0))));
 
             Assert.Equal("OK:2", loSession.gcErrormessage);
             Assert.Equal(new[] { "P1", "P2" }, loTable.Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));

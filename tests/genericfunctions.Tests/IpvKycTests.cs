@@ -43,6 +43,7 @@ namespace genericfunctions.Tests
         {
             Agreements();
             DataTable loTable = new genfunction().getIpvDetails(HeadOffice(), new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL");
+            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().getIpvDetails(HeadOffice(), new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL"))));
 
             Assert.Equal(new[] { "AG001:C000000002:Ravi Iyer:APPROVED:IPV NOT DONE", "AG002:C000000001:Asha Rao:PENDING:AWAITING CHECKER" },
                 loTable.Rows.Cast<DataRow>().Select(r => r["AGREEMENT_NUMBER"] + ":" + r["CLIENT_CODE"] + ":" + r["CLIENT_NAME"] + ":" + r["AGREEMENT_STATUS_DESC"] + ":" + r["IPV_STAGE"]));

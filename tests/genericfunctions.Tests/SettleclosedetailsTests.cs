@@ -59,6 +59,7 @@ INSERT INTO closing_rate VALUES ('1','BSE','500325', DATE '2024-06-07', 2900, 28
             var loSession = moDb.Session();
 
             DataTable loRows = Run(loSession, 1, "C", out string lcFile);
+            Assert.Equal(DatabaseFixture.Dump(loRows), DatabaseFixture.Dump(DatabaseFixture.French(() => Run(moDb.Session(), 1, "C", out _))));
 
             Assert.Equal("Total Number of Rows Found :3", loSession.gcErrormessage);
             // C001 sold 100 (RM): +reversal -5, +auction 20, +close-out -4, internal -10, delivered 70 + 8 in the auction

@@ -47,6 +47,7 @@ namespace genericfunctions.Tests
             var loSession = moDb.Session();
 
             DataTable loStats = Run(loSession, 0);
+            Assert.Equal(DatabaseFixture.Dump(loStats), DatabaseFixture.Dump(DatabaseFixture.French(() => Run(moDb.Session(), 0))));
 
             Assert.Equal("Rows retrieved- 3", loSession.gcErrormessage);
             Assert.Equal("2|2|1000.00|1200.00|2200.00|2|3", Row(loStats, "CASH", "C1"));   // the squared-off archived trade is left out
