@@ -67,6 +67,10 @@ namespace genericfunctions
                                         break;
                                     }
                                 }
+                                else
+                                {
+                                    lcFamilyfilter += StringTable.GetString(400);
+                                }
                             } //- End for 
 
                             if ((loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1
@@ -117,6 +121,10 @@ namespace genericfunctions
                                             lcFamilyfilter += StringTable.GetString(400);
                                             break;
                                         }
+                                    }
+                                    else
+                                    {
+                                        lcFamilyfilter += StringTable.GetString(400);
                                     }
                                 } //- End for 
 

@@ -70,6 +70,11 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcSubbranCondStrMR = lcSubbranCondStrMR + StringTable.GetString(400);
+                                        lcSubbranCondStrMM = lcSubbranCondStrMM + StringTable.GetString(400);
+                                    }
                                 }
 
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
@@ -116,6 +121,10 @@ namespace genericfunctions
                                                 lcGroupCondStr = lcGroupCondStr + StringTable.GetString(400);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcGroupCondStr = lcGroupCondStr + StringTable.GetString(400);
                                         }
                                     }
                                 }

@@ -225,6 +225,13 @@ namespace genericfunctions.Tests
             // the code filters the brokerage by the login's branch, the budget by the selections only
             Assert.Equal("B102:500.00:250.00|B101:1000.00:0", Join(new genfunction().getBudgetDetails(1, "", 1, "", 1, "", 1, loSession),
                 r => r["BRANCH_CODE"] + ":" + r["BUDGET_AMOUNT"] + ":" + r["ACTUAL_AMOUNT"]));
+
+            loSession = moDb.Session();
+            loSession.gcBranchid = "B100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B102" };   // a sub-HO list without the empty last entry
+            Assert.Equal("B102:500.00:250.00|B101:1000.00:0", Join(new genfunction().getBudgetDetails(1, "", 1, "", 1, "", 1, loSession),
+                r => r["BRANCH_CODE"] + ":" + r["BUDGET_AMOUNT"] + ":" + r["ACTUAL_AMOUNT"]));
         }
 
         [Fact]

@@ -70,6 +70,12 @@ namespace genericfunctions.Tests
             loSession.gcBranchcode = "B101";
 
             Assert.Equal(new[] { "I1/CM", "I1/FO", "I3/FO" }, Keys(new genfunction().getClientInternalTrades(mdApr1, mdMar31, loSession)));
+
+            loSession = moDb.Session();
+            loSession.gcBranchid = "7100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B101" };   // a sub-HO list without the empty last entry
+            Assert.Equal(new[] { "I1/CM", "I1/FO", "I3/FO" }, Keys(new genfunction().getClientInternalTrades(mdApr1, mdMar31, loSession)));
         }
 
         [Fact]
@@ -132,6 +138,12 @@ namespace genericfunctions.Tests
             loSession.gcBranchid = "B102";
             loSession.gcBranchcode = "B102";
 
+            Assert.Equal(new[] { "P2" }, Pan(loSession, 0).Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
+
+            loSession = moDb.Session();
+            loSession.gcBranchid = "B100";
+            loSession.gnSubho = 1;
+            loSession.gaSubbranchho = new[] { "B102" };   // a sub-HO list without the empty last entry
             Assert.Equal(new[] { "P2" }, Pan(loSession, 0).Rows.Cast<DataRow>().Select(r => (string)r["CLIENT_CODE"]));
         }
 

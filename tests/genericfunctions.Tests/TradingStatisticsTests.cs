@@ -82,6 +82,10 @@ namespace genericfunctions.Tests
 
             Assert.Equal(new object[] { "C2" }, Run(loBranch, 0).Rows.Cast<DataRow>().Select(r => r["CLIENT_CODE"]).ToArray());
             Assert.Equal(new object[] { "C2" }, Run(loSubho, 1).Rows.Cast<DataRow>().Select(r => r["CLIENT_CODE"]).ToArray());
+            loSubho = moDb.Session();
+            loSubho.gcBranchid = "H100"; loSubho.gnSubho = loSubho.gnFamilyfilter = 1;
+            loSubho.gaSubbranchho = new[] { "B101", "B102" }; loSubho.gaSubbranchcode = new[] { "F2" };   // lists without the empty last entry
+            Assert.Equal(new object[] { "C2" }, Run(loSubho, 1).Rows.Cast<DataRow>().Select(r => r["CLIENT_CODE"]).ToArray());
             Assert.Equal(new object[] { "C1", "C1" }, Run(loAccess, 0).Rows.Cast<DataRow>().Select(r => r["CLIENT_CODE"]).ToArray());
         }
 

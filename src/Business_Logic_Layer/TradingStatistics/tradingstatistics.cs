@@ -76,6 +76,10 @@ namespace genericfunctions
 										}
 
 									}
+									else
+									{
+										lcSubbranchcode += StringTable.GetString(400);
+									}
 
 								}
 								if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter ==1 || loLdcommon.gnTeamleaderfilter==1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
@@ -126,6 +130,10 @@ namespace genericfunctions
 												break;
 											}
 
+										}
+										else
+										{
+											lcDealergroupfilter += StringTable.GetString(400);
 										}
 									}
 								}

@@ -83,6 +83,10 @@ namespace genericfunctions
                                             break;
                                         }
                                     }
+                                    else
+                                    {
+                                        lcBranch = lcBranch + StringTable.GetString(400);
+                                    }
                                 }
                                 if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)
                                 {
@@ -131,6 +135,10 @@ namespace genericfunctions
                                                 lcBranch = lcBranch + StringTable.GetString(400);
                                                 break;
                                             }
+                                        }
+                                        else
+                                        {
+                                            lcBranch = lcBranch + StringTable.GetString(400);
                                         }
                                     }
                                 }
