@@ -139,13 +139,14 @@ namespace genericfunctions
 
 
 
-                string lcEntireexchange = tnEntireexchange == 0 ? StringTable.GetString(472153) + tcExchangecode.Replace(StringTable.GetString(22622), StringTable.GetString(472196)) + StringTable.GetString(22666) : "";
-                string lcEntireexchange2 = tnEntireexchange == 0 ? StringTable.GetString(472237) + tcExchangecode.Replace(StringTable.GetString(22622), StringTable.GetString(472302)) + StringTable.GetString(22666) : "";
+                var laFilterparameters = new System.Collections.Generic.List<OracleParameter>();
+                string lcEntireexchange = tnEntireexchange == 0 ? StringTable.GetString(472153).TrimEnd('\'') + BuildInList(tcExchangecode, "exchange", laFilterparameters) + StringTable.GetString(22666).TrimStart('\'') : "";
+                string lcEntireexchange2 = tnEntireexchange == 0 ? StringTable.GetString(472237).TrimEnd('\'') + BuildInList(tcExchangecode, "exchangeb", laFilterparameters) + StringTable.GetString(22666).TrimStart('\'') : "";
 
-                string lcEntirebranch = tnEntirebranch == 0 ? StringTable.GetString(472365) + tcBranchcode.Replace(StringTable.GetString(22622), StringTable.GetString(472416)) + StringTable.GetString(22666) : "";
-                string lcEntirebranch2 = tnEntirebranch == 0 ? StringTable.GetString(472465) + tcBranchcode.Replace(StringTable.GetString(22622), StringTable.GetString(472534)) + StringTable.GetString(22666) : "";
+                string lcEntirebranch = tnEntirebranch == 0 ? StringTable.GetString(472365).TrimEnd('\'') + BuildInList(tcBranchcode, "branch", laFilterparameters) + StringTable.GetString(22666).TrimStart('\'') : "";
+                string lcEntirebranch2 = tnEntirebranch == 0 ? StringTable.GetString(472465).TrimEnd('\'') + BuildInList(tcBranchcode, "branchb", laFilterparameters) + StringTable.GetString(22666).TrimStart('\'') : "";
 
-                string lcEntirebookingtype = tnEntireProduct == 0 ? StringTable.GetString(472601) + tcProductcode.Replace(StringTable.GetString(22622), StringTable.GetString(472662)) + StringTable.GetString(54922) : "";
+                string lcEntirebookingtype = tnEntireProduct == 0 ? StringTable.GetString(472601) + BuildInList(tcProductcode, "product", laFilterparameters) + StringTable.GetString(54922) : "";
 
                 #region Query
                 lcQuery = StringTable.GetString(472719);
@@ -207,6 +208,8 @@ namespace genericfunctions
                 #endregion
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 int lnRecords = loLdcommon.moDataadapter.Fill(dtrecords);
 
                 loLdcommon.gcErrormessage = StringTable.GetString(22440) + dtrecords.Rows.Count.ToString();

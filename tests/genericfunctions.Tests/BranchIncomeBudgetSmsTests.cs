@@ -212,6 +212,8 @@ namespace genericfunctions.Tests
             DataTable loTable = new genfunction().getBudgetDetails(0, "NSE,MCX", 0, "B101,B109", 0, "1,3", 1, moDb.Session());
 
             Assert.Equal("NSE:B101:1:1000.00:900.00", Join(loTable, r => r["EXCHANGE_CODE"] + ":" + r["BRANCH_CODE"] + ":" + r["PRODUCT_CODE"] + ":" + r["BUDGET_AMOUNT"] + ":" + r["ACTUAL_AMOUNT"]));
+            // a branch code holding a quote is a value of the list, not SQL
+            Assert.Equal("B101", Join(new genfunction().getBudgetDetails(0, "NSE,MCX", 0, "B101,O'B", 0, "1,3", 1, moDb.Session()), r => r["BRANCH_CODE"]));
         }
 
         [Fact]

@@ -180,21 +180,21 @@ using Microsoft.VisualBasic;
 
                 if (tnEntirebranch == 0)
                 {
-                    lcbranchfilter = "  AND BRANCHCODE IN (" + BindFilterlist(tcBranchfilter.Replace("[QUOTE]", ""), "Branchfilter", ",", laFilterparameters) + ") ";
+                    lcbranchfilter = "  AND BRANCHCODE IN (" + BuildInList(tcBranchfilter.Replace("[QUOTE]", ""), "brfilter", laFilterparameters) + ") ";
                 }
 
                 string lcregionfilter = string.Empty;
 
                 if (tnEntireregion == 0)
                 {
-                    lcregionfilter = "  AND REGION IN (" + BindFilterlist(tcRegionfilter.Replace("[QUOTE]", ""), "Regionfilter", ",", laFilterparameters) + ") ";
+                    lcregionfilter = "  AND REGION IN (" + BuildInList(tcRegionfilter.Replace("[QUOTE]", ""), "rgfilter", laFilterparameters) + ") ";
                 }
 
                 string lczonefilter = string.Empty;
 
                 if (tnEntirezone == 0)
                 {
-                    lczonefilter = " AND  ZONE IN (" + BindFilterlist(tcZonefilter.Replace("[QUOTE]", ""), "Zonefilter", ",", laFilterparameters) + ") ";
+                    lczonefilter = " AND  ZONE IN (" + BuildInList(tcZonefilter.Replace("[QUOTE]", ""), "znfilter", laFilterparameters) + ") ";
                 }
 
 

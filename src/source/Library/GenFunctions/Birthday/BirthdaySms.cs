@@ -17,6 +17,7 @@ namespace genericfunctions
             string lcBranchfliter;
             DataTable loExportdatatable, loDatatable;
             string lcFirmfilterquery;
+            var laFilterparameters = new System.Collections.Generic.List<OracleParameter>();
             DataTable loFirmdetail;
             string lcCountrycode;
 
@@ -143,7 +144,7 @@ namespace genericfunctions
 
                 if (tnIgnoreFirmnumber == 1)
                 {
-                    lcFirmfilterquery = StringTable.GetString(394157) + tcFirmfilter.Replace(StringTable.GetString(22622), StringTable.GetString(394234)) + StringTable.GetString(22666);
+                    lcFirmfilterquery = StringTable.GetString(394157).TrimEnd('\'') + BuildInList(tcFirmfilter, "firm", laFilterparameters) + StringTable.GetString(22666).TrimStart('\'');
                 }
                 else
                 {
@@ -187,6 +188,8 @@ namespace genericfunctions
                 lcSqlcmd += StringTable.GetString(397694);
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
+                loLdcommon.moDataadapter.SelectCommand.BindByName = true;
+                loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 loLdcommon.moDataadapter.Fill(loExportdatatable);
 
                 loFirmdetail = new DataTable();
