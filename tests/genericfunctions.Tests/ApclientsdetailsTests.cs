@@ -119,17 +119,8 @@ namespace genericfunctions.Tests
         public void A_french_culture_gives_the_same_trades()
         {
             Rows();
-            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
-            try
-            {
-                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-                Assert.Equal(2, Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 1, "C"), "TRADES").Length);
-                Assert.Single(Of(new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 2, "F"), "HIGH VALUE TRADES"));
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = loCulture;
-            }
+            Assert.Equal(2, Of(DatabaseFixture.French(() => new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 1, "C")), "TRADES").Length);
+            Assert.Single(Of(DatabaseFixture.French(() => new genfunction().Apclientsdetails(1, mdMay1, mdMay31, moDb.Session(), 2, "F")), "HIGH VALUE TRADES"));
         }
 
         [Fact]

@@ -138,16 +138,7 @@ namespace genericfunctions.Tests
         public void A_french_culture_gives_the_same_pie()
         {
             Setup();
-            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
-            try
-            {
-                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-                Assert.Equal(new[] { "B101", "B102" }, Branches(Run(moDb.Session())));
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = loCulture;
-            }
+            Assert.Equal(new[] { "B101", "B102" }, Branches(DatabaseFixture.French(() => Run(moDb.Session()))));
         }
 
         [Fact]

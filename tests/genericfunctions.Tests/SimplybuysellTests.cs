@@ -84,16 +84,7 @@ namespace genericfunctions.Tests
         public void A_french_culture_gives_the_same_clients()
         {
             Setup();
-            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
-            try
-            {
-                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-                Assert.Equal(new[] { "C1", "C2" }, Clients(Run(moDb.Session())));
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = loCulture;
-            }
+            Assert.Equal(new[] { "C1", "C2" }, Clients(DatabaseFixture.French(() => Run(moDb.Session()))));
         }
 
         [Fact]

@@ -209,16 +209,7 @@ INSERT INTO voucher_details (firmnumber, voucher_type, voucher_no, voucher_date,
         public void Date_angle_in_a_french_culture_posts_the_same_bills()
         {
             Load();
-            var loCulture = System.Globalization.CultureInfo.CurrentCulture;
-            try
-            {
-                System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("fr-FR");
-                Assert.Equal(new[] { "BS001", "CM001", "CM002", "FO001", "FO002" }, Column(Run(4, tcBill: "", tcLedger: ""), "VOUCHERNO"));
-            }
-            finally
-            {
-                System.Globalization.CultureInfo.CurrentCulture = loCulture;
-            }
+            Assert.Equal(new[] { "BS001", "CM001", "CM002", "FO001", "FO002" }, Column(DatabaseFixture.French(() => Run(4, tcBill: "", tcLedger: "")), "VOUCHERNO"));
         }
 
         [Fact]
