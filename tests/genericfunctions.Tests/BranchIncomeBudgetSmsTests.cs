@@ -137,7 +137,7 @@ namespace genericfunctions.Tests
             loSession.gaSubbranchho = new string[0];   // no sub-branch: an empty IN list
 
             Assert.Null(new genfunction().Rmmessagerequest("P", loSession));
-            Assert.EndsWith("Line No: " + Line("src/BLL/LiQuotesCode.cs", "int lnFilltable"), loSession.gcErrormessage);
+            Assert.EndsWith("Line No: " + Line("src/genfunction.FileImportExportstatAndRmmessagerequest.cs", "int lnFilltable"), loSession.gcErrormessage);
         }
 
         [Fact]

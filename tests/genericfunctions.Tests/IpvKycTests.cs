@@ -113,7 +113,7 @@ namespace genericfunctions.Tests
             loSession.gaSubbranchho = new string[0];
 
             Assert.Null(new genfunction().getIpvDetails(loSession, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL"));
-            Assert.EndsWith("Line     :" + SourceLine("src/New_folder/gardera_nextgen/Web/genfunction.cs", "moDataadapter.Fill(loDataset)"), loSession.gcErrormessage);
+            Assert.EndsWith("Line     :" + SourceLine("src/genfunction.IpvDetails.cs", "moDataadapter.Fill(loDataset)"), loSession.gcErrormessage);
         }
 
         // ---- UpdateIpvDetails ----
@@ -271,7 +271,7 @@ namespace genericfunctions.Tests
             var loSession = moDb.Session();
 
             Assert.Null(new genfunction().getIPVDocumnetdownload(loSession, Path.Combine(DatabaseFixture.NewFolder(), "none"), "C1", "ALL", new DateTime(2024, 5, 2), "a", "b", "c", "d", "e"));
-            Assert.EndsWith("Line : " + SourceLine("src/SERVER/genericfunctions.cs", "new FileStream(lcProof1path"), loSession.gcErrormessage);
+            Assert.EndsWith("Line : " + SourceLine("src/genfunction.IpvDocumentdownload.cs", "new FileStream(lcProof1path"), loSession.gcErrormessage);
         }
 
         [Fact]
@@ -390,7 +390,7 @@ namespace genericfunctions.Tests
             string lcFile = DatabaseFixture.WriteFile("H0|H1|H2|H3|H4|H5|H6|H7|H8|H9|H10|H11|H12|H13|H14|H15|H16\n" + "CKYC000001|x|x|P000000001|5A|x|x|x|x|x|x|x|x|x|x|x|x\n");
 
             Assert.Null(new genfunction().CkycStatusUpdate(loSession, lcFile, "", 1, out DataTable loError));
-            Assert.EndsWith("with Linenumber: " + SourceLine("src/dbf_to_msc_core_c/genericfunction_32/genfunction.cs", "lcstatuslist.Add(Convert.ToInt64(lcKycReferenceLinearray[4]))"), loSession.gcErrormessage);
+            Assert.EndsWith("with Linenumber: " + SourceLine("src/genfunction.CkycStatusUpdate.cs", "lcstatuslist.Add(Convert.ToInt64(lcKycReferenceLinearray[4]))"), loSession.gcErrormessage);
         }
     }
 }

@@ -130,7 +130,7 @@ namespace genericfunctions.Tests
             var loSession = moDb.Session();
 
             Assert.Null(new genfunction().getSubbrokeragecheck(4, loSession));
-            Assert.EndsWith(" Line No. : " + Line("src/GlobalSetup/Modern_Genericfunctions/genericfunctions/Class1.cs", "Fill(loTable)"), loSession.gcErrormessage);
+            Assert.EndsWith(" Line No. : " + Line("src/genfunction.Subbrokeragecheck.cs", "Fill(loTable)"), loSession.gcErrormessage);
         }
 
         [Fact]
@@ -196,7 +196,7 @@ namespace genericfunctions.Tests
             loSession.gaSubbranchho = new string[0];   // no sub-branch: an empty IN list
 
             Assert.Null(new genfunction().getBulkdealdetails("'2024001'", 1, 0.5, "", "", loSession));
-            Assert.EndsWith("lineno :" + Line("src/DRARIVEL/Data_Entry/Bulkdealdetails.cs", "Fill(poDatatable1)"), loSession.gcErrormessage);
+            Assert.EndsWith("lineno :" + Line("src/genfunction.Bulkdealdetails.cs", "Fill(poDatatable1)"), loSession.gcErrormessage);
         }
 
         [Fact]
