@@ -299,14 +299,5 @@ namespace genericfunctions
             }
         }
 
-        private static string ConcatStringTableParts(params int[] anPartIds)
-        {
-            StringBuilder loParts = new StringBuilder();
-            foreach (int lnPartId in anPartIds)
-            {
-                loParts.Append(StringTable.GetString(lnPartId));
-            }
-            return loParts.ToString();
-        }
     }
 }

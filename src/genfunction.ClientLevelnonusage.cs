@@ -449,22 +449,5 @@ namespace genericfunctions
             }
 
         }
-
-        private static string EscapeSqlText(string tcValue)
-        {
-            return tcValue == null ? null : tcValue.Replace("'", "''");
-        }
-
-        // A caller's comma list as binds joined by tcSeparator (e.g. " OR A.BRANCH_NUM = "), each value a parameter of toParameters.
-        private static string BindFilterlist(string tcList, string tcName, string tcSeparator, List<OracleParameter> toParameters)
-        {
-            string[] laBinds = tcList.Split(',');
-            for (int lnI = 0; lnI <= laBinds.Length - 1; lnI++)
-            {
-                toParameters.Add(new OracleParameter(tcName + lnI, laBinds[lnI]));
-                laBinds[lnI] = ":" + tcName + lnI;
-            }
-            return string.Join(tcSeparator, laBinds);
-        }
     }
 }

@@ -178,7 +178,7 @@ namespace genericfunctions
                 lcAddsql = "";
                 if (tnAngleselection == 1)
                 {
-                    lcAddsql += Clientjobdelvolsqlpart(
+                    lcAddsql += ConcatStringTableParts(
                         289366, 289413, 289500, 289585, 289668, 179637, 289765, 289886, 108115, 289967,
                         290020, 179637, 289765, 290095, 108115, 289967, 290206, 179637, 290285, 289886,
                         108115, 289967, 290408, 179637, 290285, 290475, 108115, 289967, 290582, 290651);
@@ -186,20 +186,20 @@ namespace genericfunctions
                     lcAddsql = lcAddsql + StringTable.GetString(15175) + lcBranchheadoffice;
                     lcAddsql = lcAddsql + StringTable.GetString(290761) + tdStartdate.ToString("dd/MM/yyyy") + StringTable.GetString(17090);
                     lcAddsql = lcAddsql + StringTable.GetString(290842) + tdEnddate.ToString("dd/MM/yyyy") + StringTable.GetString(17090);
-                    lcAddsql += Clientjobdelvolsqlpart(laMiddleparts);
-                    lcAddsql += Clientjobdelvolsqlpart(
+                    lcAddsql += ConcatStringTableParts(laMiddleparts);
+                    lcAddsql += ConcatStringTableParts(
                         296614, 296741, 212491, 296862, 296987, 297177, 297212, 297251, 212491, 297300,
                         297427, 297609, 297212, 297626, 297677, 297798, 297845, 297966, 298112, 298252);
                     lcAddsql = lcAddsql + StringTable.GetString(298408) + loLdcommon.gcFirmnumber + "'";
-                    lcAddsql += Clientjobdelvolsqlpart(298505, 298572);
+                    lcAddsql += ConcatStringTableParts(298505, 298572);
                     lcAddsql = lcAddsql + StringTable.GetString(298693) + loLdcommon.gcFirmnumber + "'" + lcBranches;
-                    lcAddsql += Clientjobdelvolsqlpart(298766, 298831);
+                    lcAddsql += ConcatStringTableParts(298766, 298831);
                     lcAddsql = lcAddsql + StringTable.GetString(298952) + loLdcommon.gcFirmnumber + "'";
-                    lcAddsql += Clientjobdelvolsqlpart(laTailparts);
+                    lcAddsql += ConcatStringTableParts(laTailparts);
                 }
                 else
                 {
-                    lcAddsql += Clientjobdelvolsqlpart(
+                    lcAddsql += ConcatStringTableParts(
                         289366, 289413, 289500, 289585, 289668, 179637, 289765, 289886, 108115, 289967,
                         290020, 305325, 289765, 289886, 108115, 289967, 305378, 179637, 289765, 290095,
                         108115, 289967, 290206, 179637, 290285, 289886, 108115, 289967, 290408, 305325,
@@ -209,14 +209,14 @@ namespace genericfunctions
                     lcAddsql = lcAddsql + StringTable.GetString(305887) + lcBranchheadoffice;
                     lcAddsql = lcAddsql + StringTable.GetString(290761) + tdStartdate.ToString("dd/MM/yyyy") + StringTable.GetString(17090);
                     lcAddsql = lcAddsql + StringTable.GetString(290842) + tdEnddate.ToString("dd/MM/yyyy") + StringTable.GetString(17090);
-                    lcAddsql += Clientjobdelvolsqlpart(laMiddleparts);
-                    lcAddsql += Clientjobdelvolsqlpart(
+                    lcAddsql += ConcatStringTableParts(laMiddleparts);
+                    lcAddsql += ConcatStringTableParts(
                         305892, 306024, 212491, 306149, 306279, 297177, 297212, 297251, 212491, 306473,
                         306605, 297609, 297212, 306791, 297798, 298505, 298572);
                     lcAddsql = lcAddsql + StringTable.GetString(298693) + loLdcommon.gcFirmnumber + "'" + lcBranches;
-                    lcAddsql += Clientjobdelvolsqlpart(298766, 298831);
+                    lcAddsql += ConcatStringTableParts(298766, 298831);
                     lcAddsql = lcAddsql + StringTable.GetString(298952) + loLdcommon.gcFirmnumber + "'";
-                    lcAddsql += Clientjobdelvolsqlpart(laTailparts);
+                    lcAddsql += ConcatStringTableParts(laTailparts);
                 }
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcAddsql, loLdcommon.gcConn);
@@ -252,14 +252,5 @@ namespace genericfunctions
             }
         }
 
-        private static string Clientjobdelvolsqlpart(params int[] taParts)
-        {
-            string lcPart = string.Empty;
-            foreach (int lnPart in taParts)
-            {
-                lcPart += StringTable.GetString(lnPart);
-            }
-            return lcPart;
-        }
     }
 }

@@ -15,16 +15,6 @@ namespace genericfunctions
 {
 	public partial class genfunction : BllDisposable
 	{
-		private static string Joinstrings(params int[] taIds)
-		{
-			StringBuilder loBuilder = new StringBuilder();
-			foreach (int lnId in taIds)
-			{
-				loBuilder.Append(StringTable.GetString(lnId));
-			}
-			return loBuilder.ToString();
-		}
-
 		public DataTable Clientpiecomparision(DateTime tdStartdate, DateTime tdEnddate, int tnAngleselection, Ldcommon.ldclasslibrary loLdcommon, int tnOnlypremium, int tnEntirebranch, string tcBranchfilter, int tnEntireregion, string tcRegionfilter, int tnEntirezone, string tcZonefilter)
 		{
 			string lcSqlstr = string.Empty;
@@ -215,51 +205,51 @@ namespace genericfunctions
 
 				lcSqlstr = string.Empty;
 				lcSqlstr = StringTable.GetString(307422);
-				lcSqlstr += Joinstrings(307461, 307603, 307686, 307765, 307858, 307994, 308097, 308275, 308457, 307994, 308629, 308275, 308835, 309045);
+				lcSqlstr += ConcatStringTableParts(307461, 307603, 307686, 307765, 307858, 307994, 308097, 308275, 308457, 307994, 308629, 308275, 308835, 309045);
 				lcSqlstr = lcSqlstr + StringTable.GetString(309102) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-				lcSqlstr += Joinstrings(309179, 309272, 309355, 309432, 309511, 309590);
+				lcSqlstr += ConcatStringTableParts(309179, 309272, 309355, 309432, 309511, 309590);
 				lcSqlstr = lcSqlstr + StringTable.GetString(309669) + lcF;
 				lcSqlstr = lcSqlstr + StringTable.GetString(309748) + lcVal4 + StringTable.GetString(386);
 				lcSqlstr += StringTable.GetString(309825);
 				lcSqlstr = lcSqlstr + StringTable.GetString(309748) + lcVal5 + StringTable.GetString(386);
 				lcSqlstr = lcSqlstr + StringTable.GetString(309924) + lcVal6 + StringTable.GetString(15175);
-				lcSqlstr += Joinstrings(310003, 310050, 310121, 310192, 310259, 310294, 310438, 310519, 310600, 310695);
+				lcSqlstr += ConcatStringTableParts(310003, 310050, 310121, 310192, 310259, 310294, 310438, 310519, 310600, 310695);
 				lcSqlstr += lcPremium;
-				lcSqlstr += Joinstrings(310800, 310887, 310952, 311100, 311250, 311315, 311416, 311481, 310800, 311528, 311589, 311712, 311819, 311712, 311942, 312009, 312151, 312212, 310695);
+				lcSqlstr += ConcatStringTableParts(310800, 310887, 310952, 311100, 311250, 311315, 311416, 311481, 310800, 311528, 311589, 311712, 311819, 311712, 311942, 312009, 312151, 312212, 310695);
 				lcSqlstr += lcPremium;
-				lcSqlstr += Joinstrings(312287, 312378, 312459, 312623, 312789, 312870, 312987, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 313733, 313885, 313958);
+				lcSqlstr += ConcatStringTableParts(312287, 312378, 312459, 312623, 312789, 312870, 312987, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 313733, 313885, 313958);
 				lcSqlstr += lcPremium;
-				lcSqlstr += Joinstrings(310800, 310887, 310952, 311100, 311250, 311315, 311416, 311481, 310800, 311528, 311589, 311712, 311819, 311712, 311942, 312009, 312151, 314011, 310695);
+				lcSqlstr += ConcatStringTableParts(310800, 310887, 310952, 311100, 311250, 311315, 311416, 311481, 310800, 311528, 311589, 311712, 311819, 311712, 311942, 312009, 312151, 314011, 310695);
 				lcSqlstr += lcPremium;
-				lcSqlstr += Joinstrings(312287, 312378, 312459, 312623, 312789, 312870, 312987, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 313733, 314048, 310695);
+				lcSqlstr += ConcatStringTableParts(312287, 312378, 312459, 312623, 312789, 312870, 312987, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 313733, 314048, 310695);
 				lcSqlstr += lcPremium;
-				lcSqlstr += Joinstrings(312287, 312378, 312459, 312623, 312789, 312870, 314123, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 314295, 314471, 313958);
+				lcSqlstr += ConcatStringTableParts(312287, 312378, 312459, 312623, 312789, 312870, 314123, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 314295, 314471, 313958);
 				lcSqlstr += lcPremium;
-				lcSqlstr += Joinstrings(310800, 310887, 310952, 311100, 311250, 311315, 311416, 311481, 310800, 311528, 311589, 311712, 311819, 311712, 311942, 312009, 312151, 314011, 310695);
+				lcSqlstr += ConcatStringTableParts(310800, 310887, 310952, 311100, 311250, 311315, 311416, 311481, 310800, 311528, 311589, 311712, 311819, 311712, 311942, 312009, 312151, 314011, 310695);
 				lcSqlstr += lcPremium;
-				lcSqlstr += Joinstrings(312287, 312378, 312459, 312623, 312789, 312870, 314123, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 314295, 314548, 314629);
+				lcSqlstr += ConcatStringTableParts(312287, 312378, 312459, 312623, 312789, 312870, 314123, 311481, 312287, 313135, 313204, 313336, 313451, 313336, 85447, 313583, 314295, 314548, 314629);
 				lcSqlstr = lcSqlstr + StringTable.GetString(314694) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-				lcSqlstr += Joinstrings(314775, 314872);
+				lcSqlstr += ConcatStringTableParts(314775, 314872);
 				lcSqlstr = lcSqlstr + StringTable.GetString(314959) + lcO;
 				lcSqlstr = lcSqlstr + StringTable.GetString(315040) + lcVal4 + StringTable.GetString(386);
 				lcSqlstr = lcSqlstr + StringTable.GetString(315172) + lcVal5 + StringTable.GetString(386);
 				lcSqlstr = lcSqlstr + StringTable.GetString(315253) + lcVal6.Replace(StringTable.GetString(315346), StringTable.GetString(315377)) + StringTable.GetString(15175);
-				lcSqlstr += Joinstrings(315412, 310003, 315517, 315592, 315667, 315734, 315851, 315972, 316049, 316146,
+				lcSqlstr += ConcatStringTableParts(315412, 310003, 315517, 315592, 315667, 315734, 315851, 315972, 316049, 316146,
 					26613, 26688, 26771, 26854, 26955, 27064, 27143, 27228, 27303, 27398, 27485, 27584, 27669, 27766, 27857, 27960,
 					28051, 28178, 28305, 28445, 28585, 28725, 28865, 29005, 29163, 29321, 29455, 29589, 29735, 29881, 30015, 30149, 30283,
 					316229, 316338, 316449, 316518, 316635, 316724, 316948, 317210, 317420, 317658, 317896, 141214);
 				lcSqlstr = lcSqlstr + StringTable.GetString(247071) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
 				lcSqlstr = lcSqlstr + StringTable.GetString(317957) + lcM + lcVal1;
-				lcSqlstr += Joinstrings(318064, 7242, 7343, 318137);
+				lcSqlstr += ConcatStringTableParts(318064, 7242, 7343, 318137);
 				lcSqlstr = lcSqlstr + StringTable.GetString(8539) + lcVal2;
-				lcSqlstr += Joinstrings(8660, 318246, 8860);
+				lcSqlstr += ConcatStringTableParts(8660, 318246, 8860);
 				lcSqlstr = lcSqlstr + StringTable.GetString(9000) + lcVal3;
-				lcSqlstr += Joinstrings(247751, 10026, 10127, 247824, 10299, 10406, 247909, 10578, 10679, 247982, 10875, 10992,
+				lcSqlstr += ConcatStringTableParts(247751, 10026, 10127, 247824, 10299, 10406, 247909, 10578, 10679, 247982, 10875, 10992,
 					248083, 11218, 11335, 248184, 11578, 11699, 248293, 11950, 12090, 248398, 12353, 12491,
 					248503, 12760, 12902, 248616, 13175, 13317, 248721, 13598, 13744, 248842, 14033, 14181, 248951, 14452, 14594);
 				lcSqlstr = lcSqlstr + StringTable.GetString(318351) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
 				lcSqlstr = lcSqlstr + StringTable.GetString(318448) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
-				lcSqlstr += Joinstrings(318545, 318582, 318621);
+				lcSqlstr += ConcatStringTableParts(318545, 318582, 318621);
 
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
 				loLdcommon.moDataadapter.SelectCommand.BindByName = true;

@@ -18,12 +18,6 @@ namespace genericfunctions
 {
     public partial class genfunction : BLL.BllDisposable
     {
-        private static string QuoteLiteralText(object toValue)
-        {
-            string lcValue = Convert.ToString(toValue) ?? string.Empty;
-            return lcValue.Replace("'", "''");
-        }
-
         public DataTable getEarlypayindetails(DateTime tdStartdate,DateTime tdEnddate, int tnAngleselection, ldclasslibrary loLdcommon)
         {
             int lnRowcount = 0;
@@ -70,7 +64,7 @@ namespace genericfunctions
                     lcSqlstrquery += StringTable.GetString(lnPart);
                 }
 
-                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(355867) + QuoteLiteralText(loLdcommon.gcFirmnumber) + "'    ";
+                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(355867) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'    ";
 
                 int[] laQuerybody =
                 {
@@ -91,7 +85,7 @@ namespace genericfunctions
                     lcSqlstrquery += StringTable.GetString(lnPart);
                 }
 
-                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358385) + QuoteLiteralText(loLdcommon.gcFirmnumber) + "'    ";
+                lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358385) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'    ";
                 lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358464) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcSqlstrquery = lcSqlstrquery + StringTable.GetString(358575) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
 

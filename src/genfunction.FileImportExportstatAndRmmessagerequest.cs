@@ -166,7 +166,7 @@ namespace genericfunctions
 
                             for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                             {
-                                lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchho[i]) + "'";
+                                lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchho[i]) + "'";
 
                                 if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
@@ -195,31 +195,31 @@ namespace genericfunctions
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
                                     {
-                                        lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                        lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnSubFamilyfilter == 1)
                                     {
-                                        lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                        lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnDealerfilter == 1)
                                     {
-                                        lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                        lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnCurDealerfilter == 1)
                                     {
-                                        lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                        lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnTeamleaderfilter == 1)
                                     {
-                                        lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                        lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else if (loLdcommon.gnIntroducerfilter == 1)
                                     {
-                                        lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                        lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
                                     else
                                     {
-                                        lcBranchidfilter = lcBranchidfilter + "'" + QuoteLiteralValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                        lcBranchidfilter = lcBranchidfilter + "'" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                     }
 
                                     if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
@@ -243,7 +243,7 @@ namespace genericfunctions
                         }
                         else
                         {
-                            lcBranchidfilter = " AND TMESSAGEREQUESTLOG.CBRANCHID = '" + QuoteLiteralValue(loLdcommon.gcBranchcode) + "'";
+                            lcBranchidfilter = " AND TMESSAGEREQUESTLOG.CBRANCHID = '" + EscapeSqlText(loLdcommon.gcBranchcode) + "'";
                         }
                     }
 
@@ -310,10 +310,6 @@ namespace genericfunctions
             #endregion "try-catch"
         }
 
-        private static string QuoteLiteralValue(string tcValue)
-        {
-            return tcValue == null ? tcValue : tcValue.Replace("'", "''");
-        }
         #endregion "MESSAGE REQUEST LOG"
 
     }

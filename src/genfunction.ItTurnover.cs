@@ -11,11 +11,6 @@ namespace genericfunctions
 {
     public partial class genfunction : BLL.BllDisposable
     {
-        private static string SqlLiteral(string tcValue)
-        {
-            return tcValue == null ? null : tcValue.Replace("'", "''");
-        }
-
         public DataTable ItTurnover(DateTime tdStartdate, DateTime tdEnddate, int tnAngleselection, Ldcommon.ldclasslibrary loLdcommon)
         {
             string lcSqlstring = System.String.Empty;
@@ -42,7 +37,7 @@ namespace genericfunctions
                 DataTable loDatatabletorecords = new DataTable();
 
                 string lcBrcode = string.Empty;
-                string lcFirmnumber = SqlLiteral(loLdcommon.gcFirmnumber);
+                string lcFirmnumber = EscapeSqlText(loLdcommon.gcFirmnumber);
 
                 // Set Branch Filter from gaSubbranchho array
                 if (loLdcommon.gcBranchid.Substring(0, 1) == "A")
@@ -58,7 +53,7 @@ namespace genericfunctions
                                 lcBrcode = " and BrCode  in ( ";
                                 for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
-                                    lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchho[i]) + "' ";
+                                    lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchho[i]) + "' ";
                                     if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
@@ -86,35 +81,35 @@ namespace genericfunctions
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         else
                                         {
-                                            lcBrcode = lcBrcode + " '" + SqlLiteral(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
                                         }
                                         if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
@@ -140,7 +135,7 @@ namespace genericfunctions
                             {
                                 // [modification for 1GB Includes the UserId and Firmid]
                                 lcBrcode = " and brcode in (select brcode from xbranch where ";
-                                lcBrcode = lcBrcode + "brmain_subsano(Brcode,'" + lcFirmnumber + "')= 1 and brmain_useris_brmanager(brcode, '" + SqlLiteral(loLdcommon.gcUserid) + "' ";
+                                lcBrcode = lcBrcode + "brmain_subsano(Brcode,'" + lcFirmnumber + "')= 1 and brmain_useris_brmanager(brcode, '" + EscapeSqlText(loLdcommon.gcUserid) + "' ";
                                 lcBrcode = lcBrcode + ") = 1) ";
                             }
 
@@ -149,7 +144,7 @@ namespace genericfunctions
                         else
                         {
                             // Set To the Dashboard Branch
-                            lcBrcode = " and BrCode = '" + SqlLiteral(loLdcommon.gcBranchcode) + "' ";
+                            lcBrcode = " and BrCode = '" + EscapeSqlText(loLdcommon.gcBranchcode) + "' ";
                         }
                     }
                 }

@@ -263,22 +263,5 @@ namespace genericfunctions
                 loLdcommon.gcConn = null;
             }
         }
-
-        private static string BuildInList(string tcFilter, string tcPrefix, List<Oracle.ManagedDataAccess.Client.OracleParameter> toParameters)
-        {
-            var loNames = new List<string>();
-            foreach (string lcItem in (tcFilter ?? string.Empty).Split(','))
-            {
-                string lcValue = lcItem.Replace("'", string.Empty).Trim();
-                if (lcValue == string.Empty)
-                {
-                    continue;
-                }
-                string lcName = tcPrefix + loNames.Count;
-                loNames.Add(":" + lcName);
-                toParameters.Add(new Oracle.ManagedDataAccess.Client.OracleParameter(lcName, lcValue));
-            }
-            return string.Join(",", loNames);
-        }
     }
 }

@@ -48,38 +48,38 @@ namespace genericfunctions
                             {
                                 if (loLdcommon.gnFamilyfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where familycode IN (SELECT familycode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where familycode IN (SELECT familycode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
                                 }
                                 else if (loLdcommon.gnSubFamilyfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where subfamilycode IN (SELECT subfamilycode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where subfamilycode IN (SELECT subfamilycode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
 
                                 }
                                 else if (loLdcommon.gnDealerfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where dealercode IN (SELECT dealercode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where dealercode IN (SELECT dealercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
 
                                 }
                                 else if (loLdcommon.gnCurDealerfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where Currentdealercode IN (SELECT Currentdealercode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where Currentdealercode IN (SELECT Currentdealercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
 
                                 }
 
                                 else if (loLdcommon.gnTeamleaderfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where teamleadercode IN (SELECT teamleadercode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where teamleadercode IN (SELECT teamleadercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
 
                                 }
 
                                 else if (loLdcommon.gnIntroducerfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where introducercode IN (SELECT introducercode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where introducercode IN (SELECT introducercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
 
                                 }
                                 else
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where relationshipmgrcode IN (SELECT relationshipmgrcode FROM t_branch WHERE branchcode='" + EscapePoaStockSqlValue(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where relationshipmgrcode IN (SELECT relationshipmgrcode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
 
                                 }
 
@@ -136,7 +136,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(590609);
                     lcSqlStatement += StringTable.GetString(590688);
                     lcSqlStatement += StringTable.GetString(590757);
-                    lcSqlStatement += StringTable.GetString(590802) + EscapePoaStockSqlValue(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
+                    lcSqlStatement += StringTable.GetString(590802) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                     lcSqlStatement += StringTable.GetString(590857);
                     lcSqlStatement += StringTable.GetString(460873);
                     lcSqlStatement += StringTable.GetString(590926);
@@ -182,12 +182,12 @@ namespace genericfunctions
                         lcSqlStatement += StringTable.GetString(595343);
                         lcSqlStatement += StringTable.GetString(595487);
                     }
-                    lcSqlStatement += StringTable.GetString(595623) + EscapePoaStockSqlValue(loLdcommon.gcFirmnumber) + StringTable.GetString(595708);
+                    lcSqlStatement += StringTable.GetString(595623) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(595708);
                     if (tnAuditpickup == 0)
                     {
-                        lcSqlStatement += StringTable.GetString(595717) + EscapePoaStockSqlValue(tcClientcode) + StringTable.GetString(595708);
-                        lcSqlStatement += StringTable.GetString(595802) + EscapePoaStockSqlValue(tcClientdpid) + StringTable.GetString(402161);
-                        lcSqlStatement += StringTable.GetString(595849) + EscapePoaStockSqlValue(tcClientdpcode) + StringTable.GetString(386);
+                        lcSqlStatement += StringTable.GetString(595717) + EscapeSqlText(tcClientcode) + StringTable.GetString(595708);
+                        lcSqlStatement += StringTable.GetString(595802) + EscapeSqlText(tcClientdpid) + StringTable.GetString(402161);
+                        lcSqlStatement += StringTable.GetString(595849) + EscapeSqlText(tcClientdpcode) + StringTable.GetString(386);
                     }
                     lcSqlStatement += StringTable.GetString(595900) + tdTransactiondate.ToString("yyyyMMdd") + "" + lcMergefilter;
                     lcSqlStatement += StringTable.GetString(595993);
@@ -200,7 +200,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(590609);
                     lcSqlStatement += StringTable.GetString(590688);
                     lcSqlStatement += StringTable.GetString(590757);
-                    lcSqlStatement += StringTable.GetString(590802) + EscapePoaStockSqlValue(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
+                    lcSqlStatement += StringTable.GetString(590802) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                     lcSqlStatement += StringTable.GetString(596048);
                     lcSqlStatement += StringTable.GetString(460873);
                     lcSqlStatement += StringTable.GetString(596117);
@@ -247,12 +247,12 @@ namespace genericfunctions
                         lcSqlStatement += StringTable.GetString(599637);
                         lcSqlStatement += StringTable.GetString(599750);
                     }
-                    lcSqlStatement += StringTable.GetString(599855) + EscapePoaStockSqlValue(loLdcommon.gcFirmnumber) + StringTable.GetString(402161);
+                    lcSqlStatement += StringTable.GetString(599855) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(402161);
                     if (tnAuditpickup == 0)
                     {
-                        lcSqlStatement += StringTable.GetString(599920) + EscapePoaStockSqlValue(tcClientcode) + StringTable.GetString(402161);
-                        lcSqlStatement += StringTable.GetString(599979) + EscapePoaStockSqlValue(tcClientdpid) + StringTable.GetString(402161);
-                        lcSqlStatement += StringTable.GetString(600018) + EscapePoaStockSqlValue(tcClientdpcode) + StringTable.GetString(386);
+                        lcSqlStatement += StringTable.GetString(599920) + EscapeSqlText(tcClientcode) + StringTable.GetString(402161);
+                        lcSqlStatement += StringTable.GetString(599979) + EscapeSqlText(tcClientdpid) + StringTable.GetString(402161);
+                        lcSqlStatement += StringTable.GetString(600018) + EscapeSqlText(tcClientdpcode) + StringTable.GetString(386);
                     }
                     lcSqlStatement += StringTable.GetString(600061) + tdTransactiondate.ToString("yyyyMMdd") + "" + lcMergefilter;
                     lcSqlStatement += StringTable.GetString(595993);
@@ -307,11 +307,5 @@ namespace genericfunctions
             }
         }
 
-        private static string EscapePoaStockSqlValue(string tcValue)
-        {
-            if (tcValue == null)
-                return null;
-            return tcValue.Replace("'", "''");
-        }
     }
 }

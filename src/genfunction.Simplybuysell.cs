@@ -58,7 +58,7 @@ namespace genericfunctions
                                 lcFilter = " and (";
                                 for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
-                                    lcFilter = lcFilter + "sl_custom.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchho[i]) + "'";
+                                    lcFilter = lcFilter + "sl_custom.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchho[i]) + "'";
                                     if ((i + 1) <= (loLdcommon.gaSubbranchho.Length - 1))
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim() != String.Empty)
@@ -86,31 +86,31 @@ namespace genericfunctions
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcFilter = lcFilter + "sub_familyown.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                            lcFilter = lcFilter + "sub_familyown.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcFilter = lcFilter + "sub_familyby.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                            lcFilter = lcFilter + "sub_familyby.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcFilter = lcFilter + "sub_dealer.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                            lcFilter = lcFilter + "sub_dealer.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcFilter = lcFilter + "sub_currentdealer.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                            lcFilter = lcFilter + "sub_currentdealer.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcFilter = lcFilter + "sub_teamleader.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                            lcFilter = lcFilter + "sub_teamleader.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcFilter = lcFilter + "sub_introducer.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                            lcFilter = lcFilter + "sub_introducer.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                         }
                                         else
                                         {
-                                            lcFilter = lcFilter + "sub_relation.branchcode='" + EscapeSqlValue(loLdcommon.gaSubbranchcode[i]) + "'";
+                                            lcFilter = lcFilter + "sub_relation.branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "'";
                                         }
                                         if ((i + 1) <= (loLdcommon.gaSubbranchcode.Length - 1))
                                         {
@@ -134,22 +134,22 @@ namespace genericfunctions
                             else//its subho login , should assigned subbrokerno(firmnumber as its not )
                             {
                                 lcFilter = StringTable.GetString(714);
-                                lcFilter = lcFilter + StringTable.GetString(888) + EscapeSqlValue(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlValue(loLdcommon.gcUserid) + "'";
+                                lcFilter = lcFilter + StringTable.GetString(888) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlText(loLdcommon.gcUserid) + "'";
                                 lcFilter += StringTable.GetString(1022);
                             }
                         }
                         else
                         {
-                            lcFilter = StringTable.GetString(1107) + EscapeSqlValue(loLdcommon.gcBranchcode) + "'";
+                            lcFilter = StringTable.GetString(1107) + EscapeSqlText(loLdcommon.gcBranchcode) + "'";
                         }
                     }
                 }
 
                 string lcDateformat = "dd-MMM-yyyy";
 
-                lcCommand = GetFragments(241978, 242091, 242192);
-                lcCommand = lcCommand + StringTable.GetString(242291) + EscapeSqlValue(loLdcommon.gcFirmnumber) + StringTable.GetString(44577);
-                lcCommand = lcCommand + StringTable.GetString(242366) + EscapeSqlValue(loLdcommon.gcFinancialyear) + "'";
+                lcCommand = ConcatStringTableParts(241978, 242091, 242192);
+                lcCommand = lcCommand + StringTable.GetString(242291) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(44577);
+                lcCommand = lcCommand + StringTable.GetString(242366) + EscapeSqlText(loLdcommon.gcFinancialyear) + "'";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcCommand, loLdcommon.gcConn);
                 int lnResult = loLdcommon.moDataadapter.Fill(ldtDatatable);
@@ -184,35 +184,35 @@ namespace genericfunctions
                 }
 
                 lcCommand = string.Empty;
-                lcCommand += GetFragments(242556, 242593, 242638, 16582, 242725, 242824, 242947);
-                lcCommand = lcCommand + StringTable.GetString(243077) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
+                lcCommand += ConcatStringTableParts(242556, 242593, 242638, 16582, 242725, 242824, 242947);
+                lcCommand = lcCommand + StringTable.GetString(243077) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'";
                 lcCommand += StringTable.GetString(243146);
                 lcCommand = lcCommand + StringTable.GetString(243328) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand = lcCommand + StringTable.GetString(243407) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
-                lcCommand += GetFragments(243486, 243569, 243632, 243739, 243764, 243809, 243900);
-                lcCommand = lcCommand + StringTable.GetString(243965) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
-                lcCommand += GetFragments(244038, 244105);
+                lcCommand += ConcatStringTableParts(243486, 243569, 243632, 243739, 243764, 243809, 243900);
+                lcCommand = lcCommand + StringTable.GetString(243965) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'";
+                lcCommand += ConcatStringTableParts(244038, 244105);
                 lcCommand = lcCommand + StringTable.GetString(244247) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand = lcCommand + StringTable.GetString(244330) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(244413);
-                lcCommand += GetFragments(244452, 244483, 244574, 244695, 244750, 244843, 244962);
-                lcCommand = lcCommand + StringTable.GetString(245087) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
+                lcCommand += ConcatStringTableParts(244452, 244483, 244574, 244695, 244750, 244843, 244962);
+                lcCommand = lcCommand + StringTable.GetString(245087) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'";
                 lcCommand = lcCommand + StringTable.GetString(245164) + tdLedgerdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand = lcCommand + StringTable.GetString(245255) + loLdcommon.gnFinancialyear.ToString() + StringTable.GetString(15175);
-                lcCommand += GetFragments(245342, 115636, 245459, 245522, 245551, 245658, 245723, 245826, 245958);
-                lcCommand = lcCommand + StringTable.GetString(246096) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
+                lcCommand += ConcatStringTableParts(245342, 115636, 245459, 245522, 245551, 245658, 245723, 245826, 245958);
+                lcCommand = lcCommand + StringTable.GetString(246096) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'";
                 lcCommand = lcCommand + StringTable.GetString(246163) + tdStartdate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand = lcCommand + StringTable.GetString(246244) + tdEnddate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcCommand = lcCommand + StringTable.GetString(246325) + loLdcommon.gnFinancialyear.ToString() + StringTable.GetString(15175);
-                lcCommand += GetFragments(243632, 246402, 26443, 26522, 26613, 26688, 26771, 26854, 26955, 27064,
+                lcCommand += ConcatStringTableParts(243632, 246402, 26443, 26522, 26613, 26688, 26771, 26854, 26955, 27064,
                                           27143, 27228, 27303, 27398, 27485, 27584, 27669, 27766, 27857, 27960,
                                           28051, 28178, 28305, 28445, 28585, 28725, 28865, 29005, 29163, 29321,
                                           29455, 29589, 29735, 29881, 30015, 30149, 30283, 246497, 246608, 246661,
                                           246746, 246863, 246952, 20790);
-                lcCommand = lcCommand + StringTable.GetString(247071) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
+                lcCommand = lcCommand + StringTable.GetString(247071) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'";
                 lcCommand = lcCommand + StringTable.GetString(247138) + lcFilter;
                 lcCommand += StringTable.GetString(247243);
-                lcCommand = lcCommand + StringTable.GetString(247314) + EscapeSqlValue(loLdcommon.gcFirmnumber) + "'";
-                lcCommand += GetFragments(247385, 247494, 7242, 7343, 247557, 8539, 8660, 247656, 8860, 9000,
+                lcCommand = lcCommand + StringTable.GetString(247314) + EscapeSqlText(loLdcommon.gcFirmnumber) + "'";
+                lcCommand += ConcatStringTableParts(247385, 247494, 7242, 7343, 247557, 8539, 8660, 247656, 8860, 9000,
                                           247751, 10026, 10127, 247824, 10299, 10406, 247909, 10578, 10679, 247982,
                                           10875, 10992, 248083, 11218, 11335, 248184, 11578, 11699, 248293, 11950,
                                           12090, 248398, 12353, 12491, 248503, 12760, 12902, 248616, 13175, 13317,
@@ -276,19 +276,5 @@ namespace genericfunctions
             }
         }
 
-        private static string GetFragments(params int[] anStringids)
-        {
-            StringBuilder lsbFragments = new StringBuilder();
-            foreach (int lnStringid in anStringids)
-            {
-                lsbFragments.Append(StringTable.GetString(lnStringid));
-            }
-            return lsbFragments.ToString();
-        }
-
-        private static string EscapeSqlValue(string tcValue)
-        {
-            return tcValue?.Replace("'", "''");
-        }
     }
 }

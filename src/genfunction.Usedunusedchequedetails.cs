@@ -57,7 +57,7 @@ namespace genericfunctions
                                 loCommand = StringTable.GetString(340);
                                 for(i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
-                                    loCommand = loCommand + StringTable.GetString(156281) + SqlText(loLdcommon.gaSubbranchho[i]) + StringTable.GetString(386);
+                                    loCommand = loCommand + StringTable.GetString(156281) + EscapeSqlText(loLdcommon.gaSubbranchho[i]) + StringTable.GetString(386);
                                     if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim()  != string.Empty)
@@ -84,31 +84,31 @@ namespace genericfunctions
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.FAMILY_RIGHT='" + SqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            loCommand = loCommand + " B.FAMILY_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.SUBFAMILY_RIGHT='" + SqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            loCommand = loCommand + " B.SUBFAMILY_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.DEALER_RIGHT='" + SqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            loCommand = loCommand + " B.DEALER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.CURRENTDEALER_RIGHT='" + SqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            loCommand = loCommand + " B.CURRENTDEALER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.TEAMLEADER_RIGHT='" + SqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            loCommand = loCommand + " B.TEAMLEADER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.INTRODUCER_RIGHT='" + SqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            loCommand = loCommand + " B.INTRODUCER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else
                                         {
-                                            loCommand = loCommand + " B.RELATIONSHIP_MGR_RIGHT='" + SqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            loCommand = loCommand + " B.RELATIONSHIP_MGR_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
@@ -133,13 +133,13 @@ namespace genericfunctions
                             else
                             {
                                 loCommand = StringTable.GetString(156330);
-                                loCommand = loCommand + StringTable.GetString(888) + SqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + SqlText(loLdcommon.gcUserid) + StringTable.GetString(386);
+                                loCommand = loCommand + StringTable.GetString(888) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlText(loLdcommon.gcUserid) + StringTable.GetString(386);
                                 loCommand = loCommand + StringTable.GetString(1022);
                             }
                         }
                         else
                         {
-                            loCommand = StringTable.GetString(156520) + SqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
+                            loCommand = StringTable.GetString(156520) + EscapeSqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
                         }
                     }
                 }
@@ -164,14 +164,14 @@ namespace genericfunctions
                     sqlQuery += StringTable.GetString(157951);
                     sqlQuery += StringTable.GetString(158038);
                     sqlQuery = sqlQuery + StringTable.GetString(158135) + lcFirmFromDb + StringTable.GetString(15175);
-                    sqlQuery = sqlQuery + StringTable.GetString(158200) + SqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
+                    sqlQuery = sqlQuery + StringTable.GetString(158200) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                     sqlQuery = sqlQuery + StringTable.GetString(158281) + loLdcommon.gnFinancialyear.ToString() + StringTable.GetString(15175);
                     sqlQuery += StringTable.GetString(158372);
                     sqlQuery += StringTable.GetString(158483);
                     sqlQuery += StringTable.GetString(158592);
                     sqlQuery = sqlQuery + StringTable.GetString(15175) + lcDetailFromDb + StringTable.GetString(15175) + loCommand + StringTable.GetString(158738);
-                    sqlQuery = sqlQuery + StringTable.GetString(158763) + SqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
-                    sqlQuery = sqlQuery + StringTable.GetString(158828) + SqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
+                    sqlQuery = sqlQuery + StringTable.GetString(158763) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
+                    sqlQuery = sqlQuery + StringTable.GetString(158828) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                     sqlQuery += StringTable.GetString(158883);
                     sqlQuery += StringTable.GetString(158974);
                     sqlQuery += StringTable.GetString(159081);
@@ -229,9 +229,5 @@ namespace genericfunctions
             }
         }
 
-        private static string SqlText(object value)
-        {
-            return Convert.ToString(value).Replace("'", "''");
-        }
     }
 }
