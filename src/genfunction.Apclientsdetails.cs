@@ -38,78 +38,78 @@ namespace genericfunctions
                     return null;
                 }
                 DataTable loDt = new DataTable();
-                string gcBranchhoId = string.Empty;
+                string lcBranchfilter = string.Empty;
                 if (loLdcommon.gcBranchid.Substring(0, 1) == StringTable.GetString(326))
                 {
                     if (loLdcommon.gcBranchid != StringTable.GetString(329))
                     {
                         if (loLdcommon.gnSubho == 1) //SUB HO
                         {
-                            Int32 I;
-                            gcBranchhoId = StringTable.GetString(340);
-                            for (I = 0; I <= loLdcommon.gaSubbranchho.Length - 1; I++)
+                            Int32 lnCounter;
+                            lcBranchfilter = StringTable.GetString(340);
+                            for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchho.Length - 1; lnCounter++)
                             {
-                                gcBranchhoId = gcBranchhoId + StringTable.GetString(353) + loLdcommon.gaSubbranchho[I] + StringTable.GetString(386);
-                                if ((I + 1) <= loLdcommon.gaSubbranchho.Length - 1)
+                                lcBranchfilter = lcBranchfilter + StringTable.GetString(353) + loLdcommon.gaSubbranchho[lnCounter] + StringTable.GetString(386);
+                                if ((lnCounter + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
-                                    if (loLdcommon.gaSubbranchho[I + 1].Trim() != string.Empty)
+                                    if (loLdcommon.gaSubbranchho[lnCounter + 1].Trim() != string.Empty)
                                     {
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(391);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(391);
                                     }
                                     else
                                     {
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(400);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    gcBranchhoId = gcBranchhoId + StringTable.GetString(400);
+                                    lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                 }
                             }
                             if (loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1 || loLdcommon.gnDealerfilter == 1 ||
                                 loLdcommon.gnTeamleaderfilter == 1 || loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 ||
                                 loLdcommon.gnCurDealerfilter == 1)
                             {
-                                gcBranchhoId = gcBranchhoId + StringTable.GetString(340);
-                                for (I = 0; I <= loLdcommon.gaSubbranchcode.Length - 1; I++)
+                                lcBranchfilter = lcBranchfilter + StringTable.GetString(340);
+                                for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchcode.Length - 1; lnCounter++)
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(403) + loLdcommon.gaSubbranchcode[I] + StringTable.GetString(386);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(403) + loLdcommon.gaSubbranchcode[lnCounter] + StringTable.GetString(386);
                                     else if (loLdcommon.gnSubFamilyfilter == 1)
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(436) + loLdcommon.gaSubbranchcode[I] + StringTable.GetString(386);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(436) + loLdcommon.gaSubbranchcode[lnCounter] + StringTable.GetString(386);
                                     else if (loLdcommon.gnDealerfilter == 1)
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(475) + loLdcommon.gaSubbranchcode[I] + StringTable.GetString(386);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(475) + loLdcommon.gaSubbranchcode[lnCounter] + StringTable.GetString(386);
                                     else if (loLdcommon.gnCurDealerfilter == 1)
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(516) + loLdcommon.gaSubbranchcode[I] + StringTable.GetString(386);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(516) + loLdcommon.gaSubbranchcode[lnCounter] + StringTable.GetString(386);
                                     else if (loLdcommon.gnTeamleaderfilter == 1)
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(565) + loLdcommon.gaSubbranchcode[I] + StringTable.GetString(386);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(565) + loLdcommon.gaSubbranchcode[lnCounter] + StringTable.GetString(386);
                                     else if (loLdcommon.gnIntroducerfilter == 1)
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(608) + loLdcommon.gaSubbranchcode[I] + StringTable.GetString(386);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(608) + loLdcommon.gaSubbranchcode[lnCounter] + StringTable.GetString(386);
                                     else
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(659) + loLdcommon.gaSubbranchcode[I] + StringTable.GetString(386);
-                                    if ((I + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(659) + loLdcommon.gaSubbranchcode[lnCounter] + StringTable.GetString(386);
+                                    if ((lnCounter + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
-                                        if (loLdcommon.gaSubbranchcode[I + 1].Trim() != string.Empty)
+                                        if (loLdcommon.gaSubbranchcode[lnCounter + 1].Trim() != string.Empty)
                                         {
-                                            gcBranchhoId = gcBranchhoId + StringTable.GetString(391);
+                                            lcBranchfilter = lcBranchfilter + StringTable.GetString(391);
                                         }
                                         else
                                         {
-                                            gcBranchhoId = gcBranchhoId + StringTable.GetString(400);
+                                            lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                             break;
                                         }
                                     }
                                     else
                                     {
-                                        gcBranchhoId = gcBranchhoId + StringTable.GetString(400);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                     }
                                 }
                             }
                         }
                         else
                         {
-                            gcBranchhoId = StringTable.GetString(1107) + loLdcommon.gcBranchcode + StringTable.GetString(386);
+                            lcBranchfilter = StringTable.GetString(1107) + loLdcommon.gcBranchcode + StringTable.GetString(386);
                         }
                     }
                 }
@@ -184,7 +184,7 @@ namespace genericfunctions
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                     lcSqlstsmt += StringTable.GetString(547223);
                     lcSqlstsmt += StringTable.GetString(547320);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + lcBranchfilter;
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(54860);
@@ -253,7 +253,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(550093);
                     lcSqlstsmt += StringTable.GetString(550206);
                     lcSqlstsmt += StringTable.GetString(547320);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + lcBranchfilter;
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(181406);
@@ -418,7 +418,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(556480);
                     lcSqlstsmt += StringTable.GetString(556593);
                     lcSqlstsmt += StringTable.GetString(547320);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + lcBranchfilter;
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt += StringTable.GetString(556706);
@@ -610,7 +610,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(566939);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                     lcSqlstsmt += StringTable.GetString(567050);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547407) + lcBranchfilter;
                     lcSqlstsmt += StringTable.GetString(567145);
                     lcSqlstsmt += StringTable.GetString(567226);
                     lcSqlstsmt += StringTable.GetString(169987);
@@ -662,7 +662,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(566735);
                     lcSqlstsmt += StringTable.GetString(566820);
                     lcSqlstsmt += StringTable.GetString(566939);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchfilter;
                     lcSqlstsmt += StringTable.GetString(567145);
                     lcSqlstsmt += StringTable.GetString(567226);
                     lcSqlstsmt += StringTable.GetString(568596);
@@ -714,7 +714,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(566735);
                     lcSqlstsmt += StringTable.GetString(566820);
                     lcSqlstsmt += StringTable.GetString(566939);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchfilter;
                     lcSqlstsmt += StringTable.GetString(567145);
                     lcSqlstsmt += StringTable.GetString(567226);
                     lcSqlstsmt += StringTable.GetString(572478);
@@ -848,7 +848,7 @@ namespace genericfunctions
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                     lcSqlstsmt += StringTable.GetString(547223);
                     lcSqlstsmt += StringTable.GetString(578632);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + lcBranchfilter;
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547605) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
@@ -923,7 +923,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(550206);
                     lcSqlstsmt += StringTable.GetString(550093);
                     lcSqlstsmt += StringTable.GetString(578632);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + lcBranchfilter;
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
@@ -1097,7 +1097,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(556593);
                     lcSqlstsmt += StringTable.GetString(556480);
                     lcSqlstsmt += StringTable.GetString(578632);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + lcBranchfilter;
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550319) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(550446) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
@@ -1284,7 +1284,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(566605);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                     lcSqlstsmt += StringTable.GetString(578632);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578836) + lcBranchfilter;
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(578857) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(22938);
                     lcSqlstsmt += StringTable.GetString(567226);
                     lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547484) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
@@ -1332,7 +1332,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(566350);
                     lcSqlstsmt += StringTable.GetString(566469);
                     lcSqlstsmt += StringTable.GetString(566605);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchfilter;
                     lcSqlstsmt += StringTable.GetString(567226);
                     lcSqlstsmt += StringTable.GetString(568596);
                     lcSqlstsmt += StringTable.GetString(587335);
@@ -1377,7 +1377,7 @@ namespace genericfunctions
                     lcSqlstsmt += StringTable.GetString(572099);
                     lcSqlstsmt += StringTable.GetString(572216);
                     lcSqlstsmt += StringTable.GetString(572348);
-                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + gcBranchhoId;
+                    lcSqlstsmt = lcSqlstsmt + StringTable.GetString(547156) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchfilter;
                     lcSqlstsmt += StringTable.GetString(567226);
                     lcSqlstsmt += StringTable.GetString(572478);
                     lcSqlstsmt += StringTable.GetString(587896);
@@ -1434,7 +1434,7 @@ namespace genericfunctions
                 }
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstsmt, loLdcommon.gcConn);
-                var num1 = loLdcommon.moDataadapter.Fill(loDt);
+                loLdcommon.moDataadapter.Fill(loDt);
                 loLdcommon.gcErrormessage = "Data Records Retrieved " + loDt.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                 {
@@ -1448,7 +1448,7 @@ namespace genericfunctions
                 int lnError = 0;
                 if (System.Text.RegularExpressions.Regex.IsMatch(Ex.StackTrace, StringTable.GetString(22447)))
                 {
-                    if (Conversion.Val(System.Text.RegularExpressions.Regex.Match(Ex.StackTrace, StringTable.GetString(22447)).Index) > 0)
+                    if (System.Text.RegularExpressions.Regex.Match(Ex.StackTrace, StringTable.GetString(22447)).Index > 0)
                         int.TryParse(System.Text.RegularExpressions.Regex.Match(Ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnError);
                 }
                 loLdcommon.gcErrormessage = "Error:" + Ex.Message + System.Environment.NewLine + "Method Name:" + MethodBase.GetCurrentMethod().Name + "   Line Number:" + lnError.ToString();
