@@ -36,56 +36,56 @@ namespace genericfunctions
                 {
                     if (loLdcommon.gcBranchid != "HO" & loLdcommon.gnSubho == 1)
                     {
-                        int lnFilter = 1;
+                        int lnCounter = 1;
                         if (loLdcommon.gnFamilyfilter == 1 | loLdcommon.gnSubFamilyfilter == 1 | loLdcommon.gnDealerfilter == 1
                             | loLdcommon.gnTeamleaderfilter == 1 | loLdcommon.gnIntroducerfilter == 1 | loLdcommon.gnRelationshipfilter == 1
                             | loLdcommon.gnCurDealerfilter == 1)
                         {
-                            lnFilter = 0;
+                            lnCounter = 0;
 
                             lcMergefilter += " and ( MergeClient.Branchcode in (";
-                            for (lnFilter = 0; lnFilter <= loLdcommon.gaSubbranchcode.Length - 1; lnFilter++)
+                            for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchcode.Length - 1; lnCounter++)
                             {
                                 if (loLdcommon.gnFamilyfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where familycode IN (SELECT familycode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where familycode IN (SELECT familycode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "')" + ") ";
                                 }
                                 else if (loLdcommon.gnSubFamilyfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where subfamilycode IN (SELECT subfamilycode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where subfamilycode IN (SELECT subfamilycode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "')" + ") ";
 
                                 }
                                 else if (loLdcommon.gnDealerfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where dealercode IN (SELECT dealercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where dealercode IN (SELECT dealercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "')" + ") ";
 
                                 }
                                 else if (loLdcommon.gnCurDealerfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where Currentdealercode IN (SELECT Currentdealercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where Currentdealercode IN (SELECT Currentdealercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "')" + ") ";
 
                                 }
 
                                 else if (loLdcommon.gnTeamleaderfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where teamleadercode IN (SELECT teamleadercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where teamleadercode IN (SELECT teamleadercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "')" + ") ";
 
                                 }
 
                                 else if (loLdcommon.gnIntroducerfilter == 1)
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where introducercode IN (SELECT introducercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where introducercode IN (SELECT introducercode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "')" + ") ";
 
                                 }
                                 else
                                 {
-                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where relationshipmgrcode IN (SELECT relationshipmgrcode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnFilter]) + "')" + ") ";
+                                    lcMergefilter = lcMergefilter + "select branchcode from t_branch where relationshipmgrcode IN (SELECT relationshipmgrcode FROM t_branch WHERE branchcode='" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "')" + ") ";
 
                                 }
 
-                                if (lnFilter + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
+                                if (lnCounter + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                 {
-                                    if (loLdcommon.gaSubbranchcode[lnFilter + 1].Trim() != string.Empty)
+                                    if (loLdcommon.gaSubbranchcode[lnCounter + 1].Trim() != string.Empty)
                                     {
                                         lcMergefilter += " or MergeClient.Branchcode in (";
                                     }
@@ -258,8 +258,7 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(595993);
                 }
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
-                int lnRowscount;
-                lnRowscount = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 if (loDatatable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "No Records Found.Unable To Proceed...";
