@@ -237,16 +237,16 @@ namespace genericfunctions
             }
             catch (Exception loEx)
             {
-                string lcDatalossStack = string.Empty;
+                string lcStacktrace = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(loEx.StackTrace, " at "))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, " at ").Index > 0)
                     {
-                        lcDatalossStack = loEx.StackTrace.Substring(System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, " at ").Index + 6);
+                        lcStacktrace = loEx.StackTrace.Substring(System.Text.RegularExpressions.Regex.Match(loEx.StackTrace, " at ").Index + 6);
                     }
                 }
 
-                loLdcommon.gcErrormessage = "Error retrieving details: " + loEx.Message + System.Environment.NewLine + "Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + ",in Page : " + lcDatalossStack;
+                loLdcommon.gcErrormessage = "Error retrieving details: " + loEx.Message + System.Environment.NewLine + "Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + ",in Page : " + lcStacktrace;
                 loLdcommon.WriteToErrorLog("Data Science Control", loEx.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "Data Science Control", lcSqlstring);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
