@@ -33,7 +33,6 @@ namespace genericfunctions
                     return null;
                 }
 
-                // Declare Your Variables
                 DataTable loDatatabletorecords = new DataTable();
 
                 string lcBrcode = string.Empty;
@@ -46,17 +45,17 @@ namespace genericfunctions
                     {
                         if (loLdcommon.gnSubho == 1)
                         {
-                            int i = 0;
+                            int lnCounter = 0;
                             // Set to the array 
                             if (loLdcommon.gaSubbranchho.Length <= 75 | loLdcommon.gnIndividuallogin == 1)
                             {
                                 lcBrcode = " and BrCode  in ( ";
-                                for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
+                                for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchho.Length - 1; lnCounter++)
                                 {
-                                    lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchho[i]) + "' ";
-                                    if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
+                                    lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchho[lnCounter]) + "' ";
+                                    if (lnCounter + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
-                                        if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
+                                        if (loLdcommon.gaSubbranchho[lnCounter + 1].Trim() != string.Empty)
                                         {
                                             lcBrcode = lcBrcode + ",";
                                         }
@@ -75,45 +74,45 @@ namespace genericfunctions
                                 // add the agent value
                                 if (loLdcommon.gnFamilyfilter == 1 | loLdcommon.gnSubFamilyfilter == 1 | loLdcommon.gnDealerfilter == 1 | loLdcommon.gnTeamleaderfilter == 1 | loLdcommon.gnIntroducerfilter == 1 | loLdcommon.gnRelationshipfilter == 1 | loLdcommon.gnCurDealerfilter == 1)
                                 {
-                                    i = 0;
+                                    lnCounter = 0;
                                     lcBrcode = lcBrcode + " and BrCode  in ( ";
-                                    for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
+                                    for (lnCounter = 0; lnCounter <= loLdcommon.gaSubbranchcode.Length - 1; lnCounter++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "' ";
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "' ";
 
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "' ";
                                         }
                                         else
                                         {
-                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + "' ";
+                                            lcBrcode = lcBrcode + " '" + EscapeSqlText(loLdcommon.gaSubbranchcode[lnCounter]) + "' ";
                                         }
-                                        if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
+                                        if (lnCounter + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
-                                            if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
+                                            if (loLdcommon.gaSubbranchcode[lnCounter + 1].Trim() != string.Empty)
                                             {
                                                 lcBrcode = lcBrcode + ",";
                                             }
@@ -250,7 +249,7 @@ namespace genericfunctions
                 lcSqlstring = lcSqlstring.Replace("Position.", "Xposition."); // the position table is Xposition (no alias Position)
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstring, loLdcommon.gcConn);
 
-                int lnResult = loLdcommon.moDataadapter.Fill(loDatatabletorecords);
+                loLdcommon.moDataadapter.Fill(loDatatabletorecords);
 
                 loLdcommon.gcErrormessage = "No. of records returned -  " + loDatatabletorecords.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
@@ -264,7 +263,7 @@ namespace genericfunctions
                 int lnerrorpos = 0;
                 if (Regex.IsMatch(Ex.StackTrace, @"byte|<*>|:"))
                 {
-                    if (Conversion.Val(Regex.Match(Ex.StackTrace, @"byte|<*>|:").Index) > 0)
+                    if (Regex.Match(Ex.StackTrace, @"byte|<*>|:").Index > 0)
                     {
                         int.TryParse(Regex.Match(Ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnerrorpos);
                     }
@@ -277,7 +276,6 @@ namespace genericfunctions
             }
             finally
             {
-                // Switch off your objects
                 loLdcommon.moDataadapter?.Dispose();
                 loLdcommon.moDataadapter = null;
                 loLdcommon.gcConn.Dispose();
