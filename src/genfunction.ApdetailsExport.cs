@@ -33,28 +33,22 @@ namespace genericfunctions
 			StreamWriter oWrite = null;
 			try
 			{
-				string Path;
+				string lcPath;
 				if (tcFilePath.Trim() == "")
 				{
-					Path = System.IO.Path.GetTempPath();
+					lcPath = Path.GetTempPath();
 				}
 				else
 				{
-					Path = tcFilePath.Trim();
+					lcPath = tcFilePath.Trim();
 				}
 				try
 				{
-					DirectoryInfo objDirectoryInfo = Directory.CreateDirectory(Path);
+					Directory.CreateDirectory(lcPath);
 				}
 				catch (Exception ex)
 				{
-					string sLineNo = string.Empty;
-					if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @":\bline\s\d+$"))
-					{
-						if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":\bline\s\d+$").Index > 0)
-							sLineNo = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(":line") + 6).Trim());
-					}
-					loLdcommon.gcErrormessage = "Folder path " + Path + " is not valid";
+					loLdcommon.gcErrormessage = "Folder path " + lcPath + " is not valid";
 					loLdcommon.WriteToErrorLog("genericfunction-Apdetailsexport", ex.StackTrace, loLdcommon.gcErrormessage, "", "", erpath);
 					if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
 					{
@@ -95,7 +89,7 @@ namespace genericfunctions
 				OracleCommand cmdfirm = new OracleCommand(sqlfirm, loLdcommon.gcConn);
 				cmdfirm.Parameters.Add(new OracleParameter("FIRMNUMBER", loLdcommon.gcFirmnumber));
 				loLdcommon.moDataadapter = new OracleDataAdapter(cmdfirm);
-				int i = loLdcommon.moDataadapter.Fill(dtfirm);
+				loLdcommon.moDataadapter.Fill(dtfirm);
 				if (dtfirm.Rows.Count == 0)
 				{
 					if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
@@ -116,11 +110,11 @@ namespace genericfunctions
 				}
 				string agencynoforimport = dtfirm.Rows[0]["AGENCYCODEFORAPEXPORT"].ToString().Trim();
 				DataTable dt = new DataTable();
-				System.Data.XmlReadMode xmlread = dt.ReadXml(tcXmlFileName);
-				string artj = "APTRANSREPORT" + DateTime.Today.ToString("ddMMMMyyyy") + ".txt";
-				string s = System.IO.Path.Combine(Path, artj);
+				dt.ReadXml(tcXmlFileName);
+				string lcFilename = "APTRANSREPORT" + DateTime.Today.ToString("ddMMMMyyyy") + ".txt";
+				string lcFullpath = Path.Combine(lcPath, lcFilename);
 
-				oWrite = new StreamWriter(s);
+				oWrite = new StreamWriter(lcFullpath);
 				if (tcExchangeOperation.Trim() == "ApDetailsExp" || tcExchangeOperation.Trim() == "ArTransExp")
 				{
 					for (int i1 = 0; i1 <= dt.Rows.Count - 1; i1++)
@@ -133,28 +127,28 @@ namespace genericfunctions
 				{
 					for (int m = 0; m <= dt.Rows.Count - 1; m++)
 					{
-						string mDate1;
+						string lcBilldate;
 						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[m]["BILLDATE"])))
-							mDate1 = "";
+							lcBilldate = "";
 						else
 
 						{
-							DateTime invoicedate;
-							invoicedate = Convert.ToDateTime(dt.Rows[m]["BILLDATE"]);
-							DateTime result = DateTime.ParseExact(invoicedate.ToString("dd-MMM-yy", new System.Globalization.CultureInfo("en-GB")), "dd-MMM-yy", new System.Globalization.CultureInfo("en-GB"));
-							mDate1 = result.ToString("yyyyMMdd");
+							DateTime ldBilldate;
+							ldBilldate = Convert.ToDateTime(dt.Rows[m]["BILLDATE"]);
+							DateTime ldResult = DateTime.ParseExact(ldBilldate.ToString("dd-MMM-yy", new CultureInfo("en-GB")), "dd-MMM-yy", new CultureInfo("en-GB"));
+							lcBilldate = ldResult.ToString("yyyyMMdd");
 						}
-						string PaymentDate;
+						string lcPaymentdate;
 						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[m]["PAYMENTDATE"])))
-							PaymentDate = "";
+							lcPaymentdate = "";
 						else
 						{
-							DateTime invoicedate;
-							invoicedate = Convert.ToDateTime(dt.Rows[m]["PAYMENTDATE"]);
-							DateTime result = DateTime.ParseExact(invoicedate.ToString("dd-MMM-yy", new System.Globalization.CultureInfo("en-GB")), "dd-MMM-yy", new System.Globalization.CultureInfo("en-GB"));
-							PaymentDate = result.ToString("yyyyMMdd");
+							DateTime ldPaymentdate;
+							ldPaymentdate = Convert.ToDateTime(dt.Rows[m]["PAYMENTDATE"]);
+							DateTime ldResult = DateTime.ParseExact(ldPaymentdate.ToString("dd-MMM-yy", new CultureInfo("en-GB")), "dd-MMM-yy", new CultureInfo("en-GB"));
+							lcPaymentdate = ldResult.ToString("yyyyMMdd");
 						}
-						oWrite.WriteLine(Convert.ToString(objresult.Rows[0]["EXCPARVAL"]).Trim()+","+agencynoforimport.Trim() + "," + Convert.ToString(dt.Rows[m]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[m]["BILLNO"]) + "," + Convert.ToString(dt.Rows[m]["BILLADATE"]).Trim() + "," + Convert.ToString(dt.Rows[m]["DESCRIPTION"]).Trim() + "," + Convert.ToString(dt.Rows[m]["CHQAMT"]).Trim() + "," + PaymentDate + "," + mDate1);
+						oWrite.WriteLine(Convert.ToString(objresult.Rows[0]["EXCPARVAL"]).Trim()+","+agencynoforimport.Trim() + "," + Convert.ToString(dt.Rows[m]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[m]["BILLNO"]) + "," + Convert.ToString(dt.Rows[m]["BILLADATE"]).Trim() + "," + Convert.ToString(dt.Rows[m]["DESCRIPTION"]).Trim() + "," + Convert.ToString(dt.Rows[m]["CHQAMT"]).Trim() + "," + lcPaymentdate + "," + lcBilldate);
 					}
 
 				}
@@ -172,18 +166,18 @@ namespace genericfunctions
 				sqlfirm = null;
 				oWrite?.Dispose();
 				oWrite = null;
-				return s;
+				return lcFullpath;
 			}
 			catch (Exception ex)
 			{
-				int errorcode = 0;
+				int lnLinenumber = 0;
 				if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @":\bline\s\d+$"))
 				{
 					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":\bline\s\d+$").Index > 0)
-						int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out errorcode);
+						int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLinenumber);
 				}
 				loLdcommon.gcErrormessage = "Failed at " + ex.Message + System.Environment.NewLine + "with StackTrace Error " +
-				MethodInfo.GetCurrentMethod().Name + " And Errorcode " + errorcode.ToString();
+				MethodInfo.GetCurrentMethod().Name + " And Errorcode " + lnLinenumber.ToString();
 				loLdcommon.WriteToErrorLog("genericfunction-Apdetailsexport", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, erpath);
 				if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
 				{
