@@ -79,7 +79,7 @@ namespace genericfunctions
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber", loLdcommon.gcFirmnumber));
-                int liSqlResult = loLdcommon.moDataadapter.Fill(dtblTradingcallreport);
+                loLdcommon.moDataadapter.Fill(dtblTradingcallreport);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
@@ -121,7 +121,7 @@ namespace genericfunctions
 
         public string  getTradingcalldetdownload(ldclasslibrary loLdcommon,string tcScripcode,string tcResearchID,string tcFilepath)
         {
-            DataTable dtblTradingcallreport = new DataTable();
+            DataTable loDocument = new DataTable();
             string lcSql = String.Empty;
             string lcfile;
 
@@ -154,18 +154,18 @@ namespace genericfunctions
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber", loLdcommon.gcFirmnumber));
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("scripcode", tcScripcode));
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("researchid", tcResearchID));
-                loLdcommon.moDataadapter.Fill(dtblTradingcallreport);
-                if (dtblTradingcallreport.Rows.Count == 0)
+                loLdcommon.moDataadapter.Fill(loDocument);
+                if (loDocument.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "No data exist. ";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    dtblTradingcallreport?.Dispose(); dtblTradingcallreport = null;
+                    loDocument?.Dispose(); loDocument = null;
                     return null;
                 }
-                lcfile = tcScripcode.Trim() + "_" + System.DateTime.Now.ToString("dd-MMM-yyyy hhmmss") + "." + System.Convert.ToString(dtblTradingcallreport.Rows[0]["DOCUMENTTYPE"]).Trim();
+                lcfile = tcScripcode.Trim() + "_" + DateTime.Now.ToString("dd-MMM-yyyy hhmmss") + "." + Convert.ToString(loDocument.Rows[0]["DOCUMENTTYPE"]).Trim();
                 if (lcfile.IndexOfAny(new char[] { Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar }) >= 0)
                 {
                     loLdcommon.gcErrormessage = "Invalid file name. ";
@@ -173,11 +173,11 @@ namespace genericfunctions
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    dtblTradingcallreport?.Dispose(); dtblTradingcallreport = null;
+                    loDocument?.Dispose(); loDocument = null;
                     return null;
                 }
                 FileStream fs = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcfile, FileMode.Create, FileAccess.ReadWrite);
-                byte[] blob = (byte[])dtblTradingcallreport.Rows[0]["FILEBYTE"];
+                byte[] blob = (byte[])loDocument.Rows[0]["FILEBYTE"];
                 fs.Write(blob, 0, blob.Length);
                 fs?.Close(); fs = null;
                 if (blob != null) Array.Clear(blob, 0, blob.Length);
