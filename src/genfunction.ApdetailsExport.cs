@@ -117,38 +117,38 @@ namespace genericfunctions
 				oWrite = new StreamWriter(lcFullpath);
 				if (tcExchangeOperation.Trim() == "ApDetailsExp" || tcExchangeOperation.Trim() == "ArTransExp")
 				{
-					for (int i1 = 0; i1 <= dt.Rows.Count - 1; i1++)
+					for (int lnRow = 0; lnRow <= dt.Rows.Count - 1; lnRow++)
 					{
-						oWrite.WriteLine(Convert.ToString(dt.Rows[i1]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[i1]["BILLADATE"]) + "," + Convert.ToString(dt.Rows[i1]["CHQAMT"]) + "," + Convert.ToString(dt.Rows[i1]["DESCRIPTION"]) + "," + Convert.ToString(dt.Rows[i1]["BILLNO"]) + ",");
+						oWrite.WriteLine(Convert.ToString(dt.Rows[lnRow]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[lnRow]["BILLADATE"]) + "," + Convert.ToString(dt.Rows[lnRow]["CHQAMT"]) + "," + Convert.ToString(dt.Rows[lnRow]["DESCRIPTION"]) + "," + Convert.ToString(dt.Rows[lnRow]["BILLNO"]) + ",");
 						
 					}
 				}
 				else
 				{
-					for (int m = 0; m <= dt.Rows.Count - 1; m++)
+					for (int lnRow = 0; lnRow <= dt.Rows.Count - 1; lnRow++)
 					{
 						string lcBilldate;
-						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[m]["BILLDATE"])))
+						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[lnRow]["BILLDATE"])))
 							lcBilldate = "";
 						else
 
 						{
 							DateTime ldBilldate;
-							ldBilldate = Convert.ToDateTime(dt.Rows[m]["BILLDATE"]);
+							ldBilldate = Convert.ToDateTime(dt.Rows[lnRow]["BILLDATE"]);
 							DateTime ldResult = DateTime.ParseExact(ldBilldate.ToString("dd-MMM-yy", new CultureInfo("en-GB")), "dd-MMM-yy", new CultureInfo("en-GB"));
 							lcBilldate = ldResult.ToString("yyyyMMdd");
 						}
 						string lcPaymentdate;
-						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[m]["PAYMENTDATE"])))
+						if (String.IsNullOrWhiteSpace(Convert.ToString(dt.Rows[lnRow]["PAYMENTDATE"])))
 							lcPaymentdate = "";
 						else
 						{
 							DateTime ldPaymentdate;
-							ldPaymentdate = Convert.ToDateTime(dt.Rows[m]["PAYMENTDATE"]);
+							ldPaymentdate = Convert.ToDateTime(dt.Rows[lnRow]["PAYMENTDATE"]);
 							DateTime ldResult = DateTime.ParseExact(ldPaymentdate.ToString("dd-MMM-yy", new CultureInfo("en-GB")), "dd-MMM-yy", new CultureInfo("en-GB"));
 							lcPaymentdate = ldResult.ToString("yyyyMMdd");
 						}
-						oWrite.WriteLine(Convert.ToString(objresult.Rows[0]["EXCPARVAL"]).Trim()+","+agencynoforimport.Trim() + "," + Convert.ToString(dt.Rows[m]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[m]["BILLNO"]) + "," + Convert.ToString(dt.Rows[m]["BILLADATE"]).Trim() + "," + Convert.ToString(dt.Rows[m]["DESCRIPTION"]).Trim() + "," + Convert.ToString(dt.Rows[m]["CHQAMT"]).Trim() + "," + lcPaymentdate + "," + lcBilldate);
+						oWrite.WriteLine(Convert.ToString(objresult.Rows[0]["EXCPARVAL"]).Trim()+","+agencynoforimport.Trim() + "," + Convert.ToString(dt.Rows[lnRow]["ACCTCODE"]) + "," + Convert.ToString(dt.Rows[lnRow]["BILLNO"]) + "," + Convert.ToString(dt.Rows[lnRow]["BILLADATE"]).Trim() + "," + Convert.ToString(dt.Rows[lnRow]["DESCRIPTION"]).Trim() + "," + Convert.ToString(dt.Rows[lnRow]["CHQAMT"]).Trim() + "," + lcPaymentdate + "," + lcBilldate);
 					}
 
 				}
