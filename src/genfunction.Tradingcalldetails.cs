@@ -90,17 +90,17 @@ namespace genericfunctions
             }
             catch (Exception loDotNetException)
             {
-                int liMethodLineNumber = 0;
+                int lnLinenumber = 0;
                 if (Regex.IsMatch(loDotNetException.StackTrace, @":line (\d+)\s*$"))
                 {
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out liMethodLineNumber);
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out lnLinenumber);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"
-                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + liMethodLineNumber.ToString();
+                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + lnLinenumber.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
@@ -191,17 +191,17 @@ namespace genericfunctions
             }
             catch (Exception loDotNetException)
             {
-                int liMethodLineNumber = 0;
+                int lnLinenumber = 0;
                 if (Regex.IsMatch(loDotNetException.StackTrace, @":line (\d+)\s*$"))
                 {
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out liMethodLineNumber);
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out lnLinenumber);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"
-                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + liMethodLineNumber.ToString();
+                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + lnLinenumber.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
