@@ -39,7 +39,8 @@ namespace genericfunctions.Tests
             InternalRows();
             var loSession = moDb.Session();
             DataTable loTable = new genfunction().getClientInternalTrades(mdApr1, mdMar31, loSession);
-            Assert.Equal(DatabaseFixture.Dump(loTable), DatabaseFixture.Dump(DatabaseFixture.French(() => new genfunction().getClientInternalTrades(mdApr1, mdMar31, moDb.Session()))));
+            DataTable loFrench = DatabaseFixture.French(() => new genfunction().getClientInternalTrades(mdApr1, mdMar31, moDb.Session()));
+            Assert.Equal(DatabaseFixture.Dump(WithoutCalltime(loTable.Copy())), DatabaseFixture.Dump(WithoutCalltime(loFrench)));
 
             Assert.Equal("Mdata Varibles : Total Table Count : 4", loSession.gcErrormessage);
             Assert.Equal(new[] { "I1/CM", "I1/FO", "I3/FO", "I2/CM" }, Keys(loTable));
@@ -49,6 +50,13 @@ namespace genericfunctions.Tests
             Assert.Equal("Buyer One", loI1["CLIENT_NAME"]);
             Assert.Equal("R1", loI1["REGION"]);
             Assert.Equal(50m, Convert.ToDecimal(loTable.Rows[2]["SELL_QUANTITY"]));
+        }
+
+        // EXPORTDATE is the time of the call: two calls may fall in different seconds.
+        private static DataTable WithoutCalltime(DataTable toTable)
+        {
+            toTable.Columns.Remove("EXPORTDATE");
+            return toTable;
         }
 
         [Fact]
