@@ -46,7 +46,7 @@ namespace genericfunctions
 				}
 				try
 				{
-					DirectoryInfo directoryInfo = Directory.CreateDirectory(directoryPath);
+					Directory.CreateDirectory(directoryPath);
 				}
 				catch (Exception ex)
 				{
