@@ -17,7 +17,7 @@ namespace genericfunctions
             {
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
                 {
-                    loLdcommon.gcErrormessage = "ERROR! There are currently no connections available to the database";//21837
+                    loLdcommon.gcErrormessage = "ERROR! There are currently no connections available to the database";
                     return null;
                 }
 
@@ -25,7 +25,7 @@ namespace genericfunctions
                 {
                     if (Environment.Is64BitProcess == false)
                     {
-                        loLdcommon.gcErrormessage = "INVALID client type! DO NOT use X86 application.";//21950
+                        loLdcommon.gcErrormessage = "INVALID client type! DO NOT use X86 application.";
                         if (loLdcommon.gcConn.State == ConnectionState.Open)
                             loLdcommon.gcConn.Close();
                         return null;
@@ -35,7 +35,6 @@ namespace genericfunctions
                 string lcBranchfilter = string.Empty;
                 if (loLdcommon.gcBranchid.Substring(0, 1) == "T" && loLdcommon.gcBranchid != "TESTER9")
                 {
-                    //21450
                     if (loLdcommon.gnSubho == 1)
                     {
                         int lnBranch = 0;
@@ -47,7 +46,6 @@ namespace genericfunctions
                             lnBranch = 0;
                             for (lnBranch = 0; lnBranch <= loLdcommon.gaSubbranchho.Length - 1; lnBranch++)
                             {
-                                //21837
                                 lcBranchfilter = lcBranchfilter + " :pHo" + lnBranch.ToString() + " ";
                                 loParams.Add(new OracleParameter("pHo" + lnBranch.ToString(), loLdcommon.gaSubbranchho[lnBranch]));
                                 if (lnBranch + 1 <= loLdcommon.gaSubbranchho.Length - 1)
@@ -74,7 +72,7 @@ namespace genericfunctions
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
                                     {
-                                        lcBranchfilter = lcBranchfilter + " branchfamilycode" + " = :pSb" + lnBranch.ToString() + " "; //21837
+                                        lcBranchfilter = lcBranchfilter + " branchfamilycode" + " = :pSb" + lnBranch.ToString() + " ";
                                     }
                                     else if (loLdcommon.gnSubFamilyfilter == 1)
                                     {
@@ -100,7 +98,6 @@ namespace genericfunctions
                                     }
                                     else
                                     {
-                                        //57876
                                         lcBranchfilter = lcBranchfilter + " relationshipbranchcode" + " = :pSb" + lnBranch.ToString() + " ";
                                     }
                                     //cs1809040001-6457 end
@@ -135,7 +132,7 @@ namespace genericfunctions
                         loParams.Add(new OracleParameter("pBranchcode", loLdcommon.gcBranchcode));
                     }
                 }
-                DataTable loG = new DataTable();
+                DataTable loDatatable = new DataTable();
                 lcSqlStrg = string.Empty;
                 lcSqlStrg += " select a.*,";
                 lcSqlStrg += "          prem.utiwget_clientdpidprem_nch(premiuminsamount,premiumincentrate,reinsurancecalculatedamount ,freeservicesamount,withdrawalsamount,maturityindate,declardate,trans_date,period_day,statuscode,policytypeid ,policytypeindate,basedproductid,commonbranchid,intermediaryid,0,null,null) as premiumdpidamount,";
@@ -144,7 +141,7 @@ namespace genericfunctions
                 lcSqlStrg += "               nvl(otherexpensesamount, 0) <> 0 then otherexpensesamount ";
                 lcSqlStrg += "          else 0 ";
                 lcSqlStrg += "          end as otherexpenses,";
-                lcSqlStrg += "          IIUDTG.FUNC_INSIGHT_USA_STATUS(authorised, statuscode, callingfrom, packagetype, policyno, policyholdercode, PERAPYRCOD, BROADCLASS, PROPOSER_CNTRY_CODE1) as insightusa"; //80966
+                lcSqlStrg += "          IIUDTG.FUNC_INSIGHT_USA_STATUS(authorised, statuscode, callingfrom, packagetype, policyno, policyholdercode, PERAPYRCOD, BROADCLASS, PROPOSER_CNTRY_CODE1) as insightusa";
                 lcSqlStrg += "          from prpw_clientdpid_prem_nch a ";
                 lcSqlStrg += "          where AUTHORISED = 'Y'";
                 lcSqlStrg += "          and not (statuscode in ('4','5') and unissuedpeday=1 )";//CS1808150003_6466
@@ -164,30 +161,30 @@ namespace genericfunctions
                 foreach (OracleParameter loParam in loParams)
                     loCommand.Parameters.Add(loParam);
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
-                loLdcommon.moDataadapter.Fill(loG);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
                 }
-                loLdcommon.gcErrormessage = "Rows fetched - " + loG.Rows.Count.ToString();
+                loLdcommon.gcErrormessage = "Rows fetched - " + loDatatable.Rows.Count.ToString();
 
                 lcSqlStrg = null;
 
-                return loG;
+                return loDatatable;
             }
             catch (Exception Ex)
             {
-                int rethrow = 0;
+                int lnLinenumber = 0;
                 if (System.Text.RegularExpressions.Regex.IsMatch(Ex.StackTrace, "VB:line\\s+(\\d+)$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(Ex.StackTrace, "VB:line\\s+(\\d+)$").Index > 0)
                     {
-                        rethrow = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("line", 0) + 6));
+                        lnLinenumber = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("line", 0) + 6));
                     }
                 }
 
                 loLdcommon.gcErrormessage = "prpm_dpidcreation " + Ex.Message + Environment.NewLine +
-                                           "CLASSNAME " + System.Reflection.MethodInfo.GetCurrentMethod().Name + " ROWNUMBER " + rethrow.ToString();
+                                           "CLASSNAME " + System.Reflection.MethodInfo.GetCurrentMethod().Name + " ROWNUMBER " + lnLinenumber.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
