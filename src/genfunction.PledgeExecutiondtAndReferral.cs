@@ -16,7 +16,7 @@ namespace genericfunctions
         public String getPledgeExecutiondt(Ldcommon.ldclasslibrary loLdcommon)
         {
             String lcSpName = String.Empty;
-            DataTable getpledgeExecutiondealday= new DataTable();
+            DataTable loDatatable= new DataTable();
             try
             {
                
@@ -43,38 +43,38 @@ namespace genericfunctions
                 lcSpName = lcSpName + " AND op.value_type =";
                 lcSpName = lcSpName + " 'PLEDGE_EXECUTE_DT'";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSpName, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(getpledgeExecutiondealday);
+                loLdcommon.moDataadapter.Fill(loDatatable);
 
-                String lsgetpledgeExecutiondt;
-                if (!string.IsNullOrWhiteSpace(getpledgeExecutiondealday.Rows[0][0].ToString()))
+                String lcExecutiondate;
+                if (!string.IsNullOrWhiteSpace(loDatatable.Rows[0][0].ToString()))
                 {
-                    if (Convert.ToDateTime(getpledgeExecutiondealday.Rows[1][0]) > Convert.ToDateTime(getpledgeExecutiondealday.Rows[0][0]))
+                    if (Convert.ToDateTime(loDatatable.Rows[1][0]) > Convert.ToDateTime(loDatatable.Rows[0][0]))
                     {
-                        lsgetpledgeExecutiondt = Convert.ToString(getpledgeExecutiondealday.Rows[1]["LSEXECUTEDATE"]);
+                        lcExecutiondate = Convert.ToString(loDatatable.Rows[1]["LSEXECUTEDATE"]);
                     }
                     else
                     {
-                        lsgetpledgeExecutiondt = getpledgeExecutiondealday.Rows[0]["LSEXECUTEDATE"].ToString();
+                        lcExecutiondate = loDatatable.Rows[0]["LSEXECUTEDATE"].ToString();
                     }
                 }
                 else
                 {
-                    lsgetpledgeExecutiondt = getpledgeExecutiondealday.Rows[1]["LSEXECUTEDATE"].ToString();
+                    lcExecutiondate = loDatatable.Rows[1]["LSEXECUTEDATE"].ToString();
                 }
                 lcSpName = null;
-                getpledgeExecutiondealday?.Dispose();
-                getpledgeExecutiondealday = null;
-                return lsgetpledgeExecutiondt;
+                loDatatable?.Dispose();
+                loDatatable = null;
+                return lcExecutiondate;
             }
-            catch (System.Exception lopax)
+            catch (System.Exception loException)
             {
                 int lnlinenumber = 0;
-                if (Regex.IsMatch(lopax.StackTrace, @":line "))
-                    if (Regex.Match(lopax.StackTrace, @":line ").Index > 0)
-                        int.TryParse(Regex.Match(lopax.StackTrace, @":line (\d+)").Groups[1].Value, out lnlinenumber);
-                loLdcommon.gcErrormessage = " Oops. Something I did wasn't good, please take a screenshot" + lopax.Message + System.Environment.NewLine +
+                if (Regex.IsMatch(loException.StackTrace, @":line "))
+                    if (Regex.Match(loException.StackTrace, @":line ").Index > 0)
+                        int.TryParse(Regex.Match(loException.StackTrace, @":line (\d+)").Groups[1].Value, out lnlinenumber);
+                loLdcommon.gcErrormessage = " Oops. Something I did wasn't good, please take a screenshot" + loException.Message + System.Environment.NewLine +
                                                 "Please login again.If you are working with nephrite, Please logout then login again -> LDCORE." + MethodBase.GetCurrentMethod().Name + "() at line no " + lnlinenumber.ToString();
-                loLdcommon.WriteToErrorLog("getpledgeExecutiondealday()", lopax.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSpName);
+                loLdcommon.WriteToErrorLog("getpledgeExecutiondealday()", loException.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, lcSpName);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
 
@@ -85,7 +85,7 @@ namespace genericfunctions
         public DataTable getreferral(Ldcommon.ldclasslibrary loLdcommon, String tcrefclientcode)
         {
             String lcSpName = String.Empty;
-            DataTable lcdt = new DataTable();
+            DataTable loDatatable = new DataTable();
             try
             {
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -194,35 +194,35 @@ namespace genericfunctions
                 if (!string.IsNullOrWhiteSpace(tcrefclientcode))
                     loCommand.Parameters.Add(new OracleParameter("refclientcode", tcrefclientcode));
                 loLdcommon.moDataadapter = new OracleDataAdapter(loCommand);
-                loLdcommon.moDataadapter.Fill(lcdt);
+                loLdcommon.moDataadapter.Fill(loDatatable);
 
-                if (lcdt.Rows.Count == 0)
+                if (loDatatable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "No referral data available";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                         loLdcommon.gcConn.Close();
 
-                    lcSpName = null; lcdt?.Dispose(); lcdt = null;
+                    lcSpName = null; loDatatable?.Dispose(); loDatatable = null;
                     return null;
                 }
 
-                loLdcommon.gcErrormessage = "No of rows fetched " + Convert.ToString(lcdt.Rows.Count);
+                loLdcommon.gcErrormessage = "No of rows fetched " + Convert.ToString(loDatatable.Rows.Count);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
 
                 lcSpName = null;
-                return lcdt;
+                return loDatatable;
 
             }
-            catch (System.Exception lopax)
+            catch (System.Exception loException)
             {
                 int lnlinenumber = 0;
-                if (Regex.IsMatch(lopax.StackTrace, @":line "))
-                    if (Regex.Match(lopax.StackTrace, @":line ").Index > 0)
-                        int.TryParse(Regex.Match(lopax.StackTrace, @":line (\d+)").Groups[1].Value, out lnlinenumber);
-                loLdcommon.gcErrormessage = " Oops. Something I did wasn't good, please take a screenshot" + lopax.Message + System.Environment.NewLine +
+                if (Regex.IsMatch(loException.StackTrace, @":line "))
+                    if (Regex.Match(loException.StackTrace, @":line ").Index > 0)
+                        int.TryParse(Regex.Match(loException.StackTrace, @":line (\d+)").Groups[1].Value, out lnlinenumber);
+                loLdcommon.gcErrormessage = " Oops. Something I did wasn't good, please take a screenshot" + loException.Message + System.Environment.NewLine +
                                                 "Please login again.If you are working with nephrite, Please logout then login again -> LDCORE." + MethodBase.GetCurrentMethod().Name + "() at line no " + lnlinenumber.ToString();
-                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, lopax.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "getreferral", lcSpName);
+                loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, loException.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "getreferral", lcSpName);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
                 return null;
