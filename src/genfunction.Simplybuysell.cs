@@ -16,8 +16,8 @@ namespace genericfunctions
     {
         public DataTable Simplybuysell(DateTime tdStartdate, DateTime tdEnddate, DateTime tdLedgerdate, ldclasslibrary loLdcommon, string tcClientcode)
         {
-            DataTable ldtDatatable = new DataTable();
-            DataTable ldtDatatableData = new DataTable();
+            DataTable loYearstart = new DataTable();
+            DataTable loDatatable = new DataTable();
             string lcCommand = string.Empty;            
             try
             {                
@@ -152,19 +152,19 @@ namespace genericfunctions
                 lcCommand = lcCommand + StringTable.GetString(242366) + EscapeSqlText(loLdcommon.gcFinancialyear) + "'";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcCommand, loLdcommon.gcConn);
-                int lnResult = loLdcommon.moDataadapter.Fill(ldtDatatable);
-                if (ldtDatatable.Rows.Count > 0)
+                loLdcommon.moDataadapter.Fill(loYearstart);
+                if (loYearstart.Rows.Count > 0)
                 {
-                    if (loLdcommon.datecheck(tdStartdate, tdEnddate, Convert.ToDateTime(ldtDatatable.Rows[0]["yearstartdt"]), Convert.ToDateTime(ldtDatatable.Rows[0]["loginyearstart"])) != 1)
+                    if (loLdcommon.datecheck(tdStartdate, tdEnddate, Convert.ToDateTime(loYearstart.Rows[0]["yearstartdt"]), Convert.ToDateTime(loYearstart.Rows[0]["loginyearstart"])) != 1)
                     {
                         if (loLdcommon.gcConn.State == ConnectionState.Open)
                         {
                             loLdcommon.gcConn.Close();
                         }
-                        ldtDatatable?.Dispose();
-                        ldtDatatable = null;
-                        ldtDatatableData?.Dispose();
-                        ldtDatatableData = null;
+                        loYearstart?.Dispose();
+                        loYearstart = null;
+                        loDatatable?.Dispose();
+                        loDatatable = null;
                         return null;
                     }
                 }
@@ -176,10 +176,10 @@ namespace genericfunctions
                         loLdcommon.gcConn.Close();
                     }
                     lcCommand = null;
-                    ldtDatatable?.Dispose();
-                    ldtDatatable = null;
-                    ldtDatatableData?.Dispose();
-                    ldtDatatableData = null;
+                    loYearstart?.Dispose();
+                    loYearstart = null;
+                    loDatatable?.Dispose();
+                    loDatatable = null;
                     return null;
                 }
 
@@ -220,44 +220,44 @@ namespace genericfunctions
                                           249135, 249311);
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcCommand, loLdcommon.gcConn);
-                lnResult = loLdcommon.moDataadapter.Fill(ldtDatatableData);
-                if (ldtDatatableData.Rows.Count == 0)
+                loLdcommon.moDataadapter.Fill(loDatatable);
+                if (loDatatable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "Record not found";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    ldtDatatableData?.Dispose();
-                    ldtDatatableData = null;
+                    loDatatable?.Dispose();
+                    loDatatable = null;
                     lcCommand = null;
                     return null;
                 }
                 else
                 {
-                    loLdcommon.gcErrormessage = "Records fetched :" + ldtDatatableData.Rows.Count.ToString();
+                    loLdcommon.gcErrormessage = "Records fetched :" + loDatatable.Rows.Count.ToString();
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                     {
                         loLdcommon.gcConn.Close();
                     }
                     lcCommand = null;
-                    ldtDatatable?.Dispose();
-                    ldtDatatable = null;
-                    return ldtDatatableData;
+                    loYearstart?.Dispose();
+                    loYearstart = null;
+                    return loDatatable;
                 }
 
             }
             catch (Exception Exp)
             {
-                string loTrace = string.Empty;
+                string lcTrace = string.Empty;
                 if (Regex.IsMatch(Exp.StackTrace, "at "))
                 {
                     if (Regex.Match(Exp.StackTrace, "at ").Index > 0)
                     {
-                        loTrace = Exp.StackTrace.Substring(Regex.Match(Exp.StackTrace, "at ").Index + 6);
+                        lcTrace = Exp.StackTrace.Substring(Regex.Match(Exp.StackTrace, "at ").Index + 6);
                     }
                 }
-                loLdcommon.gcErrormessage = "Error at wlscl2007,Method:" + Exp.Message + System.Environment.NewLine + "Line:" + MethodInfo.GetCurrentMethod().Name + " " + loTrace;
+                loLdcommon.gcErrormessage = "Error at wlscl2007,Method:" + Exp.Message + System.Environment.NewLine + "Line:" + MethodInfo.GetCurrentMethod().Name + " " + lcTrace;
 
                 loLdcommon.WriteToErrorLog("Errlog", Exp.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, StringTable.GetString(15175), lcCommand);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
