@@ -151,7 +151,7 @@ namespace genericfunctions
                 string lcCascade = StringTable.GetString(124803);
                 string lcSubbranCondStrIV = StringTable.GetString(124808);
                 string lcBillCond = StringTable.GetString(124829);
-                var DataSource = new DataTable();
+                var loDatatable = new DataTable();
 
                 int[] laClientColumnParts =
                 {
@@ -261,23 +261,21 @@ namespace genericfunctions
                 lcSQLStr = lcSQLStr + ConcatStringTableParts(155477, 155500, 155521, 155542, 155565);
 
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcSQLStr, loLdcommon.gcConn);
-                int lnFilledRows = loLdcommon.moDataadapter.Fill(DataSource);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
                 }
-                loLdcommon.gcErrormessage = "Mdata Varibles : Total Table Count : " + DataSource.Rows.Count;
+                loLdcommon.gcErrormessage = "Mdata Varibles : Total Table Count : " + loDatatable.Rows.Count;
                 lcSQLStr = null;
-                return DataSource;
+                return loDatatable;
             }
             catch (Exception ex)
             {
                 int lnLineNo = 0;
-                bool temp = System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, StringTable.GetString(22447));
-                if ((temp == true))
+                if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, StringTable.GetString(22447)))
                 {
-                    bool temp1 = System.Text.RegularExpressions.Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index > 0;
-                    if ((temp1 == true))
+                    if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index > 0)
                     {
                         int.TryParse(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineNo);
                     }
