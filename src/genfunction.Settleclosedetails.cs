@@ -16,9 +16,7 @@ namespace genericfunctions
 {
     public partial class genfunction :BLL.BllDisposable
     {
-         //variable declarations
 
-        //functions
         #region getsettleclosedetails
         public DataTable getsettleclosedetails(int tnAngleselection,int tnDatasessionid,string tcMainstring,string tcSubstring,string tcBackend, string tcExchangecode,string tcBooktypecode,
                                                int tnVallan,string tcInternalcode,string tcReversalbooktypecode,int tnReversevallan,
@@ -30,16 +28,15 @@ namespace genericfunctions
            )
         {
             //To fetch open position data from the given parameters .
-            //variable declarations
             Int32 lnWhereclauses = 0;
             string lcsqlstatement = string.Empty;
             System.IO.StreamWriter sw = null;
             tcExportfile = null;
             DataTable loDatatable = new DataTable();
             string lcDirname;
-            string loFilename;
-            Int32 tnAccessall = 1;
-            String tcAccessname = String.Empty;
+            string lcFilepath;
+            Int32 lnAccessall = 1;
+            String lcAccessname = String.Empty;
             string lcVersion;
             DataTable loVersion;
             string lcWhereclauses = string.Empty;
@@ -210,21 +207,10 @@ namespace genericfunctions
                 try
                 {
                     //check and create the module directy if its doesnt exist
-                    DirectoryInfo objDirectoryInfo = Directory.CreateDirectory(lcDirname);
+                    Directory.CreateDirectory(lcDirname);
                 }
                 catch (Exception exc)
                 {
-                    String methodname = String.Empty;
-
-
-                    if (Regex.IsMatch(exc.StackTrace, @"at\s(.*\.cs:.*)"))
-                    {
-                        if (Regex.Match(exc.StackTrace, @"at\s(.*\.cs:.*)").Index > 0)
-                        {
-                            methodname = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("at", 0) + 6));
-                        }
-                    }
-
                     loLdcommon.gcErrormessage = "Error while creating the directory to store settlement data ." + lcDirname + ".Check if you have permission to write in to this specified segment";
                     loLdcommon.WriteToErrorLog(StringTable.GetString(159793), exc.StackTrace, loLdcommon.gcErrormessage, "", "", "");
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -243,9 +229,9 @@ namespace genericfunctions
                 tcCloseaucbooktypecode = tcCloseaucbooktypecode?.Replace("'", "''");
                 lcVersion = "select exchange_version_billsoft from l_exchange where exchange_code ='" + tcExchangecode + "' and financial_year ='" + loLdcommon.gcFinancialyear + "'";
                 lnWhereclauses = 1;
-                tnAccessall = 1;
-                tcAccessname = string.Empty;
-                loVersion = loLdAddon.getExchangeparameter(lnWhereclauses, tnAccessall, lcVersion, tcAccessname, tcBackend, "Exchangeparameter", tcExchangecode, tcOperation, loLdcommon);
+                lnAccessall = 1;
+                lcAccessname = string.Empty;
+                loVersion = loLdAddon.getExchangeparameter(lnWhereclauses, lnAccessall, lcVersion, lcAccessname, tcBackend, "Exchangeparameter", tcExchangecode, tcOperation, loLdcommon);
 
                 if (loLdcommon.gcErrormessage.Substring(0, 2) != "OK")
                 {
@@ -270,7 +256,7 @@ namespace genericfunctions
                     loDatatable = null;
                     return null;
                 }
-                string exchangeVersion = Convert.ToString(loVersion.Rows[0]["exchange_version_billsoft"]).Trim().PadLeft(4, '0');
+                string lcExchangeversion = Convert.ToString(loVersion.Rows[0]["exchange_version_billsoft"]).Trim().PadLeft(4, '0');
                 loClientmaster = new DataTable();
                     lcWhereclauses = "";
                 if (string.IsNullOrEmpty(tcInternalcode) == false && string.IsNullOrWhiteSpace(tcInternalcode) == false)
@@ -1500,9 +1486,9 @@ namespace genericfunctions
                 if (tcOperation.Trim() == StringTable.GetString(181427))
                     lcFilename = StringTable.GetString(216726) + tdPayoutdate.ToString(StringTable.GetString(216765)) + StringTable.GetString(216782);
                 else
-                    lcFilename = StringTable.GetString(216726) + System.DateTime.Today.ToString(StringTable.GetString(216765)) + StringTable.GetString(216791) + exchangeVersion + StringTable.GetString(216794);
-                loFilename = lcDirname + StringTable.GetString(216803) + lcFilename;
-                sw = new StreamWriter(loFilename);
+                    lcFilename = StringTable.GetString(216726) + System.DateTime.Today.ToString(StringTable.GetString(216765)) + StringTable.GetString(216791) + lcExchangeversion + StringTable.GetString(216794);
+                lcFilepath = lcDirname + StringTable.GetString(216803) + lcFilename;
+                sw = new StreamWriter(lcFilepath);
 
                 if (tcOperation.Trim() == StringTable.GetString(181427))
                 {
@@ -1609,23 +1595,23 @@ namespace genericfunctions
                     loDatatable.Dispose();
                 }
                 loDatatable = null;
-                tcExportfile = loFilename;
+                tcExportfile = lcFilepath;
                 loLdcommon.gcErrormessage = "Total Number of Rows Found :" + loClientmaster.Rows.Count.ToString();
                 return loClientmaster;
             }
             catch (Exception exc)
             {
-                String methodname = String.Empty;
+                String lcTrace = String.Empty;
 
                 if (Regex.IsMatch(exc.StackTrace, @"at\s(.*\.cs:.*)"))
                 {
                     if (Regex.Match(exc.StackTrace, @"at\s(.*\.cs:.*)").Index > 0)
                     {
-                        methodname = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("at", 0) + 6));
+                        lcTrace = Convert.ToString(exc.StackTrace.Substring(exc.StackTrace.IndexOf("at", 0) + 6));
                     }
                 }
 
-                loLdcommon.gcErrormessage = "Error while processing the getopeninterestreportdetails." + exc.Message + Environment.NewLine + "Method :" + MethodBase.GetCurrentMethod().Name + " in " + methodname;
+                loLdcommon.gcErrormessage = "Error while processing the getopeninterestreportdetails." + exc.Message + Environment.NewLine + "Method :" + MethodBase.GetCurrentMethod().Name + " in " + lcTrace;
                 loLdcommon.WriteToErrorLog(StringTable.GetString(217462), exc.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, StringTable.GetString(15175), lcsqlstatement);
                 if (sw != null)
                 {
