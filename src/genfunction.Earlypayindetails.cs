@@ -20,7 +20,6 @@ namespace genericfunctions
     {
         public DataTable getEarlypayindetails(DateTime tdStartdate,DateTime tdEnddate, int tnAngleselection, ldclasslibrary loLdcommon)
         {
-            int lnRowcount = 0;
             string lcSqlstrquery = string.Empty;
 
             try
@@ -97,7 +96,7 @@ namespace genericfunctions
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstrquery, loLdcommon.gcConn);
 
-                lnRowcount = loLdcommon.moDataadapter.Fill(loDtDatatable);
+                loLdcommon.moDataadapter.Fill(loDtDatatable);
 
                 loLdcommon.gcErrormessage = "No. of record found =" + loDtDatatable.Rows.Count.ToString();
 
@@ -158,4 +157,4 @@ namespace genericfunctions
         }
     }
 
-}//namespace genericfunctions
+}
