@@ -21,7 +21,6 @@ namespace genericfunctions
         {
             DataTable loTable = new DataTable();
             string lcSqlStatement = string.Empty;
-            int lnRowAff = 0;
             try
             {
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -53,7 +52,7 @@ namespace genericfunctions
 
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
-                lnRowAff = loLdcommon.moDataadapter.Fill(loTable);
+                loLdcommon.moDataadapter.Fill(loTable);
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
 
@@ -96,8 +95,6 @@ namespace genericfunctions
         {
             DataTable loTable = new DataTable();
             string lcSqlStatement = string.Empty;
-            string tcXMLString;
-            int lnRowAff = 0;
             try
             {
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -127,7 +124,7 @@ namespace genericfunctions
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("circularid", (object)tcCircularid ?? DBNull.Value));
-                lnRowAff = loLdcommon.moDataadapter.Fill(loTable);
+                loLdcommon.moDataadapter.Fill(loTable);
                 if (loTable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "Internal Error Occurred!";
@@ -150,10 +147,10 @@ namespace genericfunctions
                 }
 
                 FileStream loFileStream = new FileStream(lcFilepath, FileMode.Create, FileAccess.ReadWrite);
-                byte[] data = (byte[])loTable.Rows[0]["PDF_FILE_SOURCE"];
-                loFileStream.Write(data, 0, data.Length);
+                byte[] laFilebytes = (byte[])loTable.Rows[0]["PDF_FILE_SOURCE"];
+                loFileStream.Write(laFilebytes, 0, laFilebytes.Length);
                 loFileStream.Close(); loFileStream?.Dispose();
-                Array.Clear(data, 0, data.Length); data = null;
+                Array.Clear(laFilebytes, 0, laFilebytes.Length); laFilebytes = null;
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
 
@@ -161,8 +158,7 @@ namespace genericfunctions
 
                 loTable?.Dispose(); loTable = null;
 
-                tcXMLString = loLdcommon.gcUserid.Trim() + "\\" + tcFilename;
-                return tcXMLString;
+                return loLdcommon.gcUserid.Trim() + "\\" + tcFilename;
 
             }
             catch (Exception oException)
@@ -197,7 +193,6 @@ namespace genericfunctions
         {
             DataTable loTable = new DataTable();
             string lcSqlStatement = string.Empty;
-            int lnRowAff = 0;
             try
             {
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -628,7 +623,7 @@ namespace genericfunctions
                 lcSqlStatement = lcSqlStatement + " AND cr.research_id is not null ";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
-                lnRowAff = loLdcommon.moDataadapter.Fill(loTable);
+                loLdcommon.moDataadapter.Fill(loTable);
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
 
@@ -671,8 +666,6 @@ namespace genericfunctions
         {
             DataTable loTable = new DataTable();
             string lcSqlStatement = string.Empty;
-            string tcXMLString=string.Empty;
-            int lnRowAff = 0;
             try
             {
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -704,7 +697,7 @@ namespace genericfunctions
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("scripcode", (object)tcScripcode ?? DBNull.Value));
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("researchid", (object)tcResearchId ?? DBNull.Value));
-                lnRowAff = loLdcommon.moDataadapter.Fill(loTable);
+                loLdcommon.moDataadapter.Fill(loTable);
                 if (loTable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "Internal Error Occurred!";
@@ -727,18 +720,17 @@ namespace genericfunctions
 
                 Directory.CreateDirectory(Path.GetDirectoryName(tcFilepath + Path.DirectorySeparatorChar + lcFileName));
                 FileStream loFileStream = new FileStream(tcFilepath + Path.DirectorySeparatorChar + lcFileName, FileMode.Create, FileAccess.ReadWrite);
-                byte[] data = (byte[])loTable.Rows[0]["pdf_document_file"];
-                loFileStream.Write(data, 0, data.Length);
+                byte[] laFilebytes = (byte[])loTable.Rows[0]["pdf_document_file"];
+                loFileStream.Write(laFilebytes, 0, laFilebytes.Length);
                 loFileStream?.Close();
                 loFileStream?.Dispose();
-                Array.Clear(data, 0, data.Length); data = null;
+                Array.Clear(laFilebytes, 0, laFilebytes.Length); laFilebytes = null;
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
 
                 lcSqlStatement = null;
 
-                 tcXMLString = lcFileName;
-                return tcXMLString;
+                return lcFileName;
 
             }
             catch (Exception oException)
