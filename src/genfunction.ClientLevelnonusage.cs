@@ -53,7 +53,7 @@ namespace genericfunctions
                 }
 
                 string lcBranchfirm;
-                DataTable curTempbal = new DataTable();
+                DataTable loDatatable = new DataTable();
 
                 lcBranchfirm = string.Empty;
                 string lcFirm = string.Empty;
@@ -224,31 +224,31 @@ namespace genericfunctions
                 }
 
 
-                string lcFirm2;
-                lcFirm2 = string.Empty;
+                string lcBranchfilter;
+                lcBranchfilter = string.Empty;
                 List<OracleParameter> laFilterparameters = new List<OracleParameter>();
 
                 if (tnEntirebranch == 0)
                 {
-                    lcFirm2 = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "Branchfilter", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+                    lcBranchfilter = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "Branchfilter", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
-                string lcFirm1;
-                lcFirm1 = string.Empty;
+                string lcRegionfilter;
+                lcRegionfilter = string.Empty;
 
                 if (tnEntireregion == 0)
                 {
-                    lcFirm1 = StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "Regionfilter", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+                    lcRegionfilter = StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "Regionfilter", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
 
 
-                string lcFirm3;
-                lcFirm3 = string.Empty;
+                string lcZonefilter;
+                lcZonefilter = string.Empty;
 
                 if (tnEntirezone == 0)
                 {
-                    lcFirm3 = StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "Zonefilter", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+                    lcZonefilter = StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "Zonefilter", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
 
@@ -381,7 +381,7 @@ namespace genericfunctions
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(370708));
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(370846));
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(371000));
-                lcSqlString = lcSqlString + StringTable.GetString(15175) + lcBranchfirm + lcFirm2 + lcFirm1 + lcFirm3;
+                lcSqlString = lcSqlString + StringTable.GetString(15175) + lcBranchfirm + lcBranchfilter + lcRegionfilter + lcZonefilter;
                 
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(371023));
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(249135));
@@ -397,8 +397,8 @@ namespace genericfunctions
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
 
-                loLdcommon.moDataadapter.Fill(curTempbal);
-                loLdcommon.gcErrormessage = StringTable.GetString(22440) + curTempbal.Rows.Count.ToString();
+                loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDatatable.Rows.Count.ToString();
 
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
@@ -407,7 +407,7 @@ namespace genericfunctions
                 
 
 
-                return curTempbal;
+                return loDatatable;
 
 
             }
