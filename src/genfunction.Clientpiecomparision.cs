@@ -21,7 +21,7 @@ namespace genericfunctions
 			string lcM = string.Empty;
 			string lcF = string.Empty;
 			string lcO = string.Empty;
-			string lcVal1 = string.Empty, lcVal2 = string.Empty, lcVal3 = string.Empty, lcVal4 = string.Empty, lcVal5 = string.Empty, lcVal6 = string.Empty;
+			string lcBranchfilter = string.Empty, lcRegionfilter = string.Empty, lcZonefilter = string.Empty, lcVal4 = string.Empty, lcVal5 = string.Empty, lcVal6 = string.Empty;
 			List<OracleParameter> laFilterparameters = new List<OracleParameter>();
 			try
 			{
@@ -78,8 +78,8 @@ namespace genericfunctions
 								for (lnVal1 = 0; lnVal1 <= loLdcommon.gaSubbranchho.Length - 1; lnVal1++)
 								{
 									lcM = lcM + StringTable.GetString(353) + loLdcommon.gaSubbranchho[lnVal1] + StringTable.GetString(386);
-									lcF = lcF = lcF + StringTable.GetString(43490) + loLdcommon.gaSubbranchho[lnVal1] + StringTable.GetString(386);
-									lcO = lcO = lcO + StringTable.GetString(124515) + loLdcommon.gaSubbranchho[lnVal1] + StringTable.GetString(386);
+									lcF = lcF + StringTable.GetString(43490) + loLdcommon.gaSubbranchho[lnVal1] + StringTable.GetString(386);
+									lcO = lcO + StringTable.GetString(124515) + loLdcommon.gaSubbranchho[lnVal1] + StringTable.GetString(386);
 									if (lnVal1 + 1 <= loLdcommon.gaSubbranchho.Length - 1)
 									{
 										if ((loLdcommon.gaSubbranchho[lnVal1 + 1].Trim() != string.Empty))
@@ -179,22 +179,22 @@ namespace genericfunctions
 					}
 				}
 
-				lcVal1 = string.Empty;
+				lcBranchfilter = string.Empty;
 				if (tnEntirebranch == 0)
 				{
-					lcVal1 = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "branch", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+					lcBranchfilter = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "branch", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
 				}
 
-				lcVal2 = string.Empty;
+				lcRegionfilter = string.Empty;
 				if (tnEntireregion == 0)
 				{
-					lcVal2 = StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "region", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+					lcRegionfilter = StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "region", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
 				}
 
-				lcVal3 = string.Empty;
+				lcZonefilter = string.Empty;
 				if (tnEntirezone == 0)
 				{
-					lcVal3 = StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "zone", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+					lcZonefilter = StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "zone", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
 				}
 
 				lcVal4 = StringTable.GetString(307293);
@@ -239,11 +239,11 @@ namespace genericfunctions
 					28051, 28178, 28305, 28445, 28585, 28725, 28865, 29005, 29163, 29321, 29455, 29589, 29735, 29881, 30015, 30149, 30283,
 					316229, 316338, 316449, 316518, 316635, 316724, 316948, 317210, 317420, 317658, 317896, 141214);
 				lcSqlstr = lcSqlstr + StringTable.GetString(247071) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
-				lcSqlstr = lcSqlstr + StringTable.GetString(317957) + lcM + lcVal1;
+				lcSqlstr = lcSqlstr + StringTable.GetString(317957) + lcM + lcBranchfilter;
 				lcSqlstr += ConcatStringTableParts(318064, 7242, 7343, 318137);
-				lcSqlstr = lcSqlstr + StringTable.GetString(8539) + lcVal2;
+				lcSqlstr = lcSqlstr + StringTable.GetString(8539) + lcRegionfilter;
 				lcSqlstr += ConcatStringTableParts(8660, 318246, 8860);
-				lcSqlstr = lcSqlstr + StringTable.GetString(9000) + lcVal3;
+				lcSqlstr = lcSqlstr + StringTable.GetString(9000) + lcZonefilter;
 				lcSqlstr += ConcatStringTableParts(247751, 10026, 10127, 247824, 10299, 10406, 247909, 10578, 10679, 247982, 10875, 10992,
 					248083, 11218, 11335, 248184, 11578, 11699, 248293, 11950, 12090, 248398, 12353, 12491,
 					248503, 12760, 12902, 248616, 13175, 13317, 248721, 13598, 13744, 248842, 14033, 14181, 248951, 14452, 14594);
@@ -254,7 +254,7 @@ namespace genericfunctions
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
 				loLdcommon.moDataadapter.SelectCommand.BindByName = true;
 				loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
-				int nResult = loLdcommon.moDataadapter.Fill(loDt);
+				loLdcommon.moDataadapter.Fill(loDt);
 
 				loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDt.Rows.Count.ToString();
 
