@@ -59,7 +59,7 @@ namespace genericfunctions
 
          tblNeatclient = new DataTable();
 
-         DataTable lcMsgtbl = new DataTable();
+         DataTable loFiletable = new DataTable();
          
         //----------------------------------------------------------------------------
          try
@@ -96,7 +96,6 @@ namespace genericfunctions
                }
                catch (Exception ex)
                {
-                  var lcExLinenum = string.Empty;
 
                   if (Regex.IsMatch(ex.StackTrace, @"(:line )\d+"))
                   {
@@ -119,7 +118,7 @@ namespace genericfunctions
                   }
 
                   tblNeatclient = null;
-                  lcMsgtbl = null;
+                  loFiletable = null;
 
                   return null;
                }
@@ -132,7 +131,7 @@ namespace genericfunctions
 
             loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcommand, loLdcommon.gcConn);
 
-            loLdcommon.moDataadapter.Fill(lcMsgtbl);
+            loLdcommon.moDataadapter.Fill(loFiletable);
 
             // -------------------  FIRM NUMBER FILTER ------------------------------------
             lcFirmfilter = string.Empty;
@@ -259,8 +258,8 @@ namespace genericfunctions
 
                loLdcommon.gcErrormessage = "There were no clients matching your export criteria - please select another set of clients.";
                 
-               lcMsgtbl?.Dispose();
-               lcMsgtbl = null;
+               loFiletable?.Dispose();
+               loFiletable = null;
                tblNeatclient?.Dispose();
                tblNeatclient = null;
                lcSqlcommand = null;
@@ -280,26 +279,26 @@ namespace genericfunctions
 
             loWrt3 = new StreamWriter(lcPath4);
 
-            DataRow loDatarow = lcMsgtbl.NewRow();
+            DataRow loDatarow = loFiletable.NewRow();
 
             loDatarow["FileName"] = lcPath2;
                loDatarow["FileType"] = 0;
 
-            lcMsgtbl.Rows.Add(loDatarow);
+            loFiletable.Rows.Add(loDatarow);
 
-            loDatarow = lcMsgtbl.NewRow();
+            loDatarow = loFiletable.NewRow();
 
             loDatarow["FileName"] = lcPath3;
                loDatarow["FileType"] = 1;
 
-            lcMsgtbl.Rows.Add(loDatarow);
+            loFiletable.Rows.Add(loDatarow);
 
-            loDatarow = lcMsgtbl.NewRow();
+            loDatarow = loFiletable.NewRow();
 
             loDatarow["FileName"] = lcPath4;
                loDatarow["FileType"] = 1;
 
-            lcMsgtbl.Rows.Add(loDatarow);
+            loFiletable.Rows.Add(loDatarow);
 
             tblNeatclient.TableName = "NU_CLIMGR";
 
@@ -337,7 +336,7 @@ namespace genericfunctions
             if (loWrt2 != null)  loWrt2.Close();
             if (loWrt3 != null)  loWrt3.Close();
 
-            string lcOutcome3 = loLdcommon.setUserImportFilesstat(tdStartdate, StringTable.GetString(507713), lcPath2 + "||" + tcVersioncontrol, "AD", "AD", 0, lnCountrec, lnCountrec2, new FileInfo(lcPath2).Length, File.GetLastWriteTime(lcPath2), 0, 0);
+            loLdcommon.setUserImportFilesstat(tdStartdate, StringTable.GetString(507713), lcPath2 + "||" + tcVersioncontrol, "AD", "AD", 0, lnCountrec, lnCountrec2, new FileInfo(lcPath2).Length, File.GetLastWriteTime(lcPath2), 0, 0);
             
             loLdcommon.gcErrormessage = "Total Number of Native Neat Export Records - " + (tblNeatclient.Rows.Count).ToString();
                
@@ -355,7 +354,7 @@ namespace genericfunctions
             loWrt2 = null;
             loWrt3 = null;
 
-            return lcMsgtbl;
+            return loFiletable;
 
          }
 
