@@ -27,11 +27,11 @@ namespace genericfunctions
         {
             string lcSql = string.Empty;
             OracleCommand loDatacommand = null;
-            OracleTransaction ltOledbtransaction = null;
+            OracleTransaction loTransaction = null;
 
             System.IO.StreamReader loStreamreader = null;
-            List<string> lcMTFVal_FactSqn = null;
-            List<double> lnMTFvalFactor = null;
+            List<string> laMTFvalfactor = null;
+            List<double> laMTFvalfactorseqno = null;
             DataTable dt = null;
 
             if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -86,15 +86,15 @@ namespace genericfunctions
                     }
                     else
                     {
-                        lcMTFVal_FactSqn = new List<string>();
-                        lnMTFvalFactor = new List<double>();
+                        laMTFvalfactor = new List<string>();
+                        laMTFvalfactorseqno = new List<double>();
 
                         lcSql = string.Empty;
                         lcSql += "select * from MTF_FACTOR_MST padt where 1 = 0 ";
 
                         dt = new DataTable();
                         loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                        int result = loLdcommon.moDataadapter.Fill(dt);
+                        loLdcommon.moDataadapter.Fill(dt);
                         loStreamreader = File.OpenText(tcMtfValfactorfile);
                         while (loStreamreader.Peek() != -1)
                         {
@@ -127,15 +127,15 @@ namespace genericfunctions
 
                         for (var i = 0; i <= dt.Rows.Count - 1; i++)
                         {
-                            lcMTFVal_FactSqn.Add(Convert.ToString(dt.Rows[i]["MTFValueFactor"]));
-                            lnMTFvalFactor.Add(Convert.ToDouble(dt.Rows[i]["MTFValueFactorSeqno"]));
+                            laMTFvalfactor.Add(Convert.ToString(dt.Rows[i]["MTFValueFactor"]));
+                            laMTFvalfactorseqno.Add(Convert.ToDouble(dt.Rows[i]["MTFValueFactorSeqno"]));
                         }
 
-                        if (lcMTFVal_FactSqn.Count > 0)
+                        if (laMTFvalfactor.Count > 0)
                         {
                             // begin transaction
-                            ltOledbtransaction = loLdcommon.gcConn.BeginTransaction();
-                            loDatacommand.Transaction = ltOledbtransaction;
+                            loTransaction = loLdcommon.gcConn.BeginTransaction();
+                            loDatacommand.Transaction = loTransaction;
 
                             // insert new data in MTF_FACTOR_MST table
                             lcSql = string.Empty;
@@ -165,29 +165,29 @@ namespace genericfunctions
                             loDatacommand.CommandType = CommandType.Text;
 
                             loDatacommand.BindByName = true;
-                            loDatacommand.ArrayBindCount = Convert.ToInt16(lcMTFVal_FactSqn.Count());
+                            loDatacommand.ArrayBindCount = Convert.ToInt16(laMTFvalfactor.Count());
 
-                            OracleParameter lcMTFValFact = new OracleParameter("d101", OracleDbType.Char);
-                            OracleParameter lnMTFvalFactorseq = new OracleParameter("d102", OracleDbType.Double);
+                            OracleParameter loFactorparameter = new OracleParameter("d101", OracleDbType.Char);
+                            OracleParameter loSeqnoparameter = new OracleParameter("d102", OracleDbType.Double);
 
-                            lcMTFValFact.Value = lcMTFVal_FactSqn.ToArray();
-                            lnMTFvalFactorseq.Value = lnMTFvalFactor.ToArray();
+                            loFactorparameter.Value = laMTFvalfactor.ToArray();
+                            loSeqnoparameter.Value = laMTFvalfactorseqno.ToArray();
 
                             loDatacommand.Parameters.Clear();
-                            loDatacommand.Parameters.Add(lcMTFValFact);
-                            loDatacommand.Parameters.Add(lnMTFvalFactorseq);
+                            loDatacommand.Parameters.Add(loFactorparameter);
+                            loDatacommand.Parameters.Add(loSeqnoparameter);
 
-                            int ld = loDatacommand.ExecuteNonQuery();
+                            loDatacommand.ExecuteNonQuery();
                             loLdcommon.gcErrormessage = "Succesfully inserted records.";
 
                             // commit transaction ,if and only if no error has occurred while saving records.
-                            ltOledbtransaction.Commit();
+                            loTransaction.Commit();
 
                             // set variables to null
-                            lcMTFValFact?.Dispose();
-                            lnMTFvalFactorseq?.Dispose();
-                            lcMTFValFact = null;
-                            lnMTFvalFactorseq = null;
+                            loFactorparameter?.Dispose();
+                            loSeqnoparameter?.Dispose();
+                            loFactorparameter = null;
+                            loSeqnoparameter = null;
                         }
 
                         if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -200,8 +200,8 @@ namespace genericfunctions
                         dt?.Dispose();
                         dt = null;
 
-                        ltOledbtransaction?.Dispose();
-                        ltOledbtransaction = null;
+                        loTransaction?.Dispose();
+                        loTransaction = null;
 
                         loDatacommand?.Parameters?.Clear();
                         loDatacommand?.Dispose();
@@ -212,10 +212,10 @@ namespace genericfunctions
                         loStreamreader?.Dispose();
                         loStreamreader = null;
 
-                        lcMTFVal_FactSqn.Clear();
-                        lnMTFvalFactor.Clear();
-                        lcMTFVal_FactSqn = null;
-                        lnMTFvalFactor = null;
+                        laMTFvalfactor.Clear();
+                        laMTFvalfactorseqno.Clear();
+                        laMTFvalfactor = null;
+                        laMTFvalfactorseqno = null;
 
                         return "Succesfully inserted records.";
                     }
@@ -256,9 +256,9 @@ namespace genericfunctions
                 {
                     loStreamreader.Close();
                 }
-                if (ltOledbtransaction != null && ltOledbtransaction.Connection != null)
+                if (loTransaction != null && loTransaction.Connection != null)
                 {
-                    ltOledbtransaction.Rollback();
+                    loTransaction.Rollback();
                 }
 
                 loStreamreader?.Dispose();
