@@ -34,7 +34,7 @@ namespace genericfunctions
             DataTable loDtCtcl = new DataTable();
             OracleTransaction loTransaction = null;
             OracleCommand loCommand = loLdcommon.gcConn.CreateCommand();
-            StreamWriter w = null;
+            StreamWriter loWriter = null;
             try
             {
                 if (tcOperation.Trim() != "Export")
@@ -178,9 +178,9 @@ namespace genericfunctions
                     id.Value = loIds.ToArray();
                     Series.Value = loSeries.ToArray();
                     NStatus.Value = loStatus.ToArray();
-                    OracleParameter pId = loCommand.Parameters.Add(id);
-                    OracleParameter pSeries = loCommand.Parameters.Add(Series);
-                    OracleParameter pNStatus = loCommand.Parameters.Add(NStatus);
+                    loCommand.Parameters.Add(id);
+                    loCommand.Parameters.Add(Series);
+                    loCommand.Parameters.Add(NStatus);
                     loCommand.Parameters.Add("vFirm", OracleDbType.Char).Value = Enumerable.Repeat(Convert.ToString(loLdcommon.gcFirmnumber), loSeries.Count).ToArray();
                     loCommand.Parameters.Add("vExchange", OracleDbType.Char).Value = Enumerable.Repeat(tcExchange, loSeries.Count).ToArray();
                     loCommand.ExecuteNonQuery();
@@ -198,19 +198,19 @@ namespace genericfunctions
                 loSeries = null;
                 loStatus = null;
                 loIds = null;
-                w = new StreamWriter(Path.Combine(lcFilepath, loLdcommon.gcUserid.Trim()) + @"_" + DateTime.Now.ToString(@"yyyyMMdd_HHmmss") + ".DAT");
+                loWriter = new StreamWriter(Path.Combine(lcFilepath, loLdcommon.gcUserid.Trim()) + @"_" + DateTime.Now.ToString(@"yyyyMMdd_HHmmss") + ".DAT");
                 string lcText = string.Empty;
                 for (int i = 0; i <= loDttable.Rows.Count - 1; i++)
                 {
                     lcText = Convert.ToString(loDttable.Rows[i]["CDRECEIPTDATETIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAUTHORISEDBY"]) + "," + Convert.ToString(loDttable.Rows[i]["CVUNIQUESYSDATE"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAMENDEDBY"]) + "," + Convert.ToString(loDttable.Rows[i]["CVMACHINENO"]) + "," + Convert.ToString(loDttable.Rows[i]["CVCONTRACTNO"]) + "," + Convert.ToString(loDttable.Rows[i]["CVMACHINEMODEL"]) + "," + Convert.ToString(loDttable.Rows[i]["CVROUTERNO"]) + "," + Convert.ToString(loDttable.Rows[i]["CVDEALER"]) + "," + Convert.ToString(loDttable.Rows[i]["CDPAYMENTDATE"]) + "," + Convert.ToString(loDttable.Rows[i]["CLCLAIMSTATUS"]) + "," + Convert.ToString(loDttable.Rows[i]["CVCOMMENTS"]) + "," + Convert.ToString(loDttable.Rows[i]["CDMACHINECLAIMID"]) + "," + Convert.ToString(loDttable.Rows[i]["CVCONTACTTEL"]) + "," + Convert.ToString(loDttable.Rows[i]["CTREPORTINGTIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CTMACHINECLAIMIDTIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CTARRIVALTIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CTCALCULATIONTIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CTCOMPLETIONTIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CVDEALERPRICE"]) + "," + Convert.ToString(loDttable.Rows[i]["CVINSURANCENUMBER"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAUTHORISEDCENTERID"]) + "," + Convert.ToString(loDttable.Rows[i]["CDAUTHORISEDDATE"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAUTHORISEDTIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAUTHORISEDUSERNAME"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAUTHORISEDSYSDATE"]) + "," + Convert.ToString(loDttable.Rows[i]["CDAMENDEDDATE"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAMENDEDCENTERID"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAMENDEDTIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CVSTATUS"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAMENDEDUSERNAME"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAMENDEDSYSDATE"]) + "," + Convert.ToString(loDttable.Rows[i]["CVRESPONSIBLECENTERID"]) + "," + Convert.ToString(loDttable.Rows[i]["CVUNIQUECENTERID"]) + "," + Convert.ToString(loDttable.Rows[i]["CVUNIQUEUSERNAME"]) + "," + Convert.ToString(loDttable.Rows[i]["CVUNIQUETIME"]) + "," + Convert.ToString(loDttable.Rows[i]["CLUNIQUEDATE"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAUTHORISATIONSTATUS"]) + "," + Convert.ToString(loDttable.Rows[i]["CVFLOORNO"]) + "," + Convert.ToString(loDttable.Rows[i]["CVAPPANUAL"]) + "," + Convert.ToString(loDttable.Rows[i]["CVRECEIPTNO"]);
-                    w.WriteLine(lcText);
+                    loWriter.WriteLine(lcText);
                 }
-                if (w != null)
-                    w.Close();
+                if (loWriter != null)
+                    loWriter.Close();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
-                w?.Dispose();
-                w = null;
+                loWriter?.Dispose();
+                loWriter = null;
                 loDtCtcl?.Rows?.Clear();
                 loDtCtcl?.Dispose();
                 lcSqlstring = null;
@@ -231,8 +231,8 @@ namespace genericfunctions
                 loLdcommon.WriteToErrorLog(GetCurrentMethod().Name, loEx.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, "");
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
-                if (w != null)
-                    w.Close();
+                if (loWriter != null)
+                    loWriter.Close();
                 return null;
             }
             finally
