@@ -84,7 +84,7 @@ namespace genericfunctions
                 string lcVideopath = GetDocumentPath(tcFilepath, lcVideoname);
 
                 //>> Proof1
-                Byte[] lnbyte = null;
+                Byte[] laFilebytes = null;
                 FileStream loStream = new FileStream(lcProof1path, FileMode.Create, FileAccess.ReadWrite);
 
                 if (string.IsNullOrWhiteSpace(Convert.ToString(loDatatable.Rows[0]["PROOF1"])))
@@ -93,12 +93,12 @@ namespace genericfunctions
                 }
                 else
                 {
-                    lnbyte = (byte[])loDatatable.Rows[0]["PROOF1"];
-                    if (lnbyte.Length > 0) { loStream.Write(lnbyte, 0, lnbyte.Length); }
+                    laFilebytes = (byte[])loDatatable.Rows[0]["PROOF1"];
+                    if (laFilebytes.Length > 0) { loStream.Write(laFilebytes, 0, laFilebytes.Length); }
                 }
                 if (loStream != null) loStream.Close();
                 loStream = null;
-                lnbyte = null;
+                laFilebytes = null;
                 //<<
 
                 //>> Proof2
@@ -109,12 +109,12 @@ namespace genericfunctions
                 }
                 else
                 {
-                    lnbyte = (byte[])loDatatable.Rows[0]["PROOF2"];
-                    if (lnbyte.Length > 0) { loStream.Write(lnbyte, 0, lnbyte.Length); }
+                    laFilebytes = (byte[])loDatatable.Rows[0]["PROOF2"];
+                    if (laFilebytes.Length > 0) { loStream.Write(laFilebytes, 0, laFilebytes.Length); }
                 }
                 loStream.Close();
                 loStream = null;
-                lnbyte = null;
+                laFilebytes = null;
                 //<<
 
                 //>> Photo Copy
@@ -125,12 +125,12 @@ namespace genericfunctions
                 }
                 else
                 {
-                    lnbyte = (byte[])loDatatable.Rows[0]["PHOTOCOPY"];
-                    if (lnbyte.Length > 0) { loStream.Write(lnbyte, 0, lnbyte.Length); }
+                    laFilebytes = (byte[])loDatatable.Rows[0]["PHOTOCOPY"];
+                    if (laFilebytes.Length > 0) { loStream.Write(laFilebytes, 0, laFilebytes.Length); }
                 }
                 loStream.Close();
                 loStream = null;
-                lnbyte = null;
+                laFilebytes = null;
                 //<<
 
                 //>> Pan Copy
@@ -141,13 +141,13 @@ namespace genericfunctions
                 }
                 else
                 {
-                    lnbyte = (byte[])loDatatable.Rows[0]["PANCOPY"];
-                    if (lnbyte.Length > 0) { loStream.Write(lnbyte, 0, lnbyte.Length); }
+                    laFilebytes = (byte[])loDatatable.Rows[0]["PANCOPY"];
+                    if (laFilebytes.Length > 0) { loStream.Write(laFilebytes, 0, laFilebytes.Length); }
                 }
                 
                 loStream.Close();
                 loStream = null;
-                lnbyte = null;
+                laFilebytes = null;
                 //<<
 
                 //>> Video Clip
@@ -158,12 +158,12 @@ namespace genericfunctions
                 }
                 else
                 {
-                    lnbyte = (byte[])loDatatable.Rows[0]["VIDEOCLIP"];
-                    if (lnbyte.Length > 0) { loStream.Write(lnbyte, 0, lnbyte.Length); }
+                    laFilebytes = (byte[])loDatatable.Rows[0]["VIDEOCLIP"];
+                    if (laFilebytes.Length > 0) { loStream.Write(laFilebytes, 0, laFilebytes.Length); }
                 }
                 loStream.Close();
                 loStream = null;
-                lnbyte = null;
+                laFilebytes = null;
                 //<<
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
