@@ -15,8 +15,8 @@ namespace genericfunctions
 
         public DataTable getBulkdealdetails(string tcCashsettlementfilter,int tnAngleselection,double tnBulkpercentage, string tcMainstring,string tcSubstring, ldclasslibrary loLdcommon)
         {
-            System.Data.DataTable poDatatable1 = new System.Data.DataTable();
-            string gcActualselectsql = string.Empty;
+            DataTable loDatatable = new DataTable();
+            string lcSelectsql = string.Empty;
           
             try
             {
@@ -53,16 +53,16 @@ namespace genericfunctions
                     {
                         if (loLdcommon.gnSubho == 1)
                         {
-                            int ln1 = 0;
+                            int lnBranch = 0;
                             if ((loLdcommon.gaSubbranchho.Length <= 75) || loLdcommon.gnIndividuallogin == 1)
                             {
                                 lcBranchcodeFilter = " and A.BRANCH_NUM in( ";
-                                for (ln1 = 0; ln1 <= loLdcommon.gaSubbranchho.Length - 1; ln1++)
+                                for (lnBranch = 0; lnBranch <= loLdcommon.gaSubbranchho.Length - 1; lnBranch++)
                                 {
-                                    lcBranchcodeFilter = lcBranchcodeFilter + "'" + loLdcommon.gaSubbranchho[ln1] + "'";
-                                    if (ln1 + 1 <= loLdcommon.gaSubbranchho.Length - 1)
+                                    lcBranchcodeFilter = lcBranchcodeFilter + "'" + loLdcommon.gaSubbranchho[lnBranch] + "'";
+                                    if (lnBranch + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
-                                        if (loLdcommon.gaSubbranchho[ln1 + 1].Trim() != String.Empty)
+                                        if (loLdcommon.gaSubbranchho[lnBranch + 1].Trim() != String.Empty)
                                         {
                                             lcBranchcodeFilter = lcBranchcodeFilter + ",";
                                         }
@@ -95,7 +95,7 @@ namespace genericfunctions
                     }
                 }
 
-                gcActualselectsql = string.Empty;
+                lcSelectsql = string.Empty;
 
                 int[] laSelectparts = {
                     376556, 376635, 376726, 376815, 376894, 376977, 377064, 377155, 377250, 377347,
@@ -119,11 +119,11 @@ namespace genericfunctions
                     53803, 36653, 36799, 53914, 36961, 37101 };
                 foreach (int lnPart in laSelectparts)
                 {
-                    gcActualselectsql = gcActualselectsql + StringTable.GetString(lnPart);
+                    lcSelectsql = lcSelectsql + StringTable.GetString(lnPart);
                 }
 
-                gcActualselectsql = gcActualselectsql + StringTable.GetString(385370) + Convert.ToString(loLdcommon.gcFirmnumber)?.Replace("'", "''") + "'" + lcBranchcodeFilter;
-                gcActualselectsql = gcActualselectsql + StringTable.GetString(385427) + tcCashsettlementfilter;
+                lcSelectsql = lcSelectsql + StringTable.GetString(385370) + Convert.ToString(loLdcommon.gcFirmnumber)?.Replace("'", "''") + "'" + lcBranchcodeFilter;
+                lcSelectsql = lcSelectsql + StringTable.GetString(385427) + tcCashsettlementfilter;
 
                 int[] laFirstpercentparts = {
                     385484, 291533, 385537, 291586, 385598, 385655, 385704, 385753, 385806, 385867,
@@ -131,55 +131,55 @@ namespace genericfunctions
                     383516 };
                 foreach (int lnPart in laFirstpercentparts)
                 {
-                    gcActualselectsql = gcActualselectsql + StringTable.GetString(lnPart);
+                    lcSelectsql = lcSelectsql + StringTable.GetString(lnPart);
                 }
-                gcActualselectsql = gcActualselectsql + StringTable.GetString(385941) + tnBulkpercentage.ToString();
+                lcSelectsql = lcSelectsql + StringTable.GetString(385941) + tnBulkpercentage.ToString();
 
                 int[] laSecondpercentparts = {
                     385988, 381895, 383302, 382973, 383808, 382118, 382217, 382286, 383403, 383099,
                     383516 };
                 foreach (int lnPart in laSecondpercentparts)
                 {
-                    gcActualselectsql = gcActualselectsql + StringTable.GetString(lnPart);
+                    lcSelectsql = lcSelectsql + StringTable.GetString(lnPart);
                 }
-                gcActualselectsql = gcActualselectsql + StringTable.GetString(385941) + tnBulkpercentage.ToString();
+                lcSelectsql = lcSelectsql + StringTable.GetString(385941) + tnBulkpercentage.ToString();
 
                 int[] laClosingparts = { 43228, 386011, 386056, 386105, 386146, 386187, 386232, 386289 };
                 foreach (int lnPart in laClosingparts)
                 {
-                    gcActualselectsql = gcActualselectsql + StringTable.GetString(lnPart);
+                    lcSelectsql = lcSelectsql + StringTable.GetString(lnPart);
                 }
 
 
-                loLdcommon.moDataadapter = new OracleDataAdapter(gcActualselectsql,loLdcommon.gcConn);
-                 var recs =loLdcommon.moDataadapter.Fill(poDatatable1);
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSelectsql,loLdcommon.gcConn);
+                 loLdcommon.moDataadapter.Fill(loDatatable);
 
-                 loLdcommon.gcErrormessage = "Number of records :" + poDatatable1.Rows.Count;
+                 loLdcommon.gcErrormessage = "Number of records :" + loDatatable.Rows.Count;
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
                 }
-                gcActualselectsql = null;
-                return poDatatable1;
+                lcSelectsql = null;
+                return loDatatable;
                 }
             catch(Exception ex)
             {
-              Int32 ln1 = 0;
+              Int32 lnLineno = 0;
           
               if (Regex.IsMatch(ex.StackTrace, "[A-Za-z0-9\\S]+[.][A-Za-z0-9\\S]+"))
               {
                  if (Regex.Match(ex.StackTrace, "[A-Za-z0-9\\S]+[.][A-Za-z0-9\\S]+").Index > 0)
                  {
-                     int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out ln1);
+                     int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
                  }
               }
-              loLdcommon.gcErrormessage = "Error in :" + ex.Message + Environment.NewLine + "Executed in :" + MethodBase.GetCurrentMethod().Name + "lineno :"+ln1.ToString();
+              loLdcommon.gcErrormessage = "Error in :" + ex.Message + Environment.NewLine + "Executed in :" + MethodBase.GetCurrentMethod().Name + "lineno :"+lnLineno.ToString();
               
               if (loLdcommon.gcConn.State == ConnectionState.Open)
               {
                   loLdcommon.gcConn.Close();
               }
-              loLdcommon.WriteToErrorLog("Errlog", ex.StackTrace , loLdcommon.gcErrormessage,loLdcommon.gcFirmnumber,loLdcommon.gcUserid + loLdcommon.gcLoginipaddress,gcActualselectsql);
+              loLdcommon.WriteToErrorLog("Errlog", ex.StackTrace , loLdcommon.gcErrormessage,loLdcommon.gcFirmnumber,loLdcommon.gcUserid + loLdcommon.gcLoginipaddress,lcSelectsql);
               return null;
             }
             finally

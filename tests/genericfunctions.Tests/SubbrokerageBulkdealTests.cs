@@ -196,7 +196,7 @@ namespace genericfunctions.Tests
             loSession.gaSubbranchho = new string[0];   // no sub-branch: an empty IN list
 
             Assert.Null(new genfunction().getBulkdealdetails("'2024001'", 1, 0.5, "", "", loSession));
-            Assert.EndsWith("lineno :" + Line("src/genfunction.Bulkdealdetails.cs", "Fill(poDatatable1)"), loSession.gcErrormessage);
+            Assert.EndsWith("lineno :" + Line("src/genfunction.Bulkdealdetails.cs", "Fill(loDatatable)"), loSession.gcErrormessage);
         }
 
         [Fact]
