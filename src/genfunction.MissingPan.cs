@@ -273,16 +273,16 @@ namespace genericfunctions
                 lcSql = lcSql + StringTable.GetString(392905);
                 lcSql = lcSql + StringTable.GetString(392932);
 
-                DataTable tracetbl = new System.Data.DataTable();
+                DataTable loDatatable = new DataTable();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(tracetbl);
-                loLdcommon.gcErrormessage = StringTable.GetString(22440) + tracetbl.Rows.Count.ToString();
+                loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDatatable.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
                 }
                 lcSql = null;
-                return tracetbl;
+                return loDatatable;
             }
             catch (Exception ex)
             {
