@@ -41,7 +41,7 @@ namespace genericfunctions
                     return null;
                 }
 
-                DataTable dtrecords = new DataTable();
+                DataTable loDatatable = new DataTable();
                 string lcFamilyfilter = string.Empty;
 
                 if (loLdcommon.gcBranchid.Substring(0, 1) == StringTable.GetString(326))
@@ -210,9 +210,9 @@ namespace genericfunctions
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
-                int lnRecords = loLdcommon.moDataadapter.Fill(dtrecords);
+                loLdcommon.moDataadapter.Fill(loDatatable);
 
-                loLdcommon.gcErrormessage = StringTable.GetString(22440) + dtrecords.Rows.Count.ToString();
+                loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDatatable.Rows.Count.ToString();
 
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -221,21 +221,21 @@ namespace genericfunctions
                 }
 
                 lcQuery = null;
-                return dtrecords;
+                return loDatatable;
 
             }
             catch (Exception ex)
             {
-                int lnErrorFound = 0;
+                int lnLineno = 0;
                 if (Regex.IsMatch(ex.StackTrace, StringTable.GetString(22447)))
                 {
-                    if (Conversion.Val(Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index) > 0)
+                    if (Regex.Match(ex.StackTrace, StringTable.GetString(22447)).Index > 0)
                     {
-                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrorFound);
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
                     }
                 }
 
-                loLdcommon.gcErrormessage = StringTable.GetString(22471) + ex.Message + Environment.NewLine + StringTable.GetString(22518) + MethodBase.GetCurrentMethod().Name + StringTable.GetString(22537) + lnErrorFound.ToString();
+                loLdcommon.gcErrormessage = StringTable.GetString(22471) + ex.Message + Environment.NewLine + StringTable.GetString(22518) + MethodBase.GetCurrentMethod().Name + StringTable.GetString(22537) + lnLineno.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
