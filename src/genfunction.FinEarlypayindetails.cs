@@ -186,7 +186,7 @@ namespace genericfunctions
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(loParam).Value = loLdcommon.gcFirmnumber;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber2", OracleDbType.Char, 10)).Value = loLdcommon.gcFirmnumber;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("firmnumber5", OracleDbType.Char, 10)).Value = loLdcommon.gcFirmnumber;
-                int lnRowcount = loLdcommon.moDataadapter.Fill(loDt);
+                loLdcommon.moDataadapter.Fill(loDt);
                 loLdcommon.gcErrormessage = "Fetched " + loDt.Rows.Count.ToString();
                 if(loLdcommon.gcConn.State == ConnectionState.Open)
                 {
@@ -197,15 +197,15 @@ namespace genericfunctions
             }
             catch(Exception ex)
             {
-                string lcMessageBoxAns = string.Empty;
+                string lcErrorplace = string.Empty;
                 if(System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @"[\\/]\w+.cs"))
                 {
                     if(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"[\\/]\w+.cs").Index > 0)
                     {
-                        lcMessageBoxAns = ex.StackTrace.Substring(System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @"[\\/]\w+.cs").Index + 6);
+                        lcErrorplace = ex.StackTrace.Substring(Regex.Match(ex.StackTrace, @"[\\/]\w+.cs").Index + 6);
                     }
                 }
-                loLdcommon.gcErrormessage = string.Concat("Error: ", ex.Message, Environment.NewLine, "Caller is on ", MethodBase.GetCurrentMethod().Name, " Service", " Place : ", lcMessageBoxAns);
+                loLdcommon.gcErrormessage = string.Concat("Error: ", ex.Message, Environment.NewLine, "Caller is on ", MethodBase.GetCurrentMethod().Name, " Service", " Place : ", lcErrorplace);
                 loLdcommon.WriteToErrorLog(StringTable.GetString(360291), ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, StringTable.GetString(15175), lcTsql);
                 if(loLdcommon.gcConn.State == ConnectionState.Open)
                 {
