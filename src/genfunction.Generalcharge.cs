@@ -18,7 +18,7 @@ namespace genericfunctions
         {
             string lcSqlcmd = string.Empty;
             
-            OracleCommand lcOracmd =loLdcommon.gcConn.CreateCommand();
+            OracleCommand loOracmd =loLdcommon.gcConn.CreateCommand();
             try
             {
                 tcOutputfile = null;
@@ -99,7 +99,7 @@ namespace genericfunctions
                     return null;
                 }
 
-                bool lbEnddate = false;
+                bool llPaidfound = false;
 
                 List<string> laChequenumber = new List<string>();
                 List<double> laPaidamount = new List<double>();
@@ -109,7 +109,7 @@ namespace genericfunctions
                 {
                     if (Convert.ToDouble(lotable.Rows[i]["Paidamount"]) != 0)
                     {
-                        lbEnddate = true;
+                        llPaidfound = true;
 
                         if (laChequenumber.IndexOf(Convert.ToString(lotable.Rows[i]["Chequenumber"])) < 0)
                         {
@@ -124,7 +124,7 @@ namespace genericfunctions
                 }
 
 
-                if (lbEnddate == false)
+                if (llPaidfound == false)
                 {
                     loLdcommon.gcErrormessage = "Invalid Clearing Cheque Reference...";
 
@@ -144,41 +144,41 @@ namespace genericfunctions
                 if (laChequenumber.Count > 0)
                 {
                     OracleParameter lochequeno = new OracleParameter("Chequenumber", OracleDbType.Char, 10, ParameterDirection.Input);
-                    OracleParameter lopaymenttype = new OracleParameter("Paidamount", OracleDbType.Double);
+                    OracleParameter loPaidamount = new OracleParameter("Paidamount", OracleDbType.Double);
 
                     lcSqlcmd = "INSERT INTO tmprepgenerate (Tempint1,temptext1,tempnum1) " +
                                            "SELECT :Datasessionid,:Chequenumber,:Paidamount " +
                                                 "FROM dual ";
 
-                    lcOracmd.CommandText = lcSqlcmd;
-                    lcOracmd.CommandType = CommandType.Text;
-                    lcOracmd.BindByName = true;
+                    loOracmd.CommandText = lcSqlcmd;
+                    loOracmd.CommandType = CommandType.Text;
+                    loOracmd.BindByName = true;
 
 
-                    lcOracmd.ArrayBindCount = Convert.ToInt32(laChequenumber.Count());
+                    loOracmd.ArrayBindCount = laChequenumber.Count;
 
                     lochequeno.Value = laChequenumber.ToArray();
-                    lopaymenttype.Value = laPaidamount.ToArray();
+                    loPaidamount.Value = laPaidamount.ToArray();
 
-                    lcOracmd.Parameters.Clear();
-                    lcOracmd.Parameters.Add(lochequeno);
-                    lcOracmd.Parameters.Add(lopaymenttype);
-                    lcOracmd.Parameters.Add(new OracleParameter("Datasessionid", tnDatasessionid));
+                    loOracmd.Parameters.Clear();
+                    loOracmd.Parameters.Add(lochequeno);
+                    loOracmd.Parameters.Add(loPaidamount);
+                    loOracmd.Parameters.Add(new OracleParameter("Datasessionid", tnDatasessionid));
 
-                    int j = lcOracmd.ExecuteNonQuery();
+                    loOracmd.ExecuteNonQuery();
 
-                    lcOracmd.CommandText = "DELETE tmprepgenerate WHERE NVL(tmprepgenerate.tempnum1,0)=0 ";
-                    lcOracmd.Parameters.Clear();
-                    lcOracmd.ArrayBindCount = 0;
-                    lcOracmd.CommandType = CommandType.Text;
+                    loOracmd.CommandText = "DELETE tmprepgenerate WHERE NVL(tmprepgenerate.tempnum1,0)=0 ";
+                    loOracmd.Parameters.Clear();
+                    loOracmd.ArrayBindCount = 0;
+                    loOracmd.CommandType = CommandType.Text;
 
-                    int k = lcOracmd.ExecuteNonQuery();
-
-
+                    loOracmd.ExecuteNonQuery();
 
 
-                    lochequeno.Dispose(); lopaymenttype.Dispose();
-                    lochequeno = null; lopaymenttype = null;
+
+
+                    lochequeno.Dispose(); loPaidamount.Dispose();
+                    lochequeno = null; loPaidamount = null;
                 }
 
 
@@ -437,8 +437,8 @@ namespace genericfunctions
                         }
 
 
-                        int liDOcno = Convert.ToInt32(lotable1.Rows[0]["doceffect"]);
-                        string lcDocno = liDOcno.ToString().Trim();
+                        int lnDocno = Convert.ToInt32(lotable1.Rows[0]["doceffect"]);
+                        string lcDocno = lnDocno.ToString().Trim();
 
                         lcSeriesno = "W" + tcSeriescode.PadRight(5, ' ') + lcDocno.PadLeft(7, '0');
                         
@@ -540,7 +540,7 @@ namespace genericfunctions
                 if (Regex.IsMatch(ex.StackTrace, " at "))
                 {
                     if (Regex.Match(ex.StackTrace, " at ").Index > 0)
-                    { lcRoutine = Convert.ToString(ex.StackTrace.Substring(ex.StackTrace.IndexOf(@" at ", 0) + 6)); }
+                    { lcRoutine = ex.StackTrace.Substring(ex.StackTrace.IndexOf(@" at ", 0) + 6); }
                 }
 
                 loLdcommon.gcErrormessage = "While Executing Process....  " + ex.Message + Environment.NewLine + "Error Occurred at :" + MethodBase.GetCurrentMethod().Name + "" + lcRoutine;
