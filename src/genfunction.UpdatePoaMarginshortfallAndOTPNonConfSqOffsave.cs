@@ -76,7 +76,7 @@ namespace genericfunctions
                 oAgiTmsHaircutValue     = new List<double>();
                 oAgiTmsMsAmount      = new List<double>();
                 moSr = File.OpenText(tcPoaFilename);
-                string lcSkipRecord = moSr.ReadLine();
+                moSr.ReadLine();
                 while (moSr.Peek() != -1)
                 {
                     string[] arrStr = moSr.ReadLine().Split('|');
@@ -97,8 +97,8 @@ namespace genericfunctions
                         lcReturnvalue = null;
                         return lcReturnvalue;
                     }
-                    oAgiTradeAcno.Add(Convert.ToString(arrStr[0]));
-                    oAgiTransactionDate.Add(Convert.ToString(arrStr[1]));
+                    oAgiTradeAcno.Add(arrStr[0]);
+                    oAgiTransactionDate.Add(arrStr[1]);
                     oAgiTmsHaircutValue.Add(Convert.ToDouble(arrStr[2]));
                     oAgiTmsMsAmount.Add(Convert.ToDouble(arrStr[3]));
                 }
@@ -123,7 +123,7 @@ namespace genericfunctions
                     moCmd.CommandType = CommandType.Text;
                     moCmd.CommandText = _sql;
                     moCmd.BindByName = true;
-                    moCmd.ArrayBindCount = (int)oAgiTradeAcno.Count();
+                    moCmd.ArrayBindCount = oAgiTradeAcno.Count;
                     moCmd.Parameters.Add(oprmTradeaccno);
                     moCmd.Parameters.Add(oprmTransactiondate);
                     moCmd.Parameters.Add(oprmTmsHaircutValue);
@@ -133,7 +133,7 @@ namespace genericfunctions
                     oprmTransactiondate.Value = oAgiTransactionDate.ToArray();
                     oprmTmsHaircutValue.Value = oAgiTmsHaircutValue.ToArray();
                     oprmTmsMSAmount.Value = oAgiTmsMsAmount.ToArray();
-                    int nExec = moCmd.ExecuteNonQuery();
+                    moCmd.ExecuteNonQuery();
                     oTrans.Commit();
                     oprmTradeaccno?.Dispose();
                     oprmTransactiondate?.Dispose();
@@ -289,7 +289,7 @@ namespace genericfunctions
                 }
                 
 
-                XmlReadMode lareadMode = loDatatable.ReadXml(tcSebimtfxmlfile);
+                loDatatable.ReadXml(tcSebimtfxmlfile);
                 if (loDatatable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "No records found in the sebimtf text file to upload";
@@ -305,7 +305,7 @@ namespace genericfunctions
                     return lcReturnvalue;
                 }
                 string lcFilefullpath = string.Empty;
-                bool lbretvalue = loLdcommon.Createdirectory(tcFilepath);
+                loLdcommon.Createdirectory(tcFilepath);
                 if (tcFilepath.Trim() == "")
                 {
                     lcFilefullpath = Path.GetTempPath();
@@ -331,7 +331,7 @@ namespace genericfunctions
 
                     loLdcommon.gcWarningmessage ="Unable to delete the file " +  lcOutputfile + " in the working directory";
                 }
-                string exchangeType = loLdcommon.getStockexchangecode(tcSqExchangeOperation);
+                string lcExchangetype = loLdcommon.getStockexchangecode(tcSqExchangeOperation);
                 oSw = new StreamWriter(lcOutputfile);
                 moCmd = loLdcommon.gcConn.CreateCommand();
                 moCmd.CommandType = CommandType.Text;
@@ -366,7 +366,7 @@ namespace genericfunctions
                                 + tcSqBooktypecode + "|" //Booktype code
                                 + tnSqSettlement + "|" //Settlement number
                                 + Convert.ToString(loDatatable.Rows[lnResultVariable]["BRANCH"]).Trim() + "|" //Branch Code
-                                + exchangeType.Trim() + "|" //Stock exchange code
+                                + lcExchangetype.Trim() + "|" //Stock exchange code
                                 + ((Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) < 0) ? "CR" : "DR" ) + "|" //CRDR
                                 + Convert.ToString(loDatatable.Rows[lnResultVariable]["ISINCODE"]) + "|" //ISIN code
                                 + ((Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) > 0) ? "DR" : "CR") + "|" //CRDR bal
@@ -442,7 +442,7 @@ namespace genericfunctions
                 Int32 lnErrorLineNumber = 0;
                 if (Regex.IsMatch(ex.StackTrace, @":line \d+$"))
                 {
-                    if (Conversion.Val(Regex.Match(ex.StackTrace, @":line \d+$").Index) > 0)
+                    if (Regex.Match(ex.StackTrace, @":line \d+$").Index > 0)
 
                         int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrorLineNumber);
 
