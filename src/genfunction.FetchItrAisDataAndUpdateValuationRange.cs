@@ -26,7 +26,7 @@ namespace genericfunctions
         /// <returns></returns>
         public DataTable FetchItrAisData(DateTime tdStartdate, DateTime tdEnddate, ldclasslibrary loLdcommon, string tcClientcode)
         {
-            DataTable dt = new DataTable();
+            DataTable loDatatable = new DataTable();
 
             string lcSqlStatement = string.Empty;
 
@@ -57,7 +57,6 @@ namespace genericfunctions
                 
 				string lcStrBranch = string.Empty;
 				
-				#region
 				if (loLdcommon.gcBranchid.Substring(0, 1) == "0")
                 {
                     if (loLdcommon.gcBranchid != "0000")
@@ -153,9 +152,8 @@ namespace genericfunctions
 						}
 					}
 				}
-				#endregion
 				
-				#region SQL Statement New
+				#region SQL Statement
 				lcSqlStatement = string.Empty;
 
 				foreach (int lnLine in new int[] { 616988, 617033, 617132, 617247, 617332, 617429, 617611, 617664, 617735, 617856, 617969, 618080 })
@@ -206,21 +204,21 @@ namespace genericfunctions
 				{
 					loLdcommon.moDataadapter.SelectCommand.Parameters.Add(new OracleParameter("CLIENT" + lnClient, laClientcodes[lnClient]));
 				}
-                int result = loLdcommon.moDataadapter.Fill(dt);
+                loLdcommon.moDataadapter.Fill(loDatatable);
 
-                if (dt.Rows.Count == 0)
+                if (loDatatable.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = StringTable.GetString(43264);
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
                     {
                         loLdcommon.gcConn.Close();
                     }
-                    dt?.Dispose();
-                    dt = null;
+                    loDatatable?.Dispose();
+                    loDatatable = null;
                     lcSqlStatement = null;
                     return null;
                 }
-                loLdcommon.gcErrormessage = "OK" + dt.Rows.Count.ToString();
+                loLdcommon.gcErrormessage = "OK" + loDatatable.Rows.Count.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
@@ -228,7 +226,7 @@ namespace genericfunctions
                 }
 
                 lcSqlStatement = null;
-                return dt;
+                return loDatatable;
                 #endregion
             }
             catch (Exception ex)
@@ -273,7 +271,7 @@ namespace genericfunctions
         public string UpdateValuationRange(string tcXmlFile, ldclasslibrary loLdcommon, string cUserState)
         {            
             string lcSqlStatement = string.Empty;
-            OracleCommand moTransaction = loLdcommon.gcConn.CreateCommand();
+            OracleCommand loCommand = loLdcommon.gcConn.CreateCommand();
             OracleTransaction lomytransaction = null;
             try
             {
@@ -320,36 +318,36 @@ namespace genericfunctions
                 if (cUserState == "ALL")
                 {
                     lomytransaction = loLdcommon.gcConn.BeginTransaction();
-                    moTransaction.Transaction = lomytransaction;
+                    loCommand.Transaction = lomytransaction;
                     lcSqlStatement = "DELETE FROM TBL_LDICLIENTMASTER_VALUATIONRANGE";
                     lcSqlStatement = lcSqlStatement + " WHERE FIRMNUMBER = :BiFirmnumber";
-                    moTransaction.CommandText = lcSqlStatement;
-                    moTransaction.ArrayBindCount = Convert.ToInt32("1");
-                    moTransaction.Parameters.Add("BiFirmnumber", new string[] { loLdcommon.gcFirmnumber });
-                    var lnRetVal1 = moTransaction.ExecuteNonQuery();
-                    moTransaction.Dispose();
-                    moTransaction = null;
+                    loCommand.CommandText = lcSqlStatement;
+                    loCommand.ArrayBindCount = 1;
+                    loCommand.Parameters.Add("BiFirmnumber", new string[] { loLdcommon.gcFirmnumber });
+                    loCommand.ExecuteNonQuery();
+                    loCommand.Dispose();
+                    loCommand = null;
                 }
 
                 //For Manual Upload Clicking Page Init And Upload & Auto Upload Windows OS 
                 if (cUserState == "ALL" || cUserState == "ASK1")
                 {
                     DataTable lodt = new DataTable();
-                    XmlReadMode lomode = lodt.ReadXml(tcXmlFile);
+                    lodt.ReadXml(tcXmlFile);
 
                     #region INSERT_VALUATION_RANGE_DTL
                     List<double> laLBound = new List<double>();
                     List<double> laUBound = new List<double>();
                     List<double> laSIfaRate = new List<double>();
 
-                    if (moTransaction == null)
+                    if (loCommand == null)
                     {
-                        moTransaction = loLdcommon.gcConn.CreateCommand();
+                        loCommand = loLdcommon.gcConn.CreateCommand();
                     }
 
                     //txn (for ALL, the one the delete runs in)
                     lomytransaction = lomytransaction ?? loLdcommon.gcConn.BeginTransaction();
-                    moTransaction.Transaction = lomytransaction;
+                    loCommand.Transaction = lomytransaction;
 
                     #region Get Values From XML File
 
@@ -372,21 +370,21 @@ namespace genericfunctions
                         lcSqlStatement = lcSqlStatement + StringTable.GetString(lnLine);
                     }
 
-                    moTransaction.Parameters?.Clear();
-                    moTransaction.CommandType = CommandType.Text;
-                    moTransaction.CommandText = lcSqlStatement;
-                    moTransaction.ArrayBindCount = laLBound.Count();
-                    moTransaction.BindByName = true;
+                    loCommand.Parameters?.Clear();
+                    loCommand.CommandType = CommandType.Text;
+                    loCommand.CommandText = lcSqlStatement;
+                    loCommand.ArrayBindCount = laLBound.Count();
+                    loCommand.BindByName = true;
 
-                    moTransaction.Parameters.Add("BiLbound", laLBound.ToArray());
-                    moTransaction.Parameters.Add("BiUbound", laUBound.ToArray());
-                    var BiIfaRate = moTransaction.Parameters.Add("BiIfaRate", laSIfaRate.ToArray());
+                    loCommand.Parameters.Add("BiLbound", laLBound.ToArray());
+                    loCommand.Parameters.Add("BiUbound", laUBound.ToArray());
+                    loCommand.Parameters.Add("BiIfaRate", laSIfaRate.ToArray());
 
-                    int lnOut = moTransaction.ExecuteNonQuery();
+                    loCommand.ExecuteNonQuery();
                     lomytransaction.Commit();
 
-                    moTransaction.Dispose();
-                    moTransaction = null;
+                    loCommand.Dispose();
+                    loCommand = null;
                     lomytransaction = null;
 
                     #endregion
@@ -398,7 +396,7 @@ namespace genericfunctions
             }
             catch (Exception ex)
             {
-                int ExTrace = 0;
+                int lnLineno = 0;
                 if (lomytransaction != null)
                 {
                     lomytransaction.Rollback();
@@ -407,10 +405,10 @@ namespace genericfunctions
                 {
                     if (Regex.Match(ex.StackTrace, ":line").Index > 0)
                     {
-                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out ExTrace);
+                        int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
                     }
                 }
-                loLdcommon.gcErrormessage = "Error - " + ex.Message + Environment.NewLine + " Source : " + MethodBase.GetCurrentMethod().Name + " Column No : " + ExTrace.ToString();
+                loLdcommon.gcErrormessage = "Error - " + ex.Message + Environment.NewLine + " Source : " + MethodBase.GetCurrentMethod().Name + " Column No : " + lnLineno.ToString();
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage,
                   loLdcommon.gcFirmnumber, loLdcommon.gcUserid, "");
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
