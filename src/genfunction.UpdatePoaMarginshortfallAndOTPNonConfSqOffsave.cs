@@ -337,9 +337,9 @@ namespace genericfunctions
                 moCmd.CommandType = CommandType.Text;
                 moTrans = loLdcommon.gcConn.BeginTransaction();
                 moCmd.Transaction = moTrans;
-                for (Int32 lnResultVariable = 0; lnResultVariable <= loDatatable.Rows.Count - 1; lnResultVariable++)
+                for (Int32 lnRow = 0; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
                 {
-                    if (Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) != 0)
+                    if (Convert.ToDouble(loDatatable.Rows[lnRow]["POSNQTY"]) != 0)
                     {
                         if (!string.IsNullOrEmpty(tcSqExchangecode))
                         {
@@ -365,22 +365,22 @@ namespace genericfunctions
                                 + tcSqExchangecode + "|" //Exchange code
                                 + tcSqBooktypecode + "|" //Booktype code
                                 + tnSqSettlement + "|" //Settlement number
-                                + Convert.ToString(loDatatable.Rows[lnResultVariable]["BRANCH"]).Trim() + "|" //Branch Code
+                                + Convert.ToString(loDatatable.Rows[lnRow]["BRANCH"]).Trim() + "|" //Branch Code
                                 + lcExchangetype.Trim() + "|" //Stock exchange code
-                                + ((Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) < 0) ? "CR" : "DR" ) + "|" //CRDR
-                                + Convert.ToString(loDatatable.Rows[lnResultVariable]["ISINCODE"]) + "|" //ISIN code
-                                + ((Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]) > 0) ? "DR" : "CR") + "|" //CRDR bal
+                                + ((Convert.ToDouble(loDatatable.Rows[lnRow]["POSNQTY"]) < 0) ? "CR" : "DR" ) + "|" //CRDR
+                                + Convert.ToString(loDatatable.Rows[lnRow]["ISINCODE"]) + "|" //ISIN code
+                                + ((Convert.ToDouble(loDatatable.Rows[lnRow]["POSNQTY"]) > 0) ? "DR" : "CR") + "|" //CRDR bal
                                 + "0".PadLeft(20, '0') + "|"
                                 + "0".PadLeft(16, '0') + "|"
                                 + "DC" + "|"
                                 + gwsSettlement + "|"
                                 + posType + "|"
-                                + Convert.ToString(System.Math.Abs(Convert.ToDouble(loDatatable.Rows[lnResultVariable]["POSNQTY"]))) + "|" //Quantity
+                                + Convert.ToString(System.Math.Abs(Convert.ToDouble(loDatatable.Rows[lnRow]["POSNQTY"]))) + "|" //Quantity
                                 + "20" + "|"
                                 + crdrBal + "|"
                                 + totalCollAmount + "|"
                                 + totmrg + "|"
-                                + Convert.ToString(loDatatable.Rows[lnResultVariable]["SECID"]) + "|" //Security id
+                                + Convert.ToString(loDatatable.Rows[lnRow]["SECID"]) + "|" //Security id
                                 + totmrgamt + "|"
                                 + Convert.ToString(tnProductcode) + "|" //Product code
                                 + filler + "|"
