@@ -43,7 +43,7 @@ namespace genericfunctions
 
                 DataTable loDatatable = new DataTable();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                int lin_filled_rec = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 if (loDatatable.Rows.Count > 0)
                 {
                     lcOutput = Convert.ToString(loDatatable.Rows[0]["TRUE_COL"]);
@@ -59,14 +59,14 @@ namespace genericfunctions
             }
             catch (Exception ex)
             {
-                string stackfunctions = string.Empty;
+                string lcErrorline = string.Empty;
                 if (Regex.IsMatch(ex.StackTrace, "line"))
                 {
                     if (Regex.Match(ex.StackTrace, "line").Index > 0)
-                        stackfunctions = ex.StackTrace.Substring(Regex.Match(ex.StackTrace, "line").Index + 6);
+                        lcErrorline = ex.StackTrace.Substring(Regex.Match(ex.StackTrace, "line").Index + 6);
 
                 }
-                loLdcommon.gcErrormessage = "Error occured in " + ex.Message + Environment.NewLine + ": Function is" + MethodBase.GetCurrentMethod().Name + "Error from :" + stackfunctions;
+                loLdcommon.gcErrormessage = "Error occured in " + ex.Message + Environment.NewLine + ": Function is" + MethodBase.GetCurrentMethod().Name + "Error from :" + lcErrorline;
 
 
                 loLdcommon.WriteToErrorLog("LDCOMMON", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "LDCOMMON", lcSql);
