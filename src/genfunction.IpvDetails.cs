@@ -17,14 +17,14 @@ using System.Text.RegularExpressions;
 public partial class genfunction : BllDisposable {
   public DataTable getIpvDetails(ldclasslibrary loLdcommon, DateTime tdStartDate, DateTime tdEndDate, string tcClientCode, string tcStatus) {
       string lcSqlQuery = string.Empty;
-      DataTable loDataset = new DataTable();
+      DataTable loDatatable = new DataTable();
       try {
           if (loLdcommon.gcConn.State != ConnectionState.Open) {
-              loLdcommon.gcErrormessage = Conversions.ToString("Database engine is not connected.");
+              loLdcommon.gcErrormessage = "Database engine is not connected.";
               return null;
           }
           if (System.Environment.Is64BitOperatingSystem && !System.Environment.Is64BitProcess) {
-              loLdcommon.gcErrormessage = Conversions.ToString("You cannot use X86 version on X64 operating systems. Please change settings with 64 bit option.");
+              loLdcommon.gcErrormessage = "You cannot use X86 version on X64 operating systems. Please change settings with 64 bit option.";
               if (loLdcommon.gcConn.State == ConnectionState.Open) {
                   loLdcommon.gcConn.Close();
               }
@@ -129,12 +129,12 @@ public partial class genfunction : BllDisposable {
           foreach (OracleParameter loParameter in loParameters) {
               loLdcommon.moDataadapter.SelectCommand.Parameters.Add(loParameter);
           }
-          int recordsAffected = loLdcommon.moDataadapter.Fill(loDataset);
+          loLdcommon.moDataadapter.Fill(loDatatable);
           if (loLdcommon.gcConn.State == ConnectionState.Open) {
               loLdcommon.gcConn.Close();
           }
           lcSqlQuery = null;
-          return loDataset;
+          return loDatatable;
       } catch (Exception ex) {
           int lnLine = 0;
           if (Regex.IsMatch(ex.StackTrace, "line [0-9]"))

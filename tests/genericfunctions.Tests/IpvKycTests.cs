@@ -113,7 +113,7 @@ namespace genericfunctions.Tests
             loSession.gaSubbranchho = new string[0];
 
             Assert.Null(new genfunction().getIpvDetails(loSession, new DateTime(2024, 4, 1), new DateTime(2024, 4, 30), "", "ALL"));
-            Assert.EndsWith("Line     :" + SourceLine("src/genfunction.IpvDetails.cs", "moDataadapter.Fill(loDataset)"), loSession.gcErrormessage);
+            Assert.EndsWith("Line     :" + SourceLine("src/genfunction.IpvDetails.cs", "moDataadapter.Fill(loDatatable)"), loSession.gcErrormessage);
         }
 
         // ---- UpdateIpvDetails ----
