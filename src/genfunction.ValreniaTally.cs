@@ -40,7 +40,7 @@ namespace genericfunctions
                         return null;
                     }
                 }
-                if (!(tnAngleselection == 04))
+                if (!(tnAngleselection == 4))
                 {
                     if (String.IsNullOrEmpty(tcBillfilter))
                     {
@@ -124,7 +124,7 @@ namespace genericfunctions
                         lcSql += StringTable.GetString(90199) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                         lcSql += JoinText(90274, 90568, 90904, 90933, 91187, 91246);
                         break;
-                    case 03:
+                    case 3:
                         lcSql += JoinText(93907, 76288, 60112, 60211, 93960, 94069, 60498, 94209, 94286, 94401, 94508, 94603, 94722);
                         lcSql += StringTable.GetString(60737) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + tcLedgerfilter + lcBranchfilter.Replace(StringTable.GetString(16928), StringTable.GetString(58748));
                         lcSql += JoinText(60818, 60901, 94833, 24971, 59154, 59217, 59280, 94993, 41222, 95054, 95101, 95259, 95378, 95489, 95663, 95718, 95848, 95990, 96051, 96187, 96296, 96389, 96472, 96612);
@@ -189,21 +189,21 @@ namespace genericfunctions
                         break;
                 }
 
-                DataTable dt = new DataTable();
+                DataTable loDatatable = new DataTable();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 if (!(String.IsNullOrEmpty(tcBranchfilter)) && tnAngleselection != 4)
                 {
                     loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 }
-                int lnRecords = loLdcommon.moDataadapter.Fill(dt);
-                loLdcommon.gcErrormessage = StringTable.GetString(22440) + dt.Rows.Count;
+                loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDatatable.Rows.Count;
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
                 }
                 lcSql = null;
-                return dt;
+                return loDatatable;
             }
             catch (Exception loEx)
             {
