@@ -58,7 +58,7 @@ namespace genericfunctions
                         loCommand.CommandText = lcQuery;
                         loCommand.Parameters.Clear();
                         loCommand.Parameters.Add("tcClientCode", tcClientCode.PadRight(10, ' '));
-                        int lcResult = loCommand.ExecuteNonQuery();
+                        loCommand.ExecuteNonQuery();
 
                         lcQuery = StringTable.GetString(526220);
                         lcQuery = lcQuery + StringTable.GetString(526269);
@@ -69,7 +69,7 @@ namespace genericfunctions
                         loCommand.CommandText = lcQuery;
                         loCommand.Parameters.Clear();
                         loCommand.Parameters.Add("tcClientCode", tcClientCode.PadRight(10, ' '));
-                        int lcResult1 = loCommand.ExecuteNonQuery();
+                        loCommand.ExecuteNonQuery();
 
                         lcQuery = StringTable.GetString(526704);
                         lcQuery = lcQuery + StringTable.GetString(526813);
@@ -90,7 +90,7 @@ namespace genericfunctions
                         loCommand.CommandText = lcQuery;
                         loCommand.Parameters.Clear();
                         loCommand.Parameters.Add("tcClientCode", tcClientCode.PadRight(10, ' '));
-                        int lcResult2 = loCommand.ExecuteNonQuery();
+                        loCommand.ExecuteNonQuery();
 
                         if (tcKraaddressipv == "F")
                         {
@@ -108,7 +108,7 @@ namespace genericfunctions
                             loCommand.Parameters.Add("tcMaritalStatus", tcMaritalStatus);
                             loCommand.Parameters.Add("tcOccupation", tcOccupation);
                             loCommand.Parameters.Add("tcClientCode", tcClientCode.PadRight(10, ' '));
-                            int lcResult3 = loCommand.ExecuteNonQuery();
+                            loCommand.ExecuteNonQuery();
 
 
                             // advnbi
@@ -136,7 +136,7 @@ namespace genericfunctions
                             loCommand.Parameters.Add("tcDeclarationplace", tcDeclarationplace);
                             loCommand.Parameters.Add("tcfhckycresponserefno", tcfhckycresponserefno);
                             loCommand.Parameters.Add("tcClientCode", tcClientCode.PadRight(10, ' '));
-                            int lcResult4 = loCommand.ExecuteNonQuery();
+                            loCommand.ExecuteNonQuery();
 
                             lcQuery = StringTable.GetString(529619);
                             lcQuery = lcQuery + StringTable.GetString(529734) + ":tcClientCode" + StringTable.GetString(529868) + loLdcommon.gcFirmnumber + StringTable.GetString(22666);
@@ -164,7 +164,7 @@ namespace genericfunctions
 
                             loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
                             loLdcommon.moDataadapter.SelectCommand.Parameters.Add("tcOccupation", tcOccupation);
-                            int lnResult5 = loLdcommon.moDataadapter.Fill(loDatatable);
+                            loLdcommon.moDataadapter.Fill(loDatatable);
                             if (loDatatable.Rows.Count > 0)
                             {
                                 lcAnnualincome = Convert.ToString(loDatatable.Rows[0]["modified_incomerange"]);
@@ -204,7 +204,7 @@ namespace genericfunctions
                             loCommand.Parameters.Add("tcDeclarationplace", tcDeclarationplace);
                             loCommand.Parameters.Add("tcfhckycresponserefno", tcfhckycresponserefno);
                             loCommand.Parameters.Add("tcClientCode", tcClientCode.PadRight(10, ' '));
-                            int lcResult7 = loCommand.ExecuteNonQuery();
+                            loCommand.ExecuteNonQuery();
                         }
                     }
                 }
