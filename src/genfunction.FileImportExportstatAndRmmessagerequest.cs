@@ -86,7 +86,7 @@ namespace genericfunctions
                 int lnError = 0;
                 if (Regex.IsMatch(ex.StackTrace, "line"))
                 {
-                    if (Conversion.Val(Regex.Match(ex.StackTrace, "line").Index) > 0)
+                    if (Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
                         int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnError);
                     }
@@ -278,7 +278,7 @@ namespace genericfunctions
                 int lnError = 0;
                 if (Regex.IsMatch(ex.StackTrace, "line"))
                 {
-                    if (Conversion.Val(Regex.Match(ex.StackTrace, "line").Index) > 0)
+                    if (Regex.Match(ex.StackTrace, "line").Index > 0)
                     {
                         int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnError);
                     }
