@@ -184,9 +184,9 @@ namespace genericfunctions
                 lcSqlStatement += StringTable.GetString(23047);
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
-                int mnCount = loLdcommon.moDataadapter.Fill(loClient);
+                loLdcommon.moDataadapter.Fill(loClient);
 
-                bool mlClientBlank = loClient.Rows.Count == 0;
+                bool llTempstoreEmpty = loClient.Rows.Count == 0;
 
                 lcSqlStatement = string.Empty;
                 lcSqlStatement += StringTable.GetString(23154);
@@ -210,13 +210,13 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(23885) + StringTable.GetString(23962) + StringTable.GetString(24110);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(16955)) + StringTable.GetString(15175);
-                    lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
+                    lcSqlStatement += StringTable.GetString(25245) + (llTempstoreEmpty ? 0 : 1).ToString();
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(24217) + StringTable.GetString(25282);
                     lcSqlStatement += StringTable.GetString(24333) + StringTable.GetString(24465) + StringTable.GetString(25341);
                     lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(24718) + StringTable.GetString(24821) + StringTable.GetString(24902);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(17968)) + StringTable.GetString(15175);
-                    lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
+                    lcSqlStatement += StringTable.GetString(25245) + (llTempstoreEmpty ? 0 : 1).ToString();
                     lcSqlStatement += StringTable.GetString(24971) + StringTable.GetString(25006) + StringTable.GetString(25458);
                     lcSqlStatement += StringTable.GetString(25517) + StringTable.GetString(25602) + StringTable.GetString(25721);
                     lcSqlStatement += StringTable.GetString(25826) + loLdcommon.gcFirmnumber + "'";
@@ -329,13 +329,13 @@ namespace genericfunctions
                     lcSqlStatement += StringTable.GetString(23812) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(23885) + StringTable.GetString(40476) + StringTable.GetString(23962);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(16955)) + StringTable.GetString(15175);
-                    lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
+                    lcSqlStatement += StringTable.GetString(25245) + (llTempstoreEmpty ? 0 : 1).ToString();
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(17251) + StringTable.GetString(40575);
                     lcSqlStatement += StringTable.GetString(40608) + StringTable.GetString(24465) + StringTable.GetString(25341);
                     lcSqlStatement += StringTable.GetString(24641) + loLdcommon.gcFirmnumber + "'";
                     lcSqlStatement += StringTable.GetString(24718) + StringTable.GetString(24821) + StringTable.GetString(24902);
                     lcSqlStatement += StringTable.GetString(15175) + lcValidbranches.Replace(StringTable.GetString(16928), StringTable.GetString(17968)) + StringTable.GetString(15175);
-                    lcSqlStatement += StringTable.GetString(25245) + (mlClientBlank ? 0 : 1).ToString();
+                    lcSqlStatement += StringTable.GetString(25245) + (llTempstoreEmpty ? 0 : 1).ToString();
                     lcSqlStatement += StringTable.GetString(24971) + StringTable.GetString(25006) + StringTable.GetString(41296);
                     lcSqlStatement += StringTable.GetString(41357) + StringTable.GetString(41517) + StringTable.GetString(41659);
                     lcSqlStatement += StringTable.GetString(17214) + StringTable.GetString(41772) + StringTable.GetString(41222);

@@ -159,8 +159,8 @@ namespace genericfunctions
 				lcQuery += StringTable.GetString(23047);
 				
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
-				int lnOut1 = loLdcommon.moDataadapter.Fill(loDatatable);
-				bool lbNSZRecord = loDatatable.Rows.Count == 0;
+				loLdcommon.moDataadapter.Fill(loDatatable);
+				bool llTempstoreEmpty = loDatatable.Rows.Count == 0;
 
 				string lcNSArelatedparty = StringTable.GetString(43732);
 
@@ -207,7 +207,7 @@ namespace genericfunctions
 					lcQuery += StringTable.GetString(44781);
 					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(45474);
-					lcQuery = lcQuery + StringTable.GetString(45656) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(45699);
+					lcQuery = lcQuery + StringTable.GetString(45656) + (llTempstoreEmpty == false ? 1 : 0).ToString() + StringTable.GetString(45699);
 					lcQuery += StringTable.GetString(45127);
 					lcQuery = lcQuery + StringTable.GetString(45220) + lcSubbranchcode + StringTable.GetString(15175);
 					lcQuery += StringTable.GetString(45710);
@@ -244,7 +244,7 @@ namespace genericfunctions
 					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(46486);
-					lcQuery = lcQuery + StringTable.GetString(46975) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(15175);
+					lcQuery = lcQuery + StringTable.GetString(46975) + (llTempstoreEmpty == false ? 1 : 0).ToString() + StringTable.GetString(15175);
 					lcQuery = lcQuery + StringTable.GetString(46682) + lcSubbranchcode.Replace(":Hierarchychainfilter", "''") + StringTable.GetString(15175);
 					foreach (int lnPart in new int[] { 47026, 47039, 47134, 47235 })
 					{
@@ -343,7 +343,7 @@ namespace genericfunctions
 					lcQuery = lcQuery + StringTable.GetString(44862) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(45474);
 					lcQuery += StringTable.GetString(45127);
-					lcQuery = lcQuery + StringTable.GetString(45656) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(45699);
+					lcQuery = lcQuery + StringTable.GetString(45656) + (llTempstoreEmpty == false ? 1 : 0).ToString() + StringTable.GetString(45699);
 					lcQuery = lcQuery + StringTable.GetString(45220) + lcSubbranchcode + StringTable.GetString(15175);
 					lcQuery += StringTable.GetString(54860);
 					lcQuery += StringTable.GetString(54881);
@@ -361,7 +361,7 @@ namespace genericfunctions
 					lcQuery = lcQuery + StringTable.GetString(46308) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery = lcQuery + StringTable.GetString(46397) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(44675);
 					lcQuery += StringTable.GetString(46486);
-					lcQuery = lcQuery + StringTable.GetString(46975) + (lbNSZRecord == false ? 1 : 0).ToString() + StringTable.GetString(15175);
+					lcQuery = lcQuery + StringTable.GetString(46975) + (llTempstoreEmpty == false ? 1 : 0).ToString() + StringTable.GetString(15175);
 					lcQuery = lcQuery + StringTable.GetString(46682) + lcSubbranchcode.Replace(":Hierarchychainfilter", "''") + StringTable.GetString(54922);
 					foreach (int lnPart in new int[] { 54927, 47134, 55020 })
 					{
@@ -404,16 +404,16 @@ namespace genericfunctions
 			catch (System.Exception loExp)
 			{
 
-				string locrStackTrace = string.Empty;
+				string lcStacktrace = string.Empty;
 				if (Regex.IsMatch(loExp.StackTrace, "Form1.vb") == true)
 				{
 
 					if (Regex.Match(loExp.StackTrace, "Form1.vb").Index > 0)
 					{
-						locrStackTrace = loExp.StackTrace.Substring(Regex.Match(loExp.StackTrace, "Form1.vb").Index + 6);
+						lcStacktrace = loExp.StackTrace.Substring(Regex.Match(loExp.StackTrace, "Form1.vb").Index + 6);
 					}
 				}
-				loLdcommon.gcErrormessage = "Error - " + loExp.Message + System.Environment.NewLine + "Error at - " + System.Reflection.MethodBase.GetCurrentMethod().Name + " :" + locrStackTrace;
+				loLdcommon.gcErrormessage = "Error - " + loExp.Message + System.Environment.NewLine + "Error at - " + System.Reflection.MethodBase.GetCurrentMethod().Name + " :" + lcStacktrace;
 
 				loLdcommon.WriteToErrorLog("COMIP-Subbroker", loExp.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", lcQuery);
 				if (loLdcommon.gcConn.State == ConnectionState.Open)
