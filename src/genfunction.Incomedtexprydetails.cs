@@ -52,7 +52,7 @@ using Microsoft.VisualBasic;
 
                 string lcBranchfilter = string.Empty;
 
-                DataTable lodt_filter = new DataTable();
+                DataTable loExpirydetails = new DataTable();
 
                 lcBranchfilter = string.Empty;
 
@@ -175,12 +175,12 @@ using Microsoft.VisualBasic;
                 }
 
 
-                string lcbranchfilter = string.Empty;
+                string lcBranchcodefilter = string.Empty;
                 var laFilterparameters = new System.Collections.Generic.List<OracleParameter>();
 
                 if (tnEntirebranch == 0)
                 {
-                    lcbranchfilter = "  AND BRANCHCODE IN (" + BuildInList(tcBranchfilter.Replace("[QUOTE]", ""), "brfilter", laFilterparameters) + ") ";
+                    lcBranchcodefilter = "  AND BRANCHCODE IN (" + BuildInList(tcBranchfilter.Replace("[QUOTE]", ""), "brfilter", laFilterparameters) + ") ";
                 }
 
                 string lcregionfilter = string.Empty;
@@ -210,10 +210,10 @@ using Microsoft.VisualBasic;
                 lcsql += "Select m.*  from gftempstorement m where 1=2";
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcsql, loLdcommon.gcConn);
 
-                DataTable lodtincomefinal = new DataTable();
-                int lncnt = loLdcommon.moDataadapter.Fill(lodtincomefinal);
+                DataTable loTempstore = new DataTable();
+                loLdcommon.moDataadapter.Fill(loTempstore);
 
-                bool lb_Flg = lodtincomefinal.Rows.Count == 0;
+                bool llTempstoreEmpty = loTempstore.Rows.Count == 0;
 
                 lcsql = "";
                 if (tnIncludepreviousyear == 0)
@@ -258,7 +258,7 @@ using Microsoft.VisualBasic;
                     lcsql = lcsql + " WHERE FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
                     lcsql = lcsql + " AND DECLARATIONDATE <= TO_DATE('" + tdTransactiondate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture) + "','DD/MON/YYYY')";
                     lcsql = lcsql + " AND CLIENTCODE IS NOT NULL" + lcfamilyfilter + lcfamilysuffix;
-                    lcsql = lcsql + " AND 0 = " + (lb_Flg ? 0 : 1).ToString();
+                    lcsql = lcsql + " AND 0 = " + (llTempstoreEmpty ? 0 : 1).ToString();
                     lcsql += " GROUP BY ";
                     lcsql += "CLIENTCODE) X";
                     lcsql += "";
@@ -284,7 +284,7 @@ using Microsoft.VisualBasic;
                     lcsql = lcsql + " WHERE FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'";
                     lcsql = lcsql + " AND DECLARATIONDATE <= TO_DATE('" + tdTransactiondate.ToString("dd/MMM/yyyy", CultureInfo.InvariantCulture) + "','DD/MON/YYYY')";
                     lcsql = lcsql + " AND CLIENTCODE IS NOT NULL" + lcdealerfilter + lcdealersuffix;
-                    lcsql = lcsql + " AND 0 = " + (lb_Flg ? 0 : 1).ToString();
+                    lcsql = lcsql + " AND 0 = " + (llTempstoreEmpty ? 0 : 1).ToString();
                     lcsql += " GROUP BY ";
                     lcsql += "CLIENTCODE) X";
                     lcsql += "";
@@ -460,7 +460,7 @@ using Microsoft.VisualBasic;
                 lcsql += " FROM EXPIRY E";
                 lcsql += " LEFT JOIN FAMCNT FC ON FC.FAMILYCODE = E.FAMILYCODE";
                 lcsql += " LEFT JOIN DEALCNT DC ON DC.DEALERCODE = E.DEALERCODE";
-                lcsql = lcsql + " WHERE E.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'" + lcbranchfilter + lcregionfilter + lczonefilter;
+                lcsql = lcsql + " WHERE E.FIRMNUMBER = '" + loLdcommon.gcFirmnumber + "'" + lcBranchcodefilter + lcregionfilter + lczonefilter;
                 lcsql += " ORDER BY E.BRANCHNAME, E.EXPIRYDATE, E.CLIENTCODE";
                 lcsql += "";
                 lcsql += "";
@@ -519,9 +519,9 @@ using Microsoft.VisualBasic;
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
 
-                int lnCnt2 = loLdcommon.moDataadapter.Fill(lodt_filter);
+                loLdcommon.moDataadapter.Fill(loExpirydetails);
 
-                loLdcommon.gcErrormessage = "Total Rows Found" + lodt_filter.Rows.Count;
+                loLdcommon.gcErrormessage = "Total Rows Found" + loExpirydetails.Rows.Count;
 
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
                 {
@@ -529,24 +529,24 @@ using Microsoft.VisualBasic;
                 }
 
                 lcsql = null;
-                lodtincomefinal?.Rows?.Clear();
-                lodtincomefinal?.Dispose();
+                loTempstore?.Rows?.Clear();
+                loTempstore?.Dispose();
 
-                return lodt_filter;
+                return loExpirydetails;
             }
             catch (Exception loEx)
             {
-                string lcLingNum = string.Empty;
+                string lcLineno = string.Empty;
 
                 if (Regex.IsMatch(loEx.StackTrace, "line"))
                 {
                     if (Regex.Match(loEx.StackTrace, "line").Index > 0)
                     {
-                        lcLingNum = Regex.Match(loEx.StackTrace, @":line (\d+)").Groups[1].Value;
+                        lcLineno = Regex.Match(loEx.StackTrace, @":line (\d+)").Groups[1].Value;
                     }
                 }
 
-                loLdcommon.gcErrormessage = "Message: " + loEx.Message + System.Environment.NewLine + "CLASS getIncomedtexprydetails, FUNCTION: " + System.Reflection.MethodBase.GetCurrentMethod().Name + System.Environment.NewLine + lcLingNum;
+                loLdcommon.gcErrormessage = "Message: " + loEx.Message + System.Environment.NewLine + "CLASS getIncomedtexprydetails, FUNCTION: " + System.Reflection.MethodBase.GetCurrentMethod().Name + System.Environment.NewLine + lcLineno;
 
                 loLdcommon.WriteToErrorLog("/RENTEVIA_Server/DML_LIBRARIES/renteviaDML/genericserviceclass.cs", loEx.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", lcsql);
 
