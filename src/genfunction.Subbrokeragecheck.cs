@@ -46,11 +46,11 @@ namespace genericfunctions
                         return null;
                     }
                 }
-                string gcBranchidfilter = string.Empty;
-                string gcRelationshipfilter = string.Empty;
-                string gcDealerfilter = string.Empty;
-                string gcTeamleaderfilter = string.Empty;
-                string gcIntroducerfilter = string.Empty;
+                string lcBranchfilter = string.Empty;
+                string lcRelationshipfilter = string.Empty;
+                string lcDealerfilter = string.Empty;
+                string lcIntroducerfilter = string.Empty;
+                string lcHierarchyfilter = string.Empty;
 
                 if ((loLdcommon.gcBranchid.Substring(0, 1)) == "S")
                 {
@@ -59,102 +59,102 @@ namespace genericfunctions
                         if (loLdcommon.gnSubho == 1)
                         {
                             int i = 0;
-                            gcBranchidfilter = "AND (";
-                            gcRelationshipfilter = "AND (";
-                            gcDealerfilter = "AND (";
-                            gcTeamleaderfilter = "AND (";
+                            lcBranchfilter = "AND (";
+                            lcRelationshipfilter = "AND (";
+                            lcDealerfilter = "AND (";
+                            lcIntroducerfilter = "AND (";
                             for (i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                             {
-                                gcBranchidfilter = gcBranchidfilter + " A.BRANCH_NUM = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
-                                gcRelationshipfilter = gcRelationshipfilter + " A.RELATIONSHIP_ID = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
-                                gcDealerfilter = gcDealerfilter + " A.DEALER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
-                                gcTeamleaderfilter = gcTeamleaderfilter + " A.INTRODUCER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
+                                lcBranchfilter = lcBranchfilter + " A.BRANCH_NUM = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
+                                lcRelationshipfilter = lcRelationshipfilter + " A.RELATIONSHIP_ID = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
+                                lcDealerfilter = lcDealerfilter + " A.DEALER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
+                                lcIntroducerfilter = lcIntroducerfilter + " A.INTRODUCER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchho[i]) + "' OR";
 
                                 if ((i + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                 {
                                     if (loLdcommon.gaSubbranchho[i + 1].Trim() != string.Empty)
                                     {
-                                        gcBranchidfilter += "";
-                                        gcRelationshipfilter += "";
-                                        gcDealerfilter += "";
-                                        gcTeamleaderfilter += "";
+                                        lcBranchfilter += "";
+                                        lcRelationshipfilter += "";
+                                        lcDealerfilter += "";
+                                        lcIntroducerfilter += "";
                                     }
                                     else
                                     {
-                                        gcBranchidfilter += " 1 = 0)";
-                                        gcRelationshipfilter += " 1 = 0)";
-                                        gcDealerfilter += " 1 = 0)";
-                                        gcTeamleaderfilter += " 1 = 0)";
+                                        lcBranchfilter += " 1 = 0)";
+                                        lcRelationshipfilter += " 1 = 0)";
+                                        lcDealerfilter += " 1 = 0)";
+                                        lcIntroducerfilter += " 1 = 0)";
                                         break;
                                     }
                                 }
                                 else
                                 {
-                                    gcBranchidfilter += " 1 = 0)";
-                                    gcRelationshipfilter += " 1 = 0)";
-                                    gcDealerfilter += " 1 = 0)";
-                                    gcTeamleaderfilter += " 1 = 0)";
+                                    lcBranchfilter += " 1 = 0)";
+                                    lcRelationshipfilter += " 1 = 0)";
+                                    lcDealerfilter += " 1 = 0)";
+                                    lcIntroducerfilter += " 1 = 0)";
                                 }
                             }
                             if ((loLdcommon.gnFamilyfilter == 1) || (loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1) || (loLdcommon.gnTeamleaderfilter == 1) || (loLdcommon.gnIntroducerfilter == 1) || (loLdcommon.gnRelationshipfilter == 1) || (loLdcommon.gnCurDealerfilter == 1))
                             {
                                 i = 0;
-                                gcIntroducerfilter = gcIntroducerfilter + "AND (";
+                                lcHierarchyfilter = lcHierarchyfilter + "AND (";
                                 for (i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                 {
                                     if (loLdcommon.gnFamilyfilter == 1)
                                     {
-                                        gcIntroducerfilter = gcIntroducerfilter + "  A.FAMILY_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
+                                        lcHierarchyfilter = lcHierarchyfilter + "  A.FAMILY_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
                                     }
                                     else if (loLdcommon.gnSubFamilyfilter == 1)
                                     {
-                                        gcIntroducerfilter = gcIntroducerfilter + "  A.SUBFAMILY_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
+                                        lcHierarchyfilter = lcHierarchyfilter + "  A.SUBFAMILY_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
                                     }
                                     else if (loLdcommon.gnDealerfilter == 1)
                                     {
-                                        gcIntroducerfilter = gcIntroducerfilter + "  A.PREV_DEALER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
+                                        lcHierarchyfilter = lcHierarchyfilter + "  A.PREV_DEALER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
                                     }
                                     else if (loLdcommon.gnCurDealerfilter == 1)
                                     {
-                                        gcIntroducerfilter = gcIntroducerfilter + "  A.CUR_DEALER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
+                                        lcHierarchyfilter = lcHierarchyfilter + "  A.CUR_DEALER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
                                     }
                                     else if (loLdcommon.gnTeamleaderfilter == 1)
                                     {
-                                        gcIntroducerfilter = gcIntroducerfilter + "  A.TEAM_LEADER = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
+                                        lcHierarchyfilter = lcHierarchyfilter + "  A.TEAM_LEADER = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
                                     }
                                     else if (loLdcommon.gnIntroducerfilter == 1)
                                     {
-                                        gcIntroducerfilter = gcIntroducerfilter + "  A.INTRODUCER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
+                                        lcHierarchyfilter = lcHierarchyfilter + "  A.INTRODUCER_CODE = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
                                     }
                                     else
                                     {
-                                        gcIntroducerfilter = gcIntroducerfilter + "  A.SUBBROKERAGE_ID = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
+                                        lcHierarchyfilter = lcHierarchyfilter + "  A.SUBBROKERAGE_ID = '" + lfSqlvalue(loLdcommon.gaSubbranchcode[i]) + "' OR";
                                     }
                                     if ((i + 1) <= loLdcommon.gaSubbranchcode.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchcode[i + 1].Trim() != string.Empty)
                                         {
-                                            gcIntroducerfilter += "";
+                                            lcHierarchyfilter += "";
                                         }
                                         else
                                         {
-                                            gcIntroducerfilter += " 1 = 0)";
+                                            lcHierarchyfilter += " 1 = 0)";
                                             break;
                                         }
                                     }
                                     else
                                     {
-                                        gcIntroducerfilter += " 1 = 0)";
+                                        lcHierarchyfilter += " 1 = 0)";
                                     }
                                 }
                             }
                         }
                         else
                         {
-                            gcBranchidfilter = "AND A.BRANCH_NUM = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
-                            gcRelationshipfilter = "AND A.RELATIONSHIP_ID = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
-                            gcDealerfilter = "AND A.DEALER_CODE = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
-                            gcTeamleaderfilter = "AND A.INTRODUCER_CODE = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
+                            lcBranchfilter = "AND A.BRANCH_NUM = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
+                            lcRelationshipfilter = "AND A.RELATIONSHIP_ID = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
+                            lcDealerfilter = "AND A.DEALER_CODE = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
+                            lcIntroducerfilter = "AND A.INTRODUCER_CODE = '" + lfSqlvalue(loLdcommon.gcBranchcode) + "'";
                         }
                     }
                 }
@@ -165,15 +165,15 @@ namespace genericfunctions
                 {
                     case 1:
                         lfAppend(404093, 404136, 125306, 404221, 404306, 404405, 100226);
-                        lcRptsqlcmd += StringTable.GetString(309102) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + gcBranchidfilter;
+                        lcRptsqlcmd += StringTable.GetString(309102) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcBranchfilter;
                         lfAppend(404627, 404668, 404733, 404794, 404855, 404922, 404985, 405082, 405183, 405280, 405391, 323332);
-                        lcRptsqlcmd += StringTable.GetString(17889) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + gcRelationshipfilter;
+                        lcRptsqlcmd += StringTable.GetString(17889) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcRelationshipfilter;
                         lfAppend(404627, 405637, 405706, 405771, 405836, 405907, 405946, 406051, 406160, 406265, 406384, 406503);
-                        lcRptsqlcmd += StringTable.GetString(406584) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + gcTeamleaderfilter;
+                        lcRptsqlcmd += StringTable.GetString(406584) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcIntroducerfilter;
                         lfAppend(404627, 406673, 406752, 406827, 406902, 406983, 407030, 407125, 407228, 407323, 407430, 407570);
                         lcRptsqlcmd += StringTable.GetString(407742) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                         lfAppend(407825, 407944, 408055, 408168, 408271, 408401, 408520, 408635, 408746, 408869, 408986, 409065, 409156, 409275);
-                        lcRptsqlcmd += StringTable.GetString(409386) + gcDealerfilter;
+                        lcRptsqlcmd += StringTable.GetString(409386) + lcDealerfilter;
                         lfAppend(409489, 409542, 409623, 409704, 409781, 409860, 63542, 410098, 410376, 410634,
                                  410942, 411104, 411211, 411332, 411375, 411444, 411555, 411682, 411801, 411941,
                                  412012, 412186, 412384, 412570, 412786, 412863, 413085, 413339, 413577, 413855);
@@ -182,18 +182,18 @@ namespace genericfunctions
                         break;
                     case 2:
                         lfAppend(404093, 404136, 125306, 404221, 404306, 415576, 404405, 100226);
-                        lcRptsqlcmd += StringTable.GetString(309102) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + gcBranchidfilter;
+                        lcRptsqlcmd += StringTable.GetString(309102) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcBranchfilter;
                         lfAppend(404627, 404668, 404733, 404794, 415665, 404855, 404922, 404985, 405082, 405183, 405280, 415730, 415831, 323332);
-                        lcRptsqlcmd += StringTable.GetString(17889) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + gcRelationshipfilter;
+                        lcRptsqlcmd += StringTable.GetString(17889) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcRelationshipfilter;
                         lfAppend(404627, 405637, 405706, 405771, 416075, 405836, 405907, 405946, 406051, 406160, 406265, 416144, 406384, 406503);
-                        lcRptsqlcmd += StringTable.GetString(406584) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + gcTeamleaderfilter;
+                        lcRptsqlcmd += StringTable.GetString(406584) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcIntroducerfilter;
                         lfAppend(404627, 406673, 406752, 406827, 416253, 416332, 416411, 416601, 416690, 416912,
                                  417118, 417364, 417570, 417655, 371422, 371519, 371620, 371729, 371842, 371957,
                                  372087, 410942, 417760, 411332, 417865, 417936, 418055, 418191, 418318, 418466,
                                  418591, 418664, 418846, 419052, 419246, 419470, 413855);
                         lcRptsqlcmd += StringTable.GetString(419662) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                         lfAppend(419735, 419959, 420201);
-                        lcRptsqlcmd += StringTable.GetString(420254) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + gcIntroducerfilter;
+                        lcRptsqlcmd += StringTable.GetString(420254) + lfSqlvalue(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcHierarchyfilter;
                         lfAppend(420325, 414533, 420549, 250325, 420759, 420808, 421014, 76034, 421178);
                         break;
                     case 3:
@@ -243,7 +243,7 @@ namespace genericfunctions
                         break;
                 }
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcRptsqlcmd, loLdcommon.gcConn);
-                _ = loLdcommon.moDataadapter.Fill(loTable);
+                loLdcommon.moDataadapter.Fill(loTable);
                 loLdcommon.gcErrormessage = "Datatable Rows Cnt : " + loTable.Rows.Count;
 
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
@@ -256,16 +256,16 @@ namespace genericfunctions
             }
             catch (Exception ex)
             {
-                string strline = string.Empty;
+                string lcLineno = string.Empty;
                 if (Regex.IsMatch(ex.StackTrace, @"line"))
                 {
                     if (Regex.Match(ex.StackTrace, @"line").Index > 0)
                     {
-                        strline = Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value;
+                        lcLineno = Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value;
                     }
                 }
 
-                loLdcommon.gcErrormessage = @"Error : " + ex.Message + Environment.NewLine + @" Module Name : " + MethodBase.GetCurrentMethod().Name + " Line No. : " + strline;
+                loLdcommon.gcErrormessage = @"Error : " + ex.Message + Environment.NewLine + @" Module Name : " + MethodBase.GetCurrentMethod().Name + " Line No. : " + lcLineno;
                 loLdcommon.WriteToErrorLog("FILE", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", lcRptsqlcmd);
 
                 if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
