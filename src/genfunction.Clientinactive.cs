@@ -176,17 +176,17 @@ namespace genericfunctions
                     lcClientdate = lcClientdate + " ,'dd-Mon-yyyy hh24:mi:ss') ";
                     lcClientdate = lcClientdate + " and to_date('" + tdEnddate.ToString("dd-MMM-yyyy", CultureInfo.InvariantCulture) + " 23:59:59','dd-Mon-yyyy hh24:mi:ss') ";
                 }
-                DataTable loClient;
-                loClient = new DataTable();
+                DataTable loTempstore;
+                loTempstore = new DataTable();
 
                 lcSqlStatement = StringTable.GetString(22975);
                 lcSqlStatement += StringTable.GetString(23032);
                 lcSqlStatement += StringTable.GetString(23047);
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(loClient);
+                loLdcommon.moDataadapter.Fill(loTempstore);
 
-                bool llTempstoreEmpty = loClient.Rows.Count == 0;
+                bool llTempstoreEmpty = loTempstore.Rows.Count == 0;
 
                 lcSqlStatement = string.Empty;
                 lcSqlStatement += StringTable.GetString(23154);
@@ -389,14 +389,14 @@ namespace genericfunctions
                 lcSqlStatement += StringTable.GetString(43228);
                 lcSqlStatement += StringTable.GetString(43247);
 
-                DataTable loClientPendingKyc;
-                loClientPendingKyc = new DataTable();
+                DataTable loInactiveclients;
+                loInactiveclients = new DataTable();
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlStatement, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.SelectCommand.BindByName = true;
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
-                loLdcommon.moDataadapter.Fill(loClientPendingKyc);
+                loLdcommon.moDataadapter.Fill(loInactiveclients);
 
-                if (loClientPendingKyc.Rows.Count == 0)
+                if (loInactiveclients.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "No Inactive Clients";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -404,26 +404,26 @@ namespace genericfunctions
                         loLdcommon.gcConn.Close();
                     }
 
-                    loClientPendingKyc?.Dispose();
-                    loClientPendingKyc = null;
+                    loInactiveclients?.Dispose();
+                    loInactiveclients = null;
 
-                    loClient?.Dispose();
-                    loClient = null;
+                    loTempstore?.Dispose();
+                    loTempstore = null;
 
                     lcSqlStatement = null;
 
                     return null;
                 }
-                loLdcommon.gcErrormessage = "Rows retrieved: " + loClientPendingKyc.Rows.Count;
+                loLdcommon.gcErrormessage = "Rows retrieved: " + loInactiveclients.Rows.Count;
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
                 }
                 lcSqlStatement = null;
-                loClient?.Dispose();
-                loClient = null;
+                loTempstore?.Dispose();
+                loTempstore = null;
 
-                return loClientPendingKyc;
+                return loInactiveclients;
             }
             catch (Exception ex)
             {
