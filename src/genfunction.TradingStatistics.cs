@@ -153,14 +153,14 @@ namespace genericfunctions
 				}
 
 				
-				DataTable loDatatable = new DataTable();
+				DataTable loTempstore = new DataTable();
 				lcQuery = StringTable.GetString(22975);
 				lcQuery += StringTable.GetString(23032);
 				lcQuery += StringTable.GetString(23047);
 				
 				loLdcommon.moDataadapter = new OracleDataAdapter(lcQuery, loLdcommon.gcConn);
-				loLdcommon.moDataadapter.Fill(loDatatable);
-				bool llTempstoreEmpty = loDatatable.Rows.Count == 0;
+				loLdcommon.moDataadapter.Fill(loTempstore);
+				bool llTempstoreEmpty = loTempstore.Rows.Count == 0;
 
 				string lcNSArelatedparty = StringTable.GetString(43732);
 
@@ -396,8 +396,8 @@ namespace genericfunctions
 				}
 
 				lcQuery = null;
-				loDatatable?.Dispose();
-				loDatatable = null;
+				loTempstore?.Dispose();
+				loTempstore = null;
 				return loData;
 			}
 
