@@ -167,7 +167,7 @@ namespace genericfunctions
                 lcQuestion = lcQuestion + StringTable.GetString(1328) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
 
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcQuestion, loLdcommon.gcConn);
-               var loaAdapter  = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
 
                 if (loDatatable.Rows.Count == 0)
                 {
@@ -404,12 +404,12 @@ namespace genericfunctions
                 loDtrst = new DataTable();
                 loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcQuestion, loLdcommon.gcConn);
 
-                int loDgetcreditlimitadapter = loLdcommon.moDataadapter.Fill(loDtrst);
+                loLdcommon.moDataadapter.Fill(loDtrst);
 
 
                 if (tnAngleselection == 1)
                 {
-                    DataTable loGst = new DataTable();
+                    DataTable loSmssetup = new DataTable();
 
                     lcQuestion = StringTable.GetString(21140);
                     lcQuestion += StringTable.GetString(21251);
@@ -420,72 +420,72 @@ namespace genericfunctions
                     lcQuestion = lcQuestion + StringTable.GetString(21735) + loLdcommon.gcFirmnumber + StringTable.GetString(386);
                     lcQuestion = lcQuestion + StringTable.GetString(21812) + loLdcommon.gcFinancialyear + StringTable.GetString(386);
                     loLdcommon.moDataadapter = new Oracle.ManagedDataAccess.Client.OracleDataAdapter(lcQuestion, loLdcommon.gcConn);
-                    loDgetcreditlimitadapter = loLdcommon.moDataadapter.Fill(loGst);
-                    if (loGst.Rows.Count == 0)
+                    loLdcommon.moDataadapter.Fill(loSmssetup);
+                    if (loSmssetup.Rows.Count == 0)
                     {
                         loLdcommon.gcErrormessage = StringTable.GetString(21881);
                         if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                        loGst?.Dispose(); loGst = null;
+                        loSmssetup?.Dispose(); loSmssetup = null;
                         loDtrst?.Dispose(); loDtrst = null;
                         loDatatable?.Dispose(); loDatatable = null;
        
                         loRes = default;
                         return loRes;
                     }
-                    string lcBillforweeklysummaryvalue = string.Empty;
-                    var addd = Convert.ToUInt32(loGst.Rows[0][StringTable.GetString(21962)]);
-                    switch (addd)
+                    string lcCountrycode = string.Empty;
+                    var lnProcessid = Convert.ToUInt32(loSmssetup.Rows[0][StringTable.GetString(21962)]);
+                    switch (lnProcessid)
                     {
                         case 5:
                             {
-                                lcBillforweeklysummaryvalue = StringTable.GetString(21987);
+                                lcCountrycode = StringTable.GetString(21987);
                                 break;
                             }
 
                         case 6: case 10: case 11:
                             {
-                                lcBillforweeklysummaryvalue = StringTable.GetString(21990);
+                                lcCountrycode = StringTable.GetString(21990);
                                 break;
                             }
 
                         case 2:
                             {
-                                lcBillforweeklysummaryvalue = StringTable.GetString(21990);
+                                lcCountrycode = StringTable.GetString(21990);
                                 break;
                             }
 
                         case 7:
                             {
-                                lcBillforweeklysummaryvalue = StringTable.GetString(21990);
+                                lcCountrycode = StringTable.GetString(21990);
                                 break;
                             }
 
                         default:
                             {
-                                lcBillforweeklysummaryvalue = StringTable.GetString(21997);
+                                lcCountrycode = StringTable.GetString(21997);
                                 break;
                             }
                     }
 
-                    for (int inV = 0, loopTo = loDtrst.Rows.Count - 1; inV <= loopTo; inV++)
+                    for (int lnRow = 0, lnLastrow = loDtrst.Rows.Count - 1; lnRow <= lnLastrow; lnRow++)
                     {
-                        if (!string.IsNullOrEmpty(Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22006)])))
+                        if (!string.IsNullOrEmpty(Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22006)])))
                         {
-                            if (loGst.Rows.Count == 0 || string.IsNullOrWhiteSpace(Convert.ToString(loGst.Rows[0][StringTable.GetString(22021)])))
+                            if (loSmssetup.Rows.Count == 0 || string.IsNullOrWhiteSpace(Convert.ToString(loSmssetup.Rows[0][StringTable.GetString(22021)])))
                             {
-                                loDtrst.Rows[inV][StringTable.GetString(22021)] = (StringTable.GetString(22044) + Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22055)]).Trim() + lcBillforweeklysummaryvalue + StringTable.GetString(22072) + Convert.ToString(loDatatable.Rows[0][StringTable.GetString(22210)]).Trim() + StringTable.GetString(22229) + Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22276)]).Trim() + StringTable.GetString(22293) + Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22348)]).Trim() + lcBillforweeklysummaryvalue).Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
+                                loDtrst.Rows[lnRow][StringTable.GetString(22021)] = (StringTable.GetString(22044) + Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22055)]).Trim() + lcCountrycode + StringTable.GetString(22072) + Convert.ToString(loDatatable.Rows[0][StringTable.GetString(22210)]).Trim() + StringTable.GetString(22229) + Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22276)]).Trim() + StringTable.GetString(22293) + Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22348)]).Trim() + lcCountrycode).Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
                             }
                             else
                             {
-                                var lcAccopenrequestpannostatus = Convert.ToString(loGst.Rows[0][StringTable.GetString(22021)]).Replace(StringTable.GetString(22403), Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22276)]).Trim());
-                                lcAccopenrequestpannostatus = lcAccopenrequestpannostatus.Replace(StringTable.GetString(22408), Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22348)]).Trim());
-                                lcAccopenrequestpannostatus = lcAccopenrequestpannostatus.Replace(StringTable.GetString(22413), Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22418)]).Trim() + Convert.ToString(loDtrst.Rows[inV][StringTable.GetString(22427)]).Trim());
-                                loDtrst.Rows[inV][StringTable.GetString(22021)] = lcAccopenrequestpannostatus.Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
+                                var lcSmstext = Convert.ToString(loSmssetup.Rows[0][StringTable.GetString(22021)]).Replace(StringTable.GetString(22403), Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22276)]).Trim());
+                                lcSmstext = lcSmstext.Replace(StringTable.GetString(22408), Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22348)]).Trim());
+                                lcSmstext = lcSmstext.Replace(StringTable.GetString(22413), Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22418)]).Trim() + Convert.ToString(loDtrst.Rows[lnRow][StringTable.GetString(22427)]).Trim());
+                                loDtrst.Rows[lnRow][StringTable.GetString(22021)] = lcSmstext.Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
                             }
                         }
                     }
 
-                    loGst?.Rows?.Clear(); loGst?.Dispose();
+                    loSmssetup?.Rows?.Clear(); loSmssetup?.Dispose();
                 }
 
                 loLdcommon.gcErrormessage = StringTable.GetString(22440) + loDtrst.Rows.Count;
