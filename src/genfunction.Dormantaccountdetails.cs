@@ -17,13 +17,13 @@ namespace genericfunctions
 
             DataTable aaAccountdetail;
             string lcSubbranchquery;
-            string lcLoantypename;
-            string lcTablename;
+            string lcCashtradefilter;
+            string lcFotradefilter;
             string lcSubbranchquery1;
             DataTable loReferencetable;
-            bool arereferences;
+            bool llTempstorementempty;
             DataTable loAccountdetail;
-            string lcErrormessage;
+            string lcBranchregionzonefilter;
             try
             {
                 if (loLdcommon.gcConn.State != ConnectionState.Open)
@@ -169,23 +169,23 @@ namespace genericfunctions
                         }
                     }
                 }
-                lcErrormessage = string.Empty;
+                lcBranchregionzonefilter = string.Empty;
                 List<OracleParameter> laFilterparameters = new List<OracleParameter>();
                 if (tnEntirebranch == 0)
                 {
-                    lcErrormessage = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "Branchfilter", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+                    lcBranchregionzonefilter = StringTable.GetString(22579).TrimEnd('\'') + BindFilterlist(tcBranchfilter, "Branchfilter", StringTable.GetString(22625).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
                 if (tnEntireregion == 0)
                 {
-                    lcErrormessage = lcErrormessage + StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "Regionfilter", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+                    lcBranchregionzonefilter = lcBranchregionzonefilter + StringTable.GetString(307081).TrimEnd('\'') + BindFilterlist(tcRegionfilter, "Regionfilter", StringTable.GetString(307126).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
                 if (tnEntirezone == 0)
                 {
-                    lcErrormessage = lcErrormessage + StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "Zonefilter", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
+                    lcBranchregionzonefilter = lcBranchregionzonefilter + StringTable.GetString(307169).TrimEnd('\'') + BindFilterlist(tcZonefilter, "Zonefilter", StringTable.GetString(307232).Trim('\''), laFilterparameters) + StringTable.GetString(56282).TrimStart('\'');
                 }
 
-                lcLoantypename = StringTable.GetString(307303);
-                lcTablename = StringTable.GetString(318699);
+                lcCashtradefilter = StringTable.GetString(307303);
+                lcFotradefilter = StringTable.GetString(318699);
                 string lcDateformat = StringTable.GetString(17069);
 
                 loAccountdetail = new DataTable();
@@ -194,7 +194,7 @@ namespace genericfunctions
                     StringTable.GetString(23047);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loAccountdetail);
-                arereferences = (loAccountdetail.Rows.Count == 0);
+                llTempstorementempty = (loAccountdetail.Rows.Count == 0);
 
                 lcSqlstr = string.Empty;
                 if (tnIncludepreviousyear == 0)
@@ -202,13 +202,13 @@ namespace genericfunctions
                     lcSqlstr = lcSqlstr + StringTable.GetString(318826) + StringTable.GetString(318865) + StringTable.GetString(318960) + StringTable.GetString(319057) +
                         StringTable.GetString(319114) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
-                        StringTable.GetString(319284) + lcSubbranchquery + lcLoantypename +
+                        StringTable.GetString(319284) + lcSubbranchquery + lcCashtradefilter +
                         StringTable.GetString(24971) + StringTable.GetString(319365) +
                         StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(319473) + tnTotaldays.ToString() + StringTable.GetString(127068) +
                         StringTable.GetString(319558) + StringTable.GetString(319603) + StringTable.GetString(319704) + StringTable.GetString(319807) +
                         StringTable.GetString(319876) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
-                        StringTable.GetString(320058) + lcSubbranchquery1 + lcTablename +
+                        StringTable.GetString(320058) + lcSubbranchquery1 + lcFotradefilter +
                         StringTable.GetString(112831) + StringTable.GetString(320145) +
                         StringTable.GetString(320212) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(320263) + tnTotaldays.ToString() + StringTable.GetString(127068);
                 }
@@ -217,39 +217,39 @@ namespace genericfunctions
                     lcSqlstr = lcSqlstr + StringTable.GetString(320352) + StringTable.GetString(318865) + StringTable.GetString(318960) + StringTable.GetString(319057) +
                         StringTable.GetString(319114) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
-                        StringTable.GetString(319284) + lcSubbranchquery + lcLoantypename +
+                        StringTable.GetString(319284) + lcSubbranchquery + lcCashtradefilter +
                         StringTable.GetString(24971) + StringTable.GetString(319365) + StringTable.GetString(172702) + StringTable.GetString(320407) + StringTable.GetString(318960) + StringTable.GetString(320502) +
                         StringTable.GetString(319114) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
-                        StringTable.GetString(319284) + lcSubbranchquery + lcLoantypename +
-                        StringTable.GetString(320607) + (arereferences == false ? 1 : 0).ToString() +
+                        StringTable.GetString(319284) + lcSubbranchquery + lcCashtradefilter +
+                        StringTable.GetString(320607) + (llTempstorementempty == false ? 1 : 0).ToString() +
                         StringTable.GetString(24971) + StringTable.GetString(320650) + StringTable.GetString(320713) + StringTable.GetString(320746) + StringTable.GetString(320867) + StringTable.GetString(320984) + StringTable.GetString(24971) + StringTable.GetString(321077) +
                         StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(321162) + tnTotaldays.ToString() + StringTable.GetString(127068) +
                         StringTable.GetString(321267) + StringTable.GetString(319603) + StringTable.GetString(319704) + StringTable.GetString(319807) +
                         StringTable.GetString(319876) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
-                        StringTable.GetString(320058) + lcSubbranchquery1 + lcTablename +
+                        StringTable.GetString(320058) + lcSubbranchquery1 + lcFotradefilter +
                         StringTable.GetString(112831) + StringTable.GetString(320145) + StringTable.GetString(115766) + StringTable.GetString(321328) + StringTable.GetString(319704) + StringTable.GetString(321429) +
                         StringTable.GetString(319876) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
-                        StringTable.GetString(320058) + lcSubbranchquery1 + lcTablename +
-                        StringTable.GetString(321546) + (arereferences == false ? 1 : 0).ToString() +
+                        StringTable.GetString(320058) + lcSubbranchquery1 + lcFotradefilter +
+                        StringTable.GetString(321546) + (llTempstorementempty == false ? 1 : 0).ToString() +
                         StringTable.GetString(112831) + StringTable.GetString(320145) + StringTable.GetString(41222) + StringTable.GetString(321591) + StringTable.GetString(321630) + StringTable.GetString(321757) + StringTable.GetString(321880) + StringTable.GetString(24971) + StringTable.GetString(321985) +
                         StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(322076) + tnTotaldays.ToString() + StringTable.GetString(127068);
                 }
 
-                DateTime ldFromdate = tdTransactiondate.AddDays((double)(tnTotaldays * -1));
+                DateTime ldFromdate = tdTransactiondate.AddDays(tnTotaldays * -1);
 
                 lcSqlstr = lcSqlstr + StringTable.GetString(322187) + StringTable.GetString(322242) + StringTable.GetString(322339) + StringTable.GetString(322475) +
                     StringTable.GetString(322534) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                     StringTable.GetString(322615) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                     StringTable.GetString(322708) + StringTable.GetString(322803) +
-                    StringTable.GetString(322890) + lcSubbranchquery + lcLoantypename +
+                    StringTable.GetString(322890) + lcSubbranchquery + lcCashtradefilter +
                     StringTable.GetString(24971) + StringTable.GetString(322979) + StringTable.GetString(323048) + StringTable.GetString(323099) + StringTable.GetString(323194) + StringTable.GetString(323332) +
                     StringTable.GetString(243965) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                     StringTable.GetString(323393) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                     StringTable.GetString(323478) +
-                    StringTable.GetString(323557) + lcSubbranchquery1 + lcTablename +
+                    StringTable.GetString(323557) + lcSubbranchquery1 + lcFotradefilter +
                     StringTable.GetString(24971) + StringTable.GetString(25006) + StringTable.GetString(323638) + StringTable.GetString(323697) + StringTable.GetString(323865) + StringTable.GetString(324019) +
                     StringTable.GetString(324130) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                     StringTable.GetString(112831) + StringTable.GetString(324239) + StringTable.GetString(324338) + StringTable.GetString(324385) + StringTable.GetString(324504) + StringTable.GetString(324652) + StringTable.GetString(324822) +
@@ -280,7 +280,7 @@ namespace genericfunctions
                     StringTable.GetString(335307) + StringTable.GetString(15602) +
                     StringTable.GetString(335575) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchQry +
                     StringTable.GetString(335658) + StringTable.GetString(335898) +
-                    StringTable.GetString(335985) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchQry + lcErrormessage;
+                    StringTable.GetString(335985) + loLdcommon.gcFirmnumber + StringTable.GetString(386) + lcBranchQry + lcBranchregionzonefilter;
 
                 lcSqlstr = lcSqlstr + StringTable.GetString(336072) + StringTable.GetString(336316) + StringTable.GetString(336405) + StringTable.GetString(336522) + StringTable.GetString(336631) +
                     StringTable.GetString(336756) + StringTable.GetString(336894) + StringTable.GetString(337017) + StringTable.GetString(337138) + StringTable.GetString(337294) +
@@ -320,25 +320,25 @@ namespace genericfunctions
                     }
                     return null;
                 }
-                lcErrormessage = string.Empty;
+                string lcCountrycode = string.Empty;
                 switch (Convert.ToUInt32(loReferencetable.Rows[0][StringTable.GetString(21962)]))
                 {
                     case 5:
-                        lcErrormessage = StringTable.GetString(21987);
+                        lcCountrycode = StringTable.GetString(21987);
                         break;
                     case 6:
                     case 10:
                     case 11:
-                        lcErrormessage = StringTable.GetString(21990);
+                        lcCountrycode = StringTable.GetString(21990);
                         break;
                     case 2:
-                        lcErrormessage = StringTable.GetString(21990);
+                        lcCountrycode = StringTable.GetString(21990);
                         break;
                     case 7:
-                        lcErrormessage = StringTable.GetString(21990);
+                        lcCountrycode = StringTable.GetString(21990);
                         break;
                     default:
-                        lcErrormessage = StringTable.GetString(21997);
+                        lcCountrycode = StringTable.GetString(21997);
                         break;
                 }
 
@@ -363,12 +363,12 @@ namespace genericfunctions
 
                         if (loReferencetable.Rows.Count == 0 || string.IsNullOrWhiteSpace(Convert.ToString(loReferencetable.Rows[0][StringTable.GetString(22021)])))
                         {
-                            aaAccountdetail.Rows[i][StringTable.GetString(22021)] = (StringTable.GetString(22044) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346637)]).Trim() + lcErrormessage + (ldDaysdiff != 0 ? StringTable.GetString(346660) + ldDaysdiff.ToString() + StringTable.GetString(346723) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346784)]) + StringTable.GetString(346815) : "") + (ldOrgDaysdiff != 0 ? StringTable.GetString(346660) + ldOrgDaysdiff.ToString() + StringTable.GetString(346820) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346895)]) + StringTable.GetString(346815) : "")).Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
+                            aaAccountdetail.Rows[i][StringTable.GetString(22021)] = (StringTable.GetString(22044) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346637)]).Trim() + lcCountrycode + (ldDaysdiff != 0 ? StringTable.GetString(346660) + ldDaysdiff.ToString() + StringTable.GetString(346723) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346784)]) + StringTable.GetString(346815) : "") + (ldOrgDaysdiff != 0 ? StringTable.GetString(346660) + ldOrgDaysdiff.ToString() + StringTable.GetString(346820) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346895)]) + StringTable.GetString(346815) : "")).Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
                         }
                         else
                         {
-                            string ls = (Convert.ToString(loReferencetable.Rows[0][StringTable.GetString(22021)])).Replace(StringTable.GetString(22403), Convert.ToString(ldDaysdiff)).Replace(StringTable.GetString(22408), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346784)])).Replace(StringTable.GetString(346932), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346637)])).Replace(StringTable.GetString(22413), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346937)]).Trim()).Replace(StringTable.GetString(346964), Convert.ToString(ldOrgDaysdiff)).Replace(StringTable.GetString(346969), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346895)]));
-                            aaAccountdetail.Rows[i][StringTable.GetString(22021)] = ls.Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
+                            string lcSmstext = (Convert.ToString(loReferencetable.Rows[0][StringTable.GetString(22021)])).Replace(StringTable.GetString(22403), Convert.ToString(ldDaysdiff)).Replace(StringTable.GetString(22408), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346784)])).Replace(StringTable.GetString(346932), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346637)])).Replace(StringTable.GetString(22413), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346937)]).Trim()).Replace(StringTable.GetString(346964), Convert.ToString(ldOrgDaysdiff)).Replace(StringTable.GetString(346969), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346895)]));
+                            aaAccountdetail.Rows[i][StringTable.GetString(22021)] = lcSmstext.Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
                         }
                     }
                 }
@@ -383,15 +383,15 @@ namespace genericfunctions
             catch (Exception loExc)
             {
 
-                string lcMethodname = string.Empty;
+                string lcErrorline = string.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(loExc.StackTrace, StringTable.GetString(22447)))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(loExc.StackTrace, StringTable.GetString(22447)).Index > 0)
                     {
-                        lcMethodname = loExc.StackTrace.Substring(System.Text.RegularExpressions.Regex.Match(loExc.StackTrace, StringTable.GetString(22447)).Index + 6);
+                        lcErrorline = loExc.StackTrace.Substring(System.Text.RegularExpressions.Regex.Match(loExc.StackTrace, StringTable.GetString(22447)).Index + 6);
                     }
                 }
-                loLdcommon.gcErrormessage = StringTable.GetString(22471) + loExc.Message + Environment.NewLine + StringTable.GetString(22518) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.GetString(43347) + lcMethodname;
+                loLdcommon.gcErrormessage = StringTable.GetString(22471) + loExc.Message + Environment.NewLine + StringTable.GetString(22518) + System.Reflection.MethodBase.GetCurrentMethod().Name + StringTable.GetString(43347) + lcErrorline;
 
                 loLdcommon.WriteToErrorLog(StringTable.GetString(346974), loExc.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, StringTable.GetString(15175), lcSqlstr);
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
