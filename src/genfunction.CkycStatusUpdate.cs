@@ -38,7 +38,6 @@ namespace genericfunctions
             int tnSingleFileFormat, out DataTable tblerror)
         {
             var lcPath = string.Empty;
-            var lcResponseFileName = string.Empty;
             tblerror = new DataTable();
 
             // Define transaction object
@@ -115,7 +114,7 @@ namespace genericfunctions
                 var loInlifeCommand = new OracleCommand(lcPath, loLdcommon.gcConn);
                 loInlifeCommand.Parameters.Add("firmnumber", OracleDbType.Char).Value = (object)loLdcommon.gcFirmnumber ?? DBNull.Value;
                 loLdcommon.moDataadapter = new OracleDataAdapter(loInlifeCommand);
-                var rowincdata = loLdcommon.moDataadapter.Fill(tblinlife);
+                loLdcommon.moDataadapter.Fill(tblinlife);
 
                 lcPath = string.Empty;
 
@@ -144,7 +143,7 @@ namespace genericfunctions
 
                     if (tnSingleFileFormat == 1)
                     {
-                        var lcKycReferenceHeaderLines = loStreamreader.ReadLine();
+                        loStreamreader.ReadLine();
                     }
 
                     while (!loStreamreader.Peek().Equals(-1))
@@ -274,7 +273,7 @@ namespace genericfunctions
                     StreamReader loStreamreader1;
                     loStreamreader1 = null;
                     loStreamreader1 = File.OpenText(tcPeriodicResponseFile);
-                    var lcpolicyresponseheader = loStreamreader1.ReadLine();
+                    loStreamreader1.ReadLine();
 
 
                     while (!loStreamreader1.Peek().Equals(-1))
@@ -293,7 +292,7 @@ namespace genericfunctions
                                 return null;
                             }
 
-                            if (!string.IsNullOrWhiteSpace(Convert.ToString(lcpolicyresponselinearray[8])))
+                            if (!string.IsNullOrWhiteSpace(lcpolicyresponselinearray[8]))
                             {
                                 if (Enumerable.All(lcpolicyresponselinearray[8], char.IsNumber))
                                 {
@@ -304,7 +303,7 @@ namespace genericfunctions
                                 else
                                 {
                                     lclinlist.Add("Blank Line");
-                                    lcregectlist.Add(lcpolicyresponselinearray[7] + "Blank Line" + Convert.ToString(lcpolicyresponselinearray[8]) +
+                                    lcregectlist.Add(lcpolicyresponselinearray[7] + "Blank Line" + lcpolicyresponselinearray[8] +
                                                      " Status cannot be alphabets");
                                 }
                             }
@@ -360,7 +359,7 @@ namespace genericfunctions
                 }
 
                 lcPath = string.Empty;
-                var lcInitSQLUpdate = new OracleParameter("POLICYNO", OracleDbType.Char);
+                var loParamPolicyno = new OracleParameter("POLICYNO", OracleDbType.Char);
                 var loParam3update1 = new OracleParameter("b2", OracleDbType.Char);
                 var loParam3update = new OracleParameter("nstatus", OracleDbType.NChar);
                 var loParamReject1 = new OracleParameter("b1", OracleDbType.Char);
@@ -382,15 +381,15 @@ namespace genericfunctions
 
                     loCommand.CommandText = lcPath;
 
-                    loCommand.ArrayBindCount = Convert.ToInt32(lcstatuslist.Count);
+                    loCommand.ArrayBindCount = lcstatuslist.Count;
                     loCommand.BindByName = true;
                     loCommand.Parameters.Clear();
-                    loCommand.Parameters.Add(lcInitSQLUpdate).Value = lcpolicytypemasterlist.ToArray();
+                    loCommand.Parameters.Add(loParamPolicyno).Value = lcpolicytypemasterlist.ToArray();
                     loCommand.Parameters.Add("CKYCREFNO", OracleDbType.Char).Value = lckycrefnolist.ToArray();
                     loCommand.Parameters.Add(loParam3update).Value = lcstatuslist.ToArray();
                     loCommand.Parameters.Add("firmnumber", OracleDbType.Char).Value =
                         Enumerable.Repeat((object)loLdcommon.gcFirmnumber ?? DBNull.Value, lcstatuslist.Count).ToArray();
-                    var lnrows1 = loCommand.ExecuteNonQuery();
+                    loCommand.ExecuteNonQuery();
                 }
 
                 if (lclinlist.Count > 0)
@@ -406,12 +405,12 @@ namespace genericfunctions
                     loCommand.Parameters.Clear();
                     loCommand.Parameters.Add(loParamReject1).Value = lclinlist.ToArray();
                     loCommand.Parameters.Add(loParam3update1).Value = lcregectlist.ToArray();
-                    var lnrows2 = loCommand.ExecuteNonQuery();
+                    loCommand.ExecuteNonQuery();
 
 
                     lcPath = "SELECT * FROM MSC.CSBT_REJECT_POLICYMASTER ORDER BY DCREATEDDATE DESC,CPOLICYNO ASC";
                     loLdcommon.moDataadapter = new OracleDataAdapter(lcPath, loLdcommon.gcConn);
-                    var rowinserterror = loLdcommon.moDataadapter.Fill(tblerror);
+                    loLdcommon.moDataadapter.Fill(tblerror);
                 }
 
                 // Commit the transaction
@@ -435,8 +434,8 @@ namespace genericfunctions
 
                 lcPath = null;
 
-                lcInitSQLUpdate?.Dispose();
-                lcInitSQLUpdate = null;
+                loParamPolicyno?.Dispose();
+                loParamPolicyno = null;
                 loParam3update1?.Dispose();
                 loParam3update1 = null;
                 loParam3update?.Dispose();
