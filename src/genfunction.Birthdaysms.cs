@@ -18,7 +18,7 @@ namespace genericfunctions
             DataTable loExportdatatable, loDatatable;
             string lcFirmfilterquery;
             var laFilterparameters = new System.Collections.Generic.List<OracleParameter>();
-            DataTable loFirmdetail;
+            DataTable loSmssetup;
             string lcCountrycode;
 
             try
@@ -127,7 +127,7 @@ namespace genericfunctions
                 lcSqlcmd = lcSqlcmd + StringTable.GetString(1328) + loLdcommon.gcFirmnumber + "'";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
-                int lnRetval = loLdcommon.moDataadapter.Fill(loDatatable);
+                loLdcommon.moDataadapter.Fill(loDatatable);
                 if (loDatatable.Rows.Count == 0)
                 {
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -192,7 +192,7 @@ namespace genericfunctions
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 loLdcommon.moDataadapter.Fill(loExportdatatable);
 
-                loFirmdetail = new DataTable();
+                loSmssetup = new DataTable();
                 lcSqlcmd = StringTable.GetString(21140);
                 lcSqlcmd += StringTable.GetString(21251);
                 lcSqlcmd += StringTable.GetString(21374);
@@ -203,8 +203,8 @@ namespace genericfunctions
                 lcSqlcmd = lcSqlcmd + StringTable.GetString(21812) + loLdcommon.gcFinancialyear + "'";
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlcmd, loLdcommon.gcConn);
-                lnRetval = loLdcommon.moDataadapter.Fill(loFirmdetail);
-                if (loFirmdetail.Rows.Count == 0)
+                loLdcommon.moDataadapter.Fill(loSmssetup);
+                if (loSmssetup.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = "Please Update the Former!!";
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -214,7 +214,7 @@ namespace genericfunctions
                     return null;
                 }
                 lcCountrycode = String.Empty;
-                var lnProcessid = Convert.ToUInt32(loFirmdetail.Rows[0]["PROCESSID"]);
+                var lnProcessid = Convert.ToUInt32(loSmssetup.Rows[0]["PROCESSID"]);
 
                 switch (lnProcessid)
                 {
@@ -243,7 +243,7 @@ namespace genericfunctions
                     if (!String.IsNullOrEmpty(System.Convert.ToString(loExportdatatable.Rows[i]["Mobileno"])))
                     {
 
-                        if (loFirmdetail.Rows.Count == 0 || String.IsNullOrWhiteSpace(Convert.ToString(loFirmdetail.Rows[0]["ACTION_QUERY_1"])))
+                        if (loSmssetup.Rows.Count == 0 || String.IsNullOrWhiteSpace(Convert.ToString(loSmssetup.Rows[0]["ACTION_QUERY_1"])))
                         {
                             loExportdatatable.Rows[i]["ACTION_QUERY_1"] = (StringTable.GetString(22044) + Convert.ToString(loExportdatatable.Rows[i]["FULLNAME"]).Trim() + lcCountrycode
                              + StringTable.GetString(397834) + Convert.ToString(loDatatable.Rows[0][StringTable.GetString(22210)]).Trim() + lcCountrycode
@@ -251,9 +251,9 @@ namespace genericfunctions
                         }
                         else
                         {
-                            string lcString = Convert.ToString(loFirmdetail.Rows[0]["ACTION_QUERY_1"]).Replace("$FULLNAME$", Convert.ToString(loExportdatatable.Rows[i]["FULLNAME"]).Trim());
-                            lcString = lcString.Replace("$MOBILENO$", Convert.ToString(loExportdatatable.Rows[i]["MOBILENO"]).Trim());
-                            loExportdatatable.Rows[i]["ACTION_QUERY_1"] = lcString.Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
+                            string lcSmstext = Convert.ToString(loSmssetup.Rows[0]["ACTION_QUERY_1"]).Replace("$FULLNAME$", Convert.ToString(loExportdatatable.Rows[i]["FULLNAME"]).Trim());
+                            lcSmstext = lcSmstext.Replace("$MOBILENO$", Convert.ToString(loExportdatatable.Rows[i]["MOBILENO"]).Trim());
+                            loExportdatatable.Rows[i]["ACTION_QUERY_1"] = lcSmstext.Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
                         }
 
                     }
@@ -268,8 +268,8 @@ namespace genericfunctions
                 lcSqlcmd = null;
                 loDatatable?.Dispose();
                 loDatatable = null;
-                loFirmdetail?.Dispose();
-                loFirmdetail = null;
+                loSmssetup?.Dispose();
+                loSmssetup = null;
                 return loExportdatatable;
             }
             catch (Exception loException)
