@@ -36,7 +36,7 @@ namespace genericfunctions
                 }
 
                 DataTable dataTable = new DataTable();
-                string loCommand = string.Empty;
+                string lcBranchfilter = string.Empty;
                 string lcFirmFromDb = string.Empty;
                 string lcDetailFromDb = string.Empty;
                 string lcVouhnodetail = string.Empty;
@@ -54,92 +54,92 @@ namespace genericfunctions
                             int i = 0;
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                loCommand = StringTable.GetString(340);
+                                lcBranchfilter = StringTable.GetString(340);
                                 for(i = 0; i <= loLdcommon.gaSubbranchho.Length - 1; i++)
                                 {
-                                    loCommand = loCommand + StringTable.GetString(156281) + EscapeSqlText(loLdcommon.gaSubbranchho[i]) + StringTable.GetString(386);
+                                    lcBranchfilter = lcBranchfilter + StringTable.GetString(156281) + EscapeSqlText(loLdcommon.gaSubbranchho[i]) + StringTable.GetString(386);
                                     if (i + 1 <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[i + 1].Trim()  != string.Empty)
                                         {
-                                            loCommand = loCommand + StringTable.GetString(391);
+                                            lcBranchfilter = lcBranchfilter + StringTable.GetString(391);
                                             continue;
                                         }
                                         else
                                         {
-                                            loCommand = loCommand + StringTable.GetString(400);
+                                            lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                             break;
                                         }
                                     }
                                     else
                                     {
-                                        loCommand = loCommand + StringTable.GetString(400);
+                                        lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                     }
                                 }
                                 if ((loLdcommon.gnFamilyfilter == 1 || loLdcommon.gnSubFamilyfilter == 1) || (loLdcommon.gnDealerfilter == 1 || loLdcommon.gnTeamleaderfilter == 1 || (loLdcommon.gnIntroducerfilter == 1 || loLdcommon.gnRelationshipfilter == 1 || loLdcommon.gnCurDealerfilter == 1)))
                                 {
                                     i = 0;
-                                    loCommand = loCommand + StringTable.GetString(340);
+                                    lcBranchfilter = lcBranchfilter + StringTable.GetString(340);
                                     for(i = 0; i <= loLdcommon.gaSubbranchcode.Length - 1; i++)
                                     {
                                         if (loLdcommon.gnFamilyfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.FAMILY_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            lcBranchfilter = lcBranchfilter + " B.FAMILY_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnSubFamilyfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.SUBFAMILY_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            lcBranchfilter = lcBranchfilter + " B.SUBFAMILY_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnDealerfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.DEALER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            lcBranchfilter = lcBranchfilter + " B.DEALER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnCurDealerfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.CURRENTDEALER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            lcBranchfilter = lcBranchfilter + " B.CURRENTDEALER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnTeamleaderfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.TEAMLEADER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            lcBranchfilter = lcBranchfilter + " B.TEAMLEADER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else if (loLdcommon.gnIntroducerfilter == 1)
                                         {
-                                            loCommand = loCommand + " B.INTRODUCER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            lcBranchfilter = lcBranchfilter + " B.INTRODUCER_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         else
                                         {
-                                            loCommand = loCommand + " B.RELATIONSHIP_MGR_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
+                                            lcBranchfilter = lcBranchfilter + " B.RELATIONSHIP_MGR_RIGHT='" + EscapeSqlText(loLdcommon.gaSubbranchcode[i]) + StringTable.GetString(386);
                                         }
                                         if (i + 1 <= loLdcommon.gaSubbranchcode.Length - 1)
                                         {
                                             if (loLdcommon.gaSubbranchcode[i + 1].Trim()  != string.Empty)
                                             {
-                                                loCommand = loCommand + StringTable.GetString(391);
+                                                lcBranchfilter = lcBranchfilter + StringTable.GetString(391);
                                                 continue;
                                             }
                                             else
                                             {
-                                                loCommand = loCommand + StringTable.GetString(400);
+                                                lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                                 break;
                                             }
                                         }
                                         else
                                         {
-                                            loCommand = loCommand + StringTable.GetString(400);
+                                            lcBranchfilter = lcBranchfilter + StringTable.GetString(400);
                                         }
                                     }
                                 }
                             }
                             else
                             {
-                                loCommand = StringTable.GetString(156330);
-                                loCommand = loCommand + StringTable.GetString(888) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlText(loLdcommon.gcUserid) + StringTable.GetString(386);
-                                loCommand = loCommand + StringTable.GetString(1022);
+                                lcBranchfilter = StringTable.GetString(156330);
+                                lcBranchfilter = lcBranchfilter + StringTable.GetString(888) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlText(loLdcommon.gcUserid) + StringTable.GetString(386);
+                                lcBranchfilter = lcBranchfilter + StringTable.GetString(1022);
                             }
                         }
                         else
                         {
-                            loCommand = StringTable.GetString(156520) + EscapeSqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
+                            lcBranchfilter = StringTable.GetString(156520) + EscapeSqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
                         }
                     }
                 }
@@ -169,7 +169,7 @@ namespace genericfunctions
                     sqlQuery += StringTable.GetString(158372);
                     sqlQuery += StringTable.GetString(158483);
                     sqlQuery += StringTable.GetString(158592);
-                    sqlQuery = sqlQuery + StringTable.GetString(15175) + lcDetailFromDb + StringTable.GetString(15175) + loCommand + StringTable.GetString(158738);
+                    sqlQuery = sqlQuery + StringTable.GetString(15175) + lcDetailFromDb + StringTable.GetString(15175) + lcBranchfilter + StringTable.GetString(158738);
                     sqlQuery = sqlQuery + StringTable.GetString(158763) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                     sqlQuery = sqlQuery + StringTable.GetString(158828) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386);
                     sqlQuery += StringTable.GetString(158883);
@@ -204,15 +204,15 @@ namespace genericfunctions
             }
             catch(Exception exe)
             {
-                int lnPos1 = 0;
+                int lnErrline = 0;
                 if(Regex.IsMatch(exe.StackTrace, "Line") )
                 {
                     if (Conversion.Val(Regex.Match(exe.StackTrace, "Line").Index) > 0)
                     {
-                        int.TryParse(Regex.Match(exe.StackTrace, @":line (\d+)").Groups[1].Value, out lnPos1);
+                        int.TryParse(Regex.Match(exe.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrline);
                     }
                 }
-                loLdcommon.gcErrormessage = "Error Encountered During Processing" + exe.Message + System.Environment.NewLine + "Occured Within - " + MethodBase.GetCurrentMethod().Name + "Line No :" + lnPos1.ToString();
+                loLdcommon.gcErrormessage = "Error Encountered During Processing" + exe.Message + System.Environment.NewLine + "Occured Within - " + MethodBase.GetCurrentMethod().Name + "Line No :" + lnErrline.ToString();
                 if(loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
