@@ -28,7 +28,7 @@ namespace genericfunctions
        
              
             
-                if (loLdcommon.gcErrormessage.Substring(0, 2).ToString() != "In")
+                if (loLdcommon.gcErrormessage.Substring(0, 2) != "In")
                 {
                     return false;
                 }
@@ -65,7 +65,7 @@ namespace genericfunctions
                     cmd.Parameters.Add(p8).Value = loLdcommon.gcOracledmpdir;
 
 
-                    int result = cmd.ExecuteNonQuery();
+                    cmd.ExecuteNonQuery();
                   
 
                     p1.Dispose();
@@ -95,31 +95,30 @@ namespace genericfunctions
             }
             catch (OracleException loError)
             {
-                string lcStackTrace = "Error Code:" + loError.ErrorCode.ToString() + " " + loError.Message;
+                string lcErrordetail = "Error Code:" + loError.ErrorCode.ToString() + " " + loError.Message;
                 OracleErrortrap.oraerror.Oraclegenericerror(loError.Message, loLdcommon);
-                loLdcommon.WriteToErrorLog(System.Reflection.MethodInfo.GetCurrentMethod().Name, loError.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, (loLdcommon.gcUserid + loLdcommon.gcLoginipaddress), lcStackTrace);
+                loLdcommon.WriteToErrorLog(System.Reflection.MethodInfo.GetCurrentMethod().Name, loError.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, (loLdcommon.gcUserid + loLdcommon.gcLoginipaddress), lcErrordetail);
                
                 return false;
             }
             catch (Exception loError)
             {
-                string lcExcusemessage = string.Empty;
+                string lcErrorlocation = string.Empty;
                 if (Regex.IsMatch(loError.StackTrace, "(\\()(\\d+)(\\))"))
                 {
-                    Match lombMatches = Regex.Match(loError.StackTrace, "(\\()(\\d+)(\\))");
-                    if (lombMatches.Index > 0)
+                    Match loMatch = Regex.Match(loError.StackTrace, "(\\()(\\d+)(\\))");
+                    if (loMatch.Index > 0)
                     {
                         //Pick index of at first
-                        lcExcusemessage = Convert.ToString(loError.StackTrace.Substring((loError.StackTrace.IndexOf("at", 0) + 6)));
+                        lcErrorlocation = loError.StackTrace.Substring((loError.StackTrace.IndexOf("at", 0) + 6));
                     }
                 }
-                loLdcommon.gcErrormessage = "Error message: " + loError.Message + Environment.NewLine + "System Stack Trace:" + System.Reflection.MethodInfo.GetCurrentMethod().Name + lcExcusemessage;
+                loLdcommon.gcErrormessage = "Error message: " + loError.Message + Environment.NewLine + "System Stack Trace:" + System.Reflection.MethodInfo.GetCurrentMethod().Name + lcErrorlocation;
                
                 if (loOtransaction != null && loOtransaction.Connection != null)
                 {
                     loOtransaction.Rollback();
                 }
-                // 2.2 cLosing connection
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
