@@ -39,7 +39,7 @@ namespace genericfunctions
                 }
 
                 string lcBranches, lcBranchheadoffice;
-                DataTable loTa = new DataTable();
+                DataTable loResult = new DataTable();
                 if (tdStartdate > tdEnddate)
                 {
                     loLdcommon.gcErrormessage = "Invalid Date Filter";
@@ -220,24 +220,24 @@ namespace genericfunctions
                 }
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcAddsql, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(loTa);
-                loLdcommon.gcErrormessage = "BranchCommdashboardsql Rows Count" + loTa.Rows.Count.ToString();
+                loLdcommon.moDataadapter.Fill(loResult);
+                loLdcommon.gcErrormessage = "BranchCommdashboardsql Rows Count" + loResult.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
                 lcAddsql = null;
 
-                return loTa;
+                return loResult;
             }
             catch (Exception e)
             {
-                string loTrace = String.Empty;
+                string lcErrorline = String.Empty;
                 if (System.Text.RegularExpressions.Regex.IsMatch(e.StackTrace, @":line"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index > 0)
                     {
-                        loTrace = e.StackTrace.Substring(System.Text.RegularExpressions.Regex.Match(e.StackTrace, @":line").Index + 6);
+                        lcErrorline = e.StackTrace.Substring(Regex.Match(e.StackTrace, @":line").Index + 6);
                     }
                 }
-                loLdcommon.gcErrormessage = "#" + e.Message + Environment.NewLine + "Function:" + System.Reflection.MethodBase.GetCurrentMethod().Name + " | " + "Source:" + loTrace;
+                loLdcommon.gcErrormessage = "#" + e.Message + Environment.NewLine + "Function:" + System.Reflection.MethodBase.GetCurrentMethod().Name + " | " + "Source:" + lcErrorline;
                 loLdcommon.WriteToErrorLog("CommflowDashboardlog", e.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "Admin", lcAddsql);
                 if (loLdcommon.gcConn.State == ConnectionState.Open) { loLdcommon.gcConn.Close(); }
 
