@@ -126,7 +126,7 @@ namespace genericfunctions
                 lcSql += StringTable.GetString(265364);
 
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
-                int lnResult = loLdcommon.moDataadapter.Fill(loTable);
+                loLdcommon.moDataadapter.Fill(loTable);
                 loLdcommon.gcErrormessage = StringTable.GetString(22440) + loTable.Rows.Count.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)

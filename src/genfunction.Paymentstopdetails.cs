@@ -277,7 +277,7 @@ namespace genericfunctions
                 loSelectcommand.Parameters.Add("STARTDATE", OracleDbType.Date).Value = tdStartdate.Date;
                 loSelectcommand.Parameters.Add("ENDDATE", OracleDbType.Date).Value = tdEnddate.Date;
                 loLdcommon.moDataadapter = new OracleDataAdapter(loSelectcommand);
-                int iResult = loLdcommon.moDataadapter.Fill(loGridtbl);
+                loLdcommon.moDataadapter.Fill(loGridtbl);
                 loLdcommon.gcErrormessage = "SQL Query :" + loGridtbl.Rows.Count.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
