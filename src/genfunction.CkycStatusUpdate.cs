@@ -360,9 +360,9 @@ namespace genericfunctions
 
                 lcPath = string.Empty;
                 var loParamPolicyno = new OracleParameter("POLICYNO", OracleDbType.Char);
-                var loParam3update1 = new OracleParameter("b2", OracleDbType.Char);
+                var loParamRejectreason = new OracleParameter("b2", OracleDbType.Char);
                 var loParam3update = new OracleParameter("nstatus", OracleDbType.NChar);
-                var loParamReject1 = new OracleParameter("b1", OracleDbType.Char);
+                var loParamRejectpolicy = new OracleParameter("b1", OracleDbType.Char);
 
                 if (lcstatuslist.Count > 0)
                 {
@@ -403,8 +403,8 @@ namespace genericfunctions
 
                     loCommand.ArrayBindCount = Enumerable.Count(lclinlist);
                     loCommand.Parameters.Clear();
-                    loCommand.Parameters.Add(loParamReject1).Value = lclinlist.ToArray();
-                    loCommand.Parameters.Add(loParam3update1).Value = lcregectlist.ToArray();
+                    loCommand.Parameters.Add(loParamRejectpolicy).Value = lclinlist.ToArray();
+                    loCommand.Parameters.Add(loParamRejectreason).Value = lcregectlist.ToArray();
                     loCommand.ExecuteNonQuery();
 
 
@@ -436,12 +436,12 @@ namespace genericfunctions
 
                 loParamPolicyno?.Dispose();
                 loParamPolicyno = null;
-                loParam3update1?.Dispose();
-                loParam3update1 = null;
+                loParamRejectreason?.Dispose();
+                loParamRejectreason = null;
                 loParam3update?.Dispose();
                 loParam3update = null;
-                loParamReject1?.Dispose();
-                loParamReject1 = null;
+                loParamRejectpolicy?.Dispose();
+                loParamRejectpolicy = null;
 
                 lclinlist?.Clear();
                 lcpolicytypemasterlist?.Clear();
