@@ -12,20 +12,9 @@ using Oracle.ManagedDataAccess.Client;
 using Environment = System.Environment;
 
 using System.Data.OleDb;
-using Diagnostics = System.Diagnostics;
 
 using BLL;
 
-using VBMsgWinDialog = Microsoft.VisualBasic.MsgBoxResult;
-using VBMsgWinButton = Microsoft.VisualBasic.MsgBoxStyle;
-using VBMsgBox = Microsoft.VisualBasic.Interaction;
-using FileSystem = Microsoft.VisualBasic.FileSystem;
-using VBConstants = Microsoft.VisualBasic.Constants;
-using CompilerServices = Microsoft.VisualBasic.CompilerServices;
-
-using OracleDb = Oracle.ManagedDataAccess.Client;
-
-using DataAdapter = Oracle.ManagedDataAccess.Client;
 using Microsoft.Win32;
 
 namespace genericfunctions
@@ -37,11 +26,11 @@ namespace genericfunctions
         public string CkycStatusUpdate(Ldcommon.ldclasslibrary loLdcommon, string tcCkycRefNoFile, string tcPeriodicResponseFile,
             int tnSingleFileFormat, out DataTable tblerror)
         {
-            var lcPath = string.Empty;
+            var lcSql = string.Empty;
             tblerror = new DataTable();
 
             // Define transaction object
-            OracleTransaction loTrancsaction = null;
+            OracleTransaction loTransaction = null;
             var loCommand = loLdcommon.gcConn.CreateCommand();
 
             try
@@ -106,27 +95,27 @@ namespace genericfunctions
 
                 DataTable tblinlife = new DataTable();
 
-                lcPath = string.Empty;
-                lcPath = "SELECT LRETAILLIFE,AGE,COVER,TARGET,RIDER,MEDICALSUM,AGEPROOF,RIDERPREM,CLASS,PREMTYPE,RCD"
+                lcSql = string.Empty;
+                lcSql = "SELECT LRETAILLIFE,AGE,COVER,TARGET,RIDER,MEDICALSUM,AGEPROOF,RIDERPREM,CLASS,PREMTYPE,RCD"
                          + " ,MEDICAL_DATE,MODALPREM,INSTALLPREM,OSECTOR,PLANCODE,PTA,PPTR,SPAREC3,SPAREC5,SPAREC1,SPAREC2"
                          + " ,PWVR,PWOP,PDAB,NOP FROM INLIFE WHERE CFIRMNUMBER = :firmnumber";
 
-                var loInlifeCommand = new OracleCommand(lcPath, loLdcommon.gcConn);
+                var loInlifeCommand = new OracleCommand(lcSql, loLdcommon.gcConn);
                 loInlifeCommand.Parameters.Add("firmnumber", OracleDbType.Char).Value = (object)loLdcommon.gcFirmnumber ?? DBNull.Value;
                 loLdcommon.moDataadapter = new OracleDataAdapter(loInlifeCommand);
                 loLdcommon.moDataadapter.Fill(tblinlife);
 
-                lcPath = string.Empty;
+                lcSql = string.Empty;
 
                 DataTable tblpolicytypemaster = new DataTable();
 
-                lcPath +=
+                lcSql +=
                     "SELECT KRETAILLIFE"
                     + " ,CKYCREFNO,DNEWKYCREFRECVD,NCERSAEDCODE"
                     + " ,NSTATUSCSBT,DSTATUSCKYC,NSTATUSCKYC,NRECTYPE"
                     + " FROM POLICYTYPEMASTER";
 
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcPath, loLdcommon.gcConn);
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(tblpolicytypemaster);
 
                 var lclinlist = new List<string>();
@@ -151,7 +140,7 @@ namespace genericfunctions
                         var lcKycReferenceLine = loStreamreader.ReadLine();
                         if (!string.IsNullOrEmpty(lcKycReferenceLine))
                         {
-                            lcPath = string.Empty;
+                            lcSql = string.Empty;
                             var lcKycReferenceLinearray = lcKycReferenceLine.Split('|');
 
                             if (tnSingleFileFormat == 1)
@@ -256,14 +245,14 @@ namespace genericfunctions
                 //==========
                 // NOW READ RESPONSE FILE
                 //==========
-                lcPath = string.Empty;
+                lcSql = string.Empty;
                 var tblpolicytypemaster1 = new DataTable();
-                lcPath += "SELECT KRETAILLIFE";
-                lcPath += " ,CKYCREFNO,DNEWKYCREFRECVD";
-                lcPath += " ,NSTATUSCSBT,DSTATUSCKYC,NSTATUSCKYC,NRECTYPE";
-                lcPath += " FROM POLICYTYPEMASTER";
+                lcSql += "SELECT KRETAILLIFE";
+                lcSql += " ,CKYCREFNO,DNEWKYCREFRECVD";
+                lcSql += " ,NSTATUSCSBT,DSTATUSCKYC,NSTATUSCKYC,NRECTYPE";
+                lcSql += " FROM POLICYTYPEMASTER";
 
-                loLdcommon.moDataadapter = new OracleDataAdapter(lcPath, loLdcommon.gcConn);
+                loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(tblpolicytypemaster1);
                 tblpolicytypemaster1.PrimaryKey = new[] { tblpolicytypemaster1.Columns["KRETAILLIFE"] };
 
@@ -331,8 +320,8 @@ namespace genericfunctions
                 //==========
 
 
-                loTrancsaction = loLdcommon.gcConn.BeginTransaction();
-                loCommand.Transaction = loTrancsaction;
+                loTransaction = loLdcommon.gcConn.BeginTransaction();
+                loCommand.Transaction = loTransaction;
 
 
 
@@ -358,7 +347,7 @@ namespace genericfunctions
                     }
                 }
 
-                lcPath = string.Empty;
+                lcSql = string.Empty;
                 var loParamPolicyno = new OracleParameter("POLICYNO", OracleDbType.Char);
                 var loParamRejectreason = new OracleParameter("b2", OracleDbType.Char);
                 var loParam3update = new OracleParameter("nstatus", OracleDbType.NChar);
@@ -366,20 +355,20 @@ namespace genericfunctions
 
                 if (lcstatuslist.Count > 0)
                 {
-                    lcPath = "UPDATE POLICYTYPEMASTER SET";
-                    lcPath += "  KYCREFNO = :CKYCREFNO";
-                    lcPath += ", NSTATUSCKYC = :nstatus";
-                    lcPath += ",NRECTYPE = 601 ";
-                    lcPath += ",DSTATUSCKYC = SYSDATE";
-                    lcPath += ", CNAMEKEYSTAFFRETU1 = 'TALBEVIOPOLICY'";
-                    lcPath += ",DNEWKYCREFRECVD = SYSDATE";
-                    lcPath += ",MEDB = SYSDATE";
-                    lcPath += ",MUSERNAME = 'TALBEVIOPOLICY'";
-                    lcPath += " WHERE CFIRMNUMBER = :firmnumber";
-                    lcPath += " and CKYCREFNO is null";
-                    lcPath += " and KRETAILLIFE =:POLICYNO";
+                    lcSql = "UPDATE POLICYTYPEMASTER SET";
+                    lcSql += "  KYCREFNO = :CKYCREFNO";
+                    lcSql += ", NSTATUSCKYC = :nstatus";
+                    lcSql += ",NRECTYPE = 601 ";
+                    lcSql += ",DSTATUSCKYC = SYSDATE";
+                    lcSql += ", CNAMEKEYSTAFFRETU1 = 'TALBEVIOPOLICY'";
+                    lcSql += ",DNEWKYCREFRECVD = SYSDATE";
+                    lcSql += ",MEDB = SYSDATE";
+                    lcSql += ",MUSERNAME = 'TALBEVIOPOLICY'";
+                    lcSql += " WHERE CFIRMNUMBER = :firmnumber";
+                    lcSql += " and CKYCREFNO is null";
+                    lcSql += " and KRETAILLIFE =:POLICYNO";
 
-                    loCommand.CommandText = lcPath;
+                    loCommand.CommandText = lcSql;
 
                     loCommand.ArrayBindCount = lcstatuslist.Count;
                     loCommand.BindByName = true;
@@ -408,16 +397,16 @@ namespace genericfunctions
                     loCommand.ExecuteNonQuery();
 
 
-                    lcPath = "SELECT * FROM MSC.CSBT_REJECT_POLICYMASTER ORDER BY DCREATEDDATE DESC,CPOLICYNO ASC";
-                    loLdcommon.moDataadapter = new OracleDataAdapter(lcPath, loLdcommon.gcConn);
+                    lcSql = "SELECT * FROM MSC.CSBT_REJECT_POLICYMASTER ORDER BY DCREATEDDATE DESC,CPOLICYNO ASC";
+                    loLdcommon.moDataadapter = new OracleDataAdapter(lcSql, loLdcommon.gcConn);
                     loLdcommon.moDataadapter.Fill(tblerror);
                 }
 
                 // Commit the transaction
-                if (loTrancsaction != null) loTrancsaction.Commit();
+                if (loTransaction != null) loTransaction.Commit();
 
-                loTrancsaction?.Dispose();
-                loTrancsaction = null;
+                loTransaction?.Dispose();
+                loTransaction = null;
 
                 loCommand?.Parameters?.Clear();
                 loCommand?.Dispose();
@@ -432,7 +421,7 @@ namespace genericfunctions
                 tblpolicytypemaster?.Rows?.Clear();
                 tblpolicytypemaster?.Dispose();
 
-                lcPath = null;
+                lcSql = null;
 
                 loParamPolicyno?.Dispose();
                 loParamPolicyno = null;
@@ -474,11 +463,11 @@ namespace genericfunctions
                                             + Environment.NewLine + "Class name: " + System.Reflection.MethodBase.GetCurrentMethod().Name
                                             + " with Linenumber: " + lcLinenumber;
 
-                loLdcommon.WriteToErrorLog("Method name Failed: ckycstatus_update", e.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", lcPath);
+                loLdcommon.WriteToErrorLog("Method name Failed: ckycstatus_update", e.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, "", lcSql);
 
-                if (loTrancsaction != null)
-                    if (loTrancsaction.Connection != null)
-                        loTrancsaction.Rollback();
+                if (loTransaction != null)
+                    if (loTransaction.Connection != null)
+                        loTransaction.Rollback();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                     loLdcommon.gcConn.Close();
                 return null;
