@@ -57,7 +57,7 @@ namespace genericfunctions
 
                 lcBranchfirm = string.Empty;
                 string lcFirm = string.Empty;
-                string lcDealer = string.Empty;
+                string lcBranchcodefilter = string.Empty;
 
 
 
@@ -75,7 +75,7 @@ namespace genericfunctions
 
                                 lcFirm = StringTable.GetString(340);
 
-                                lcDealer = StringTable.GetString(340);
+                                lcBranchcodefilter = StringTable.GetString(340);
 
                                 OuterLoop = 0;
 
@@ -84,7 +84,7 @@ namespace genericfunctions
 
                                     lcBranchfirm = lcBranchfirm + StringTable.GetString(353) + EscapeSqlText(loLdcommon.gaSubbranchho[OuterLoop]) + StringTable.GetString(386);
                                     lcFirm = lcFirm + StringTable.GetString(43490) + EscapeSqlText(loLdcommon.gaSubbranchho[OuterLoop]) + StringTable.GetString(386);
-                                    lcDealer = lcDealer + StringTable.GetString(124515) + EscapeSqlText(loLdcommon.gaSubbranchho[OuterLoop]) + StringTable.GetString(386);
+                                    lcBranchcodefilter = lcBranchcodefilter + StringTable.GetString(124515) + EscapeSqlText(loLdcommon.gaSubbranchho[OuterLoop]) + StringTable.GetString(386);
                                     if ((OuterLoop + 1) <= loLdcommon.gaSubbranchho.Length - 1)
                                     {
                                         if (loLdcommon.gaSubbranchho[OuterLoop + 1].Trim() != string.Empty)
@@ -92,7 +92,7 @@ namespace genericfunctions
                                             lcBranchfirm = lcBranchfirm + StringTable.GetString(391);
 
                                             lcFirm = lcFirm + StringTable.GetString(391);
-                                            lcDealer = lcDealer + StringTable.GetString(391);
+                                            lcBranchcodefilter = lcBranchcodefilter + StringTable.GetString(391);
                                         }
                                         else
                                         {
@@ -100,7 +100,7 @@ namespace genericfunctions
                                             lcBranchfirm = lcBranchfirm + StringTable.GetString(400);
 
                                             lcFirm = lcFirm + StringTable.GetString(400);
-                                            lcDealer = lcDealer + StringTable.GetString(400);
+                                            lcBranchcodefilter = lcBranchcodefilter + StringTable.GetString(400);
 
                                             break;
                                         }
@@ -109,7 +109,7 @@ namespace genericfunctions
                                     {
                                         lcBranchfirm = lcBranchfirm + StringTable.GetString(400);
                                         lcFirm = lcFirm + StringTable.GetString(400);
-                                        lcDealer = lcDealer + StringTable.GetString(400);
+                                        lcBranchcodefilter = lcBranchcodefilter + StringTable.GetString(400);
                                     }
                                 }
 
@@ -199,9 +199,9 @@ namespace genericfunctions
                                 lcFirm = lcFirm + StringTable.GetString(888) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlText(loLdcommon.gcUserid) + StringTable.GetString(386);
                                 lcFirm = lcFirm + StringTable.GetString(1022);
 
-                                lcDealer = StringTable.GetString(124550);
-                                lcDealer = lcDealer + StringTable.GetString(888) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlText(loLdcommon.gcUserid) + StringTable.GetString(386);
-                                lcDealer = lcDealer + StringTable.GetString(1022);
+                                lcBranchcodefilter = StringTable.GetString(124550);
+                                lcBranchcodefilter = lcBranchcodefilter + StringTable.GetString(888) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(961) + EscapeSqlText(loLdcommon.gcUserid) + StringTable.GetString(386);
+                                lcBranchcodefilter = lcBranchcodefilter + StringTable.GetString(1022);
                             }
 
 
@@ -214,7 +214,7 @@ namespace genericfunctions
                                  EscapeSqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
                             lcFirm = StringTable.GetString(43693) + EscapeSqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
 
-                            lcDealer = StringTable.GetString(124726) + EscapeSqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
+                            lcBranchcodefilter = StringTable.GetString(124726) + EscapeSqlText(loLdcommon.gcBranchcode) + StringTable.GetString(386);
 
                         }
                     }
@@ -274,7 +274,7 @@ namespace genericfunctions
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(360787));
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(360880));
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(323332));
-                lcSqlString = string.Concat(lcSqlString, StringTable.GetString(360959) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcDealer);
+                lcSqlString = string.Concat(lcSqlString, StringTable.GetString(360959) + EscapeSqlText(loLdcommon.gcFirmnumber) + StringTable.GetString(386) + lcBranchcodefilter);
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(361042));
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(17214));
                 lcSqlString = string.Concat(lcSqlString, StringTable.GetString(18183));
