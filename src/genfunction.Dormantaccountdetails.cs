@@ -20,9 +20,9 @@ namespace genericfunctions
             string lcCashtradefilter;
             string lcFotradefilter;
             string lcSubbranchquery1;
-            DataTable loReferencetable;
+            DataTable loSmssetup;
             bool llTempstorementempty;
-            DataTable loAccountdetail;
+            DataTable loTempstore;
             string lcBranchregionzonefilter;
             try
             {
@@ -188,13 +188,13 @@ namespace genericfunctions
                 lcFotradefilter = StringTable.GetString(318699);
                 string lcDateformat = StringTable.GetString(17069);
 
-                loAccountdetail = new DataTable();
+                loTempstore = new DataTable();
                 lcSqlstr = StringTable.GetString(22975) +
                     StringTable.GetString(23032) +
                     StringTable.GetString(23047);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(loAccountdetail);
-                llTempstorementempty = (loAccountdetail.Rows.Count == 0);
+                loLdcommon.moDataadapter.Fill(loTempstore);
+                llTempstorementempty = (loTempstore.Rows.Count == 0);
 
                 lcSqlstr = string.Empty;
                 if (tnIncludepreviousyear == 0)
@@ -305,13 +305,13 @@ namespace genericfunctions
                 loLdcommon.moDataadapter.SelectCommand.Parameters.AddRange(laFilterparameters.ToArray());
                 loLdcommon.moDataadapter.Fill(aaAccountdetail);
 
-                loReferencetable = new DataTable();
+                loSmssetup = new DataTable();
                 lcSqlstr = StringTable.GetString(21140) + StringTable.GetString(21251) + StringTable.GetString(21374) + StringTable.GetString(21477) + StringTable.GetString(21609) + StringTable.GetString(346494) +
                     StringTable.GetString(21735) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                     StringTable.GetString(21812) + loLdcommon.gcFinancialyear + StringTable.GetString(386);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
-                loLdcommon.moDataadapter.Fill(loReferencetable);
-                if (loReferencetable.Rows.Count == 0)
+                loLdcommon.moDataadapter.Fill(loSmssetup);
+                if (loSmssetup.Rows.Count == 0)
                 {
                     loLdcommon.gcErrormessage = StringTable.GetString(21881);
                     if (loLdcommon.gcConn.State == ConnectionState.Open)
@@ -321,7 +321,7 @@ namespace genericfunctions
                     return null;
                 }
                 string lcCountrycode = string.Empty;
-                switch (Convert.ToUInt32(loReferencetable.Rows[0][StringTable.GetString(21962)]))
+                switch (Convert.ToUInt32(loSmssetup.Rows[0][StringTable.GetString(21962)]))
                 {
                     case 5:
                         lcCountrycode = StringTable.GetString(21987);
@@ -361,13 +361,13 @@ namespace genericfunctions
                             ldOrgDaysdiff = daysDiff.TotalDays;
                         }
 
-                        if (loReferencetable.Rows.Count == 0 || string.IsNullOrWhiteSpace(Convert.ToString(loReferencetable.Rows[0][StringTable.GetString(22021)])))
+                        if (loSmssetup.Rows.Count == 0 || string.IsNullOrWhiteSpace(Convert.ToString(loSmssetup.Rows[0][StringTable.GetString(22021)])))
                         {
                             aaAccountdetail.Rows[i][StringTable.GetString(22021)] = (StringTable.GetString(22044) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346637)]).Trim() + lcCountrycode + (ldDaysdiff != 0 ? StringTable.GetString(346660) + ldDaysdiff.ToString() + StringTable.GetString(346723) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346784)]) + StringTable.GetString(346815) : "") + (ldOrgDaysdiff != 0 ? StringTable.GetString(346660) + ldOrgDaysdiff.ToString() + StringTable.GetString(346820) + Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346895)]) + StringTable.GetString(346815) : "")).Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
                         }
                         else
                         {
-                            string lcSmstext = (Convert.ToString(loReferencetable.Rows[0][StringTable.GetString(22021)])).Replace(StringTable.GetString(22403), Convert.ToString(ldDaysdiff)).Replace(StringTable.GetString(22408), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346784)])).Replace(StringTable.GetString(346932), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346637)])).Replace(StringTable.GetString(22413), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346937)]).Trim()).Replace(StringTable.GetString(346964), Convert.ToString(ldOrgDaysdiff)).Replace(StringTable.GetString(346969), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346895)]));
+                            string lcSmstext = (Convert.ToString(loSmssetup.Rows[0][StringTable.GetString(22021)])).Replace(StringTable.GetString(22403), Convert.ToString(ldDaysdiff)).Replace(StringTable.GetString(22408), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346784)])).Replace(StringTable.GetString(346932), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346637)])).Replace(StringTable.GetString(22413), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346937)]).Trim()).Replace(StringTable.GetString(346964), Convert.ToString(ldOrgDaysdiff)).Replace(StringTable.GetString(346969), Convert.ToString(aaAccountdetail.Rows[i][StringTable.GetString(346895)]));
                             aaAccountdetail.Rows[i][StringTable.GetString(22021)] = lcSmstext.Replace(StringTable.GetString(22367), StringTable.GetString(22370)).Replace(StringTable.GetString(22379), StringTable.GetString(22382)).Replace(StringTable.GetString(22391), StringTable.GetString(22394));
                         }
                     }
