@@ -46,7 +46,7 @@ namespace genericfunctions
                     }
                     return null;
                 }
-                string lcParam = "";
+                string lcFirmnumberfilter = "";
                 if (loLdcommon.gcBranchid.Substring(0, 1) == "O")
                 {
                     if (loLdcommon.gcBranchid != StringTable.GetString(329))
@@ -56,40 +56,40 @@ namespace genericfunctions
                             int lnI = 0;
                             if (loLdcommon.gaSubbranchho.Length <= 75 || loLdcommon.gnIndividuallogin == 1)
                             {
-                                lcParam = "and a.FirmNumber in (";
+                                lcFirmnumberfilter = "and a.FirmNumber in (";
                                 for (lnI = 0; lnI <= loLdcommon.gaSubbranchho.Length - 1; lnI++)
                                     {
-                                    lcParam = lcParam + StringTable.GetString(217628) + loLdcommon.gaSubbranchho[lnI] + StringTable.GetString(386);
+                                    lcFirmnumberfilter = lcFirmnumberfilter + StringTable.GetString(217628) + loLdcommon.gaSubbranchho[lnI] + StringTable.GetString(386);
 
                                     if (lnI + 1 <= (loLdcommon.gaSubbranchho.Length - 1))
                                         {
                                         if (loLdcommon.gaSubbranchho[lnI + 1].Trim() != string.Empty)
                                             {
-                                            lcParam = lcParam + " ,";
+                                            lcFirmnumberfilter = lcFirmnumberfilter + " ,";
                                             }
                                         else
                                             {
-                                            lcParam = lcParam + ") ";
+                                            lcFirmnumberfilter = lcFirmnumberfilter + ") ";
                                             break;
                                             }
                                         }
                                     else
                                         {
-                                        lcParam = lcParam + ") ";
+                                        lcFirmnumberfilter = lcFirmnumberfilter + ") ";
                                         }
                                     }
                             }
                             else
                             {
-                                lcParam = StringTable.GetString(217669);
-                                lcParam = lcParam + StringTable.GetString(888) + loLdcommon.gcFirmnumber + StringTable.GetString(961) + loLdcommon.gcUserid + StringTable.GetString(386);
+                                lcFirmnumberfilter = StringTable.GetString(217669);
+                                lcFirmnumberfilter = lcFirmnumberfilter + StringTable.GetString(888) + loLdcommon.gcFirmnumber + StringTable.GetString(961) + loLdcommon.gcUserid + StringTable.GetString(386);
 
-                                lcParam += ")";
+                                lcFirmnumberfilter += ")";
                             }
                         }
                         else
                         {
-                            lcParam = " and a.FirmNumber in ('" + loLdcommon.gcBranchcode + StringTable.GetString(386) + ")";
+                            lcFirmnumberfilter = " and a.FirmNumber in ('" + loLdcommon.gcBranchcode + StringTable.GetString(386) + ")";
                         }
                     }
                 }
@@ -115,7 +115,7 @@ namespace genericfunctions
                 lcSql += StringTable.GetString(264465);
                 lcSql = lcSql + StringTable.GetString(264592) + tdStartdate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
                 lcSql = lcSql + StringTable.GetString(264669) + tdEnddate.ToString(StringTable.GetString(17069), CultureInfo.InvariantCulture) + StringTable.GetString(17090);
-                lcSql = lcSql + StringTable.GetString(264746) + lcParam + StringTable.GetString(15175);
+                lcSql = lcSql + StringTable.GetString(264746) + lcFirmnumberfilter + StringTable.GetString(15175);
                 lcSql = lcSql + StringTable.GetString(264829) + loLdcommon.gnFinancialyear.ToString() + StringTable.GetString(15175);
                 lcSql += StringTable.GetString(264902);
                 lcSql += StringTable.GetString(265027);
