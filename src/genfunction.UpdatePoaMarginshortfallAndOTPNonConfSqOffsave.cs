@@ -16,10 +16,10 @@ namespace genericfunctions
         {
 
 
-            OracleCommand moCmd = loLdcommon.gcConn.CreateCommand();
+            OracleCommand loCommand = loLdcommon.gcConn.CreateCommand();
             OracleTransaction oTrans = null;
             string _sql = string.Empty;
-            StreamReader moSr = null;
+            StreamReader loReader = null;
             List<string> oAgiTradeAcno = null;
             List<string> oAgiTransactionDate = null;
             List<double> oAgiTmsHaircutValue = null;
@@ -75,14 +75,14 @@ namespace genericfunctions
                 oAgiTransactionDate   = new List<string>(); 
                 oAgiTmsHaircutValue     = new List<double>();
                 oAgiTmsMsAmount      = new List<double>();
-                moSr = File.OpenText(tcPoaFilename);
-                moSr.ReadLine();
-                while (moSr.Peek() != -1)
+                loReader = File.OpenText(tcPoaFilename);
+                loReader.ReadLine();
+                while (loReader.Peek() != -1)
                 {
-                    string[] arrStr = moSr.ReadLine().Split('|');
+                    string[] arrStr = loReader.ReadLine().Split('|');
                     if (arrStr.Length != 4)
                     {
-                        moSr.Close();
+                        loReader.Close();
                         loLdcommon.gcErrormessage = "Invalid column count found in the file loaded";
                         if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
                         lcReturnvalue = null;
@@ -91,7 +91,7 @@ namespace genericfunctions
 
                     if (tdTransactiondate != Convert.ToDateTime(arrStr[1]))
                     {
-                        moSr.Close();
+                        loReader.Close();
                         loLdcommon.gcErrormessage = "File uploaded with invalid business date. Transaction date " + arrStr[1];
                         if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
                         lcReturnvalue = null;
@@ -103,12 +103,12 @@ namespace genericfunctions
                     oAgiTmsMsAmount.Add(Convert.ToDouble(arrStr[3]));
                 }
 
-                if (moSr != null) moSr.Close();
+                if (loReader != null) loReader.Close();
 
                 if (oAgiTradeAcno.Count > 0)
                 {
                     oTrans = loLdcommon.gcConn.BeginTransaction();
-                    moCmd.Transaction = oTrans;
+                    loCommand.Transaction = oTrans;
                     OracleParameter oprmTradeaccno = new OracleParameter("r_akshar_tradeac_no", OracleDbType.Char, ParameterDirection.Input);
                     OracleParameter oprmTransactiondate = new OracleParameter("r_akshar_trans_date", OracleDbType.Char, ParameterDirection.Input);
                     OracleParameter oprmTmsHaircutValue = new OracleParameter("r_tms_haircut_value", OracleDbType.Double, ParameterDirection.Input);
@@ -119,21 +119,21 @@ namespace genericfunctions
 
 
 
-                    moCmd.Parameters.Clear();
-                    moCmd.CommandType = CommandType.Text;
-                    moCmd.CommandText = _sql;
-                    moCmd.BindByName = true;
-                    moCmd.ArrayBindCount = oAgiTradeAcno.Count;
-                    moCmd.Parameters.Add(oprmTradeaccno);
-                    moCmd.Parameters.Add(oprmTransactiondate);
-                    moCmd.Parameters.Add(oprmTmsHaircutValue);
-                    moCmd.Parameters.Add(oprmTmsMSAmount);
+                    loCommand.Parameters.Clear();
+                    loCommand.CommandType = CommandType.Text;
+                    loCommand.CommandText = _sql;
+                    loCommand.BindByName = true;
+                    loCommand.ArrayBindCount = oAgiTradeAcno.Count;
+                    loCommand.Parameters.Add(oprmTradeaccno);
+                    loCommand.Parameters.Add(oprmTransactiondate);
+                    loCommand.Parameters.Add(oprmTmsHaircutValue);
+                    loCommand.Parameters.Add(oprmTmsMSAmount);
                     
                     oprmTradeaccno.Value = oAgiTradeAcno.ToArray();
                     oprmTransactiondate.Value = oAgiTransactionDate.ToArray();
                     oprmTmsHaircutValue.Value = oAgiTmsHaircutValue.ToArray();
                     oprmTmsMSAmount.Value = oAgiTmsMsAmount.ToArray();
-                    moCmd.ExecuteNonQuery();
+                    loCommand.ExecuteNonQuery();
                     oTrans.Commit();
                     oprmTradeaccno?.Dispose();
                     oprmTransactiondate?.Dispose();
@@ -147,8 +147,8 @@ namespace genericfunctions
 
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                moSr?.Dispose();
-                moSr = null;
+                loReader?.Dispose();
+                loReader = null;
                 oAgiTradeAcno?.Clear();
                 oAgiTransactionDate?.Clear();
                 oAgiTmsHaircutValue?.Clear();
@@ -176,9 +176,9 @@ namespace genericfunctions
                 // Write to Error log
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, _sql);
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                if (moSr!= null) moSr.Close();
-                moSr?.Dispose();
-                moSr = null;
+                if (loReader!= null) loReader.Close();
+                loReader?.Dispose();
+                loReader = null;
                 lcReturnvalue = null;
                 return lcReturnvalue;
             }
@@ -197,8 +197,8 @@ namespace genericfunctions
 
             DataTable loDatatable = new DataTable();
             StreamWriter oSw = null;
-            OracleTransaction moTrans = null;
-            OracleCommand moCmd;
+            OracleTransaction loTransaction = null;
+            OracleCommand loCommand;
             string lcReturnvalue;
 
             try
@@ -231,8 +231,8 @@ namespace genericfunctions
                 {
                     loLdcommon.gcErrormessage = "No product code";
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                    moTrans?.Dispose();
-                    moTrans = null;
+                    loTransaction?.Dispose();
+                    loTransaction = null;
                     oSw?.Dispose();
                     oSw = null;
                     loDatatable?.Rows?.Clear();
@@ -246,8 +246,8 @@ namespace genericfunctions
                 {
                     loLdcommon.gcErrormessage = "Insert product sebi file type";
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                    moTrans?.Dispose();
-                    moTrans = null;
+                    loTransaction?.Dispose();
+                    loTransaction = null;
                     oSw?.Dispose();
                     oSw = null;
                     loDatatable?.Rows?.Clear();
@@ -262,8 +262,8 @@ namespace genericfunctions
                 {
                     loLdcommon.gcErrormessage = "Invalid sebimtf text file " + tcSebimtfxmlfile + " to upload ";
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                    moTrans?.Dispose();
-                    moTrans = null;
+                    loTransaction?.Dispose();
+                    loTransaction = null;
                     oSw?.Dispose();
                     oSw = null;
                     loDatatable?.Rows?.Clear();
@@ -276,8 +276,8 @@ namespace genericfunctions
                 {
                     loLdcommon.gcErrormessage = "Only default and client position allowed to insert";
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                    moTrans?.Dispose();
-                    moTrans = null;
+                    loTransaction?.Dispose();
+                    loTransaction = null;
                     oSw?.Dispose();
                     oSw = null;
                     loDatatable?.Rows?.Clear();
@@ -294,8 +294,8 @@ namespace genericfunctions
                 {
                     loLdcommon.gcErrormessage = "No records found in the sebimtf text file to upload";
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                    moTrans?.Dispose();
-                    moTrans = null;
+                    loTransaction?.Dispose();
+                    loTransaction = null;
                     oSw?.Dispose();
                     oSw = null;
                     loDatatable?.Rows?.Clear();
@@ -333,10 +333,10 @@ namespace genericfunctions
                 }
                 string lcExchangetype = loLdcommon.getStockexchangecode(tcSqExchangeOperation);
                 oSw = new StreamWriter(lcOutputfile);
-                moCmd = loLdcommon.gcConn.CreateCommand();
-                moCmd.CommandType = CommandType.Text;
-                moTrans = loLdcommon.gcConn.BeginTransaction();
-                moCmd.Transaction = moTrans;
+                loCommand = loLdcommon.gcConn.CreateCommand();
+                loCommand.CommandType = CommandType.Text;
+                loTransaction = loLdcommon.gcConn.BeginTransaction();
+                loCommand.Transaction = loTransaction;
                 for (Int32 lnRow = 0; lnRow <= loDatatable.Rows.Count - 1; lnRow++)
                 {
                     if (Convert.ToDouble(loDatatable.Rows[lnRow]["POSNQTY"]) != 0)
@@ -406,13 +406,13 @@ namespace genericfunctions
                 
                 if (!CopyFiletoServer(lcOutputfile, loLdcommon, tcSqExchangecode, tcSqBooktype, tcSqBooktypecode, tnSqSettlement))
                 {
-                    if (moTrans.Connection != null) moTrans.Rollback();
+                    if (loTransaction.Connection != null) loTransaction.Rollback();
                     if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                    moTrans?.Dispose();
-                    moTrans = null;
-                    moCmd?.Parameters?.Clear();
-                    moCmd?.Dispose();
-                    moCmd = null;
+                    loTransaction?.Dispose();
+                    loTransaction = null;
+                    loCommand?.Parameters?.Clear();
+                    loCommand?.Dispose();
+                    loCommand = null;
                     oSw?.Dispose();
                     oSw = null;
                     loDatatable?.Rows?.Clear();
@@ -422,13 +422,13 @@ namespace genericfunctions
                     return lcReturnvalue;
                 }
 
-                moTrans.Commit();
+                loTransaction.Commit();
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
-                moTrans?.Dispose();
-                moTrans = null;
-                moCmd?.Parameters?.Clear();
-                moCmd?.Dispose();
-                moCmd = null;
+                loTransaction?.Dispose();
+                loTransaction = null;
+                loCommand?.Parameters?.Clear();
+                loCommand?.Dispose();
+                loCommand = null;
                 oSw?.Dispose();
                 oSw = null;
                 loDatatable?.Rows?.Clear();
@@ -449,7 +449,7 @@ namespace genericfunctions
                 }
                 loLdcommon.gcErrormessage = "Error : " + ex.Message + Environment.NewLine + "System error in " + MethodBase.GetCurrentMethod().Name + " at line " + lnErrorLineNumber;
 
-                if (moTrans?.Connection != null) moTrans.Rollback();
+                if (loTransaction?.Connection != null) loTransaction.Rollback();
                 if (loLdcommon.gcConn.State == ConnectionState.Open) loLdcommon.gcConn.Close();
                 if (oSw != null) oSw.Close();
                 loLdcommon.WriteToErrorLog(MethodBase.GetCurrentMethod().Name, ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid + loLdcommon.gcLoginipaddress, _sql);
