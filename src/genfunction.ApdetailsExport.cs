@@ -170,14 +170,14 @@ namespace genericfunctions
 			}
 			catch (Exception ex)
 			{
-				int lnLinenumber = 0;
+				int lnLineno = 0;
 				if (System.Text.RegularExpressions.Regex.IsMatch(ex.StackTrace, @":\bline\s\d+$"))
 				{
 					if (System.Text.RegularExpressions.Regex.Match(ex.StackTrace, @":\bline\s\d+$").Index > 0)
-						int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLinenumber);
+						int.TryParse(Regex.Match(ex.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
 				}
 				loLdcommon.gcErrormessage = "Failed at " + ex.Message + System.Environment.NewLine + "with StackTrace Error " +
-				MethodInfo.GetCurrentMethod().Name + " And Errorcode " + lnLinenumber.ToString();
+				MethodInfo.GetCurrentMethod().Name + " And Errorcode " + lnLineno.ToString();
 				loLdcommon.WriteToErrorLog("genericfunction-Apdetailsexport", ex.StackTrace, loLdcommon.gcErrormessage, loLdcommon.gcFirmnumber, loLdcommon.gcUserid, erpath);
 				if (loLdcommon.gcConn.State == System.Data.ConnectionState.Open)
 				{

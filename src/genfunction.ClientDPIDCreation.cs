@@ -174,17 +174,17 @@ namespace genericfunctions
             }
             catch (Exception Ex)
             {
-                int lnLinenumber = 0;
+                int lnLineno = 0;
                 if (System.Text.RegularExpressions.Regex.IsMatch(Ex.StackTrace, "VB:line\\s+(\\d+)$"))
                 {
                     if (System.Text.RegularExpressions.Regex.Match(Ex.StackTrace, "VB:line\\s+(\\d+)$").Index > 0)
                     {
-                        lnLinenumber = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("line", 0) + 6));
+                        lnLineno = Convert.ToInt32(Ex.StackTrace.Substring(Ex.StackTrace.IndexOf("line", 0) + 6));
                     }
                 }
 
                 loLdcommon.gcErrormessage = "prpm_dpidcreation " + Ex.Message + Environment.NewLine +
-                                           "CLASSNAME " + System.Reflection.MethodInfo.GetCurrentMethod().Name + " ROWNUMBER " + lnLinenumber.ToString();
+                                           "CLASSNAME " + System.Reflection.MethodInfo.GetCurrentMethod().Name + " ROWNUMBER " + lnLineno.ToString();
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();

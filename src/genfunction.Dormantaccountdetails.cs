@@ -21,7 +21,7 @@ namespace genericfunctions
             string lcFotradefilter;
             string lcSubbranchquery1;
             DataTable loSmssetup;
-            bool llTempstorementempty;
+            bool llTempstoreEmpty;
             DataTable loTempstore;
             string lcBranchregionzonefilter;
             try
@@ -194,7 +194,7 @@ namespace genericfunctions
                     StringTable.GetString(23047);
                 loLdcommon.moDataadapter = new OracleDataAdapter(lcSqlstr, loLdcommon.gcConn);
                 loLdcommon.moDataadapter.Fill(loTempstore);
-                llTempstorementempty = (loTempstore.Rows.Count == 0);
+                llTempstoreEmpty = (loTempstore.Rows.Count == 0);
 
                 lcSqlstr = string.Empty;
                 if (tnIncludepreviousyear == 0)
@@ -222,7 +222,7 @@ namespace genericfunctions
                         StringTable.GetString(319114) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319193) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(319284) + lcSubbranchquery + lcCashtradefilter +
-                        StringTable.GetString(320607) + (llTempstorementempty == false ? 1 : 0).ToString() +
+                        StringTable.GetString(320607) + (llTempstoreEmpty == false ? 1 : 0).ToString() +
                         StringTable.GetString(24971) + StringTable.GetString(320650) + StringTable.GetString(320713) + StringTable.GetString(320746) + StringTable.GetString(320867) + StringTable.GetString(320984) + StringTable.GetString(24971) + StringTable.GetString(321077) +
                         StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(321162) + tnTotaldays.ToString() + StringTable.GetString(127068) +
                         StringTable.GetString(321267) + StringTable.GetString(319603) + StringTable.GetString(319704) + StringTable.GetString(319807) +
@@ -233,7 +233,7 @@ namespace genericfunctions
                         StringTable.GetString(319876) + loLdcommon.gcFirmnumber + StringTable.GetString(386) +
                         StringTable.GetString(319961) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(17090) +
                         StringTable.GetString(320058) + lcSubbranchquery1 + lcFotradefilter +
-                        StringTable.GetString(321546) + (llTempstorementempty == false ? 1 : 0).ToString() +
+                        StringTable.GetString(321546) + (llTempstoreEmpty == false ? 1 : 0).ToString() +
                         StringTable.GetString(112831) + StringTable.GetString(320145) + StringTable.GetString(41222) + StringTable.GetString(321591) + StringTable.GetString(321630) + StringTable.GetString(321757) + StringTable.GetString(321880) + StringTable.GetString(24971) + StringTable.GetString(321985) +
                         StringTable.GetString(319424) + tdTransactiondate.ToString(lcDateformat, CultureInfo.InvariantCulture) + StringTable.GetString(322076) + tnTotaldays.ToString() + StringTable.GetString(127068);
                 }

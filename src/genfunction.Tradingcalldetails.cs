@@ -90,17 +90,17 @@ namespace genericfunctions
             }
             catch (Exception loDotNetException)
             {
-                int lnLinenumber = 0;
+                int lnLineno = 0;
                 if (Regex.IsMatch(loDotNetException.StackTrace, @":line (\d+)\s*$"))
                 {
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out lnLinenumber);
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"
-                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + lnLinenumber.ToString();
+                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + lnLineno.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {
@@ -191,17 +191,17 @@ namespace genericfunctions
             }
             catch (Exception loDotNetException)
             {
-                int lnLinenumber = 0;
+                int lnLineno = 0;
                 if (Regex.IsMatch(loDotNetException.StackTrace, @":line (\d+)\s*$"))
                 {
                     var match = Regex.Match(loDotNetException.StackTrace, @":line (\d+)\s*$");
                     if (match.Index > 0)
                     {
-                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out lnLinenumber);
+                        int.TryParse(Regex.Match(loDotNetException.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
                     }
                 }
                 loLdcommon.gcErrormessage = "Error : " + loDotNetException.Message + "\r\n"
-                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + lnLinenumber.ToString();
+                                          + "\t Method: " + MethodBase.GetCurrentMethod().Name + " LineNo - " + lnLineno.ToString();
 
                 if (loLdcommon.gcConn.State == ConnectionState.Open)
                 {

@@ -204,15 +204,15 @@ namespace genericfunctions
             }
             catch(Exception exe)
             {
-                int lnErrline = 0;
+                int lnLineno = 0;
                 if(Regex.IsMatch(exe.StackTrace, "Line") )
                 {
                     if (Conversion.Val(Regex.Match(exe.StackTrace, "Line").Index) > 0)
                     {
-                        int.TryParse(Regex.Match(exe.StackTrace, @":line (\d+)").Groups[1].Value, out lnErrline);
+                        int.TryParse(Regex.Match(exe.StackTrace, @":line (\d+)").Groups[1].Value, out lnLineno);
                     }
                 }
-                loLdcommon.gcErrormessage = "Error Encountered During Processing" + exe.Message + System.Environment.NewLine + "Occured Within - " + MethodBase.GetCurrentMethod().Name + "Line No :" + lnErrline.ToString();
+                loLdcommon.gcErrormessage = "Error Encountered During Processing" + exe.Message + System.Environment.NewLine + "Occured Within - " + MethodBase.GetCurrentMethod().Name + "Line No :" + lnLineno.ToString();
                 if(loLdcommon.gcConn.State == ConnectionState.Open)
                 {
                     loLdcommon.gcConn.Close();
